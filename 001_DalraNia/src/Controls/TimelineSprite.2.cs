@@ -1,0 +1,11 @@
+using LordaNo.Animation;
+using PeldeLia.CSSCreator;
+
+namespace DalraNia.Controls
+{
+    /// <summary>
+    /// Called with the new sprite when a timeline's sprite changes.
+    /// </summary>
+    delegate void VSprite(LordaNo.Animation.Sprite NewSprite);
+    enum TimelineLineTypes { Loop, Transition, Play }
+}

@@ -1,0 +1,7 @@
+namespace LordaNo.Animation
+{
+	/// <summary>
+	/// VScene delegate.
+	/// </summary>
+	public delegate void VScene(Scene Value);
+}

@@ -1,0 +1,7 @@
+namespace LordaNo.Controls
+{
+	/// <summary>
+	/// BoolNestItemString delegate.
+	/// </summary>
+	public delegate bool BoolNestItemString(NestItem Item, string Value);
+}

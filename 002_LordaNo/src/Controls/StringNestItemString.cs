@@ -1,0 +1,7 @@
+namespace LordaNo.Controls
+{
+	/// <summary>
+	/// StringNestItemString delegate.
+	/// </summary>
+	public delegate string StringNestItemString(NestItem Item, string Value);
+}

@@ -1,0 +1,7 @@
+namespace LordaNo.Controls
+{
+	/// <summary>
+	/// VNestItem delegate.
+	/// </summary>
+	public delegate void VNestItem(NestItem Item);
+}

@@ -1,0 +1,85 @@
+using System.Text;
+
+namespace LordaNo.Scripting.Objects.Errors
+{
+    public sealed class ErrorObject : ObjectBase
+    {
+        private int MyLineNumber;
+        private string MyHelpfulName;
+
+        /// <summary>
+        /// An empty message keeps message and toString from meeting a null value.
+        /// </summary>
+        public ErrorObject(Engine NewEngine) : base("Error", NewEngine)
+        {
+            this.SetValue(string.Empty);
+        }
+
+        public ErrorObject(Core.Languages.LangText NewMessage, Engine NewEngine)
+            : base("Error", NewEngine)
+        {
+            SetValue(NewMessage);
+        }
+
+        public ErrorObject(object NewMessage, string NewHelpfulName, int NewLineNumber, Engine NewEngine)
+            : base("Error", NewEngine)
+        {
+            this.LineNumber = NewLineNumber;
+            this.HelpfulName = NewHelpfulName;
+
+            // Concatenating with an empty string turns any message, including null, into text
+            // before wrapping it.
+            SetValue(new Core.Languages.LangText(string.Empty + NewMessage));
+        }
+
+        public override bool isError
+        {
+            get { return true; }
+        }
+
+        [Declared(DeclaredTypes.Constructor)]
+        public static ScriptObject Error(RunBlock RB, ScriptObject NewValue)
+        {
+            // The argument must already hold a LangText or the cast throws; line number 0 means no
+            // location is shown.
+            return new ErrorObject((Core.Languages.LangText)NewValue.GetValue(), null, 0, NewValue.engine);
+        }
+
+        public int LineNumber
+        {
+            get { return MyLineNumber; }
+            set { MyLineNumber = value; }
+        }
+
+        public string HelpfulName
+        {
+            get { return MyHelpfulName; }
+            set { MyHelpfulName = value; }
+        }
+
+
+        [Declared]
+        public ScriptObject name
+        {
+            get
+            {
+                return new StringObject(this.className, engine);
+            }
+        }
+
+        [Declared]
+        public ScriptObject message
+        {
+            get
+            {
+                // Casts to string, so a message still held as LangText makes this throw until a
+                // setter stores a string.
+                return new StringObject((string)(GetValue()), engine);
+            }
+            set
+            {
+                SetValue(Evaluate.GetString(value));
+            }
+        }
+    }
+}
