@@ -6,7 +6,6 @@ using LordaNo;
 using PeldeLia;
 using PeldeLia.Utilities;
 using PeldeLia.Menus;
-using PeldeLia.Forms;
 using PeldeLia.Languages;
 using LordaNo.Animation;
 using LordaNo.Controls;
@@ -14,11 +13,12 @@ using LordaNo.Forms;
 using LordaNo.Utilities;
 using LordaNo.CustomValues;
 using LordaNo.Help;
-using LordaNo.Xml;
 using LordaNo.VectorDrawing;
-using LordaNo.ZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using DalraNia.Controls;
 using DalraNia.Forms;
+using DalraNia.Exporters;
+using Keys = System.Windows.Forms.Keys;
 
 namespace DalraNia
 {
@@ -66,6 +66,192 @@ namespace DalraNia
 		private HCToolbarButton ImageEraseButton;
 		private HCToolbarButton ImageDrawCircleButton;
 		private HCToolbarButton ImageDrawBoxButton;
+
+		#region Constructor
+
+		/// <summary>
+		/// Builds the menus and the toolbar, the tab strip with the movie tab and the autosave,
+		/// then opens the given file or starts a new movie.
+		/// </summary>
+		public AnimatorForm(string FileName) : base(true, true)
+		{
+			Rendering = false;
+			// Both exist before the toolbar, since a toolbar height change runs OnResize.
+			MySaveManager = new SaveManager(this);
+			MyTabs = new HCTab();
+			Controls.Add(MyTabs);
+			ShapeList = new string[] { "Box", "RoundBox", "Line", "Circle", "Triangle", "RightTriangle", "Star", "Segment", "Donut", "DonutSegment", "Arrow", "Plus", "Diamond", "RegularShape", "RegularBorder", "Stamp", "Tear" };
+			ObjectList = new string[] { "Timeline", "Button", "ToggleButton", "HotSpot", "Link", "TextBox", "InputText", "InputMultilineText", "InputPassword", "InputSelect", "InputCheckbox", "InputOption", "InputHidden", "GIF", "ImageSequence", "ImageViewer", "ImageGrid", "Sound", "SoundLink", "Ogg", "Cursor", "YouTube", "Vimeo", "Video", "Page", "HTML" };
+
+			#region File
+			ToolBar.Add(CommonMenus.New, "~TopFile");
+			ToolBar.Add(CommonMenus.Open, "~TopFile");
+			ToolBar.AddRecentList("~TopFile");
+			ToolBar.Add(CommonMenus.Save, "~TopFile");
+			ToolBar.Add(CommonMenus.SaveAs, "~TopFile");
+			ToolBar.Add("~Import", "Import", "~ImportHelp", ImageManager.Get("Import"), "~TopFile", new ShortcutKey(Keys.Control, Keys.I));
+			ToolBar.Add("~ImportLibrary", "ImportLibrary", "~ImportLibraryHelp", ImageManager.Get("ImportLibrary"), "~TopFile", default(ShortcutKey), false);
+			ToolBar.Add("~Export", "Export", "~ExportHelp", ImageManager.Get("Export"), "~TopFile", new ShortcutKey(Keys.Control, Keys.E));
+			ToolBar.Add("~Play", "Play", "~PlayHelp", ImageManager.Get("Play"), "~TopFile", new ShortcutKey(Keys.F5));
+			ToolBar.Add("~PlayFromFrame", "PlayFromFrame", null, null, "~TopFile", default(ShortcutKey), false);
+			ToolBar.Add("~PlayScene", "PlayScene", null, null, "~TopFile", default(ShortcutKey), false);
+			ToolBar.Add(CommonMenus.Preferences, "~TopFile");
+			ToolBar.Add(CommonMenus.Quit, "~TopFile");
+			#endregion File
+
+			#region Edit
+			ToolBar.Add(CommonMenus.Undo, "~TopEdit");
+			ToolBar.Add(CommonMenus.Redo, "~TopEdit");
+			ToolBar.Add(CommonMenus.Duplicate, "~TopEdit");
+			ToolBar.Add(CommonMenus.Rename, "~TopEdit");
+			ToolBar.Add(CommonMenus.Delete, "~TopEdit");
+			ToolBar.Add(CommonMenus.SelectAll, "~TopEdit");
+			ToolBar.Add(CommonMenus.SelectNone, "~TopEdit");
+			ToolBar.Add(CommonMenus.Move, "~TopEdit");
+			ToolBar.Add(CommonMenus.Resize, "~TopEdit");
+			ToolBar.Add(CommonMenus.Rotate, "~TopEdit");
+			ToolBar.Add(CommonMenus.Align, "~TopEdit");
+			ToolBar.Add(CommonMenus.Transform, "~TopEdit");
+			ToolBar.Add("~Indent", "Indent", null, ImageManager.Get("Indent"), "~TopEdit", default(ShortcutKey), false);
+			ToolBar.Add("~Unindent", "Unindent", null, ImageManager.Get("Unindent"), "~TopEdit", default(ShortcutKey), false);
+			ToolBar.Add("~Comment", "Comment", null, ImageManager.Get("Comment"), "~TopEdit", default(ShortcutKey), false);
+			ToolBar.Add("~Uncomment", "Uncomment", null, ImageManager.Get("Uncomment"), "~TopEdit", default(ShortcutKey), false);
+			#endregion Edit
+
+			#region View
+			ToolBar.Add("~EditMovie", "EditMovie", "~EditMovieHelp", ImageManager.Get("Movie"), "~TopView", default(ShortcutKey), true);
+			ToolBar.Add("~Scenes", "Scenes", "~ScenesHelp", ImageManager.Get("Scene"), "~TopView", default(ShortcutKey), true);
+			ToolBar.Add("~Grid", "Grid", "~GridHelp", ImageManager.Get("Grid"), "~TopView", default(ShortcutKey), false);
+			ToolBar.Add("~Guides", "Guides", "~GuidesHelp", ImageManager.Get("Guides"), "~TopView", default(ShortcutKey), false);
+			ToolBar.Add("~ClearGuides", "ClearGuides", null, null, "~TopView", default(ShortcutKey), false);
+			ToolBar.AddCheckMenu("~ShowRulers", "ShowRulers", ImageManager.Get("Ruler"), "~TopView", default(ShortcutKey), false, false);
+			ToolBar.Add("~ZoomPlus", "ZoomPlus", null, ImageManager.Get("ZoomPlus"), "~TopView", default(ShortcutKey), false);
+			ToolBar.Add("~ZoomMinus", "ZoomMinus", null, ImageManager.Get("ZoomMinus"), "~TopView", default(ShortcutKey), false);
+			ToolBar.Add("~TimelineStart", "TimelineStart", null, null, "~TopView", default(ShortcutKey), false);
+			ToolBar.Add("~TimelineBackward", "TimelineBackward", null, null, "~TopView", default(ShortcutKey), false);
+			ToolBar.Add("~TimelineForward", "TimelineForward", null, null, "~TopView", default(ShortcutKey), false);
+			ToolBar.Add("~TimelineEnd", "TimelineEnd", null, null, "~TopView", default(ShortcutKey), false);
+			ToolBar.Add("~TimelineZoomPlus", "TimelineZoomPlus", null, null, "~TopView", default(ShortcutKey), false);
+			ToolBar.Add("~TimelineZoomMinus", "TimelineZoomMinus", null, null, "~TopView", default(ShortcutKey), false);
+			ToolBar.Add("~Print", "Print", null, ImageManager.Get("Printer"), "~TopView", default(ShortcutKey), false);
+			ToolBar.Add("~PrintAll", "PrintAll", null, ImageManager.Get("Printer"), "~TopView", default(ShortcutKey), false);
+			ToolBar.Add("~ClipArt", "ClipArt", "~ClipArtHelp", ImageManager.Get("ClipArt"), "~TopView", default(ShortcutKey), true);
+			#endregion View
+
+			#region Library
+			ToolBar.Add("~Drawing", "Drawing", "~DrawingHelp", ImageManager.Get("Drawing"), "~TopLibrary", default(ShortcutKey), true);
+			ToolBar.Add("~Image", "AddImage", "~AddImageHelp", ImageManager.Get("Image"), "~TopLibrary", default(ShortcutKey), true);
+			ToolBar.Add("~Text", "AddText", "~AddTextHelp", ImageManager.Get("Text"), "~TopLibrary", default(ShortcutKey), true);
+			ToolBar.AddDrop("MoreShapes", "~MoreShapesHelp");
+			for (int i = 0; i < ShapeList.Length; i++)
+			{
+				ToolBar.Add("~" + ShapeList[i], "Add" + ShapeList[i].Replace("Box", "Rectangle"), null, ImageManager.Get(ShapeList[i].Replace("Box", "Rectangle")), "~TopLibrary", "MoreShapes", default(ShortcutKey), default(ShortcutKey), true);
+			}
+			ToolBar.AddDrop("MoreObjects", "~MoreObjectsHelp");
+			for (int i = 0; i < ObjectList.Length; i++)
+			{
+				ToolBar.Add("~" + ObjectList[i], "Add" + ObjectList[i], null, ImageManager.Get(ObjectList[i]), "~TopLibrary", "MoreObjects", default(ShortcutKey), default(ShortcutKey), true);
+			}
+			ToolBar.Add("~AddLayer", "AddLayer", "~LayerHelp", ImageManager.Get("AddFolder"), "~TopLibrary", default(ShortcutKey), false);
+			ToolBar.Add("~ScriptFile", "ScriptFile", null, ImageManager.Get("Script"), "~TopLibrary", default(ShortcutKey), false);
+			ToolBar.Add("~CSSFile", "CSSFile", null, ImageManager.Get("CSSFile"), "~TopLibrary", default(ShortcutKey), false);
+			ToolBar.Add("~XMLFile", "XMLFile", null, ImageManager.Get("XMLFile"), "~TopLibrary", default(ShortcutKey), false);
+			#endregion Library
+
+			#region Drawing
+			ToolBar.Add("~DrawShape", "DrawShape", "~DrawShapeHelp", ImageManager.Get("ShapeLayer"), "~TopDrawShape", default(ShortcutKey), false);
+			ToolBar.Add("~DrawLines", "DrawLines", "~DrawLinesHelp", ImageManager.Get("LineLayer"), "~TopDrawShape", default(ShortcutKey), false);
+			ToolBar.Add("~ResizeDrawing", "ResizeDrawing", null, ImageManager.Get("ResizeDrawing"), "~TopDrawShape", default(ShortcutKey), true);
+			AdjustButton = ToolBar.Add("~Adjust", "Adjust", "~AdjustHelp", ImageManager.Get("Adjust"), "~TopDrawShape", default(ShortcutKey), true);
+			MoveButton = ToolBar.Add("~MoveShape", "MoveShape", "~MoveShapeHelp", ImageManager.Get("SizeAll"), "~TopDrawShape", default(ShortcutKey), true);
+			RotateButton = ToolBar.Add("~RotateShape", "RotateShape", "~RotateShapeHelp", ImageManager.Get("Rotate"), "~TopDrawShape", default(ShortcutKey), true);
+			ScaleButton = ToolBar.Add("~ScaleShape", "ScaleShape", "~ScaleShapeHelp", ImageManager.Get("Scale"), "~TopDrawShape", default(ShortcutKey), true);
+			DrawButton = ToolBar.Add("~Draw", "Draw", "~DrawHelp", ImageManager.Get("Draw"), "~TopDrawShape", default(ShortcutKey), true);
+			DrawLineButton = ToolBar.Add("~DrawLine", "DrawLine", "~DrawLineHelp", ImageManager.Get("DrawLine"), "~TopDrawShape", default(ShortcutKey), true);
+			DrawBoxButton = ToolBar.Add("~DrawBox", "DrawBox", "~DrawBoxHelp", ImageManager.Get("VectorRectangle"), "~TopDrawShape", default(ShortcutKey), true);
+			DrawCircleButton = ToolBar.Add("~DrawCircle", "DrawCircle", "~DrawCircleHelp", ImageManager.Get("VectorCircle"), "~TopDrawShape", default(ShortcutKey), true);
+			AddPointButton = ToolBar.Add("~AddPoint", "AddPoint", "~AddPointHelp", ImageManager.Get("AddPoint"), "~TopDrawShape", default(ShortcutKey), true);
+			EraseButton = ToolBar.Add("~Erase", "Erase", "~EraseHelp", ImageManager.Get("Eraser"), "~TopDrawShape", default(ShortcutKey), true);
+			TraceButton = ToolBar.Add("~Trace", "Trace", "~TraceHelp", ImageManager.Get("Trace"), "~TopDrawShape", default(ShortcutKey), true);
+			#endregion Drawing
+
+			#region Image
+			ToolBar.Add("~ResizeImage", "ResizeImage", null, ImageManager.Get("ResizeImage"), "~TopImage", default(ShortcutKey), true);
+			ToolBar.Add("~FlipHorizontal", "FlipHorizontal", null, ImageManager.Get("FlipH"), "~TopImage", default(ShortcutKey), true);
+			ToolBar.Add("~FlipVertical", "FlipVertical", null, ImageManager.Get("FlipV"), "~TopImage", default(ShortcutKey), true);
+			CropButton = ToolBar.Add("~Crop", "Crop", "~CropHelp", ImageManager.Get("Crop"), "~TopImage", default(ShortcutKey), true);
+			CutoutButton = ToolBar.Add("~Cutout", "Cutout", "~CutoutHelp", ImageManager.Get("Cutout"), "~TopImage", default(ShortcutKey), true);
+			DropperButton = ToolBar.Add("~ColorDropper", "ColorDropper", "~ColorDropperHelp", ImageManager.Get("Dropper"), "~TopImage", default(ShortcutKey), true);
+			ImageDrawButton = ToolBar.Add("~Draw", "ImageDraw", "~DrawHelp", ImageManager.Get("Draw"), "~TopImage", default(ShortcutKey), true);
+			ImageDrawLineButton = ToolBar.Add("~DrawLine", "ImageDrawLine", "~DrawLineHelp", ImageManager.Get("DrawLine"), "~TopImage", default(ShortcutKey), true);
+			ImageDrawBoxButton = ToolBar.Add("~DrawBox", "ImageDrawBox", "~DrawBoxHelp", ImageManager.Get("Rectangle"), "~TopImage", default(ShortcutKey), true);
+			ImageDrawCircleButton = ToolBar.Add("~DrawCircle", "ImageDrawCircle", "~DrawCircleHelp", ImageManager.Get("Circle"), "~TopImage", default(ShortcutKey), true);
+			ImageEraseButton = ToolBar.Add("~Erase", "ImageErase", "~EraseHelp", ImageManager.Get("Eraser"), "~TopImage", default(ShortcutKey), true);
+			FloodFillButton = ToolBar.Add("~FloodFill", "FloodFill", "~FloodFillHelp", ImageManager.Get("FloodFill"), "~TopImage", default(ShortcutKey), true);
+			ToolBar.AddDrop("Filters", "~FiltersHelp");
+			string[] Filters = new string[] { "Blur", "Sharpen", "Grayscale", "Sepia", "Tint", "Shadow", "Noise", "Negative", "Brighten", "Darken", "IncreaseContrast", "DecreaseContrast", "TiltX", "TiltY" };
+			for (int i = 0; i < Filters.Length; i++)
+			{
+				ToolBar.Add("~" + Filters[i], Filters[i], null, ImageManager.Get(Filters[i]), "~TopImage", "Filters", default(ShortcutKey), default(ShortcutKey), true);
+			}
+			#endregion Image
+
+			AddScriptOptions();
+			ToolBar.AddHelp(true);
+			if (!Keyboard.F5)
+			{
+				ToolBar.Add(CommonMenus.BuyFull, "~TopHelp");
+			}
+			ToolBar.AddSearch(false);
+			ToolBar.AddSearch(true);
+			ToolBar.OnSearch += new IntObjectString(ToolBar_OnSearch);
+			ToolBar.OnShowSearch += new VObjectInt(ToolBar_OnShowSearch);
+
+			MyClipArtChoice = new PropertyChoice();
+			MyClipArtChoice.Choice = new LangText[] { new LangText("OpenClipArt.org"), new LangText("Google") };
+			MyClipArtChoice.Value = SoftwareSettings.GetString("ClipArtSite", "OpenClipArt.org");
+			MyClipArtChoice.ShowName = false;
+			MyClipArtChoice.Width = 200;
+			MyClipArtChoice.OnChanged += new VObject(MyClipArtChoice_OnChanged);
+			ToolBar.AddControl("ClipArtChoice", MyClipArtChoice);
+
+			#region Tabs
+			MyAnimatorTab = new AnimatorTab();
+			MyAnimatorTab.OnImport += new VObject(MyMovie_OnImport);
+			MyAnimatorTab.OnScriptEdit += new VObjectStringStringParse(MyProperties_OnScriptEdit);
+			MyAnimatorTab.OnCustomChoice += new StringArrayString(MyProperties_OnCustomChoice);
+			MyAnimatorTab.OnCustomEdit += new ObjectObject(MyProperties_OnCustomEdit);
+			MyAnimatorTab.Movie.OnDeleteItem += new VObjectString(AnimatorForm_OnDeleteItem);
+			MyAnimator = MyTabs.AddPage(new LangText(Lang.Get("Untitled")), "Movie", "Movie", false, MyAnimatorTab);
+			MyTabs.OnSelectedIndexChanged += new VObject(MyTabs_OnSelectedIndexChanged);
+			#endregion Tabs
+
+			MySaveManager.OnSave += new VEmpty(MySaveManager_OnSave);
+			GlobalChange.OnValueChanged += new VObjectString(GlobalChange_OnValueChanged);
+			GlobalChange.OnItemChanged += new VString(GlobalChange_OnItemChanged);
+			Tools.OnFocusChanged += new VEmpty(Tools_OnFocusChanged);
+			DrarevexSettings.OnChanged += new VEmpty(HippoSettings_OnChanged);
+			Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
+			Update.OnUpdateFound += new VString(Update_OnUpdateFound);
+			ErrorForm.OnError = new VEmpty(ErrorForm_OnError);
+
+			SetInnerSize(new HCSize(1000, 700));
+			CenterParent();
+			LoadMax(false, true);
+
+			if (FileName != null)
+			{
+				LoadMovie(FileName);
+			}
+			else
+			{
+				NewMovie();
+			}
+			UpdateToolbar();
+			Rendering = true;
+		}
+
+		#endregion Constructor
 
 		private void MyClipArtChoice_OnChanged(object Value)
 		{
@@ -302,7 +488,7 @@ namespace DalraNia
 				ToolBar.SetCheck("Draw", Tool == DrawTools.Draw, false);
 				ToolBar.SetCheck("AddPoint", Tool == DrawTools.AddPoint, false);
 				ToolBar.SetCheck("DrawCircle", Tool == DrawTools.DrawCircle, false);
-				ToolBar.SetCheck("DrawBox", Tool == DrawTools.DrawRectangle, false);
+				ToolBar.SetCheck("DrawBox", Tool == DrawTools.DrawBox, false);
 				ToolBar.SetCheck("Erase", Tool == DrawTools.Erase, false);
 				ToolBar.SetCheck("DrawLine", Tool == DrawTools.DrawLine, false);
 				// The trace check reads the main movie even when a drawing tab is active.
@@ -365,7 +551,7 @@ namespace DalraNia
 					}
 				}
 			}
-			else if (ParseType == TextBoxParseTypes.Text)
+			else if (ParseType == TextBoxParseTypes.None)
 			{
 				int ID = MyTabs.FindTitle(new LangText(NewOwnerName), "Text");
 				if (ID == -1)
@@ -525,7 +711,7 @@ namespace DalraNia
 				ImageListForm F = ImageListForm.Create(MyAnimatorTab.Movie.Library, Old);
 				DialogResult DR = F.ShowDialog(this);
 				ImageList New = Old;
-				if (DR == DialogResult.MsgOK)
+				if (DR == DialogResult.OK)
 				{
 					New = F.FinalList;
 				}
@@ -544,7 +730,7 @@ namespace DalraNia
 				OptionListForm F = OptionListForm.Create(MyAnimatorTab.Movie.Library, Old);
 				DialogResult DR = F.ShowDialog(this);
 				OptionList New = Old;
-				if (DR == DialogResult.MsgOK)
+				if (DR == DialogResult.OK)
 				{
 					New = F.FinalList;
 				}
@@ -963,7 +1149,7 @@ namespace DalraNia
 							SceneListForm F3 = SceneListForm.Create(MyAnimatorTab.Movie, MyAnimatorTab.Movie.SceneList);
 							DialogResult DR3 = F3.ShowDialog(this);
 
-							if (DR3 == DialogResult.MsgOK)
+							if (DR3 == DialogResult.OK)
 							{
 								// The undo entry is recorded before the scene list is replaced, so
 								// the old list can be restored.
@@ -1085,7 +1271,7 @@ namespace DalraNia
 		{
 			Download F = Download.Create(Value2);
 			DialogResult DR = F.ShowDialog(this);
-			if (DR == DialogResult.MsgOK && File.Exists(F.Filename))
+			if (DR == DialogResult.OK && File.Exists(F.Filename))
 			{
 				Import(new string[] {F.Filename });
 			}
@@ -1097,7 +1283,7 @@ namespace DalraNia
 		{
 			Download F = Download.Create(Value2);
 			DialogResult DR = F.ShowDialog(this);
-			if (DR == DialogResult.MsgOK && File.Exists(F.Filename))
+			if (DR == DialogResult.OK && File.Exists(F.Filename))
 			{
 				LoadMovie(F.Filename);
 				MyTabs.Show("Movie");
@@ -1167,7 +1353,7 @@ namespace DalraNia
 			OFD.InitialDirectory = SoftwareSettings.GetRecentDirectory();
 			DialogResult DR = OFD.ShowDialog(this);
 
-			if (DR == DialogResult.MsgOK)
+			if (DR == DialogResult.OK)
 			{
 				MyAnimatorTab.LoadLibrary(OFD.FileName);
 				Tools.Track(Tools.PlatformCode + "ImportLibrary");
@@ -1242,12 +1428,12 @@ namespace DalraNia
 			{
 				return true;
 			}
-			DialogResult DR = MessageForm.Show(this, Lang.Get("SaveWarning"), Lang.Get("Save"), "Save", MessageBoxButtons.MsgSaveNoCancel);
-			if (DR == DialogResult.MsgYes)
+			DialogResult DR = MessageForm.Show(this, Lang.Get("SaveWarning"), Lang.Get("Save"), "Save", MessageBoxButtons.YesNoCancel);
+			if (DR == DialogResult.Yes)
 			{
 				return Save(false);
 			}
-			if (DR == DialogResult.MsgCancel)
+			if (DR == DialogResult.Cancel)
 			{
 				return false;
 			}
@@ -1312,7 +1498,7 @@ namespace DalraNia
 			}
 			else
 			{
-				HippoSettings.Refresh();
+				DrarevexSettings.Refresh();
 			}
 		}
 
@@ -1371,8 +1557,8 @@ namespace DalraNia
 		{
 			try
 			{
-				DialogResult DR = MessageForm.Show(this, Lang.Get("Update") + " " + NewVersion + "\r\n\r\n" + Lang.Get("UpdateAvailable"), Lang.Get("Update") + " " + NewVersion, "Update", MessageBoxButtons.MsgYesNo);
-				if (DR == DialogResult.MsgYes)
+				DialogResult DR = MessageForm.Show(this, Lang.Get("Update") + " " + NewVersion + "\r\n\r\n" + Lang.Get("UpdateAvailable"), Lang.Get("Update") + " " + NewVersion, "Update", MessageBoxButtons.YesNo);
+				if (DR == DialogResult.Yes)
 				{
 					Update F = Update.Create(true);
 					F.ShowDialog(this);
@@ -1385,7 +1571,7 @@ namespace DalraNia
 
 		private void Art_OnInterfaceSizeChanged()
 		{
-			BaseOnResize(null);
+			OnResize(null);
 		}
 
 		/// <summary>
@@ -1503,7 +1689,7 @@ namespace DalraNia
 					case ".wmv":
 					case ".avi":
 					case ".mov":
-						MessageForm.Show(Lang.Get("UnknownVideoExtension", Path.GetFileName(Filename)), Lang.Get("Open"), "Video", MessageBoxButtons.MsgOK);
+						MessageForm.Show(Lang.Get("UnknownVideoExtension", Path.GetFileName(Filename)), Lang.Get("Open"), "Video", MessageBoxButtons.OK);
 						return false;
 					#endregion Video
 					#region Media
@@ -1523,13 +1709,13 @@ namespace DalraNia
 					case ".wav":
 					case ".mp3":
 					case ".ogg":
-						MessageForm.Show(Lang.Get("UnknownImportExtension", Path.GetFileName(Filename)), Lang.Get("Open"), "Import", MessageBoxButtons.MsgOK);
+						MessageForm.Show(Lang.Get("UnknownImportExtension", Path.GetFileName(Filename)), Lang.Get("Open"), "Import", MessageBoxButtons.OK);
 						return false;
 					#endregion Media
 				}
 			}
 
-			if (MessageForm.Show(Lang.Get("UnknownExtension", Path.GetFileName(Filename)), Lang.Get("Open"), "Document", MessageBoxButtons.MsgYesNo) == DialogResult.MsgYes)
+			if (MessageForm.Show(Lang.Get("UnknownExtension", Path.GetFileName(Filename)), Lang.Get("Open"), "Document", MessageBoxButtons.YesNo) == DialogResult.Yes)
 			{
 				return true;
 			}
@@ -1675,7 +1861,7 @@ namespace DalraNia
 				DialogResult DR = SFD.ShowDialog(this);
 
 
-				if (DR == DialogResult.MsgOK)
+				if (DR == DialogResult.OK)
 				{
 					MyAnimatorTab.Movie.Filename = SFD.FileName;
 					SoftwareSettings.SetString("LastFile", SFD.FileName);
@@ -1692,7 +1878,7 @@ namespace DalraNia
 			}
 			catch (Exception e)
 			{
-				MessageForm.Show(this, Lang.Get("ErrorSave") + "\r\n\r\n" + e.Message, Lang.Get("Save"), "Save", MessageBoxButtons.MsgOK);
+				MessageForm.Show(this, Lang.Get("ErrorSave") + "\r\n\r\n" + e.Message, Lang.Get("Save"), "Save", MessageBoxButtons.OK);
 				return false;
 			}
 		}
@@ -1707,7 +1893,7 @@ namespace DalraNia
 
 			DialogResult DR = OFD.ShowDialog(this);
 
-			if (DR == DialogResult.MsgOK)
+			if (DR == DialogResult.OK)
 			{
 				LoadMovie(OFD.FileName);
 				Tools.Track(Tools.PlatformCode + "Open");
@@ -1744,7 +1930,7 @@ namespace DalraNia
 				// If TempHani.hani is already there, a free name is picked with an increasing
 				// suffix. For example, if TempHani.hani and TempHani1.hani exist, TempHani2.hani
 				// is used.
-				TempZip = SystemInformation.TempFolder + "TempHani.hani";
+				TempZip = SystemDestination + "TempHani.hani";
 
 				if (File.Exists(TempZip))
 				{
@@ -1752,7 +1938,7 @@ namespace DalraNia
 					do
 					{
 						t++;
-						TempZip = SystemInformation.TempFolder + "TempHani" + t + ".hani";
+						TempZip = SystemDestination + "TempHani" + t + ".hani";
 					}
 					while (File.Exists(TempZip));
 				}
@@ -1839,7 +2025,7 @@ namespace DalraNia
 				}
 
 				Tools.TrackError("Save " + E.ToString());
-				MessageForm.Show(this, Lang.Get("ErrorSave") + "\r\n\r\n" + E.Message, Lang.Get("Save"), "Save", MessageBoxButtons.MsgOK);
+				MessageForm.Show(this, Lang.Get("ErrorSave") + "\r\n\r\n" + E.Message, Lang.Get("Save"), "Save", MessageBoxButtons.OK);
 			}
 
 			UpdateTitle();
@@ -1889,7 +2075,7 @@ namespace DalraNia
 		{
 			get
 			{
-				return KeyControlTypes.Select;
+				return KeyControlTypes.None;
 			}
 		}
 
@@ -2427,8 +2613,8 @@ namespace DalraNia
 					// is skipped.
 					if (MyAnimatorTab.Movie.Library.Contains(FileNameWithoutExtension))
 					{
-						DialogResult DR = MessageForm.Show(this, Lang.Get("ErrorFileExists", FileNameWithoutExtension), Lang.Get("Import"), "Import", MessageBoxButtons.MsgYesNo);
-						if (DR != DialogResult.MsgYes)
+						DialogResult DR = MessageForm.Show(this, Lang.Get("ErrorFileExists", FileNameWithoutExtension), Lang.Get("Import"), "Import", MessageBoxButtons.YesNo);
+						if (DR != DialogResult.Yes)
 						{
 							SaveIt = false;
 						}
@@ -2510,7 +2696,7 @@ namespace DalraNia
 									// Cancelling the SVG quality dialog ends the whole import.
 									// Files after this one are not imported, and the library
 									// refresh below does not run.
-									if (F.ShowDialog(this) != DialogResult.MsgOK)
+									if (F.ShowDialog(this) != DialogResult.OK)
 									{
 										return;
 									}
@@ -2541,7 +2727,7 @@ namespace DalraNia
 								#endregion CSSFile
 							case ".xml":
 								#region XMLFile
-								TempXMLFile = MyAnimatorTab.Movie.Library.AddXMLFile(FileNameWithoutExtension, HCIO.Load(FileNames[i]), LinkOnlyFileTypes.URL, FileNames[i]);
+								TempXMLFile = MyAnimatorTab.Movie.Library.AddXMLFile(FileNameWithoutExtension, HCIO.Load(FileNames[i]), LinkOnlyFileTypes.External, FileNames[i]);
 								TempXMLFile.Folder = MyTabs.CurrentControl.CurrentFolderName;
 								Final = TempXMLFile;
 								break;
@@ -2553,7 +2739,7 @@ namespace DalraNia
 				}
 				catch (Exception E)
 				{
-					MessageForm.Show(this, Lang.Get("ErrorFile") + "\r\n\r\n" + E.Message, Lang.Get("Import"), "Import", MessageBoxButtons.MsgOK);
+					MessageForm.Show(this, Lang.Get("ErrorFile") + "\r\n\r\n" + E.Message, Lang.Get("Import"), "Import", MessageBoxButtons.OK);
 				}
 			}
 
@@ -2608,7 +2794,7 @@ namespace DalraNia
 
 			DialogResult DR = OFD.ShowDialog(this);
 
-			if (DR == DialogResult.MsgOK && OFD.FileNames.Length > 0)
+			if (DR == DialogResult.OK && OFD.FileNames.Length > 0)
 			{
 				// The folder of the first chosen file is remembered for next time.
 				SoftwareSettings.SetString("LastImportDir", Path.GetDirectoryName(OFD.FileNames[0]));

@@ -2,15 +2,10 @@ using System;
 using MonoMac.AppKit;
 using MonoMac.Foundation;
 using PeldeLia;
-using PeldeLia.Forms;
-using PeldeLia.Dialogs;
 using PeldeLia.Languages;
-using PeldeLia.Text;
-using PeldeLia.Graphics;
 using PeldeLia.Utilities;
 using LordaNo.Forms;
 using LordaNo;
-using LordaNo.Graphics;
 using DalraNia.Forms;
 
 namespace DalraNia
@@ -56,7 +51,7 @@ namespace DalraNia
                 HCBaseForm.CurrentAppDelegate = this;
                 HCSafeThread.OnThreadError += OnThreadError;
                 SystemInformation.Sandbox = "Animator";
-                HippoSettings.Load();
+                DrarevexSettings.Load();
                 SoftwareSettings.Load("Animator", "AN");
                 SoftwareSettings.Logo = new HCImage(typeof(MainClass), "DalraNia4.png");
                 Art.OnDrawDialogBack += Forms.DrawDialog.Render;

@@ -2,14 +2,6 @@ using System;
 using System.Collections.Generic;
 using PeldeLia;
 using LordaNo.Animation;
-using LordaNo.Behavior;
-using LordaNo.Area;
-using LordaNo.Shape;
-using LordaNo.Examine;
-using LordaNo.Selection;
-using LordaNo.Property;
-using LordaNo.Display;
-using LordaNo.Edit;
 
 namespace LordaNo
 {

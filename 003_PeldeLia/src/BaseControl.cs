@@ -4,6 +4,8 @@ using PeldeLia.Utilities;
 using MonoMac.ObjCRuntime;
 using MonoMac.Foundation;
 using MonoMac.AppKit;
+using Keys = System.Windows.Forms.Keys;
+using ControlStyles = System.Windows.Forms.ControlStyles;
 
 namespace PeldeLia
 {
@@ -266,9 +268,7 @@ namespace PeldeLia
 				{
 					HCGraphics Canvas = new HCGraphics(NSGraphicsContext.CurrentContext);
 					Canvas.ClipRectangle(new HCRectangle((int)dirtyRect.Left, (int)dirtyRect.Top, (int)dirtyRect.Width, (int)dirtyRect.Height), GraphicsClipTypes.Intersect);
-					// The clip passed on has its top measured from the bottom edge: frame height
-					// 100 and dirty bottom 80 give top 20.
-					OnBasePaint(Canvas, new HCRectangle((int)dirtyRect.Left, (int)this.Frame.Height - (int)dirtyRect.Bottom, (int)dirtyRect.Width, (int)dirtyRect.Height));
+					OnBasePaint(Canvas, new HCRectangle((int)dirtyRect.Left, (int)dirtyRect.Top, (int)dirtyRect.Width, (int)dirtyRect.Height));
 					Canvas.Dispose();
 				}
 				catch (Exception E)

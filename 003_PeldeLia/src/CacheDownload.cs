@@ -8,8 +8,8 @@ using Threading = System.Threading;
 using IO = System.IO; 
 using Net = System.Net; 
 using Linq = System.Linq; 
-using Foundation; 
-using AppKit; 
+using MonoMac.Foundation; 
+using MonoMac.AppKit; 
 using PeldeLia.Utilities; 
 namespace PeldeLia
 {

@@ -185,6 +185,9 @@ namespace PeldeLia
 
 
 
+		/// <summary>
+		/// Despite the name, this returns an HCPointD with double coordinates.
+		/// </summary>
 		public HCPointD ToPointF()
 		{
 			return new HCPointD(X, Y);
@@ -411,6 +414,7 @@ namespace PeldeLia
 
 		public bool Contains(HCRectangle Rec)
 		{
+			// An identical rectangle counts as contained.
 			return (Rec.Left>=Left && Rec.Right<=Right && Rec.Top>=Top && Rec.Bottom<=Bottom);
 		}
 

@@ -53,6 +53,19 @@ namespace PeldeLia
         SymbolBottom
     }
 
+    /// <summary>
+    /// The answer a dialog closes with; Import is set by a dialog whose Import button was used.
+    /// </summary>
+    public enum DialogResult
+    {
+        None,
+        OK,
+        Cancel,
+        Yes,
+        No,
+        Import
+    }
+
     public enum DialogButtonTypes
     {
         AutoOK,
@@ -103,10 +116,10 @@ namespace PeldeLia
     public enum GraphicsClipTypes
     {
         /// <summary>
-        /// These say how a new clip shape merges with the existing clip: union, intersection, or
-        /// subtraction.
+        /// These say how a new clip shape merges with the existing clip: replacement, intersection,
+        /// or subtraction.
         /// </summary>
-        Add,
+        Replace,
         Intersect,
         Exclude,
     }
@@ -153,6 +166,23 @@ namespace PeldeLia
         Gif,
         Bmp,
         Tiff,
+    }
+
+    /// <summary>
+    /// The part of a self-drawn form's frame under the mouse, for moving and sizing the form.
+    /// </summary>
+    public enum FormGrab
+    {
+        None,
+        Title,
+        TopLeft,
+        TopRight,
+        BottomRight,
+        BottomLeft,
+        Top,
+        Bottom,
+        Left,
+        Right
     }
 
     public enum HitTests
@@ -348,10 +378,12 @@ namespace PeldeLia
     public enum HatchStyle
     {
         /// <summary>
-        /// Only one hatch style is defined, with an explicit value of 18, so any other style number
-        /// has no name here.
+        /// The values are System.Drawing's; every style is drawn with the same diagonal pattern.
         /// </summary>
-        LightDownwardDiagonal=18
+        DiagonalCross=5,
+        LightDownwardDiagonal=18,
+        Plaid=41,
+        LargeCheckerBoard=50
     }
 }
 

@@ -23,6 +23,13 @@ namespace PeldeLia
         void Dispose();
     }
 
+    /// <summary>
+    /// Marks the view that fills a form's content; BaseControl takes its height to flip Y.
+    /// </summary>
+    public interface ICustomView
+    {
+    }
+
     internal interface IHCPathPart
     {
         HCPathPartTypes Type { get; }

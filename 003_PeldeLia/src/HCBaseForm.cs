@@ -9,6 +9,7 @@ using MonoMac.AppKit;
 
 using PeldeLia.Menus;
 using PeldeLia.Utilities;
+using Keys = System.Windows.Forms.Keys;
 
 namespace PeldeLia
 {
@@ -860,7 +861,7 @@ namespace PeldeLia
 		public bool Visible
 		{ 
 			get { return this.IsVisible;}
-			set { this.IsVisible=false; }
+			set { this.IsVisible=value; }
 		}
 
 
@@ -1131,9 +1132,7 @@ namespace PeldeLia
 						HCGraphics Gravity = new HCGraphics(NSGraphicsContext.CurrentContext);
 						
 						Gravity.ClipRectangle(new HCRectangle((int)dirtyRect.Left,(int)dirtyRect.Top,(int)dirtyRect.Width,(int)dirtyRect.Height),GraphicsClipTypes.Intersect);
-						// The rectangle passed to OnBasePaint is measured from the bottom. With
-						// height 400 and a dirty rect bottom of 350, Top is 50.
-						Parent.OnBasePaint(new HCEvent(Gravity, new HCRectangle((int)dirtyRect.Left,(int)Frame.Height - (int)dirtyRect.Bottom,(int)dirtyRect.Width,(int)dirtyRect.Height)));
+						Parent.OnBasePaint(new HCEvent(Gravity, new HCRectangle((int)dirtyRect.Left,(int)dirtyRect.Top,(int)dirtyRect.Width,(int)dirtyRect.Height)));
 						// Dispose is skipped if OnBasePaint throws; the error is logged with the
 						// stack and sent to SendError.
 						Gravity.Dispose();

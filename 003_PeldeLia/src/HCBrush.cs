@@ -24,7 +24,7 @@ namespace PeldeLia
          private HCBrushTypes MyType; 
          private HCLinearBlend MyLinearBlend; 
          private HCImage MyImage; 
-         private Drawing2D.HatchStyle MyHatch; 
+         private HatchStyle MyHatch; 
          private HCNonLinearBlend MyRadialBlend; 
          private HCSizeD MyScale = new HCSizeD(1D, 1D); 
          private HCRectangle MyBounds = new PeldeLia.HCRectangle(); 
@@ -110,7 +110,7 @@ namespace PeldeLia
             MyType = HCBrushTypes.Radial;
         }
          
-         public HCBrush(Drawing2D.HatchStyle NewHatch, HCColor NewColor, HCColor NewColor2)
+         public HCBrush(HatchStyle NewHatch, HCColor NewColor, HCColor NewColor2)
         {
             MyColor = NewColor;
             MyColor2 = NewColor2;
@@ -201,7 +201,7 @@ namespace PeldeLia
             }
         }
          
-        public Drawing2D.HatchStyle Hatch
+        public HatchStyle Hatch
         {
             get
             {

@@ -9,15 +9,10 @@ using Threading = System.Threading;
 using IO = System.IO; 
 using Net = System.Net; 
 using Linq = System.Linq; 
-using AppKit; 
-using CoreAnimation; 
-using CoreGraphics; 
-using CoreImage; 
-using CoreMedia; 
-using CoreText; 
-using CoreVideo; 
-using CoreFoundation; 
-using Foundation; 
+using MonoMac.AppKit; 
+using MonoMac.CoreGraphics; 
+using MonoMac.CoreText; 
+using MonoMac.Foundation; 
 using System.Security.Cryptography.X509Certificates; 
 using PeldeLia.Languages; 
 using PeldeLia.Utilities; 
@@ -146,11 +141,10 @@ namespace PeldeLia
             }
             set
             {
-                // MyTextValue is never assigned, so this compares against null and any non-null
-                // text string is stored.
                 if ((string)value != MyTextValue)
                 {
                     MyText = value;
+                    MyTextValue = value;
                 }
             }
         }

@@ -27,11 +27,11 @@ namespace PeldeLia
 						// Beta builds add the major version to the product parameter, so each beta
 						// major version gets its own price entry. Release builds use the bare
 						// name.
-						Tools.OpenWebBrowser(new Uri($"http://www.vendor-store.example?S={SoftwareSettings.SoftwareName}&P={SoftwareSettings.SoftwareName}Price{Tools.Version.Major}&Language={HippoSettings.Language}"));
+						Tools.OpenWebBrowser(new Uri($"http://www.vendor-store.example?S={SoftwareSettings.SoftwareName}&P={SoftwareSettings.SoftwareName}Price{Tools.Version.Major}&Language={DrarevexSettings.Language}"));
 					}
 					else
 					{
-						Tools.OpenWebBrowser(new Uri($"http://www.vendor-store.example?S={SoftwareSettings.SoftwareName}&P={SoftwareSettings.SoftwareName}Price&Language={HippoSettings.Language}"));
+						Tools.OpenWebBrowser(new Uri($"http://www.vendor-store.example?S={SoftwareSettings.SoftwareName}&P={SoftwareSettings.SoftwareName}Price&Language={DrarevexSettings.Language}"));
 					}
 				}
 			} catch (Exception Ex) {
@@ -315,11 +315,11 @@ namespace PeldeLia
 				}
 				if (Tools.IsBeta)
 				{
-					Tools.OpenWebBrowser(new Uri($"http://www.vendor-store.example?S={SoftwareSettings.SoftwareName}&P={SoftwareSettings.SoftwareName}Price{Tools.Version.Major}&Smile=true&Language={HippoSettings.Language}"));
+					Tools.OpenWebBrowser(new Uri($"http://www.vendor-store.example?S={SoftwareSettings.SoftwareName}&P={SoftwareSettings.SoftwareName}Price{Tools.Version.Major}&Smile=true&Language={DrarevexSettings.Language}"));
 				}
 				else
 				{
-					Tools.OpenWebBrowser(new Uri($"http://www.vendor-store.example?S={SoftwareSettings.SoftwareName}&P={SoftwareSettings.SoftwareName}Price&Smile=true&Language={HippoSettings.Language}"));
+					Tools.OpenWebBrowser(new Uri($"http://www.vendor-store.example?S={SoftwareSettings.SoftwareName}&P={SoftwareSettings.SoftwareName}Price&Smile=true&Language={DrarevexSettings.Language}"));
 				}
 				// Counts per build how many times this forced purchase exit happened. The settings
 				// are saved before Exit so the count is kept.

@@ -1,5 +1,6 @@
 using System;
 using PeldeLia;
+using Core = PeldeLia;
 using PeldeLia.Menus;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
@@ -55,8 +56,8 @@ namespace PeldeLia
 			this.MyIsMinimizable = NewMinimizable;
 			this.MyControls = new HCControlList(this, null);
 			
-			HippoSettings.OnStartRender += new VEmpty(this.OnStartRender);
-			HippoSettings.OnEndRender += new VEmpty(this.OnEndRender);
+			DrarevexSettings.OnStartRender += new VEmpty(this.OnStartRender);
+			DrarevexSettings.OnEndRender += new VEmpty(this.OnEndRender);
 			
 				base.MinimumSize = new HCSize(180, SystemInformation.TitleHeight + SystemInformation.FormBorder);
 			
@@ -227,12 +228,12 @@ namespace PeldeLia
 			this.MyDialogButtons.AddColors(OldColor, NewColor);
 		}
 		
-		protected internal virtual void OnToolBarSelectRecent(object Value1, string Value2)
+		protected virtual void OnToolBarSelectRecent(object Value1, string Value2)
 		{
 			
 		}
 		
-		protected internal virtual void OnToolBarSelect(object Value1, string NewId)
+		protected virtual void OnToolBarSelect(object Value1, string NewId)
 		{
 			
 		}
@@ -925,8 +926,8 @@ namespace PeldeLia
 				this.MyControls.Dispose();
 				this.MyControls = null;
 			}
-			HippoSettings.OnStartRender -= new VEmpty(this.OnStartRender);
-			HippoSettings.OnEndRender -= new VEmpty(this.OnEndRender);
+			DrarevexSettings.OnStartRender -= new VEmpty(this.OnStartRender);
+			DrarevexSettings.OnEndRender -= new VEmpty(this.OnEndRender);
 			ArtColors.OnInterfaceChanged -= new VEmpty(this.ArtColors_OnInterfaceChanged);
 			base.Dispose(disposing);
 		}

@@ -432,6 +432,7 @@ namespace PeldeLia
 					MyCanvas.TranslateCTM((float)(-Box.Left - Box.Left - Box.Width), 0);
 				}
 				NSGraphicsContext OldContext = null;
+				bool Switched = false;
 				// NSImage.DrawInRect draws into the current AppKit context and not into MyCanvas.
 				// So this context is made current for the call, and the previous one is put back
 				// afterwards. The flips above are still in force because MyCanvas is this
@@ -439,12 +440,13 @@ namespace PeldeLia
 				if (NSGraphicsContext.CurrentContext != MyContext)
 				{
 					OldContext = NSGraphicsContext.CurrentContext;
+					Switched = true;
 					NSGraphicsContext.CurrentContext = MyContext;
 				}
 				// The source rectangle covers the whole image (0,0,Width,Height), so the full
 				// image is scaled into the box at full opacity.
 				B.ToNative().DrawInRect(new System.Drawing.RectangleF((float)Box.Left, (float)Box.Top, (float)Box.Width, (float)Box.Height), new System.Drawing.RectangleF(0, 0, B.Width, B.Height), NSCompositingOperation.SourceOver, 1);
-				if (OldContext != null)
+				if (Switched)
 				{
 					NSGraphicsContext.CurrentContext = OldContext;
 				}
@@ -498,15 +500,17 @@ namespace PeldeLia
 					MyCanvas.TranslateCTM(-DestBox.Left - DestBox.Left - DestBox.Width, 0);
 				}
 				NSGraphicsContext OldContext = null;
+				bool Switched = false;
 				if (NSGraphicsContext.CurrentContext != MyContext)
 				{
 					OldContext = NSGraphicsContext.CurrentContext;
+					Switched = true;
 					NSGraphicsContext.CurrentContext = MyContext;
 				}
 				// Only the source rectangle (Left, Top, Width, Height) of the image is drawn, and
 				// Alpha is passed straight through as the fraction used by SourceOver.
 				B.ToNative().DrawInRect(new System.Drawing.RectangleF((float)DestBox.Left, (float)DestBox.Top, (float)DestBox.Width, (float)DestBox.Height), new System.Drawing.RectangleF(Left, Top, Width, Height), NSCompositingOperation.SourceOver, Alpha);
-				if (OldContext != null)
+				if (Switched)
 				{
 					NSGraphicsContext.CurrentContext = OldContext;
 				}
@@ -543,15 +547,17 @@ namespace PeldeLia
 					MyCanvas.TranslateCTM(-DestBox.Left - DestBox.Left - DestBox.Width, 0);
 				}
 				NSGraphicsContext OldContext = null;
+				bool Switched = false;
 				if (NSGraphicsContext.CurrentContext != MyContext)
 				{
 					OldContext = NSGraphicsContext.CurrentContext;
+					Switched = true;
 					NSGraphicsContext.CurrentContext = MyContext;
 				}
 				// SourceBox picks the part of the image to draw. Only that part is scaled into
 				// DestBox.
 				B.ToNative().DrawInRect(new System.Drawing.RectangleF((float)DestBox.Left, (float)DestBox.Top, (float)DestBox.Width, (float)DestBox.Height), new System.Drawing.RectangleF((float)SourceBox.Left, (float)SourceBox.Top, (float)SourceBox.Width, (float)SourceBox.Height), NSCompositingOperation.SourceOver, 1);
-				if (OldContext != null)
+				if (Switched)
 				{
 					NSGraphicsContext.CurrentContext = OldContext;
 				}
@@ -967,9 +973,11 @@ namespace PeldeLia
 				var Height = AStr.Size.Height;
 				
 				NSGraphicsContext OldContext = null;
+				bool Switched = false;
 				if (NSGraphicsContext.CurrentContext != MyContext)
 				{
 					OldContext = NSGraphicsContext.CurrentContext;
+					Switched = true;
 					NSGraphicsContext.CurrentContext = MyContext;
 
 					// AppKit lays text out top-down only in a flipped context. For an unflipped
@@ -990,8 +998,8 @@ namespace PeldeLia
 				// 0.95 factor in the flip above.
 				AStr.DrawString(new System.Drawing.PointF((float)X, (float)Y - (float)Height * .05f));
 				// Undo the flip only when it was applied. Both the flip and the context switch
-				// happen only when another context was current, and OldContext records that case.
-				if (OldContext != null)
+				// happen only when another context was current, and Switched records that case.
+				if (Switched)
 				{
 					if (!MyContext.IsFlipped)
 					{
@@ -1002,6 +1010,23 @@ namespace PeldeLia
 	
 				AStr.Dispose();
 			}
+		}
+
+		/// <summary>
+		/// Measures text as DrawString draws it: with a wrapping format through the word layout of
+		/// Art.RenderText within Width, otherwise as one line.
+		/// </summary>
+		public HCSizeD MeasureString(string Text, HCFont F, double Width, HCSFormat SF)
+		{
+			if (!SF.NoWrap)
+			{
+				return Art.MeasureRenderText(this, Text, F, Width);
+			}
+			var Dict = NSDictionary.FromObjectsAndKeys(new NSObject[] { F.GetNative(), NSNumber.FromInt32(0) }, new NSObject[] { NSAttributedString.FontAttributeName, NSAttributedString.LigatureAttributeName });
+			var AStr = new NSAttributedString(Text, Dict);
+			var Size = AStr.Size;
+			AStr.Dispose();
+			return new HCSizeD(Size.Width, Size.Height);
 		}
 
 		public void ClipStringB(string Text, HCFont F, float X, float Y, GraphicsClipTypes ClipType)
@@ -1026,9 +1051,11 @@ namespace PeldeLia
 			var AStr = new NSAttributedString(Text, Dict);
 
 			NSGraphicsContext OldContext = null;
+			bool Switched = false;
 			if (NSGraphicsContext.CurrentContext != MyContext)
 			{
 				OldContext = NSGraphicsContext.CurrentContext;
+				Switched = true;
 				NSGraphicsContext.CurrentContext = MyContext;
 
 				if (!MyContext.IsFlipped)
@@ -1047,7 +1074,7 @@ namespace PeldeLia
             Gfx.Dispose();
             Image.Dispose();
 
-			if (OldContext != null)
+			if (Switched)
 			{
 				if (!MyContext.IsFlipped)
 				{
@@ -1647,7 +1674,7 @@ namespace PeldeLia
 		/// <param name="ClipType">
 		/// The type of clipping to do.
 		/// </param>
-		public void ClipPath(HCPath Path, GraphicsClipTypes ClipType)
+		public void ClipPath(HCPath Path, GraphicsClipTypes ClipType = GraphicsClipTypes.Intersect)
 		{
 			// Replace and Intersect behave the same here, since CoreGraphics clipping can only
 			// narrow the current clip.
@@ -1680,7 +1707,7 @@ namespace PeldeLia
 		/// <param name="ClipType">
 		/// The clip type.
 		/// </param>
-		public void ClipRectangle(HCRectangle Box, GraphicsClipTypes ClipType)
+		public void ClipRectangle(HCRectangle Box, GraphicsClipTypes ClipType = GraphicsClipTypes.Intersect)
 		{
 			if (ClipType == GraphicsClipTypes.Intersect)
 			{

@@ -99,8 +99,7 @@ namespace PeldeLia
 			}
 			
 			NSBitmapImageRep bitmapImageRep = (NSBitmapImageRep) MyNSImage.Representations()[0];
-			// ToInt32 truncates the address to 32 bits.
-			return new IntPtr(bitmapImageRep.BitmapData.ToInt32());
+			return bitmapImageRep.BitmapData;
 		}
 		public void ReleasePointerToData()
 		{
@@ -113,7 +112,7 @@ namespace PeldeLia
 		/// </summary>
 		public void RotateFlip(RotateFlipType RF)
 		{
-			if ((RF == RotateFlipType.None)||(RF == RotateFlipType.RotateNoneFlipNone))
+			if (RF == RotateFlipType.RotateNoneFlipNone)
 			{
 				return;
 			}

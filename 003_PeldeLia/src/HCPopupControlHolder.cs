@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Core = PeldeLia;
 
 namespace PeldeLia
 {
@@ -117,13 +118,10 @@ namespace PeldeLia
             OnResize();
         }
 
-        /// <summary>
-        /// The NewWidth argument is ignored and the current Width is used in its place.
-        /// </summary>
         public int GetPreferredHeight(int NewWidth)
         {
             if (MyControl!=null)
-                return ((IPopupControlList)MyControl).GetPreferredHeight(Width);
+                return ((IPopupControlList)MyControl).GetPreferredHeight(NewWidth);
             return 0;
         }
         protected override void OnResize()

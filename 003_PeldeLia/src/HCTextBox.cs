@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PeldeLia.Utilities;
 using PeldeLia.Menus;
+using Keys = System.Windows.Forms.Keys;
 
 namespace PeldeLia
 {
@@ -253,7 +254,7 @@ namespace PeldeLia
             }
         }
 
-        TextBoxParseTypes MyParseType = TextBoxParseTypes.Default;
+        TextBoxParseTypes MyParseType = TextBoxParseTypes.None;
 
         public TextBoxParseTypes ParseType
         {
@@ -760,7 +761,7 @@ namespace PeldeLia
 
                     Canvas.DrawString(SubString, GetFont(), ArtColors.HighlightTextBrush, X, Y, Art.SFormat);
                 }
-                else if (ParseType == TextBoxParseTypes.Default)
+                else if (ParseType == TextBoxParseTypes.None)
                 {
                     Canvas.DrawString(SubString, GetFont(), B, X, Y, Art.SFormat);
                 }
@@ -1898,7 +1899,7 @@ namespace PeldeLia
 		{
 			switch (MyParseType)
 			{
-				case TextBoxParseTypes.Default:
+				case TextBoxParseTypes.None:
 				default:
 					break;
 				case TextBoxParseTypes.Script:

@@ -1,9 +1,8 @@
 using System;
 using System.Threading;
 using PeldeLia.Utilities;
-using AppKit;
-using CoreGraphics;
-using PeldeLia.Text;
+using MonoMac.AppKit;
+using MonoMac.CoreGraphics;
 
 namespace PeldeLia
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using PeldeLia.Utilities;
 using PeldeLia.Languages;
-using PeldeLia.Media;
 
 namespace PeldeLia
 {
@@ -66,7 +65,7 @@ namespace PeldeLia
 			MyText.OnEnterPressed += MyText_OnEnterPressed;
 			MyText.Text = Lang.Get("Search");
 			MyText.GotFocus += MyText_GotFocus;
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 			Size = new HCSize(300, Art.PropertyMediumHeight);
 			Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
 		}

@@ -6,6 +6,7 @@ using MonoMac.AppKit;
 using MonoMac.Foundation;
 using MonoMac.ObjCRuntime;
 using MonoMac.CoreText;
+using Keys = System.Windows.Forms.Keys;
 
 namespace PeldeLia
 {

@@ -15,7 +15,7 @@ using MonoMac.AppKit;
 
 namespace PeldeLia
 {
-	public class Tools
+	public static class Tools
 	{
 		public static event VEmpty OnFocusChanged;
 
@@ -118,10 +118,18 @@ namespace PeldeLia
 
 		#endregion
 
+		/// <summary>
+		/// True when the string holds any text.
+		/// </summary>
+		public static bool CheckStr(string Value)
+		{
+			return !string.IsNullOrEmpty(Value);
+		}
+
 		#region StringToLower
 
 		static CultureInfo CI = new CultureInfo("en");
-		public static string StringToLower(string Value)
+		public static string StringToLower(this string Value)
 		{
 			if (string.IsNullOrEmpty(Value))
 			{
@@ -854,7 +862,7 @@ namespace PeldeLia
 
 		#region AttEncode
 
-		public static string AttEncode(string Text)
+		public static string AttEncode(this string Text)
 		{
 			if (Text == null)
 			{
@@ -1047,7 +1055,7 @@ namespace PeldeLia
 
 		#region ToDouble
 
-		public static double ToDouble(String Value)
+		public static double ToDouble(this String Value)
 		{
 			double Mul = 1;
 			double Res = 0;
@@ -1085,7 +1093,7 @@ namespace PeldeLia
 
 		#region ToInt
 
-		public static int ToInt(String Value)
+		public static int ToInt(this String Value)
 		{
 			int Mul = 1;
 			int Res = 0;
@@ -1151,7 +1159,7 @@ namespace PeldeLia
 
 		#region RoundDouble
 
-		public static int RoundDouble(double Value)
+		public static int RoundDouble(this double Value)
 		{
 			int i = (int)Value;
 			if (Value < 0)
@@ -1174,7 +1182,7 @@ namespace PeldeLia
 
 		#region ToDoubleOrInt
 
-		public static string ToDoubleOrInt(double Value)
+		public static string ToDoubleOrInt(this double Value)
 		{
 			string S = Tools.ToMoney(Value);
 			if (S.EndsWith("0"))
@@ -1195,7 +1203,7 @@ namespace PeldeLia
 
 		#region XmlEncode
 
-		public static string XmlEncode(string Text)
+		public static string XmlEncode(this string Text)
 		{
 			if (Text == null)
 			{
@@ -1244,7 +1252,7 @@ namespace PeldeLia
 
 		#region FromColor
 
-		public static string FromColor(HCColor NewColor)
+		public static string FromColor(this HCColor NewColor)
 		{
 			string C = "#";
 			if (NewColor.A < 255)
@@ -1312,7 +1320,7 @@ namespace PeldeLia
 
 		#region ToColor
 
-		public static HCColor ToColor(string NewColor, HCColor DefaultColor)
+		public static HCColor ToColor(this string NewColor, HCColor DefaultColor)
 		{
 			//Remove the hash char
 			int R = 255;

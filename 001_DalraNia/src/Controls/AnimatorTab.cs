@@ -191,8 +191,8 @@ namespace DalraNia.Controls {
             return CustomChoice(Value1);
         }
 
-        public ISceneHolder Movie {
-            get { return MyMovie.Movie; }
+        public Movie Movie {
+            get { return (Movie)MyMovie.Movie; }
         }
 
         private void MyPanelTimeLine_OnTime(object Value1, int Value2) {
@@ -1131,9 +1131,9 @@ namespace DalraNia.Controls {
         private void AddImage() {
             Forms.NewImageForm F = DalraNia.Forms.NewImageForm.Create(MyMovie.Movie);
             DialogResult Result = F.ShowDialog(FindForm());
-            // An Ignore result from the new-image dialog means the user chose to import a file
+            // An Import result from the new-image dialog means the user chose to import a file
             // instead.
-            if (Result == DialogResult.Ignore) {
+            if (Result == DialogResult.Import) {
                 Import();
             } else if (Result == DialogResult.OK) {
                 // The new image is filled with the chosen colour before it is added to the
@@ -1381,7 +1381,7 @@ namespace DalraNia.Controls {
         private void AddSoundLink() {
             string Name = null;
             SoundItem R = null;
-            R = MyMovie.Movie.Library.AddSoundLink(ref Name);
+            R = MyMovie.Movie.Library.AddSoundLink(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1396,7 +1396,7 @@ namespace DalraNia.Controls {
 
         private void AddScriptFile() {
             string Name = null;
-            ScriptFile R = MyMovie.Movie.Library.AddScriptFile(ref Name);
+            ScriptFile R = MyMovie.Movie.Library.AddScriptFile(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1408,7 +1408,7 @@ namespace DalraNia.Controls {
 
         private void AddCSSFile() {
             string Name = null;
-            CSSFile R = MyMovie.Movie.Library.AddCSSFile(ref Name);
+            CSSFile R = MyMovie.Movie.Library.AddCSSFile(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1421,7 +1421,7 @@ namespace DalraNia.Controls {
 
         private void AddXMLFile() {
             string Name = null;
-            XMLFile R = MyMovie.Movie.Library.AddXMLFile(ref Name);
+            XMLFile R = MyMovie.Movie.Library.AddXMLFile(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1433,7 +1433,7 @@ namespace DalraNia.Controls {
 
         private void AddText() {
             string Name = null;
-            Text R = MyMovie.Movie.Library.AddText("Text", ref Name);
+            Text R = MyMovie.Movie.Library.AddText("Text", out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1447,7 +1447,7 @@ namespace DalraNia.Controls {
 
         private void AddTextBox() {
             string Name = null;
-            TextBox R = MyMovie.Movie.Library.AddTextBox("Text", ref Name);
+            TextBox R = MyMovie.Movie.Library.AddTextBox("Text", out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1459,7 +1459,7 @@ namespace DalraNia.Controls {
 
         private void AddInputText() {
             string Name = null;
-            InputText R = MyMovie.Movie.Library.AddInputText(String.Empty, ref Name);
+            InputText R = MyMovie.Movie.Library.AddInputText(String.Empty, out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1471,7 +1471,7 @@ namespace DalraNia.Controls {
 
         private void AddInputSelect() {
             string Name = null;
-            InputSelect R = MyMovie.Movie.Library.AddInputSelect(ref Name);
+            InputSelect R = MyMovie.Movie.Library.AddInputSelect(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1483,7 +1483,7 @@ namespace DalraNia.Controls {
 
         private void AddInputCheckbox() {
             string Name = null;
-            InputCheckbox R = MyMovie.Movie.Library.AddInputCheckbox(true, ref Name);
+            InputCheckbox R = MyMovie.Movie.Library.AddInputCheckbox(true, out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1495,7 +1495,7 @@ namespace DalraNia.Controls {
 
         private void AddInputOption() {
             string Name = null;
-            InputCheckbox R = MyMovie.Movie.Library.AddInputOption(true, ref Name);
+            InputCheckbox R = MyMovie.Movie.Library.AddInputOption(true, out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1507,7 +1507,7 @@ namespace DalraNia.Controls {
 
         private void AddInputMultilineText() {
             string Name = null;
-            InputText R = MyMovie.Movie.Library.AddInputMultilineText(String.Empty, ref Name);
+            InputText R = MyMovie.Movie.Library.AddInputMultilineText(String.Empty, out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1519,7 +1519,7 @@ namespace DalraNia.Controls {
 
         private void AddTimeline() {
             string Name = null;
-            LordaNo.Animation.Timeline R = MyMovie.Movie.Library.AddTimeline((Movie)MyMovie.Movie, ref Name);
+            LordaNo.Animation.Timeline R = MyMovie.Movie.Library.AddTimeline((Movie)MyMovie.Movie, out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             // A new timeline gets one layer, so sprites can be dropped onto it straight away.
             R.TimelineData.CurrentScene.AddLayer();
@@ -1533,7 +1533,7 @@ namespace DalraNia.Controls {
 
         private void AddInputPassword() {
             string Name = null;
-            InputText R = MyMovie.Movie.Library.AddInputPassword(String.Empty, ref Name);
+            InputText R = MyMovie.Movie.Library.AddInputPassword(String.Empty, out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1545,7 +1545,7 @@ namespace DalraNia.Controls {
 
         private void AddInputHidden() {
             string Name = null;
-            InputHidden R = MyMovie.Movie.Library.AddInputHidden(String.Empty, ref Name);
+            InputHidden R = MyMovie.Movie.Library.AddInputHidden(String.Empty, out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1557,7 +1557,7 @@ namespace DalraNia.Controls {
 
         private void AddLink() {
             string Name = null;
-            Link R = MyMovie.Movie.Library.AddLink("Link", ref Name);
+            Link R = MyMovie.Movie.Library.AddLink("Link", out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1569,7 +1569,7 @@ namespace DalraNia.Controls {
 
         private void AddBox() {
             string Name = null;
-            Box R = MyMovie.Movie.Library.AddBox(ref Name);
+            Box R = MyMovie.Movie.Library.AddBox(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1581,7 +1581,7 @@ namespace DalraNia.Controls {
 
         private void AddRoundBox() {
             string Name = null;
-            RoundBox R = MyMovie.Movie.Library.AddRoundBox(ref Name);
+            RoundBox R = MyMovie.Movie.Library.AddRoundBox(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1593,7 +1593,7 @@ namespace DalraNia.Controls {
 
         private void AddLine() {
             string Name = null;
-            Line R = MyMovie.Movie.Library.AddLine(ref Name);
+            Line R = MyMovie.Movie.Library.AddLine(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1605,7 +1605,7 @@ namespace DalraNia.Controls {
 
         private void AddShape(Shape NewShape) {
             string Name = null;
-            Shape R = MyMovie.Movie.Library.AddShape(NewShape, ref Name);
+            Shape R = MyMovie.Movie.Library.AddShape(NewShape, out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1629,7 +1629,7 @@ namespace DalraNia.Controls {
 
         private void AddHotSpot() {
             string Name = null;
-            HotSpot R = MyMovie.Movie.Library.AddHotSpot(ref Name);
+            HotSpot R = MyMovie.Movie.Library.AddHotSpot(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1641,7 +1641,7 @@ namespace DalraNia.Controls {
 
         private void AddButton() {
             string Name = null;
-            Button R = MyMovie.Movie.Library.AddButton("Text", ref Name);
+            Button R = MyMovie.Movie.Library.AddButton("Text", out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1653,7 +1653,7 @@ namespace DalraNia.Controls {
 
         private void AddToggleButton() {
             string Name = null;
-            Button R = MyMovie.Movie.Library.AddToggleButton("Text", ref Name);
+            Button R = MyMovie.Movie.Library.AddToggleButton("Text", out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1665,7 +1665,7 @@ namespace DalraNia.Controls {
 
         private void AddYouTube() {
             string Name = null;
-            YouTube R = MyMovie.Movie.Library.AddYouTube(ref Name);
+            YouTube R = MyMovie.Movie.Library.AddYouTube(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1677,7 +1677,7 @@ namespace DalraNia.Controls {
 
         private void AddVimeo() {
             string Name = null;
-            Vimeo R = MyMovie.Movie.Library.AddVimeo(ref Name);
+            Vimeo R = MyMovie.Movie.Library.AddVimeo(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1689,7 +1689,7 @@ namespace DalraNia.Controls {
 
         private void AddImageViewer() {
             string Name = null;
-            ImageViewer R = MyMovie.Movie.Library.AddImageViewer(ref Name);
+            ImageViewer R = MyMovie.Movie.Library.AddImageViewer(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1701,7 +1701,7 @@ namespace DalraNia.Controls {
 
         private void AddImageSequence() {
             string Name = null;
-            ImageSequence R = MyMovie.Movie.Library.AddImageSequence(ref Name);
+            ImageSequence R = MyMovie.Movie.Library.AddImageSequence(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1713,7 +1713,7 @@ namespace DalraNia.Controls {
 
         private void AddImageGrid() {
             string Name = null;
-            ImageGrid R = MyMovie.Movie.Library.AddImageGrid(ref Name);
+            ImageGrid R = MyMovie.Movie.Library.AddImageGrid(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1725,7 +1725,7 @@ namespace DalraNia.Controls {
 
         private void AddPage() {
             string Name = null;
-            Page R = MyMovie.Movie.Library.AddPage(ref Name);
+            Page R = MyMovie.Movie.Library.AddPage(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1737,7 +1737,7 @@ namespace DalraNia.Controls {
 			
         private void AddHTML() {
             string Name = null;
-            HTMLItem R = MyMovie.Movie.Library.AddHTML(ref Name);
+            HTMLItem R = MyMovie.Movie.Library.AddHTML(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");
@@ -1749,7 +1749,7 @@ namespace DalraNia.Controls {
 
         private void AddVideo() {
             string Name = null;
-            Video R = MyMovie.Movie.Library.AddVideo(ref Name);
+            Video R = MyMovie.Movie.Library.AddVideo(out Name);
             R.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             GlobalChange.ChangeItem("Library");

@@ -2,7 +2,6 @@ using System;
 using LordaNo;
 using LordaNo.CustomValues;
 using PeldeLia;
-using PeldeLia.Event;
 using PeldeLia.Languages;
 using PeldeLia.Menus;
 using PeldeLia.Utilities;
@@ -187,7 +186,7 @@ namespace DalraNia.Controls
 				}
 				else if (Focused)
 				{
-					Art.DrawButton(G, R, PushButtonState.Default);
+					Art.DrawButton(G, R, PushButtonState.Normal);
 				}
 				else if (MyOver)
 				{
@@ -233,7 +232,7 @@ namespace DalraNia.Controls
 		}
 		private static HCImage GetClipArtImage(string ClipArtImage)
 		{
-			return ImageCache.GetImage(ClipArtImage, CacheTypes.Valuable);
+			return ImageCache.GetImage(ClipArtImage, CacheTypes.Forever);
 		}
 	}
 }

@@ -53,7 +53,7 @@ namespace DalraNia.Controls
         private HCPoint GrabPoint;
         private HCPoint CurrentPoint;
         
-        private DrawTools MyTool = DrawTools.Select;
+        private DrawTools MyTool = DrawTools.Adjust;
         
         private bool DrawingLine = false;
 		private int MyZoom = 100;
@@ -93,7 +93,7 @@ namespace DalraNia.Controls
             MyMenu.AddItem(new HCMenuItem("~RotateAnticlockwise", "RotateAnticlockwise", null, OnMenuPress));
             MyMenu.AddItem(new HCMenuItem("~Delete", "Delete", ImageManager.Get("Delete"), OnMenuPress));
                 
-            DrawPen.DashStyle = BorderTypes.Dash;
+            DrawPen.DashStyle = BorderTypes.Dashed;
 
             // Enum.Parse throws if the stored setting is not a DrawTools name.
             DrawTools D = (DrawTools)Enum.Parse(typeof(DrawTools), SoftwareSettings.GetString("DrawTool", DrawTools.Draw.ToString()));
@@ -339,8 +339,8 @@ namespace DalraNia.Controls
             {
                 MyTool = value;
 
-                if (MyTool == DrawTools.Draw || MyTool == DrawTools.Line ||
-                    MyTool == DrawTools.Rectangle || MyTool == DrawTools.Ellipse)
+                if (MyTool == DrawTools.Draw || MyTool == DrawTools.DrawLine ||
+                    MyTool == DrawTools.DrawBox || MyTool == DrawTools.DrawCircle)
                     Cursor = HCCursor.Cross;
                 else
                     Cursor = HCCursor.Arrow;
@@ -351,8 +351,8 @@ namespace DalraNia.Controls
         {
             MyTool = NewTool;
 
-            if (MyTool == DrawTools.Draw || MyTool == DrawTools.Line ||
-                MyTool == DrawTools.Rectangle || MyTool == DrawTools.Ellipse)
+            if (MyTool == DrawTools.Draw || MyTool == DrawTools.DrawLine ||
+                MyTool == DrawTools.DrawBox || MyTool == DrawTools.DrawCircle)
                 Cursor = HCCursor.Cross;
             else
                 Cursor = HCCursor.Arrow;
@@ -496,14 +496,14 @@ namespace DalraNia.Controls
 
             switch (MyTool)
             {
-                case DrawTools.Rectangle:
-                case DrawTools.Ellipse:
+                case DrawTools.DrawBox:
+                case DrawTools.DrawCircle:
                     EndGrab = P;
                     StartGrab = P;
                     Grabbed = true;
                     break;
-                case DrawTools.Line:
-                    if (e.Button == HCMouseButtons.Right)
+                case DrawTools.DrawLine:
+                    if (e.Button == MouseButtons.Right)
                     {
                     }
                     else
@@ -514,7 +514,7 @@ namespace DalraNia.Controls
                     }
                     break;
                 case DrawTools.Draw:
-                    if (e.Button == HCMouseButtons.Right)
+                    if (e.Button == MouseButtons.Right)
                     {
                         // A right click ends the polyline, closes the shape and cleans the drawing
                         // without adding undo history.
@@ -560,10 +560,10 @@ namespace DalraNia.Controls
                         Invalidate();
                     }
                     break;
-                case DrawTools.Move:
-                case DrawTools.ScalePoints:
-                case DrawTools.Rotate:
-                    if (e.Button == HCMouseButtons.Right)
+                case DrawTools.MoveShape:
+                case DrawTools.ScaleShape:
+                case DrawTools.RotateShape:
+                    if (e.Button == MouseButtons.Right)
                     {
                      }
                     else
@@ -577,7 +577,7 @@ namespace DalraNia.Controls
                     }
                     break;
                 case DrawTools.Erase:
-                    if (e.Button == HCMouseButtons.Right)
+                    if (e.Button == MouseButtons.Right)
                     {
                     }
                     else
@@ -603,7 +603,7 @@ namespace DalraNia.Controls
                         Invalidate();
                     }
                     break;
-                case DrawTools.Select:
+                case DrawTools.Adjust:
                     if (OverL != null)
                     {
                         GrabPoint = P;
@@ -625,7 +625,7 @@ namespace DalraNia.Controls
             // context menu on release.
             if (!SkipRightClick)
             {
-                if (e.Button == HCMouseButtons.Right)
+                if (e.Button == MouseButtons.Right)
                 {
                     DrawingLayer Lay = GetLayer;
                     LineGrabs DrawingGrab;
@@ -651,7 +651,7 @@ namespace DalraNia.Controls
            
            switch (MyTool)
             {
-                case DrawTools.Ellipse:
+                case DrawTools.DrawCircle:
                     if (Grabbed)
                     {
                         P = EqualPoint(StartGrab, P);
@@ -712,7 +712,7 @@ namespace DalraNia.Controls
                         Invalidate();
                     }
                     break;
-                case DrawTools.Rectangle:
+                case DrawTools.DrawBox:
                     if (Grabbed)
                     {
                         P = EqualPoint(StartGrab, P);
@@ -736,7 +736,7 @@ namespace DalraNia.Controls
                         Invalidate();
                     }
                     break;
-                case DrawTools.Line:
+                case DrawTools.DrawLine:
                     if (DrawingLine)
                     {
                         DrawingLine = false;
@@ -754,9 +754,9 @@ namespace DalraNia.Controls
                 case DrawTools.Draw:
                     GetLayer.Refresh();
                     break;
-                case DrawTools.Move:
-                case DrawTools.ScalePoints:
-                case DrawTools.Rotate:
+                case DrawTools.MoveShape:
+                case DrawTools.ScaleShape:
+                case DrawTools.RotateShape:
                     if (Grab != LineGrabs.None)
                     {
                         Grab = LineGrabs.None;
@@ -771,7 +771,7 @@ namespace DalraNia.Controls
                     GetLayer.Refresh();
                     Invalidate();
                     break;
-                case DrawTools.Select:
+                case DrawTools.Adjust:
                     if (Grab != LineGrabs.None)
                     {
                         Grab = LineGrabs.None;
@@ -889,8 +889,8 @@ namespace DalraNia.Controls
 
             switch (MyTool)
             {
-                case DrawTools.Rectangle:                    
-                case DrawTools.Ellipse:
+                case DrawTools.DrawBox:                    
+                case DrawTools.DrawCircle:
                     if (Grabbed)
                     {
                         NewP = EqualPoint(StartGrab, NewP);
@@ -899,7 +899,7 @@ namespace DalraNia.Controls
                         Invalidate();
                     }
                     break;
-                case DrawTools.Line:                    
+                case DrawTools.DrawLine:                    
                     if (DrawingLine)
                     {                        
                         // The distance is measured from the unsnapped pointer, so a freehand
@@ -1007,13 +1007,13 @@ namespace DalraNia.Controls
                             Cursor = HCCursor.Arrow;
                         }
                         else
-                            Cursor = HCCursor.Pointer;
+                            Cursor = HCCursor.Arrow;
 
                         if (OldOverL != OverL)
                             Invalidate();
                     }
                     break;
-                case DrawTools.Move:
+                case DrawTools.MoveShape:
                     if (Grab != LineGrabs.None && OverS != null)
                     {
                         // ChangeProperty is called on every mouse move during a drag, not once per
@@ -1040,7 +1040,7 @@ namespace DalraNia.Controls
                             GrabIndex = Shape.Contains(P.X, P.Y, true, out NewGrab);
                             if (GrabIndex != -1)
                             {
-                                Cursor = HCCursor.ArrowCross;
+                                Cursor = HCCursor.SizeAll;
                                 Over = NewGrab;
                                 Found = true;
                                 OverS = Shape;
@@ -1059,7 +1059,7 @@ namespace DalraNia.Controls
                             Invalidate();
                     }
                     break;
-                case DrawTools.ScalePoints:
+                case DrawTools.ScaleShape:
                     if (Grab != LineGrabs.None && OverS != null)
                     {
                         UndoHistory.ChangeProperty(OverS, "ScalePoints");
@@ -1084,7 +1084,7 @@ namespace DalraNia.Controls
                             GrabIndex = Shape.Contains(P.X, P.Y, true, out NewGrab);
                             if (GrabIndex != -1)
                             {
-                                Cursor = HCCursor.Resize;
+                                Cursor = HCCursor.SizeNWSE;
                                 Over = NewGrab;
                                 Found = true;
                                 OverS = Shape;
@@ -1103,7 +1103,7 @@ namespace DalraNia.Controls
                             Invalidate();
                     }
                     break;
-                case DrawTools.Rotate:
+                case DrawTools.RotateShape:
                     if (Grab != LineGrabs.None)
                     {
                         if (OverS != null)
@@ -1161,7 +1161,7 @@ namespace DalraNia.Controls
                             Invalidate();
                     }
                     break;
-                case DrawTools.Select:
+                case DrawTools.Adjust:
                     if (Grab == LineGrabs.Line)
                     {
                         if (GrabIndex != -1)
@@ -1225,7 +1225,7 @@ namespace DalraNia.Controls
                             GrabIndex = Shape.Contains(P.X, P.Y, false, out NewGrab);
                             if (GrabIndex != -1)
                             {
-                                Cursor = HCCursor.Pointer;
+                                Cursor = HCCursor.Arrow;
                                 OverL = Shape[GrabIndex];
                                 Over = NewGrab;
                                 Found = true;
@@ -1264,7 +1264,7 @@ namespace DalraNia.Controls
                                 // stops the search at that shape.
                                 if (NewGrab == LineGrabs.Line)
                                 {
-                                    Cursor = HCCursor.Pointer;
+                                    Cursor = HCCursor.Arrow;
                                     OverL = Shape[GrabIndex];
                                     Over = NewGrab;
                                     Found = true;
@@ -1434,6 +1434,13 @@ namespace DalraNia.Controls
             NewX = GridSize * Tools.RoundDouble((double)NewX / (double)GridSize);
             NewY = GridSize * Tools.RoundDouble((double)NewY / (double)GridSize);
         }
+        private void ToSnap(ref HCPoint NewPoint)
+        {
+            int X = NewPoint.X;
+            int Y = NewPoint.Y;
+            ToSnap(ref X, ref Y);
+            NewPoint = new HCPoint(X, Y);
+        }
         // RENDER -------------------------------------
         public override void OnRender(HCEvent e)
         {
@@ -1555,7 +1562,7 @@ namespace DalraNia.Controls
                     {
                         B = new HCBrush(Layer.Color);
                     }
-                    else if (Layer.FillType == FillTypes.GradientRadial)
+                    else if (Layer.FillType == FillTypes.RadialGradient)
                     {
                         HCRectangleD Bounds = MyPath.GetBounds();
 
@@ -1608,7 +1615,7 @@ namespace DalraNia.Controls
                         EndPoint = new HCPointD(MidPoint + CurrentZoom * L.B.X, MidPoint + CurrentZoom * L.B.Y);
 
 
-                        if ((MyTool == DrawTools.Move || MyTool == DrawTools.Rotate) && Shape == OverS)
+                        if ((MyTool == DrawTools.MoveShape || MyTool == DrawTools.RotateShape) && Shape == OverS)
                             Pen = SelectPen;
                         else if (DrawingLine && Shape == OverS)
                             Pen = SelectPen;
@@ -1677,13 +1684,13 @@ namespace DalraNia.Controls
 
                 switch (MyTool)
                 {
-                    case DrawTools.Rectangle:                            
+                    case DrawTools.DrawBox:                            
                         e.Graphics.DrawLineD(DrawPen, StartPoint.X, StartPoint.Y, EndPoint.X, StartPoint.Y);
                         e.Graphics.DrawLineD(DrawPen, StartPoint.X, StartPoint.Y, StartPoint.X, EndPoint.Y);
                         e.Graphics.DrawLineD(DrawPen, EndPoint.X, StartPoint.Y, EndPoint.X, EndPoint.Y);
                         e.Graphics.DrawLineD(DrawPen, StartPoint.X, EndPoint.Y, EndPoint.X, EndPoint.Y);
                         break;
-                    case DrawTools.Ellipse:
+                    case DrawTools.DrawCircle:
                         // The preview passes a negative width or height when dragging up or left;
                         // the committed ellipse swaps corners first.
                         e.Graphics.DrawEllipse(DrawPen, StartPoint.X, StartPoint.Y, 

@@ -6,10 +6,10 @@ using LordaNo.Controls;
 using LordaNo.CustomValues;
 using LordaNo.VectorDrawing;
 using PeldeLia;
-using PeldeLia.Event;
 using PeldeLia.Languages;
 using PeldeLia.Menus;
 using PeldeLia.Utilities;
+using Keys = System.Windows.Forms.Keys;
 
 namespace DalraNia.Controls
 {
@@ -302,7 +302,7 @@ namespace DalraNia.Controls
 					NI = new NestItem(null, new LangText(DL.Name));
 					NI.Menu = true;
 					NI.RenameAdjust = -32;
-					NI.AllowedKeyTypes = KeyControlTypes.Left | KeyControlTypes.Right | KeyControlTypes.Enter | KeyControlTypes.Space;
+					NI.AllowedKeyTypes = KeyControlTypes.Delete | KeyControlTypes.Duplicate | KeyControlTypes.Rename;
 					NI.AllowDrop = true;
 					NI.AllowDrag = true;
 					NI.DragEnter += new VObjectDrag(NI_DragEnter);

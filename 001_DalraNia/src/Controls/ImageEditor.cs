@@ -5,7 +5,6 @@ using LordaNo.CustomValues;
 using LordaNo.Utilities;
 using PeldeLia;
 using PeldeLia.Languages;
-using PeldeLia.Serializer;
 using PeldeLia.Utilities;
 using DalraNia.Forms;
 namespace DalraNia.Controls
@@ -30,7 +29,7 @@ namespace DalraNia.Controls
             IsSolid = true;
             Zoom = SoftwareSettings.GetInteger("ImageZoom", 100);
             Selectable = true;
-            Cursor = HCCursor.Crosshair;
+            Cursor = HCCursor.Cross;
         }
         public void SetMovie(ISceneHolder NewMovie, BitmapItem NewImage)
         {
@@ -97,7 +96,7 @@ namespace DalraNia.Controls
                 HCColor Resultant = MyImage.Bitmap.GetColor(P2);
                 // Left button sets the fill colour; any other button sets the border colour. The
                 // picked colour is also placed on the clipboard as text.
-                if (Button == MouseButtons.LeftButton)
+                if (Button == MouseButtons.Left)
                 {
                     ToolProperties.Color = Resultant;
                 }
@@ -186,7 +185,7 @@ namespace DalraNia.Controls
                             P.AddEllipse(new HCRectangle(0, 0, Box2.Width, Box2.Height));
                             break;
                     }
-                    NewCanvas.ClipPath(P, GraphicsClipTypes.Clip);
+                    NewCanvas.ClipPath(P, GraphicsClipTypes.Intersect);
                 }
                 // The source rectangle Box2 is copied to the destination's origin; outside a clip
                 // path the new bitmap stays empty.
@@ -241,9 +240,9 @@ namespace DalraNia.Controls
                         P.CloseAllFigures();
                         break;
                 }
-                // Erase clipping makes the following DrawImage paint everywhere except inside the
+                // Exclude clipping makes the following DrawImage paint everywhere except inside the
                 // path, leaving the cut area empty.
-                NewCanvas.ClipPath(P, GraphicsClipTypes.Erase);
+                NewCanvas.ClipPath(P, GraphicsClipTypes.Exclude);
                 NewCanvas.DrawImage(MyImage.Bitmap, 0, 0, MyImage.Bitmap.Width, MyImage.Bitmap.Height);
                 NewCanvas.Dispose();
                 AddHistory(NewBitmap, MyImage.Bitmap, "Cutout");
@@ -396,7 +395,7 @@ namespace DalraNia.Controls
                 {
                     B = new HCBrush(MyToolProperties.Color);
                 }
-                else if (MyToolProperties.FillType == FillTypes.Radial)
+                else if (MyToolProperties.FillType == FillTypes.RadialGradient)
                 {
                     B = Art.CreateRadialGradient(R, MyToolProperties.Color, MyToolProperties.GradientColor, MyToolProperties.GradientCenterX.Value, MyToolProperties.GradientCenterY.Value);
                 }
@@ -448,7 +447,7 @@ namespace DalraNia.Controls
         public void BlurImage()
         {
             FilterStrengthForm F = FilterStrengthForm.Create(MyMovie, "Blur", 1, 1, 20);
-            if (F.ShowDialog(FindForm()) == DialogResult.OKButton)
+            if (F.ShowDialog(FindForm()) == DialogResult.OK)
             {
                 HCImage NewBitmap = null;
                 for (int Count = 0; Count <= F.NewStrength - 1; Count++)
@@ -466,7 +465,7 @@ namespace DalraNia.Controls
         public void Sharpen()
         {
             FilterStrengthForm F = FilterStrengthForm.Create(MyMovie, "Sharpen", 1, 1, 10);
-            if (F.ShowDialog(FindForm()) == DialogResult.OKButton)
+            if (F.ShowDialog(FindForm()) == DialogResult.OK)
             {
                 HCImage NewBitmap = null;
                 for (int Count = 0; Count <= F.NewStrength - 1; Count++)
@@ -502,7 +501,7 @@ namespace DalraNia.Controls
         public void Brighten()
         {
             FilterStrengthForm F = FilterStrengthForm.Create(MyMovie, "Brighten", 10, 1, 255);
-            if (F.ShowDialog(FindForm()) == DialogResult.OKButton)
+            if (F.ShowDialog(FindForm()) == DialogResult.OK)
             {
                 HCImage NewBitmap = ImageEffects.Brighten(MyImage.Bitmap, F.NewStrength);
                 AddHistory(NewBitmap, MyImage.Bitmap, "Brighten");
@@ -513,7 +512,7 @@ namespace DalraNia.Controls
         public void Darken()
         {
             FilterStrengthForm F = FilterStrengthForm.Create(MyMovie, "Darken", 10, 1, 255);
-            if (F.ShowDialog(FindForm()) == DialogResult.OKButton)
+            if (F.ShowDialog(FindForm()) == DialogResult.OK)
             {
                 HCImage NewBitmap = ImageEffects.Brighten(MyImage.Bitmap, -F.NewStrength);
                 // Darken is stored with the same type as Brighten, so a darken straight after a
@@ -526,7 +525,7 @@ namespace DalraNia.Controls
         public void TiltX()
         {
             FilterEasingForm F = FilterEasingForm.Create(MyMovie, "TiltX", 0, -90, 90);
-            if (F.ShowDialog(FindForm()) == DialogResult.OKButton)
+            if (F.ShowDialog(FindForm()) == DialogResult.OK)
             {
                 HCImage NewBitmap = ImageEffects.TiltX(MyImage.Bitmap, F.NewStrength);
                 AddHistory(NewBitmap, MyImage.Bitmap, "TiltX");
@@ -537,7 +536,7 @@ namespace DalraNia.Controls
         public void TiltY()
         {
             FilterEasingForm F = FilterEasingForm.Create(MyMovie, "TiltY", 0, -90, 90);
-            if (F.ShowDialog(FindForm()) == DialogResult.OKButton)
+            if (F.ShowDialog(FindForm()) == DialogResult.OK)
             {
                 HCImage NewBitmap = ImageEffects.TiltY(MyImage.Bitmap, F.NewStrength);
                 AddHistory(NewBitmap, MyImage.Bitmap, "TiltY");
@@ -548,7 +547,7 @@ namespace DalraNia.Controls
         public void IncreaseContrast()
         {
             FilterStrengthForm F = FilterStrengthForm.Create(MyMovie, "IncreaseContrast", 5, 1, 128);
-            if (F.ShowDialog(FindForm()) == DialogResult.OKButton)
+            if (F.ShowDialog(FindForm()) == DialogResult.OK)
             {
                 // Increase passes a negative strength and Decrease a positive one to the same
                 // effect; both share the "Contrast" type, so consecutive contrast edits collapse
@@ -562,7 +561,7 @@ namespace DalraNia.Controls
         public void DecreaseContrast()
         {
             FilterStrengthForm F = FilterStrengthForm.Create(MyMovie, "DecreaseContrast", 5, 1, 128);
-            if (F.ShowDialog(FindForm()) == DialogResult.OKButton)
+            if (F.ShowDialog(FindForm()) == DialogResult.OK)
             {
                 HCImage NewBitmap = ImageEffects.Contrast(MyImage.Bitmap, F.NewStrength);
                 AddHistory(NewBitmap, MyImage.Bitmap, "Contrast");
@@ -580,7 +579,7 @@ namespace DalraNia.Controls
         public void Noise()
         {
             FilterStrengthForm F = FilterStrengthForm.Create(MyMovie, "Noise", 20, 1, 100);
-            if (F.ShowDialog(FindForm()) == DialogResult.OKButton)
+            if (F.ShowDialog(FindForm()) == DialogResult.OK)
             {
                 HCImage NewBitmap = ImageEffects.Noise(MyImage.Bitmap, F.NewStrength);
                 AddHistory(NewBitmap, MyImage.Bitmap, "Noise");
@@ -591,7 +590,7 @@ namespace DalraNia.Controls
         public void Tint()
         {
             FilterColorStrengthForm F = FilterColorStrengthForm.Create(MyMovie, "Tint", HCColors.Red, 20, 1, 100);
-            if (F.ShowDialog(FindForm()) == DialogResult.OKButton)
+            if (F.ShowDialog(FindForm()) == DialogResult.OK)
             {
                 HCImage NewBitmap = ImageEffects.Tint(MyImage.Bitmap, F.NewColor, F.NewStrength);
                 AddHistory(NewBitmap, MyImage.Bitmap, "Tint");
@@ -706,15 +705,15 @@ namespace DalraNia.Controls
         {
             if (Grabbed)
             {
-                if (MyToolProperties.CurrentTool == ImageTools.Pen)
+                if (MyToolProperties.CurrentTool == ImageTools.Draw)
                 {
                     Draw();
                 }
-                else if (MyToolProperties.CurrentTool == ImageTools.Cutter && MyToolProperties.Shape == ImageCuts.Region)
+                else if (MyToolProperties.CurrentTool == ImageTools.Cutout && MyToolProperties.Shape == ImageCuts.Region)
                 {
                     Cutout(new HCRectangle(StartGrab.X, StartGrab.Y, EndGrab.X - StartGrab.X, EndGrab.Y - StartGrab.Y));
                 }
-                else if (MyToolProperties.CurrentTool == ImageTools.Cropper && MyToolProperties.Shape == ImageCuts.Region)
+                else if (MyToolProperties.CurrentTool == ImageTools.Crop && MyToolProperties.Shape == ImageCuts.Region)
                 {
                     Crop(new HCRectangle(StartGrab.X, StartGrab.Y, EndGrab.X - StartGrab.X, EndGrab.Y - StartGrab.Y));
                 }
@@ -728,15 +727,15 @@ namespace DalraNia.Controls
         {
             if (Grabbed)
             {
-                if (MyToolProperties.CurrentTool == ImageTools.Pen)
+                if (MyToolProperties.CurrentTool == ImageTools.Draw)
                 {
                     Draw();
                 }
-                else if (MyToolProperties.CurrentTool == ImageTools.Cutter && MyToolProperties.Shape == ImageCuts.Region)
+                else if (MyToolProperties.CurrentTool == ImageTools.Cutout && MyToolProperties.Shape == ImageCuts.Region)
                 {
                     Cutout(new HCRectangle(StartGrab.X, StartGrab.Y, EndGrab.X - StartGrab.X, EndGrab.Y - StartGrab.Y));
                 }
-                else if (MyToolProperties.CurrentTool == ImageTools.Cropper && MyToolProperties.Shape == ImageCuts.Region)
+                else if (MyToolProperties.CurrentTool == ImageTools.Crop && MyToolProperties.Shape == ImageCuts.Region)
                 {
                     Crop(new HCRectangle(StartGrab.X, StartGrab.Y, EndGrab.X - StartGrab.X, EndGrab.Y - StartGrab.Y));
                 }
@@ -760,17 +759,17 @@ namespace DalraNia.Controls
             Focus();
             // A right-click while grabbed ends the current multi-click shape; it does not start a
             // new one.
-            if (e.Button == MouseButtons.RightButton && Grabbed)
+            if (e.Button == MouseButtons.Right && Grabbed)
             {
-                if (MyToolProperties.CurrentTool == ImageTools.Pen)
+                if (MyToolProperties.CurrentTool == ImageTools.Draw)
                 {
                     Draw();
                 }
-                else if (MyToolProperties.CurrentTool == ImageTools.Cutter && MyToolProperties.Shape == ImageCuts.Region)
+                else if (MyToolProperties.CurrentTool == ImageTools.Cutout && MyToolProperties.Shape == ImageCuts.Region)
                 {
                     Cutout(new HCRectangle(StartGrab.X, StartGrab.Y, EndGrab.X - StartGrab.X, EndGrab.Y - StartGrab.Y));
                 }
-                else if (MyToolProperties.CurrentTool == ImageTools.Cropper && MyToolProperties.Shape == ImageCuts.Region)
+                else if (MyToolProperties.CurrentTool == ImageTools.Crop && MyToolProperties.Shape == ImageCuts.Region)
                 {
                     Crop(new HCRectangle(StartGrab.X, StartGrab.Y, EndGrab.X - StartGrab.X, EndGrab.Y - StartGrab.Y));
                 }
@@ -792,12 +791,12 @@ namespace DalraNia.Controls
                 EndGrab.Y = Height - Offset;
             StartGrab = new HCPoint(EndGrab.X, EndGrab.Y);
             // Continuous tools restart their point list on every press.
-            if (ToolProperties.CurrentTool == ImageTools.Eraser || ToolProperties.CurrentTool == ImageTools.Smudge || (ToolProperties.CurrentTool == ImageTools.Cropper && ToolProperties.Shape == ImageCuts.Circle) || (ToolProperties.CurrentTool == ImageTools.Cutter && ToolProperties.Shape == ImageCuts.Circle))
+            if (ToolProperties.CurrentTool == ImageTools.Erase || ToolProperties.CurrentTool == ImageTools.Smudge || (ToolProperties.CurrentTool == ImageTools.Crop && ToolProperties.Shape == ImageCuts.Circle) || (ToolProperties.CurrentTool == ImageTools.Cutout && ToolProperties.Shape == ImageCuts.Circle))
             {
                 MyDrawPoints.Clear();
                 MyDrawPoints.Add(StartGrab);
             }
-            else if (ToolProperties.CurrentTool == ImageTools.Pen || (ToolProperties.CurrentTool == ImageTools.Cropper && ToolProperties.Shape == ImageCuts.Region) || (ToolProperties.CurrentTool == ImageTools.Cutter && ToolProperties.Shape == ImageCuts.Region))
+            else if (ToolProperties.CurrentTool == ImageTools.Draw || (ToolProperties.CurrentTool == ImageTools.Crop && ToolProperties.Shape == ImageCuts.Region) || (ToolProperties.CurrentTool == ImageTools.Cutout && ToolProperties.Shape == ImageCuts.Region))
             {
                 // Click-by-click tools add to the list until finished; only the first click of a
                 // shape clears it.
@@ -808,7 +807,7 @@ namespace DalraNia.Controls
                 }
             }
             // Picker and fill act on release and never enter the grabbed state.
-            if (ToolProperties.CurrentTool != ImageTools.Dropper && ToolProperties.CurrentTool != ImageTools.FloodFill)
+            if (ToolProperties.CurrentTool != ImageTools.ColorDropper && ToolProperties.CurrentTool != ImageTools.FloodFill)
             {
                 Grabbed = true;
             }
@@ -817,7 +816,7 @@ namespace DalraNia.Controls
         }
         public override void OnMouseUp(HCMouseEvent e)
         {
-            if (ToolProperties.CurrentTool == ImageTools.Dropper)
+            if (ToolProperties.CurrentTool == ImageTools.ColorDropper)
             {
                 Dropper(new HCPoint(e.X, e.Y), e.Button);
             }
@@ -829,7 +828,7 @@ namespace DalraNia.Controls
             {
                 // For click-by-click tools a release only adds a vertex; the shape stays open for
                 // more clicks.
-                if (ToolProperties.CurrentTool == ImageTools.Pen || (ToolProperties.CurrentTool == ImageTools.Cropper && ToolProperties.Shape == ImageCuts.Region) || (ToolProperties.CurrentTool == ImageTools.Cutter && ToolProperties.Shape == ImageCuts.Region))
+                if (ToolProperties.CurrentTool == ImageTools.Draw || (ToolProperties.CurrentTool == ImageTools.Crop && ToolProperties.Shape == ImageCuts.Region) || (ToolProperties.CurrentTool == ImageTools.Cutout && ToolProperties.Shape == ImageCuts.Region))
                 {
                     MyDrawPoints.Add(EndGrab);
                     Invalidate();
@@ -857,16 +856,16 @@ namespace DalraNia.Controls
                 {
                     switch (ToolProperties.CurrentTool)
                     {
-                        case ImageTools.Cropper:
+                        case ImageTools.Crop:
                             Crop(new HCRectangle(StartGrab.X, StartGrab.Y, EndGrab.X - StartGrab.X, EndGrab.Y - StartGrab.Y));
                             break;
-                        case ImageTools.Cutter:
+                        case ImageTools.Cutout:
                             Cutout(new HCRectangle(StartGrab.X, StartGrab.Y, EndGrab.X - StartGrab.X, EndGrab.Y - StartGrab.Y));
                             break;
-                        case ImageTools.Box:
+                        case ImageTools.DrawBox:
                             DrawBox();
                             break;
-                        case ImageTools.Circle:
+                        case ImageTools.DrawCircle:
                             DrawCircle();
                             break;
                     }
@@ -877,13 +876,13 @@ namespace DalraNia.Controls
                     // still runs with a degenerate drag.
                     switch (ToolProperties.CurrentTool)
                     {
-                        case ImageTools.Cropper:
+                        case ImageTools.Crop:
                             if (ToolProperties.Shape == ImageCuts.Circle)
                             {
                                 Crop(new HCRectangle(StartGrab.X, StartGrab.Y, EndGrab.X - StartGrab.X, EndGrab.Y - StartGrab.Y));
                             }
                             break;
-                        case ImageTools.Cutter:
+                        case ImageTools.Cutout:
                             if (ToolProperties.Shape == ImageCuts.Circle)
                             {
                                 Cutout(new HCRectangle(StartGrab.X, StartGrab.Y, EndGrab.X - StartGrab.X, EndGrab.Y - StartGrab.Y));
@@ -896,7 +895,7 @@ namespace DalraNia.Controls
                     case ImageTools.Smudge:
                         Draw();
                         break;
-                    case ImageTools.Eraser:
+                    case ImageTools.Erase:
                         Erase();
                         break;
                 }
@@ -913,7 +912,7 @@ namespace DalraNia.Controls
                 EndGrab = new HCPoint(e.X, e.Y);
                 // Only these tools are clamped while dragging; the others may extend beyond the
                 // image.
-                if (ToolProperties.CurrentTool == ImageTools.Cropper || ToolProperties.CurrentTool == ImageTools.Dropper)
+                if (ToolProperties.CurrentTool == ImageTools.Crop || ToolProperties.CurrentTool == ImageTools.ColorDropper)
                 {
                     if (EndGrab.X < 0)
                         EndGrab.X = 0;
@@ -927,11 +926,11 @@ namespace DalraNia.Controls
                 switch (ToolProperties.CurrentTool)
                 {
                     case ImageTools.Smudge:
-                    case ImageTools.Eraser:
+                    case ImageTools.Erase:
                         MyDrawPoints.Add(EndGrab);
                         break;
-                    case ImageTools.Cropper:
-                    case ImageTools.Cutter:
+                    case ImageTools.Crop:
+                    case ImageTools.Cutout:
                         if (ToolProperties.Shape == ImageCuts.Circle)
                         {
                             MyDrawPoints.Add(EndGrab);
@@ -1054,8 +1053,8 @@ namespace DalraNia.Controls
             {
                 switch (ToolProperties.CurrentTool)
                 {
-                    case ImageTools.Cropper:
-                    case ImageTools.Cutter:
+                    case ImageTools.Crop:
+                    case ImageTools.Cutout:
                         HCPath NewPath2 = new HCPath();
                         HCPoint S = StartGrab;
                         HCPoint E = EndGrab;
@@ -1100,19 +1099,19 @@ namespace DalraNia.Controls
                         e.Graphics.DrawPath(ArtColors.GrabBackPen, NewPath2);
                         e.Graphics.DrawPath(ArtColors.GrabPen, NewPath2);
                         break;
-                    case ImageTools.Box:
+                    case ImageTools.DrawBox:
                         HCPath Path = new HCPath();
                         Path.AddLine(StartGrab.X, StartGrab.Y, EndGrab.X, StartGrab.Y);
                         Path.AddLine(EndGrab.X, EndGrab.Y, StartGrab.X, EndGrab.Y);
                         Path.CloseAllFigures();
                         PaintEdit(e.Graphics, Path);
                         break;
-                    case ImageTools.Circle:
+                    case ImageTools.DrawCircle:
                         HCPath Path2 = new HCPath();
                         Path2.AddEllipse(StartGrab.X, StartGrab.Y, EndGrab.X - StartGrab.X, EndGrab.Y - StartGrab.Y);
                         PaintEdit(e.Graphics, Path2);
                         break;
-                    case ImageTools.Pen:
+                    case ImageTools.Draw:
                     case ImageTools.Smudge:
                         if (MyDrawPoints.Count > 1)
                         {
@@ -1131,7 +1130,7 @@ namespace DalraNia.Controls
                             e.Graphics.DrawLine(ArtColors.GrabPen, MyDrawPoints[MyDrawPoints.Count - 1], EndGrab);
                         }
                         break;
-                    case ImageTools.Eraser:
+                    case ImageTools.Erase:
                         if (MyDrawPoints.Count > 1)
                         {
                             HCPath Path3 = new HCPath();

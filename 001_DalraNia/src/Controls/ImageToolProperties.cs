@@ -4,8 +4,6 @@ using System.Text;
 using PeldeLia;
 using PeldeLia.Menus;
 using PeldeLia.Utilities;
-using PeldeLia.Forms;
-using PeldeLia.Managers;
 using PeldeLia.Languages;
 using LordaNo.Animation;
 using LordaNo.CustomValues;
@@ -30,7 +28,7 @@ namespace DalraNia.Controls
             catch { }
             try
             {
-                MyShape = (ImageCuts)Enum.Parse(typeof(ImageCuts), SoftwareSettings.GetString("ImageToolShape", "DrawBox"));
+                MyShape = (ImageCuts)Enum.Parse(typeof(ImageCuts), SoftwareSettings.GetString("ImageToolShape", "Rectangle"));
             }
             catch { }
             // The defaults passed here match the field initializers, so a missing setting gives
@@ -86,7 +84,7 @@ namespace DalraNia.Controls
         private Degrees MyGradientAngle = new Degrees(0);
         private Easing MyGradientCenterX = new Easing(0);
         private Easing MyGradientCenterY = new Easing(0);
-        private ImageCuts MyShape = ImageCuts.DrawBox;
+        private ImageCuts MyShape = ImageCuts.Rectangle;
         private Percent MyOpacity = new Percent(100);
         private Percent MyTolerance = new Percent(25);
 
@@ -107,7 +105,7 @@ namespace DalraNia.Controls
         /// </summary>
         public bool IsDrawing
         {
-            get { return MyCurrentTool == ImageTools.Draw || MyCurrentTool == ImageTools.Rectangle || MyCurrentTool == ImageTools.Ellipse || MyCurrentTool == ImageTools.Line; }
+            get { return MyCurrentTool == ImageTools.Draw || MyCurrentTool == ImageTools.DrawBox || MyCurrentTool == ImageTools.DrawCircle || MyCurrentTool == ImageTools.DrawLine; }
         }
 
         /// <summary>
@@ -116,7 +114,7 @@ namespace DalraNia.Controls
         /// </summary>
         public bool IsDrawingOrDrop
         {
-            get { return MyCurrentTool == ImageTools.Draw || MyCurrentTool == ImageTools.Fill || (MyBorderType != BorderTypes.None && (MyCurrentTool == ImageTools.Rectangle || MyCurrentTool == ImageTools.Ellipse || MyCurrentTool == ImageTools.Line)); }
+            get { return MyCurrentTool == ImageTools.Draw || MyCurrentTool == ImageTools.FloodFill || (MyBorderType != BorderTypes.None && (MyCurrentTool == ImageTools.DrawBox || MyCurrentTool == ImageTools.DrawCircle || MyCurrentTool == ImageTools.DrawLine)); }
         }
 
         /// <summary>
@@ -125,12 +123,12 @@ namespace DalraNia.Controls
         /// </summary>
         public bool IsDrawingOrDropOrFill
         {
-            get { return MyCurrentTool == ImageTools.FloodFill || MyCurrentTool == ImageTools.Fill || (MyFillType != FillTypes.None && (MyCurrentTool == ImageTools.Draw || MyCurrentTool == ImageTools.Rectangle || MyCurrentTool == ImageTools.Ellipse || MyCurrentTool == ImageTools.Line)); }
+            get { return MyCurrentTool == ImageTools.FloodFill || MyCurrentTool == ImageTools.FloodFill || (MyFillType != FillTypes.None && (MyCurrentTool == ImageTools.Draw || MyCurrentTool == ImageTools.DrawBox || MyCurrentTool == ImageTools.DrawCircle || MyCurrentTool == ImageTools.DrawLine)); }
         }
 
         public bool IsCut
         {
-            get { return MyCurrentTool == ImageTools.Cut || MyCurrentTool == ImageTools.Copy; }
+            get { return MyCurrentTool == ImageTools.Cutout || MyCurrentTool == ImageTools.Crop; }
         }
 
         [Editable(Requires = new string[] { "IsCut" }, Help="~ShapeHelp")]

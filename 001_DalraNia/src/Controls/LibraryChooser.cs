@@ -99,7 +99,7 @@ namespace DalraNia.Controls
                     // except sounds is listed.
                     if(IsSound)
                     {
-                        if (O.Type == LibraryItemTypes.Sound || O.Type == LibraryItemTypes.PySound)
+                        if (O.Type == LibraryItemTypes.Sound || O.Type == LibraryItemTypes.SoundLink)
                         {
                             I = new NestItem(null, new LangText(Id));
                             I.Id = Id;
@@ -128,7 +128,7 @@ namespace DalraNia.Controls
                         }
 
                     }
-                    else if (O.Type != LibraryItemTypes.Sound && O.Type != LibraryItemTypes.PySound && Allow(O))
+                    else if (O.Type != LibraryItemTypes.Sound && O.Type != LibraryItemTypes.SoundLink && Allow(O))
                     {
                         if (!O.AllowRename)
                         {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using LordaNo;
 using LordaNo.Animation;
 using LordaNo.Controls;
 using LordaNo.Utilities;
@@ -10,6 +11,7 @@ using PeldeLia.Menus;
 using PeldeLia.Utilities;
 using DalraNia.Forms;
 using LordaNo.CustomValues;
+using Keys = System.Windows.Forms.Keys;
 
 namespace DalraNia.Controls {
 	/// <summary>
@@ -118,7 +120,7 @@ namespace DalraNia.Controls {
                     // object rather than through the old node.
                     if (MyLibrary.Sort()) {
                         Refresh();
-                        Select(Item.Object);
+                        Select(Item.Object, false);
                     }
                     return text;
                 }
@@ -134,7 +136,7 @@ namespace DalraNia.Controls {
                     if (OnEditProperties != null) OnEditProperties(Item.Object, text);
                     if (MyLibrary.Sort()) {
                         Refresh();
-                        Select(Item.Object);
+                        Select(Item.Object, false);
                     }
                     return text;
                 }
@@ -226,7 +228,7 @@ namespace DalraNia.Controls {
                     LocalChange.Saved = false;
                     Refresh();
                     if (Folder != null) {
-                        Select(CurrentItem);
+                        Select(CurrentItem, false);
                     }
                     break;
             }
@@ -249,7 +251,7 @@ namespace DalraNia.Controls {
 	                        Refresh();
 	                        LocalChange.Saved = false;
 	                        if (OnEditProperties != null) OnEditProperties(Item, Id);
-	                        Select(Item);
+	                        Select(Item, false);
 	                        MyForm.Rendering = true;
 	                    }
 	                }
@@ -264,12 +266,12 @@ namespace DalraNia.Controls {
 	                    Refresh();
 	                    LocalChange.Saved = false;
 	                    if (OnEditProperties != null) OnEditProperties(Item, Id);
-	                    Select(Item);
+	                    Select(Item, false);
 	                    MyForm.Rendering = true;
 	                }
 	                break;
 	            case "Reload":
-	                if (CurrentItem.Type == LibraryItemTypes.Bitmap)
+	                if (CurrentItem.Type == LibraryItemTypes.Image)
 	                {
 	                    BitmapItem OldItem = (BitmapItem)CurrentItem;
 	                    try {
@@ -287,7 +289,7 @@ namespace DalraNia.Controls {
 
 	                    MyForm.Rendering = false;
 	                    Refresh();
-	                    if (OldItem != null) Select(OldItem);
+	                    if (OldItem != null) Select(OldItem, false);
 	                    LocalChange.Saved = false;
 	                    Invalidate();
 	                    MyForm.Rendering = true;
@@ -305,7 +307,7 @@ namespace DalraNia.Controls {
 
 	                    MyForm.Rendering = false;
 	                    Refresh();
-	                    if (Item != null) Select(Item);
+	                    if (Item != null) Select(Item, false);
 	                    LocalChange.Saved = false;
 	                    Invalidate();
 	                    MyForm.Rendering = true;
@@ -323,7 +325,7 @@ namespace DalraNia.Controls {
 
                         MyForm.Rendering = false;
                         Refresh();
-                        if (Item != null) Select(Item);
+                        if (Item != null) Select(Item, false);
                         LocalChange.Saved = false;
                         Invalidate();
                         MyForm.Rendering = true;
@@ -340,7 +342,7 @@ namespace DalraNia.Controls {
 	                    }
 	                    MyForm.Rendering = false;
 	                    Refresh();
-	                    if (Item != null) Select(Item);
+	                    if (Item != null) Select(Item, false);
 	                    LocalChange.Saved = false;
 	                    Invalidate();
 	                    MyForm.Rendering = true;
@@ -357,7 +359,7 @@ namespace DalraNia.Controls {
 	                    }
 	                    MyForm.Rendering = false;
 	                    Refresh();
-	                    if (Item != null) Select(Item);
+	                    if (Item != null) Select(Item, false);
 	                    LocalChange.Saved = false;
 	                    Invalidate();
 	                    MyForm.Rendering = true;
@@ -374,7 +376,7 @@ namespace DalraNia.Controls {
 	                    }
 	                    MyForm.Rendering = false;
 	                    Refresh();
-	                    if (Item != null) Select(Item);
+	                    if (Item != null) Select(Item, false);
 	                    LocalChange.Saved = false;
 	                    Invalidate();
 	                    MyForm.Rendering = true;
@@ -420,7 +422,7 @@ namespace DalraNia.Controls {
 	                break;
 	            case "Save":
 	                string LastSaveDir = SoftwareSettings.GetString("LastSaveDir");
-	                if (CurrentItem.Type == LibraryItemTypes.Bitmap) {
+	                if (CurrentItem.Type == LibraryItemTypes.Image) {
 	                    HCImage Value = (HCImage)CurrentItem.Value;
 	                    if (Value != null) {
 	                        SaveFileDialog SF = new SaveFileDialog();
@@ -760,7 +762,7 @@ namespace DalraNia.Controls {
 					New.Open = Folder.Open;
                     New.Id = Folder.Name;
 					New.Object = Folder;
-					New.AllowedKeyTypes = KeyControlTypes.NewFolder | KeyControlTypes.Paste;
+					New.AllowedKeyTypes = KeyControlTypes.None;
 					New.AllowDrop = true;
 					New.DragEnter += NI_DragEnter;
 					New.DragDrop += NI_DragDrop;
@@ -790,7 +792,7 @@ namespace DalraNia.Controls {
                                 }
                             }
                             New.Id = Id;
-							New.AllowedKeyTypes = KeyControlTypes.NewFolder | KeyControlTypes.Rename | KeyControlTypes.Delete | KeyControlTypes.Copy | KeyControlTypes.Paste;
+							New.AllowedKeyTypes = KeyControlTypes.Rename | KeyControlTypes.Delete;
 							New.Menu = true;
 							New.AllowDrag = true;
 							if (Item.ContainsImages) New.State = MyLibrary;
@@ -821,7 +823,7 @@ namespace DalraNia.Controls {
                             }
                             New.Id = Id;
                             New.Menu = true;
-                            New.AllowedKeyTypes = KeyControlTypes.NewFolder | KeyControlTypes.Rename | KeyControlTypes.Delete | KeyControlTypes.Copy | KeyControlTypes.Paste;
+                            New.AllowedKeyTypes = KeyControlTypes.Rename | KeyControlTypes.Delete;
                             New.AllowDrag = true;
                             if (Item.ContainsImages) New.State = MyLibrary;
                             New.Object = Item;
@@ -860,7 +862,7 @@ namespace DalraNia.Controls {
                     // The dropped item is selected only if the target folder is open, because a
                     // closed folder's children are not shown.
                     if (MyLibrary.GetFolder(i).Open && MyLibrary.GetFolder(i).Name == ((NestItem)sender).Id) {
-                        Select((ILibraryItem)ResultObject);
+                        Select((ILibraryItem)ResultObject, false);
                     }
                 }
                 Rendering = true;
@@ -905,7 +907,7 @@ namespace DalraNia.Controls {
                         ILibraryItem CopyOBJ = ((ILibraryItem)Item.Object).Duplicate();
                         string Id = MyLibrary.AddItem(CopyOBJ);
                         Refresh();
-                        Select(CopyOBJ);
+                        Select(CopyOBJ, false);
                         LocalChange.Saved = false;
                         if (OnEditProperties != null) OnEditProperties(CopyOBJ, Id);
                         break;

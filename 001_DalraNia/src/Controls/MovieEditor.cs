@@ -7,6 +7,7 @@ using PeldeLia.Languages;
 using LordaNo.CustomValues;
 using LordaNo.Controls;
 using PeldeLia.Menus;
+using Keys = System.Windows.Forms.Keys;
 
 namespace DalraNia.Controls
 {
@@ -73,7 +74,7 @@ namespace DalraNia.Controls
 			MyMenu .AddItem(new HCMenuItem("~Edit",          "Edit",           ImageManager.Get("Edit"), OnMenuPress));
 			MyMenu .AddItem(new HCMenuItem("~EditMovie",     "EditMovie",      ImageManager.Get("Movie"), OnMenuPress));
 			MyMenu .AddItem(new HCMenuItem("~MoveToFront",   "MoveToFront",    ImageManager.Get("Top"), OnMenuPress));
-			MyMenu .AddItem(new HCMenuItem("~MoveForward",   "MoveForward",    ImageManager.Get("Up"), OnMenuPress, new ShortcutKey(Keys.Control, Keys.OemPlus)));
+			MyMenu .AddItem(new HCMenuItem("~MoveForward",   "MoveForward",    ImageManager.Get("Up"), OnMenuPress, new ShortcutKey(Keys.Control, Keys.Oemplus)));
 			MyMenu .AddItem(new HCMenuItem("~MoveBackward",  "MoveBackward",   ImageManager.Get("Down"), OnMenuPress, new ShortcutKey(Keys.Control, Keys.OemMinus)));
 			MyMenu .AddItem(new HCMenuItem("~MoveToBack",    "MoveToBack",     ImageManager.Get("Bottom"), OnMenuPress));
 			MyMenu .AddItem(new HCMenuItem("~Duplicate",     "Duplicate",      ImageManager.Get("Copy"), OnMenuPress, new ShortcutKey(Keys.Control, Keys.D)));
@@ -186,9 +187,9 @@ namespace DalraNia.Controls
 				ILibraryItem item = (ILibraryItem)insert;
 
 				if (item.Type != LibraryItemTypes.Video &&
-					item.Type != LibraryItemTypes.SoundEvent &&
-					item.Type != LibraryItemTypes.SoundPlayer &&
-					item.Type != LibraryItemTypes.SoundEffect &&
+					item.Type != LibraryItemTypes.None &&
+					item.Type != LibraryItemTypes.None &&
+					item.Type != LibraryItemTypes.None &&
 					item.Type != LibraryItemTypes.Button)
 				{
 					ShowDrop = true;
@@ -350,7 +351,7 @@ namespace DalraNia.Controls
 
 					OnDropSprite(((NamedObject)data).Name, posx, posy);
 					SystemInformation.DoEvents();
-					CurrentOver = new GrabDetails(LocalChange.Get(MyMovie).SelectedFrame.Parent, pos, GrabType.AnchorPoint);
+					CurrentOver = new GrabDetails(LocalChange.Get(MyMovie).SelectedFrame.Parent, pos, GrabType.Center);
 				}
 			}
 
@@ -861,6 +862,23 @@ namespace DalraNia.Controls
 			NewY = border + (grid * Tools.RoundDouble((double)NewY / (double)grid));
 		}
 
+		private void ToSnap(ref HCPoint NewPoint)
+		{
+			int X = NewPoint.X;
+			int Y = NewPoint.Y;
+			ToSnap(ref X, ref Y);
+			NewPoint = new HCPoint(X, Y);
+		}
+
+		//	constrain a point to guidelines, as a frame of no size
+		private void ToGuide(ref HCPoint NewPoint)
+		{
+			int X = NewPoint.X;
+			int Y = NewPoint.Y;
+			ToGuideSnap(ref X, ref Y, 0, 0, 0, 0, 0);
+			NewPoint = new HCPoint(X, Y);
+		}
+
 		//	constrain mouse coordinates to guidelines
 		private void ToGuideSnap(ref int NewMouseX, ref int NewMouseY, Frame F)
 		{
@@ -1022,7 +1040,7 @@ namespace DalraNia.Controls
 					{
 						ToSnap(ref cx, ref cy);
 
-						if (CurrentOver.Type == GrabType.Move &&
+						if (CurrentOver.Type == GrabType.Over &&
 							cframe != null && cframe.Angle == 0.0f)
 						{
 							CenterBound cb = cframe.CenterBounds;
@@ -1037,7 +1055,7 @@ namespace DalraNia.Controls
 
 					if (MyMovie.SnapToGuide &&
 						MyMovie.CurrentScene.GuideCount > 0 &&
-						CurrentOver.Type == GrabType.Move &&
+						CurrentOver.Type == GrabType.Over &&
 						CurrentOver.Sprite != null &&
 						CurrentOver.Sprite.CurrentFrame != null)
 					{
@@ -1074,7 +1092,7 @@ namespace DalraNia.Controls
 						double moveX = distXY * Math.Cos(angleadd);
 						double moveY = distXY * Math.Sin(angleadd);
 						double brushadd = 0.0;
-						Moved = (CurrentOver.Type != GrabType.AnchorPoint &&
+						Moved = (CurrentOver.Type != GrabType.Center &&
 								CurrentOver.Type != GrabType.Rotate &&
 								CurrentOver.Type != GrabType.None);
 						ITimelineFrame[] frames = LocalChange.Get(MyMovie).GetSelectedFrames(true);
@@ -1087,7 +1105,7 @@ namespace DalraNia.Controls
 						
 						switch (CurrentOver.Type)
 						{
-							case GrabType.Move:
+							case GrabType.Over:
 								LocalChange.Get(MyMovie).Undo.ChangeTwoProperties(frames, "X", "Y");
 								for (int i = 0; i < frames.Length; i++)
 								{
@@ -1103,7 +1121,7 @@ namespace DalraNia.Controls
 								}
 								Cursor = Tools.GetAngleCursor(cframe.ActualAngle + 90);
 								break;
-							case GrabType.SizeNW:
+							case GrabType.TopLeft:
 								LocalChange.Get(MyMovie).Undo.ChangeProperty(frames, "CenterBounds");
 								if (KeyboardInfo.IsAddPressed)
 								{
@@ -1139,7 +1157,7 @@ namespace DalraNia.Controls
 									}
 								}
 								break;
-							case GrabType.SizeN:
+							case GrabType.Top:
 								LocalChange.Get(MyMovie).Undo.ChangeProperty(frames, "CenterBounds");
 								if (KeyboardInfo.IsAddPressed)
 								{
@@ -1166,7 +1184,7 @@ namespace DalraNia.Controls
 									}
 								}
 								break;
-							case GrabType.SizeNE:
+							case GrabType.TopRight:
 								LocalChange.Get(MyMovie).Undo.ChangeProperty(frames, "CenterBounds");
 								if (KeyboardInfo.IsAddPressed)
 								{
@@ -1201,7 +1219,7 @@ namespace DalraNia.Controls
 									}
 								}
 								break;
-							case GrabType.SizeE:
+							case GrabType.Right:
 								LocalChange.Get(MyMovie).Undo.ChangeProperty(frames, "CenterBounds");
 								if (KeyboardInfo.IsAddPressed)
 								{
@@ -1228,7 +1246,7 @@ namespace DalraNia.Controls
 									}
 								}
 								break;
-							case GrabType.SizeSE:
+							case GrabType.BottomRight:
 								LocalChange.Get(MyMovie).Undo.ChangeProperty(frames, "CenterBounds");
 								if (KeyboardInfo.IsAddPressed)
 								{
@@ -1263,7 +1281,7 @@ namespace DalraNia.Controls
 									}
 								}
 								break;
-							case GrabType.SizeS:
+							case GrabType.Bottom:
 								LocalChange.Get(MyMovie).Undo.ChangeProperty(frames, "CenterBounds");
 								if (KeyboardInfo.IsAddPressed)
 								{
@@ -1290,7 +1308,7 @@ namespace DalraNia.Controls
 									}
 								}
 								break;
-							case GrabType.SizeSW:
+							case GrabType.BottomLeft:
 								LocalChange.Get(MyMovie).Undo.ChangeProperty(frames, "CenterBounds");
 								if (KeyboardInfo.IsAddPressed)
 								{
@@ -1324,7 +1342,7 @@ namespace DalraNia.Controls
 									}
 								}
 								break;
-							case GrabType.SizeW:
+							case GrabType.Left:
 								LocalChange.Get(MyMovie).Undo.ChangeProperty(frames, "CenterBounds");
 								if (KeyboardInfo.IsAddPressed)
 								{
@@ -1351,7 +1369,7 @@ namespace DalraNia.Controls
 									}
 								}
 								break;
-							case GrabType.SizeWidth:
+							case GrabType.StartLine:
 								LocalChange.Get(MyMovie).Undo.ChangeTwoProperties(frames, "CenterBounds", "Angle");
 								double x = 0.0;
 								double y = 0.0;
@@ -1371,7 +1389,7 @@ namespace DalraNia.Controls
 									frames[i].Angle = new Degrees(Tools.GetAngle(x, y, opposex, opposey));
 								}
 								break;
-							case GrabType.SizeAngle:
+							case GrabType.EndLine:
 								LocalChange.Get(MyMovie).Undo.ChangeTwoProperties(frames, "CenterBounds", "Angle");
 								x = 0;
 								y = 0;
@@ -1391,7 +1409,7 @@ namespace DalraNia.Controls
 									frames[i].Angle = new Degrees(Tools.GetAngle(x, y, opposex, opposey));
 								}
 								break;
-							case GrabType.AnchorPoint:
+							case GrabType.Center:
 								LocalChange.Get(MyMovie).Undo.ChangeTwoProperties(frames, "CAngle", "CRadius");
 
 								for (int i = 0; i < frames.Length; i++)
@@ -1527,57 +1545,57 @@ namespace DalraNia.Controls
 				{
 					if (mSel == null || mSel.Parent != pEnter.Sprite)
 					{
-						pEnter.Type = GrabType.Move;
+						pEnter.Type = GrabType.Over;
 					}
 
 					switch (pEnter.Type)
 					{
-						case GrabType.Move:
+						case GrabType.Over:
 							if (mSel != null && mSel.Parent == pEnter.Sprite)
 							{
-								Cursor = HCCursor.Move;
+								Cursor = HCCursor.SizeAll;
 							}
 							else
 							{
-								Cursor = HCCursor.Normal;
+								Cursor = HCCursor.Arrow;
 							}
 							break;
-						case GrabType.SizeNW:
-						case GrabType.SizeSE:
+						case GrabType.TopLeft:
+						case GrabType.BottomRight:
 							Cursor = Tools.GetAngleCursor(mSel.ActualAngle + 45);
 							break;
-						case GrabType.SizeN:
-						case GrabType.SizeS:
+						case GrabType.Top:
+						case GrabType.Bottom:
 							Cursor = Tools.GetAngleCursor(mSel.ActualAngle + 90);
 							break;
-						case GrabType.SizeNE:
-						case GrabType.SizeSW:
+						case GrabType.TopRight:
+						case GrabType.BottomLeft:
 							Cursor = Tools.GetAngleCursor(mSel.ActualAngle + 135);
 							break;
-						case GrabType.SizeE:
-						case GrabType.SizeW:
+						case GrabType.Right:
+						case GrabType.Left:
 							Cursor = Tools.GetAngleCursor(mSel.ActualAngle);
 							break;
 						case GrabType.Rotate:
 							Cursor = Tools.GetAngleCursor(mSel.ActualAngle + 90);
 							break;
-						case GrabType.SizeWidth:
-						case GrabType.SizeAngle:
-							Cursor = HCCursor.Normal;
+						case GrabType.StartLine:
+						case GrabType.EndLine:
+							Cursor = HCCursor.Arrow;
 							break;
-						case GrabType.AnchorPoint:
-							Cursor = HCCursor.Crosshair;
+						case GrabType.Center:
+							Cursor = HCCursor.Cross;
 							break;
 					}
 				}
 				else
 				{
-					Cursor = HCCursor.Default;
+					Cursor = HCCursor.Arrow;
 				}
 			}
 			else
 			{
-				Cursor = HCCursor.Default;
+				Cursor = HCCursor.Arrow;
 			}
 		}
 		
@@ -1780,7 +1798,7 @@ namespace DalraNia.Controls
 				Grabbed = false;
 				Invalidate();
 			}
-			if (e.Button == HCMouseButtons.Right)
+			if (e.Button == MouseButtons.Right)
 			{
 				if (LocalChange.Get(MyMovie).SelectedFrame != null &&
 					!LocalChange.Get(MyMovie).SelectedFrame.IsScript)
@@ -2239,13 +2257,12 @@ namespace DalraNia.Controls
 					}
 					else
 					{
-						return KeyControlTypes.Menu;
+						return KeyControlTypes.None;
 					}
 				}
 				else
 				{
-					return KeyControlTypes.Menu |
-						   KeyControlTypes.ArrowKeys |
+					return KeyControlTypes.Move | KeyControlTypes.Resize | KeyControlTypes.Rotate |
 						   KeyControlTypes.Duplicate |
 						   KeyControlTypes.Delete;
 				}

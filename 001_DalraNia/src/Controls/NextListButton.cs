@@ -105,9 +105,9 @@ namespace DalraNia.Controls
 
             if (this.Enabled == true)
             {
-                if (Pressed == true) { Art.DrawButton(e.Graphics, R, PushButtonState.Click); }
-                else if (Focused == true) { Art.DrawButton(e.Graphics, R, PushButtonState.Focused); }
-                else if (MyOver == true) { Art.DrawButton(e.Graphics, R, PushButtonState.Flat); }
+                if (Pressed == true) { Art.DrawButton(e.Graphics, R, PushButtonState.Pressed); }
+                else if (Focused == true) { Art.DrawButton(e.Graphics, R, PushButtonState.Focus); }
+                else if (MyOver == true) { Art.DrawButton(e.Graphics, R, PushButtonState.Over); }
             }
 
             // The bottom quarter of the inset area holds the page number text.
@@ -119,8 +119,8 @@ namespace DalraNia.Controls
             Pos1 = new HCRectangle(Pos1.Left + (int)(Pos1.Width * 0.25), Pos1.Top + (int)(Pos1.Height * 0.25), ((int)(Pos1.Width * 0.5)), ((int)(Pos1.Height * 0.5)));
 
             // Forwards and backwards differ only in which symbol is drawn in the arrow area.
-            if (MyForwards == true) { e.Graphics.FillPath(ArtColors.GetTextBrush((MyOver || Focused), Pressed, !Enabled), ArtSymbols.Get(Symbols.DirMinXMaxY, Pos1)); }
-            else { e.Graphics.FillPath(ArtColors.GetTextBrush((MyOver || Focused), Pressed, !Enabled), ArtSymbols.Get(Symbols.MinXMaxY, Pos1)); }
+            if (MyForwards == true) { e.Graphics.FillPath(ArtColors.GetTextBrush((MyOver || Focused), Pressed, !Enabled), ArtSymbols.Get(Symbols.Next, Pos1)); }
+            else { e.Graphics.FillPath(ArtColors.GetTextBrush((MyOver || Focused), Pressed, !Enabled), ArtSymbols.Get(Symbols.Previous, Pos1)); }
 
             Art.DrawTextInCenter(e.Graphics, Lang.Get("PageNumber", MyPage), Art.TextHeight, ArtColors.GetTextBrush((MyOver || Focused), Pressed, !Enabled), Pos2);
         }

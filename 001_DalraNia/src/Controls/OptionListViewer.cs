@@ -7,6 +7,7 @@ using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Menus;
 using PeldeLia.Utilities;
+using Keys = System.Windows.Forms.Keys;
 
 namespace DalraNia.Controls
 {
@@ -57,7 +58,7 @@ namespace DalraNia.Controls
                     // of another list are ignored.
                     if (NI != null)
                     {
-                        NI.Addition = Additions.Light;
+                        NI.Addition = Additions.Check;
 
                         for (int i = 0; i < MyOptionList.Count; i++)
                         {
@@ -212,8 +213,8 @@ namespace DalraNia.Controls
                     NI.Object = OLI;
                     NI.AllowDrag = true;
                     NI.AllowDrop = true;
-                    NI.AllowedKeyTypes = KeyControlTypes.Char | KeyControlTypes.Function | KeyControlTypes.Digit | KeyControlTypes.Control;
-                    if (OLI.OptionSelected == true) { NI.Addition = Additions.Light; }
+                    NI.AllowedKeyTypes = KeyControlTypes.None;
+                    if (OLI.OptionSelected == true) { NI.Addition = Additions.Check; }
 
                     NI.DragEnter += NI_DragEnter;
                     NI.DragDrop += NI_DragDrop;

@@ -1,10 +1,13 @@
 using System.Collections.Generic;
+using LordaNo;
 using LordaNo.Animation;
+using LordaNo.CustomValues;
 using LordaNo.Controls;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Menus;
 using PeldeLia.Utilities;
+using Keys = System.Windows.Forms.Keys;
 
 namespace DalraNia.Controls
 {

@@ -8,6 +8,7 @@ using PeldeLia.Languages;
 using LordaNo.Animation;
 using LordaNo.CustomValues;
 using DalraNia.Exporters;
+using Keys = System.Windows.Forms.Keys;
 
 namespace DalraNia.Controls
 {
@@ -37,7 +38,7 @@ namespace DalraNia.Controls
 			: base()
 		{
 			IsSolid = true;
-			MyFrameWidth = HippoSettings.GetInteger("TimelineZoom", 8);
+			MyFrameWidth = DrarevexSettings.GetInteger("TimelineZoom", 8);
 			SetWidth();
 			GlobalChange.OnValueChanged += new VObjectString(GlobalChange_OnValueChanged);
 			GlobalChange.OnItemChanged += new VString(GlobalChange_OnItemChanged);
@@ -74,8 +75,8 @@ namespace DalraNia.Controls
 					MyFrameWidth = value;
 					OnResize();
 					Invalidate();
-					HippoSettings.SetInteger("TimelineZoom", value);
-					HippoSettings.Save();
+					DrarevexSettings.SetInteger("TimelineZoom", value);
+					DrarevexSettings.Save();
 				}
 			}
 		}
@@ -598,7 +599,7 @@ namespace DalraNia.Controls
 				}
 				if (MOverFrame != null)
 				{
-					Cursor = HCCursor.Default;
+					Cursor = HCCursor.Arrow;
 				}
 				else
 				{
@@ -607,7 +608,7 @@ namespace DalraNia.Controls
 					int NewTime = Tools.RoundDouble((double)(e.X - 20) / FrameWidth);
 					if (NewTime == LocalChange.Get(MyMovie).Time)
 					{
-						Cursor = HCCursor.VertSize;
+						Cursor = HCCursor.SizeNS;
 					}
 					else
 					{
@@ -1031,7 +1032,7 @@ namespace DalraNia.Controls
 					LocalChange.Get(MyMovie).SelectedLayer = MyChosenLayer;
 				}
 
-				if (e.Button == HCButtons.Right)
+				if (e.Button == MouseButtons.Right)
 				{
 					LocalChange.Get(MyMovie).Time = Tools.RoundDouble((double)(e.X - 20) / FrameWidth);
 				}
@@ -1116,7 +1117,7 @@ namespace DalraNia.Controls
 				// grabs nothing, so MyFrameTimeOffsets keeps its earlier value.
 				if (Grabbed) { MyFrameTimeOffsets = LocalChange.Get(MyMovie).GetSelectedTimeOffsets(); }
 			}
-			if (e.Button == HCButtons.Right)
+			if (e.Button == MouseButtons.Right)
 			{
 				if (inspriteStuff)
 				{

@@ -7,6 +7,7 @@ using LordaNo.Animation;
 using PeldeLia.Menus;
 using PeldeLia.Languages;
 using PeldeLia.Xml;
+using Keys = System.Windows.Forms.Keys;
 
 namespace DalraNia.Controls
 {

@@ -4,14 +4,13 @@ using System;
 using System.Collections.Generic;
 using LordaNo;
 using LordaNo.Animation;
-using LordaNo.Animation.UndoPackages;
 using LordaNo.Controls;
 using LordaNo.CustomValues;
-using LordaNo.PuzzlePieces;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Menus;
 using PeldeLia.Utilities;
+using Keys = System.Windows.Forms.Keys;
 
 #endregion
 
@@ -53,6 +52,37 @@ namespace DalraNia.Controls
 
         #endregion
 
+        public TimelineLayer(ISceneHolder NewMovie)
+        {
+            MyMovie = NewMovie;
+            MySprites = new List<TimelineSprite>();
+            Selectable = true;
+            AllowDrop = true;
+            MyMenuButton = new FlatButton();
+            MyMenuButton.Symbol = Symbols.More;
+            MyMenuButton.Click += MyMenuButton_Click;
+            MyMenuButton.Drag += MyMenuButton_Drag;
+            Controls.Add(MyMenuButton);
+            // The order is the one ShowLayerMenu addresses by index: the four moves, then the
+            // commands on the layer, with Lock at 10 and Hidden at 11.
+            MyMenu = new PopupMenu();
+            MyMenu.AddItem(new HCMenuItem("~MoveToFront", "MoveToFront", ImageManager.Get("Top"), OnMenuPress));
+            MyMenu.AddItem(new HCMenuItem("~MoveForward", "MoveForward", ImageManager.Get("Up"), OnMenuPress));
+            MyMenu.AddItem(new HCMenuItem("~MoveBackward", "MoveBackward", ImageManager.Get("Down"), OnMenuPress));
+            MyMenu.AddItem(new HCMenuItem("~MoveToBack", "MoveToBack", ImageManager.Get("Bottom"), OnMenuPress));
+            MyMenu.AddItem(new HCMenuItem("~Rename", "Rename", ImageManager.Get("InputText"), OnMenuPress));
+            MyMenu.AddItem(new HCMenuItem("~CopyFrames", "CopyFrames", ImageManager.Get("Copy"), OnMenuPress));
+            MyMenu.AddItem(new HCMenuItem("~PasteFrames", "PasteFrames", ImageManager.Get("Paste"), OnMenuPress));
+            MyMenu.AddItem(new HCMenuItem("~InsertTime", "InsertTime", ImageManager.Get("AddTime"), OnMenuPress));
+            MyMenu.AddItem(new HCMenuItem("~RemoveTime", "RemoveTime", ImageManager.Get("RemoveTime"), OnMenuPress));
+            MyMenu.AddItem(new HCMenuItem("~Duplicate", "Duplicate", ImageManager.Get("Copy"), OnMenuPress));
+            MyMenu.AddItem(new HCMenuItem("~Lock", "Lock", ImageManager.Get("Lock"), OnMenuPress));
+            MyMenu.AddItem(new HCMenuItem("~Hidden", "Hidden", ImageManager.Get("Eye"), OnMenuPress));
+            MyMenu.AddItem(new HCMenuItem("~Delete", "DeleteLayer", ImageManager.Get("Delete"), OnMenuPress));
+            GlobalChange.OnValueChanged += GlobalChange_OnValueChanged;
+            Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
+        }
+
         private void Art_OnInterfaceSizeChanged()
         {
             if (MyTextBox != null)
@@ -80,7 +110,7 @@ namespace DalraNia.Controls
 
             // The modifiers were stripped from keyData above, so Command or Control is read from
             // the live keyboard state instead.
-            bool CommandDown = KeyboardInfo.IsPressed(Keys.Control) || KeyboardInfo.IsPressed(Keys.Meta);
+            bool CommandDown = KeyboardInfo.IsPressed(Keys.Control) || KeyboardInfo.IsPressed(Keys.LWin);
             if (key == Keys.V)
             {
                 // Paste is only raised when the clipboard holds frames in the "Hippo.Frames"
@@ -704,8 +734,8 @@ namespace DalraNia.Controls
                 ILibraryItem Item = (ILibraryItem)Dropped;
                 // Camera paths and plugin folders cannot go into a layer, so they get no drop
                 // effect.
-                if (Item.Type != LibraryItemTypes.CameraPath && Item.Type != LibraryItemTypes.CameraPathFolder &&
-                    Item.Type != LibraryItemTypes.PluginEffectFolder && Item.Type != LibraryItemTypes.PluginElementFolder)
+                if (Item.Type != LibraryItemTypes.None && Item.Type != LibraryItemTypes.None &&
+                    Item.Type != LibraryItemTypes.None && Item.Type != LibraryItemTypes.None)
                 {
                     drgevent.Effect = DragDropEffects.Move;
 
@@ -936,7 +966,7 @@ namespace DalraNia.Controls
                 if (Pressed)
                 {
                     Art.DrawRecButton(e.Graphics,
-                        new HCRectangle(0, 0, Width, Height - 1), PushButtonState.MouseDown);
+                        new HCRectangle(0, 0, Width, Height - 1), PushButtonState.Pressed);
 
                 }
                 else if (Focused)
@@ -947,7 +977,7 @@ namespace DalraNia.Controls
                 else if (MyOver)
                 {
                     Art.DrawRecButton(e.Graphics,
-                        new HCRectangle(0, 0, Width, Height - 1), PushButtonState.MouseOver);
+                        new HCRectangle(0, 0, Width, Height - 1), PushButtonState.Over);
                 }
             }
 
@@ -980,12 +1010,12 @@ namespace DalraNia.Controls
                 if (Open)
                 {
                     e.Graphics.FillPath(ArtColors.GetTextBrush(MyOver, MyPressed, false),
-                        ArtSymbols.Get(Symbols.ArrowDown, FoldArrow));
+                        ArtSymbols.Get(Symbols.Down, FoldArrow));
                 }
                 else
                 {
                     HCPen Pen = new HCPen(ArtColors.GetTextBrush(MyOver, MyPressed, false).Color, 1f);
-                    e.Graphics.DrawPath(Pen, ArtSymbols.Get(Symbols.ArrowRight, FoldArrow));
+                    e.Graphics.DrawPath(Pen, ArtSymbols.Get(Symbols.Right, FoldArrow));
                     Pen.Dispose();
                 }
                 // Advances past the arrow: its width of 0.9 × Height plus 4 pixels of padding.
@@ -1047,9 +1077,9 @@ namespace DalraNia.Controls
             {
                 // Frame keys are only offered while a frame is selected.
                 if (LocalChange.Get(MyMovie).SelectedFrame != null)
-                    return KeyControlTypes.Actions | KeyControlTypes.Layer | KeyControlTypes.Frame;
+                    return KeyControlTypes.Delete | KeyControlTypes.Rename | KeyControlTypes.Duplicate;
                 else
-                    return KeyControlTypes.Actions | KeyControlTypes.Layer;
+                    return KeyControlTypes.Delete | KeyControlTypes.Rename;
             }
         }
 

@@ -5,7 +5,6 @@ using MonoMac.AppKit;
 using MonoMac.Foundation;
 using LordaNo;
 using LordaNo.Animation;
-using LordaNo.Animator;
 using PeldeLia;
 using PeldeLia.Languages;
 using LordaNo.Controls;
@@ -121,7 +120,7 @@ namespace DalraNia.Controls
 			set
 			{
 				MyMovie = value;
-				Cursor = HCCursors.Default;
+				Cursor = HCCursor.Arrow;
 				if (OnPositionChanged != null)
 				{
 					if (MyMovie == null)
@@ -260,8 +259,6 @@ namespace DalraNia.Controls
 											break;
 										case LibraryItemTypes.InputText:
 										case LibraryItemTypes.InputPassword:
-										case LibraryItemTypes.InputEmail:
-										case LibraryItemTypes.InputNumber:
 											InputText MyInputText=(InputText)MyLibraryItem;
 											MyInputTextViewer = new InputTextViewer(MyInputText);
 											MyInputTextViewer.ScriptId = MySprite.ScriptId;
@@ -270,7 +267,6 @@ namespace DalraNia.Controls
 											MyControlItems.Add(MySprite, MyInputTextViewer);
 											break;
 										case LibraryItemTypes.InputCheckbox:
-										case LibraryItemTypes.InputRadioButton:
 											InputCheckbox MyInputCheckbox=(InputCheckbox)MyLibraryItem;
 											// The scene index is passed so the viewer can tell
 											// which scene the checkbox or radio button belongs to.
@@ -691,7 +687,7 @@ namespace DalraNia.Controls
 								MyItem = MyMovie.Library[NewOver.Sprite.ItemName];
 							if (MyItem != null)
 							{
-								if (MyItem.Type == LibraryItemTypes.Button || MyItem.Type == LibraryItemTypes.ButtonItem)
+								if (MyItem.Type == LibraryItemTypes.Button || MyItem.Type == LibraryItemTypes.ToggleButton)
 								{
 									Button MyButton = (Button)MyItem;
 									if (MyButton.UseMouseOver)
@@ -727,7 +723,7 @@ namespace DalraNia.Controls
 						}
 						if (NewOver == null)
 						{
-							Cursor = HCCursors.Default;
+							Cursor = HCCursor.Arrow;
 						}
 						else
 						{
@@ -743,20 +739,20 @@ namespace DalraNia.Controls
 								}
 								else if (MyItem.Type == LibraryItemTypes.HotSpot ||
 								    MyItem.Type == LibraryItemTypes.Button || 
-								    MyItem.Type == LibraryItemTypes.ButtonItem ||
+								    MyItem.Type == LibraryItemTypes.ToggleButton ||
 								    MyItem.Type == LibraryItemTypes.Link ||
 								    (MyItem.Type == LibraryItemTypes.ImageViewer && !string.IsNullOrEmpty((string)((ImageViewer)MyItem).OnClick)) ||
 								    (MyItem.Type == LibraryItemTypes.ImageViewer && ((ImageViewer)MyItem).AllowSwipe))
 								{
-									Cursor = HCCursors.Hand;
+									Cursor = HCCursor.Hand;
 								}
 								else
 								{
-									Cursor = HCCursors.Default;
+									Cursor = HCCursor.Arrow;
 								}
 							}
 							else
-								Cursor = HCCursors.Default;
+								Cursor = HCCursor.Arrow;
 						}
 						// Clears the hover flag on the previously hovered sprite once the pointer
 						// is over a different sprite or none.
@@ -789,7 +785,7 @@ namespace DalraNia.Controls
 				MyStartGrab = new HCPoint(e.X,e.Y);
 				if (MyItem!=null)
 				{
-					if (MyItem.Type == LibraryItemTypes.Button || MyItem.Type == LibraryItemTypes.ButtonItem)
+					if (MyItem.Type == LibraryItemTypes.Button || MyItem.Type == LibraryItemTypes.ToggleButton)
 					{
 						// Grabbed holds hover changes off until the mouse is released, so the
 						// pressed item keeps its state while the pointer moves.
@@ -825,7 +821,7 @@ namespace DalraNia.Controls
 					ILibraryItem MyItem = MyMovie.Library[CurrentOver.Sprite.ItemName];
 					if (MyItem!=null)
 					{
-						if (MyItem.Type == LibraryItemTypes.Button || MyItem.Type == LibraryItemTypes.ButtonItem)
+						if (MyItem.Type == LibraryItemTypes.Button || MyItem.Type == LibraryItemTypes.ToggleButton)
 						{
 							Button MyButton = (Button)MyItem;
 							// A toggle button flips on its first release; a second release clears
@@ -887,7 +883,7 @@ namespace DalraNia.Controls
 								{
 									switch (MyViewer.TransitionDirection)
 									{
-										case ImageViewTransitionDirection.Horizontal:
+										case ImageViewTransitionDirection.RightToLeft:
 											if (X<-MyAmount)
 												MyViewer.Next(CurrentOver.Sprite.ScriptId);
 											if (X>MyAmount)
@@ -899,7 +895,7 @@ namespace DalraNia.Controls
 											if (X>MyAmount)
 												MyViewer.Next(CurrentOver.Sprite.ScriptId);
 											break;
-										case ImageViewTransitionDirection.Vertical:
+										case ImageViewTransitionDirection.TopToBottom:
 											if (Y<-MyAmount)
 												MyViewer.Next(CurrentOver.Sprite.ScriptId);
 											if (Y>MyAmount)

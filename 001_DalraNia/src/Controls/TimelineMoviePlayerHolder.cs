@@ -45,11 +45,11 @@ namespace DalraNia.Controls
         {
             switch (MyScale)
             {
-                case MovieScale.Vertical:
+                case MovieScale.VerticalDocument:
                     MyControl.Top = -MyScroll.Value;
                     break;
 
-                case MovieScale.Horizontal:
+                case MovieScale.HorizontalDocument:
                     MyControl.Left = -MyScroll.Value;
                     break;
             }
@@ -96,7 +96,7 @@ namespace DalraNia.Controls
                     MyControl.Top = 0;
                 }
                 MyScroll.Value = 0;
-                MyScroll.Visible = (MyScale == MovieScale.Vertical || MyScale == MovieScale.Horizontal);
+                MyScroll.Visible = (MyScale == MovieScale.VerticalDocument || MyScale == MovieScale.HorizontalDocument);
                 OnResize();
             }
         }
@@ -107,7 +107,7 @@ namespace DalraNia.Controls
             {
                 switch (MyScale)
                 {
-                    case MovieScale.Vertical:
+                    case MovieScale.VerticalDocument:
                         int ScrollWidth = Tools.VScrollWidth;
                         // Fills the width left of the scroll bar and keeps the movie's aspect
                         // ratio, e.g. a 640x480 movie in 417 px less a 17 px bar gives 400x300.
@@ -127,7 +127,7 @@ namespace DalraNia.Controls
                         }
                         break;
 
-                    case MovieScale.Horizontal:
+                    case MovieScale.HorizontalDocument:
                         int ScrollHeight = Tools.HScrollHeight;
                         MyControl.Size = new HCSize(
                             (int)((Size.Height - ScrollHeight) / (MyControl.Movie.Height / (double)MyControl.Movie.Width)),

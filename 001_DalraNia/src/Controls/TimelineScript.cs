@@ -59,6 +59,29 @@ namespace DalraNia.Controls
         private PopupMenu MySpriteMenu;
         #endregion
 
+        #region Constructor
+
+        public TimelineScript(ISceneHolder NewMovie)
+        {
+            MyMovie = NewMovie;
+            Selectable = true;
+            MyMenuButton = new FlatButton();
+            MyMenuButton.Symbol = Symbols.More;
+            MyMenuButton.Click += MyMenuButton_Click;
+            Controls.Add(MyMenuButton);
+            // The order is the one ShowSpriteMenu addresses by index: copy, paste, increase and
+            // decrease time first.
+            MySpriteMenu = new PopupMenu();
+            MySpriteMenu.AddItem(new HCMenuItem("~CopyFrames", "CopyFrames", ImageManager.Get("Copy"), OnSpriteMenuPress));
+            MySpriteMenu.AddItem(new HCMenuItem("~PasteFrames", "PasteFrames", ImageManager.Get("Paste"), OnSpriteMenuPress));
+            MySpriteMenu.AddItem(new HCMenuItem("~IncreaseTime", "IncreaseTime", ImageManager.Get("AddTime"), OnSpriteMenuPress));
+            MySpriteMenu.AddItem(new HCMenuItem("~DecreaseTime", "DecreaseTime", ImageManager.Get("RemoveTime"), OnSpriteMenuPress));
+            MySpriteMenu.AddItem(new HCMenuItem("~InsertTime", "InsertTime", ImageManager.Get("AddTime"), OnSpriteMenuPress));
+            MySpriteMenu.AddItem(new HCMenuItem("~RemoveTime", "RemoveTime", ImageManager.Get("RemoveTime"), OnSpriteMenuPress));
+        }
+
+        #endregion
+
         #region Sprite Menu
 
         private void MyMenuButton_Click(object Value)
@@ -213,7 +236,7 @@ namespace DalraNia.Controls
                     }
                     catch (System.Exception E)
                     {
-                        MessageForm.Show(this, E.Message, Lang.Get("Error"), "Error");
+                        MessageForm.Show(this, E.Message, Lang.Get("Error"), "Error", MessageBoxButtons.OK);
                     }
                     break;
 
@@ -297,11 +320,11 @@ namespace DalraNia.Controls
             Invalidate();
             // Only a right button opens the menu on press; a null event, as from the keyboard,
             // counts as a plain press.
-            if (e == null || e.Button != HCMouseButtons.Right)
+            if (e == null || e.Button != MouseButtons.Right)
             {
                 Pressed = true;
             }
-            else if(e.Button == HCMouseButtons.Right)
+            else if(e.Button == MouseButtons.Right)
             {
                 ShowSpriteMenu(e.X, e.Y);
             }
@@ -326,7 +349,7 @@ namespace DalraNia.Controls
             {
                 ShowSpriteMenu(MyMenuButton.Left + MyMenuButton.Width / 2, MyMenuButton.Top + MyMenuButton.Height / 2);
             }
-            else if (e.Button == HCMouseButtons.Right)
+            else if (e.Button == MouseButtons.Right)
             {
                 ShowSpriteMenu(e.X, e.Y);
             }
@@ -402,11 +425,11 @@ namespace DalraNia.Controls
             }
             else if (Focused)
             {
-                Art.DrawRecButton(e.Graphics, new HCRectangle(0, 0, Width - 1, Height - 1), PushButtonState.Default);
+                Art.DrawRecButton(e.Graphics, new HCRectangle(0, 0, Width - 1, Height - 1), PushButtonState.Normal);
             }
             else if (MyOver)
             {
-                Art.DrawRecButton(e.Graphics, new HCRectangle(0, 0, Width - 1, Height - 1), PushButtonState.Hot);
+                Art.DrawRecButton(e.Graphics, new HCRectangle(0, 0, Width - 1, Height - 1), PushButtonState.Over);
             }
             else
             {

@@ -325,7 +325,7 @@ namespace DalraNia.Controls
         ScrollPlus MyVScroll = new ScrollPlus();
         ControlNoSelect MyScrollLabels = new ControlNoSelect();
 
-		public void SelectLayer( Common.Animation.Layer L , bool Rename )
+		public void SelectLayer( LordaNo.Animation.Layer L , bool Rename )
 		{
             // Starts from the top before selecting, so the label control can bring the chosen
             // layer into view through OnShow.

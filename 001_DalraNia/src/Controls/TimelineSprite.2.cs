@@ -1,5 +1,4 @@
 using LordaNo.Animation;
-using PeldeLia.CSSCreator;
 
 namespace DalraNia.Controls
 {

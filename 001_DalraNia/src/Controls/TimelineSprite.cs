@@ -10,6 +10,7 @@ using PeldeLia.Utilities;
 using LordaNo.CustomValues;
 using LordaNo.Controls;
 using LordaNo;
+using Keys = System.Windows.Forms.Keys;
 
 namespace DalraNia.Controls
 {
@@ -342,6 +343,53 @@ namespace DalraNia.Controls
 
 		String MyIcon = null;
 		private HCMenuItem MyFolderMenuItem;
+
+		public TimelineSprite(ISceneHolder NewMovie, Sprite NewSprite)
+		{
+			this.MyMovie = NewMovie;
+			this.MySprite = NewSprite;
+			this.Selectable = true;
+			this.AllowDrop = true;
+			this.MyMenuButton = new FlatButton();
+			this.MyMenuButton.Symbol = Symbols.More;
+			this.MyMenuButton.Click += MyMenuButton_Click;
+			this.MyMenuButton.Drag += MyMenuButton_Drag;
+			this.Controls.Add(this.MyMenuButton);
+			// The order is the one ShowSpriteMenu addresses by index. With more than one layer
+			// the move-to-layer entry comes before Lock, Hidden and Delete.
+			this.MySpriteMenu = new PopupMenu();
+			this.MySpriteMenu.AddItem(new HCMenuItem("~MoveToFront", "MoveToFront", ImageManager.Get("Top"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~MoveForward", "MoveForward", ImageManager.Get("Up"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~MoveBackward", "MoveBackward", ImageManager.Get("Down"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~MoveToBack", "MoveToBack", ImageManager.Get("Bottom"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~Edit", "Edit", ImageManager.Get("Edit"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~Duplicate", "Duplicate", ImageManager.Get("Copy"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~CopyFrames", "CopyFrames", ImageManager.Get("Copy"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~PasteFrames", "PasteFrames", ImageManager.Get("Paste"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~IncreaseTime", "IncreaseTime", ImageManager.Get("AddTime"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~DecreaseTime", "DecreaseTime", ImageManager.Get("RemoveTime"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~InsertTime", "InsertTime", ImageManager.Get("AddTime"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~RemoveTime", "RemoveTime", ImageManager.Get("RemoveTime"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~Swap", "Swap", ImageManager.Get("Swap"), OnSpriteMenuPress));
+			this.MyHasLayers = NewMovie.CurrentScene.LayerCount > 1;
+			if (this.MyHasLayers)
+			{
+				this.MyFolderMenuItem = new HCMenuItem("~MoveToLayer", "MoveToLayer", ImageManager.Get("AddFolder"), OnSpriteMenuPress);
+				for (int i = 0; i < NewMovie.CurrentScene.LayerCount; i++)
+				{
+					if (NewMovie.CurrentScene[i] != NewSprite.Parent)
+					{
+						this.MyFolderMenuItem.AddItem(new HCMenuItem(NewMovie.CurrentScene[i].Name, i.ToString(), ImageManager.Get("Folder"), OnFolderMenuPress));
+					}
+				}
+				this.MySpriteMenu.AddItem(this.MyFolderMenuItem);
+			}
+			this.MySpriteMenu.AddItem(new HCMenuItem("~Lock", "Lock", ImageManager.Get("Lock"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~Hidden", "Hidden", ImageManager.Get("Eye"), OnSpriteMenuPress));
+			this.MySpriteMenu.AddItem(new HCMenuItem("~Delete", "Delete", ImageManager.Get("Delete"), OnSpriteMenuPress));
+			this.Tip = new HCTooltip(new LangText(NewSprite.ScriptId), new LangText(NewSprite.ItemName));
+			GlobalChange.OnValueChanged += this.GlobalChange_OnValueChanged;
+		}
 		/// <summary>
 		/// Unhooks the static GlobalChange handler; without it the global event would keep this
 		/// control alive after disposal.
@@ -650,7 +698,7 @@ namespace DalraNia.Controls
 				case "Swap":
 					// The swap list is filtered by whether the current item is a sound and whether
 					// this is the global scene. Choosing the same name records no undo entry.
-					SwapForm df1 = SwapForm.Create(this.MyMovie.Library, this.MyMovie.Library.IsSound(this.Sprite.ItemName), this.MyMovie.ChangeName == ISceneNames.GlobalScene);
+					SwapForm df1 = SwapForm.Create(this.MyMovie.Library, this.MyMovie.Library.IsSound(this.Sprite.ItemName), this.MyMovie.ChangeName == ISceneNames.Movie);
 					if (df1.ShowDialog(this.Controls.HostControl) == DialogResult.OK)
 					{
 						if (this.Sprite.ItemName != df1.Value)
@@ -728,7 +776,7 @@ namespace DalraNia.Controls
 
 			// A null event means keyboard activation. A right button opens the menu straight away;
 			// any other button arms dragging and stores the grab point.
-			if (e == null || e.Button != HCMouseButton.ButtonRight)
+			if (e == null || e.Button != MouseButtons.Right)
 			{
 				Pressed = true;
 				if (e != null)
@@ -769,7 +817,7 @@ namespace DalraNia.Controls
 			this.Invalidate();
 			if (e == null)
 				ShowSpriteMenu(this.MyMenuButton.Left + this.MyMenuButton.Width / 2, this.MyMenuButton.Top + this.MyMenuButton.Height / 2);
-			else if (e.Button == HCMouseButton.ButtonRight)
+			else if (e.Button == MouseButtons.Right)
 				ShowSpriteMenu(e.X, e.Y);
 			if (frm != null) frm.Rendering = true;
 		}
@@ -832,9 +880,9 @@ namespace DalraNia.Controls
 			if (Pressed)
 				Art.DrawRecButton(e.Graphics, new HCRectangle(0, 0, base.Width - 1, base.Height - 1), PushButtonState.Pressed);
 			else if (this.Focused)
-				Art.DrawRecButton(e.Graphics, new HCRectangle(0, 0, base.Width - 1, base.Height - 1), PushButtonState.Focused);
+				Art.DrawRecButton(e.Graphics, new HCRectangle(0, 0, base.Width - 1, base.Height - 1), PushButtonState.Focus);
 			else if (MyOver)
-				Art.DrawRecButton(e.Graphics, new HCRectangle(0, 0, base.Width - 1, base.Height - 1), PushButtonState.Default);
+				Art.DrawRecButton(e.Graphics, new HCRectangle(0, 0, base.Width - 1, base.Height - 1), PushButtonState.Normal);
 			else
 				e.Graphics.FillFlatRectangle(ArtColors.WindowBrush, new HCRectangle(0, 0, base.Width - 1, base.Height - 1));
 			e.Graphics.DrawLine(ArtColors.BorderPen, 0, base.Height - 1, base.Width, base.Height - 1);
@@ -859,7 +907,7 @@ namespace DalraNia.Controls
 			if (io == null)
 			{
 				HCPen pn = ArtColors.CurrentGUI.GetPen(100);
-				pn.DashStyle = BorderTypes.Dash;
+				pn.DashStyle = BorderTypes.Dashed;
 				e.Graphics.DrawRectangle(pn, new HCRectangle(2, 2, base.Height - 6, base.Height - 6));
 				pn.Dispose();
 				Art.DrawTextInCenterLeft(e.Graphics, MySprite.ItemName, Art.TextHeight,
@@ -905,14 +953,11 @@ namespace DalraNia.Controls
 			base.OnRender(e);
 		}
 
-		/// <summary>
-		/// Cut is advertised, but RunShortcut has no "Cut" case and returns false for it.
-		/// </summary>
 		public KeyControlTypes AllowedKeyTypes
 		{
 			get
 			{
-				return KeyControlTypes.Cut | KeyControlTypes.Copy | KeyControlTypes.Paste | KeyControlTypes.Duplicate |
+				return KeyControlTypes.Duplicate |
 					KeyControlTypes.Delete;
 			}
 		}

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 
 using PeldeLia;
-using PeldeLia.Data;
 using PeldeLia.Languages;
 using LordaNo.Animation;
 
@@ -21,7 +20,7 @@ namespace DalraNia.Exporters
             //Check the order
             if (StartFrame > EndFrame)
             {
-                MessageForm.Show(NewParent, Lang.Get("FrameOrderWarning"), Lang.Get("Export"), "Export");
+                MessageForm.Show(NewParent, Lang.Get("FrameOrderWarning"), Lang.Get("Export"), "Export", MessageBoxButtons.OK);
                 return false;
             }
             
@@ -35,7 +34,7 @@ namespace DalraNia.Exporters
             }
             catch (System.Exception e)
             {
-                MessageForm.Show(NewParent, Lang.Get("ErrorOutputFolder") + "\r\n\r\n" + Folder + "\r\n\r\n" + e.Message, Lang.Get("Export"), "Export");
+                MessageForm.Show(NewParent, Lang.Get("ErrorOutputFolder") + "\r\n\r\n" + Folder + "\r\n\r\n" + e.Message, Lang.Get("Export"), "Export", MessageBoxButtons.OK);
                 return false;
             }
 
@@ -108,7 +107,7 @@ namespace DalraNia.Exporters
                             TempGraphics.VerySmooth();
 
                             //Draw this scene
-                            MyMovie.Render(TempGraphics, new HCRectangle(0, 0, ExportWidth, ExportHeight), Time, null, false);
+                            MyMovie.Render(TempGraphics, new HCRectangle(0, 0, ExportWidth, ExportHeight), Time, null, false, false, false, true, null);
 
                             // Advances animated library items by one step after the frame is
                             // drawn, so the next frame shows their following state.
@@ -132,7 +131,7 @@ namespace DalraNia.Exporters
             }
             catch (System.Exception e)
             {
-                MessageForm.Show(NewParent, Lang.Get("ErrorSaveAVI") + "\r\n\r\n" + NewFolder + Name + ".avi\r\n\r\n" + e.Message, Lang.Get("Export"), "Export");
+                MessageForm.Show(NewParent, Lang.Get("ErrorSaveAVI") + "\r\n\r\n" + NewFolder + Name + ".avi\r\n\r\n" + e.Message, Lang.Get("Export"), "Export", MessageBoxButtons.OK);
                 return false;
             }
 
@@ -158,7 +157,7 @@ namespace DalraNia.Exporters
                         if (sp.Count > 0)
                         {
                             ILibraryItem li = MyMovie.Library[sp.ItemName];
-                            if (li is IAnimatedObject) ((IAnimatedObject)li).Update(Rate);
+                            if (li is IAnimatedObject) ((IAnimatedObject)li).Update(Rate, 1);
                         }
                     }
                 }

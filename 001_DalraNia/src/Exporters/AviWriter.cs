@@ -54,9 +54,7 @@ namespace DalraNia.Exporters
 
             }
 
-            // OpenOrCreate does not truncate, so writing over a larger existing file leaves its
-            // old tail bytes after the new data.
-            fileOutputStream = new FileStream(fileName, FileMode.OpenOrCreate);
+            fileOutputStream = new FileStream(fileName, FileMode.Create);
 
             // (24 + 1) / 8 floors to 3 bytes per pixel; e.g. 800 x 600 gives 1,440,000 bytes per
             // frame.
@@ -328,7 +326,7 @@ namespace DalraNia.Exporters
         // tell the reader class that something is wrong
         public void errMessage(string s)
         {
-            MessageForm.Show(s, "~Error", "Error", MessageBoxButtons.Ok);
+            MessageForm.Show(s, "~Error", "Error", MessageBoxButtons.OK);
         }
     }
 }

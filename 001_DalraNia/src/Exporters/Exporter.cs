@@ -1,4 +1,3 @@
-using PeldeLia.CSSCreator;
 using LordaNo.Animation;
 using System.IO.Compression;
 using MonoMac.AppKit;

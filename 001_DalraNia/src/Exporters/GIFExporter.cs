@@ -1,5 +1,4 @@
 using PeldeLia;
-using PeldeLia.Data;
 using PeldeLia.Languages;
 using LordaNo.Animation;
 using System.IO;
@@ -17,7 +16,7 @@ namespace DalraNia.Exporters
             //Check the order
             if (StartFrame > EndFrame)
             {
-                MessageForm.Show(NewParent, Lang.Get("FrameOrderWarning"), Lang.Get("Export"), "Export");
+                MessageForm.Show(NewParent, Lang.Get("FrameOrderWarning"), Lang.Get("Export"), "Export", MessageBoxButtons.OK);
                 return false;
             }
 
@@ -33,7 +32,7 @@ namespace DalraNia.Exporters
             }
             catch (System.Exception e)
             {
-                MessageForm.Show(NewParent, Lang.Get("ErrorOutputFolder") + "\r\n\r\n" + Folder + "\r\n\r\n" + e.Message, Lang.Get("Export"), "Export");
+                MessageForm.Show(NewParent, Lang.Get("ErrorOutputFolder") + "\r\n\r\n" + Folder + "\r\n\r\n" + e.Message, Lang.Get("Export"), "Export", MessageBoxButtons.OK);
                 return false;
             }
 
@@ -121,7 +120,7 @@ namespace DalraNia.Exporters
                             TempGraphics.VerySmooth();
 
                             //Draw this scene
-                            MyMovie.Render(TempGraphics, new HCRectangle(0, 0, ExportWidth, ExportHeight), (float)(Time), null,false);
+                            MyMovie.Render(TempGraphics, new HCRectangle(0, 0, ExportWidth, ExportHeight), (float)(Time), null,false, false, false, true, null);
 
                             // Fixed rate of 1 to match the time step of one unit per frame.
                             Animate(MyMovie, CurrentFrame, 1d);
@@ -129,7 +128,7 @@ namespace DalraNia.Exporters
                             TempGraphics.Dispose();
 
                             //Save as a 256 color GIF
-                            TempImage.Save(MS, HCImageFormats.GIF);
+                            TempImage.Save(MS, HCImageFormats.Gif);
                             // MS is cleared after each frame, so each array holds one complete GIF
                             // image.
                             ImageBytes = MS.ToArray();
@@ -170,7 +169,7 @@ namespace DalraNia.Exporters
             }
             catch (System.Exception e)
             {
-                MessageForm.Show(NewParent, Lang.Get("ErrorSaveGIF") + "\r\n\r\n" + NewFolder + Name + ".gif\r\n\r\n" + e.Message, Lang.Get("Export"), "Export");
+                MessageForm.Show(NewParent, Lang.Get("ErrorSaveGIF") + "\r\n\r\n" + NewFolder + Name + ".gif\r\n\r\n" + e.Message, Lang.Get("Export"), "Export", MessageBoxButtons.OK);
                 return false;
             }
 
@@ -203,7 +202,7 @@ namespace DalraNia.Exporters
                         if (sp.Count > 0)
                         {
                             ILibraryItem li = MyMovie.Library[sp.ItemName];
-                            if (li is IAnimatedObject) ((IAnimatedObject)li).Update(Rate);
+                            if (li is IAnimatedObject) ((IAnimatedObject)li).Update(Rate, 1);
                         }
                     }
                 }

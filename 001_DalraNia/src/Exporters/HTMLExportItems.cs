@@ -38,12 +38,12 @@ namespace DalraNia.Exporters
 			// The bar shows for a Pro loader only when it is enabled and at least 5 by 5 pixels; a
 			// Progress loader always shows it. LoaderToCSS repeats this test, and the two must
 			// agree.
-			bool Bar = MyLoader.ShowLoaderBar && MyLoader.LoaderType == LoaderTypes.Pro && (MyLoader.LoaderBarSize.X >= 5 && MyLoader.LoaderBarSize.Y >= 5) ? true : (MyLoader.LoaderType == LoaderTypes.Progress ? true : false);
-			bool Percentage = MyLoader.ShowLoaderPercentage && MyLoader.LoaderType == LoaderTypes.Pro;
-			bool Text = MyLoader.ShowLoaderText && MyLoader.LoaderType == LoaderTypes.Pro && !String.IsNullOrEmpty(MyLoader.LoaderText);
+			bool Bar = MyLoader.ShowLoaderBar && MyLoader.LoaderType == LoaderTypes.Custom && (MyLoader.LoaderBarSize.X >= 5 && MyLoader.LoaderBarSize.Y >= 5) ? true : (MyLoader.LoaderType == LoaderTypes.Basic ? true : false);
+			bool Percentage = MyLoader.ShowLoaderPercentage && MyLoader.LoaderType == LoaderTypes.Custom;
+			bool Text = MyLoader.ShowLoaderText && MyLoader.LoaderType == LoaderTypes.Custom && !String.IsNullOrEmpty(MyLoader.LoaderText);
 			// ShowDrarevex forces the built-in image regardless of loader type. A custom image also
 			// requires the named item to exist in the library.
-			bool Img = (Loader.ShowDrarevex || (MyLoader.ShowLoaderImage && MyLoader.LoaderType == LoaderTypes.Pro && !String.IsNullOrEmpty(MyLoader.LoaderImage) && Lib.Contains(MyLoader.LoaderImage)));
+			bool Img = (Loader.ShowHippo || (MyLoader.ShowLoaderImage && MyLoader.LoaderType == LoaderTypes.Custom && !String.IsNullOrEmpty(MyLoader.LoaderImage) && Lib.Contains(MyLoader.LoaderImage)));
 
 			if(Bar || Percentage || Text || Img)
 			{
@@ -58,7 +58,7 @@ namespace DalraNia.Exporters
 
 				if(Img)
 				{
-					if(Loader.ShowDrarevex)
+					if(Loader.ShowHippo)
 					{
 						Out.Append("<tr><td ><img src=\\\"data:image/png;base64,iVBORw0KGgoAAAANSUhEUgAAACAAAAAgCAYAAAEEfUpiAAAAB3RJTUUH3QcTFR0pNcsU2wAAAAlwSFlzAAAOwgAADsIBFShKgAAAAARnQU1BAACxjwv8YQUAAAbmSURBVHja7Rd9UJNl/Pe+78Y+nMONEYmuMRHTFAlMk0TNk1IHplkXaXYl15lXV10flmZ3lpdeX2eXlUIll2iZqEliiBlOFEuYfASiIsIG2/gYY4w19r29Pc+rmxuwnP1R//S7e/c8v++v5/097wCGAIF/OjWl+pam9fECIQ9ImqbZlaWKeN4oNmL5gHS7LV9iqVkP1hOtjbUAI9oo2gl0RlYBuJxaIDCCiXFSObC5AmD5RXu0ahgRLOYLjUZDZW/FMTkdsLn3U6A5nOsCiclpIQqktvVQh5+JweFYARVljehpAMtA5nWipnm/+cSB6dgkH+Mmk+md4t0xdF5e3gq4bag5m0Ybu0/3GbqK7RgPpOXPFwgKurXbxXfIdl0PEhVzjJ/Z2Y2ipb3gdOhA27wUNJqWo+TBXUS/38rYOGfAlX3QClEsnjpQygDDwQW7kw8ClI9YIgEymGnjf5szejQbxNEmiGKbYJx8OQ1FRUVUSaGU1rVX1/sFK48vp+vPveGLOHWUyIs31ti+nmNWtE4I6X8YpecGLZpst8c7u+3SE3HBPL5gKky+tzCWIAgjcUNYVLidMPH5LLT3BAQNBgLSF6YCQbChpFwBj2dfBIdNAx3Gt2FywiF0QjatZRrRfvU7NY8HIcoYPB5/NG5QzP8RKVMMLo3ZAjYr8u2zy0na6/6kunx19EhpxMfTkDrnApMpSVE3jyDJZugcb8kGlrq58IVwdbhjfCa0Nn1ta22s4Q/lXWsggc0REUwNTh6cQff31oQI3Dtnh2tSystcnIHT0Z/3U4Ho+aFGuj07Ho24lf8doBanomcm3jvt+mOD1tazwXzWrQzUVs5g5o/b7f5IWSzNEsUyZ0qMHhPekCMpIY9JNO3dYTLUlQtFCxlaw/n734y5M55pp8167bhflhii+LSyeG6hsauSwfWdFMxblAJjZS+Az4eH2U6QJb0HA4MTQSSK/VAslmxgItBc3fdn/lag0csdUMYwfWYSs4okD8G7719PnS+YAkeOHIW+znffCkSgvrLHU178DCUUhqYydAgOhRlzayk8cySqU8OVMTjsbmb1uN0hdLfLCbxRk/DWhybr4UvhPFSdaWFWi6k3hG42GuBceQOzJ2sr1saGM5A8YxXEy14EcVx8aOjz8kGC2llQUJDMcjlNYXPsbt+PQk2Axqo68BE4RxpYxJ/g9mrA2l8BGVn5K//2IM3NOqCrPf3U+JgYPFgHAvSOS68BvlBQ/e4k2VEjjgJISn4FEpIekSpWtxWFc6BUKotIxWrNrhEL2DTlMbxyebE5YyTD25masdO5bt26EwyCrqtNeFQX7xajcf06nZ+f/1iwMAqVUl/ZP3Cs8C76xIEUWqdhRjwf/gcMqDxPdbZ/471U+yStU+/y2e32tZjuchj3NVQ9TOP7vO63DLrfdPl3RKaG6hO37XEIWMyqiy2Nz0/14xyuFF1HFvB6rOgVdKAhOIiuIyfMXHhav3LVS6llZWUhr9UtA0AZohsPcvu6q9Z2tZckG/SnCHPfH8iBDbxegK4ePqQvmAhRUX8/W0lqFDqRCWicbVb19FLz5HK5Y1gAyJmiR6/8zGU3xEjGztH/8dub07TX9o9o0OUiwOWLhZSZ4xmcy0+Ee9KKYNmyZdDW1galxU9Db9cBiOKOg2n3HYXMzExQqVTQVLcFVUk+uOf7qxPWr19vIIKcP1B96tlzp0r3wAB6aVNSUMOo8BnpdGhYL56OPhtu5kCxhCAcMxtN/MvoK0wblL0AokXpYBtsQS3RILsCEI3bu1smkz0XXLc0p70XEhMj6z1BDr+NvKj3/cZfhtF9Xiuin7yJ+xzocePhRjFWvF7n1uPf3/15d0dpZN4RRAs90HbVGNw+UDfVQ5emdUT5vm494O97t9MJQtFyuHKl5RB2TSDFRedPrizTXvshYud+GBggIXHaCoge0xaxTpc+Hoy6n2HB8lK1bOKSKaTJULPxnzjHMCnlVViQfRDSMmrAYsmAnk4LU4mQ8vto0HeY0Z+dlYxcVk4JSMY9Ch3NX8jr6upWEW2XCwYvKHP/9bkaxRFD8oOqPJLLi9PfrjKLLYD07Mazz7zOk06d35SWPPsDz+3a4AmkYDabTfgMpF2s2qS6XLuNjESRpLhw/6Iz9dKEWQ8hlDmFyMZ9Dec3VjfXfRDRZKUoHsxaXFErlc1a5P+LEGW3dh5UKZ99pEd3Mqzj6bM/drV2Tty4ZMmSPESyBfOxDZtVe1ilzM026H4NayMlfbuzRZewQaFQfIVtDIt48+bN4pycnGwOh5Pm8XiENputp76+vnLNmjXVNzKm4Rawbdu2mKVLl2bx+XxsYzS2gQ5cZW5uripSG/8a/AVKgiR9ZzfJ2AAAAABJRU5ErkJggg==\\\" style=\\\"width:32px;height:32px;position:relative;padding-bottom:2px;display:block;padding-left:" + 44 + "px\\\" /></td></tr>");
 					}
@@ -71,7 +71,7 @@ namespace DalraNia.Exporters
 						{
 							ILibraryItem LibraryItem = Lib[MyLoader.LoaderImage];
 
-							if(LibraryItem.Type == LibraryItemTypes.Bitmap)
+							if(LibraryItem.Type == LibraryItemTypes.Image)
 							{
 								BitmapItem Item = (BitmapItem)LibraryItem;
 								string Src = GetImageFilename(MyLoader.LoaderImage, Item.Export);
@@ -90,7 +90,7 @@ namespace DalraNia.Exporters
 									float Width2 = Width * MyLoader.LoaderImageSize.Value * 0.01F;
 									BitmapScale = Width2 / Bitmap.Width;
 
-									if(Lib[MyLoader.LoaderImage] != null && Lib[MyLoader.LoaderImage].Type == LibraryItemTypes.Bitmap && ((BitmapItem)Lib[MyLoader.LoaderImage]).Embed)
+									if(Lib[MyLoader.LoaderImage] != null && Lib[MyLoader.LoaderImage].Type == LibraryItemTypes.Image && ((BitmapItem)Lib[MyLoader.LoaderImage]).Embed)
 									{
 										// Embedded images read their data URI from a generated
 										// JavaScript variable, closing and reopening the string
@@ -137,18 +137,18 @@ namespace DalraNia.Exporters
 			HCImage Img = new HCImage(1, 1);
 			HCGraphics G = HCGraphics.FromImage(Img);
 
-			bool Bar = MyLoader.ShowLoaderBar && MyLoader.LoaderType == LoaderTypes.Pro && (MyLoader.LoaderBarSize.X >= 5 && MyLoader.LoaderBarSize.Y >= 5) ? true : (MyLoader.LoaderType == LoaderTypes.Progress ? true : false);
+			bool Bar = MyLoader.ShowLoaderBar && MyLoader.LoaderType == LoaderTypes.Custom && (MyLoader.LoaderBarSize.X >= 5 && MyLoader.LoaderBarSize.Y >= 5) ? true : (MyLoader.LoaderType == LoaderTypes.Basic ? true : false);
 
-			bool Percentage = MyLoader.ShowLoaderPercentage && MyLoader.LoaderType == LoaderTypes.Pro;
-			bool Text = MyLoader.ShowLoaderText && MyLoader.LoaderType == LoaderTypes.Pro && !String.IsNullOrEmpty(MyLoader.LoaderText);
-			bool Pic = (Loader.ShowDrarevex || (MyLoader.ShowLoaderImage && MyLoader.LoaderType == LoaderTypes.Pro && !String.IsNullOrEmpty(MyLoader.LoaderImage) && Lib.Contains(MyLoader.LoaderImage)));
+			bool Percentage = MyLoader.ShowLoaderPercentage && MyLoader.LoaderType == LoaderTypes.Custom;
+			bool Text = MyLoader.ShowLoaderText && MyLoader.LoaderType == LoaderTypes.Custom && !String.IsNullOrEmpty(MyLoader.LoaderText);
+			bool Pic = (Loader.ShowHippo || (MyLoader.ShowLoaderImage && MyLoader.LoaderType == LoaderTypes.Custom && !String.IsNullOrEmpty(MyLoader.LoaderImage) && Lib.Contains(MyLoader.LoaderImage)));
 
 			int TotalH = 0;
 
 			int W = 120;
 			int H = 18;
 
-			if(Bar && MyLoader.LoaderType == LoaderTypes.Pro)
+			if(Bar && MyLoader.LoaderType == LoaderTypes.Custom)
 			{
 				W = (int)Math.Round(MyLoader.LoaderBarSize.X);
 				H = (int)Math.Round(MyLoader.LoaderBarSize.Y);
@@ -165,7 +165,7 @@ namespace DalraNia.Exporters
 
 			if(Pic)
 			{
-				if(Loader.ShowDrarevex)
+				if(Loader.ShowHippo)
 				{
 					TotalH += 32 + MyLoader.LoaderImageBorderWidth;
 				}
@@ -173,7 +173,7 @@ namespace DalraNia.Exporters
 				{
 					ILibraryItem LibraryItem = Lib[MyLoader.LoaderImage];
 
-					if(LibraryItem.Type == LibraryItemTypes.Bitmap)
+					if(LibraryItem.Type == LibraryItemTypes.Image)
 					{
 						BitmapItem Item = (BitmapItem)LibraryItem;
 
@@ -265,7 +265,7 @@ namespace DalraNia.Exporters
 				// background. A background averaging below 128 counts as dark, and its bar is
 				// drawn lighter; for example (40,40,40) averages 40, so the border is adjusted by
 				// +60 and the bar by +30.
-				if(MyLoader.LoaderType == LoaderTypes.Progress)
+				if(MyLoader.LoaderType == LoaderTypes.Basic)
 				{
 					if((BackColor.R + BackColor.G + BackColor.B) / 3 < 128)
 					{
@@ -299,11 +299,11 @@ namespace DalraNia.Exporters
 
 				// Non-Pro loaders always get a 2 px border; a Pro loader gets one only when its
 				// border width is above zero.
-				if(MyLoader.LoaderType != LoaderTypes.Pro || MyLoader.LoaderBarBorderWidth > 0)
+				if(MyLoader.LoaderType != LoaderTypes.Custom || MyLoader.LoaderBarBorderWidth > 0)
 				{
 					int BorderWidth = 2;
 
-					if(MyLoader.LoaderType == LoaderTypes.Pro)
+					if(MyLoader.LoaderType == LoaderTypes.Custom)
 						BorderWidth = MyLoader.LoaderBarBorderWidth;
 
 					Out.Append("border:" + BorderWidth + "px solid " + Tools.FromColor(Border) + ";padding:0;font-size:1px;");
@@ -329,7 +329,7 @@ namespace DalraNia.Exporters
 
 		private static string GetImageFilename(string Filename, ImageExport Export)
 		{
-			if(Export == ImageExport.Jpeg)
+			if(Export == ImageExport.ImageExportJPEG)
 			{
 				// Double quotes are stripped from the name because the result is inserted into
 				// quoted HTML and script strings.
@@ -415,7 +415,6 @@ namespace DalraNia.Exporters
 						Sound.Seconds = Seconds;
 
 						MySounds[Sound] = Data;
-						WF.Dispose();
 					}
 				}
 				catch(Exception Ex)

@@ -45,7 +45,7 @@ namespace DalraNia.Exporters {
             // bubbling so the browser does not pan or zoom, and it is added to the down and move
             // handlers.
             string A = null;
-            if (MyMovie.AllowGestures == Gestures.None) {
+            if (MyMovie.AllowGestures == Gestures.GestureBlockAll) {
                 A = "return " + GetFunctionName("StopBubble") + "(event);";
             }
             // When keys are in use the body takes focus on mouse down so that the key handlers
@@ -137,9 +137,9 @@ namespace DalraNia.Exporters {
                 // Stretch modes use a div for the image and all other scales use an img element,
                 // both with the id BackgroundI.
                 switch (MyMovie.BackgroundImageScale) {
-                    case BackImageScale.Stretch:
-                    case BackImageScale.HorizontalStretch:
-                    case BackImageScale.VerticalStretch:
+                    case BackImageScale.Tile:
+                    case BackImageScale.TileHorizontal:
+                    case BackImageScale.TileVertical:
                         B.Append("B+=\"<div id=\\\"BackgroundI\\\" ></div>" + ER + "\";" + E);
                         break;
                     default:
@@ -150,7 +150,7 @@ namespace DalraNia.Exporters {
             }
             // The standard loader and no loader emit nothing here; a custom loader's markup is
             // only written when the script's ShowLoader is true.
-            if (MyMovie.Loader.LoaderType != LoaderTypes.None && MyMovie.Loader.LoaderType != LoaderTypes.Standard) {
+            if (MyMovie.Loader.LoaderType != LoaderTypes.None && MyMovie.Loader.LoaderType != LoaderTypes.Blank) {
                 B.Append("if(ShowLoader){" + E);
                 B.Append("B+=\"" + HTMLExportItems.LoaderToHTML(MyMovie.Loader, MyMovie.Library, App) + "" + ER + "\";" + E);
                 B.Append("}" + E);

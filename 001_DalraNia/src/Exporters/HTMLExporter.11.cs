@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PeldeLia;
-using PeldeLia.Drawing;
 using System.Drawing;
 using LordaNo;
 using LordaNo.Animation;
@@ -53,7 +52,7 @@ namespace DalraNia.Exporters
                     {
                         // When ChangeName is Change, each layer with visible sprites is wrapped in
                         // its own span, which is closed after that layer's sprites.
-                        if (MyMovie.ChangeName == ISceneNames.Change)
+                        if (MyMovie.ChangeName == ISceneNames.Timeline)
                         {
                             B.Append("B+=\"<span id=\\\"" + ParentId + "C" + H + "L" + L + "\\\" >" + ER + "\";" + E);
                         }
@@ -95,7 +94,7 @@ namespace DalraNia.Exporters
                                     {
                                         B.Append("<v:stroke dashstyle=\\\"shortdash\\\" />");
                                     }
-                                    else if (SpriteLine.BorderType == BorderTypes.Dots)
+                                    else if (SpriteLine.BorderType == BorderTypes.Dotted)
                                     {
                                         B.Append("<v:stroke dashstyle=\\\"shortdot\\\" />");
                                     }
@@ -156,7 +155,7 @@ namespace DalraNia.Exporters
                                         B.Append("B+=\"<table id=\\\"" + ParentId + "C" + H + "L" + L + "S" + S + "\\\"><tr><td class=\\\"" + GetRepeatStyle(RepeatStyle, MySprite.ItemName + "Style") + "\\\"" + WrapA + ">" + Tools.HtmlEncode((String)MyResource.Value) + "</td></tr></table>" + ER + "\";" + E);
                                     }
                                 }
-                                else if (MyResource.Type == LibraryItemTypes.InputText || MyResource.Type == LibraryItemTypes.InputPassword || MyResource.Type == LibraryItemTypes.Email)
+                                else if (MyResource.Type == LibraryItemTypes.InputText || MyResource.Type == LibraryItemTypes.InputPassword || MyResource.Type == LibraryItemTypes.InputMultilineText)
                                 {
                                     InputText Value = (InputText)MyResource;
 
@@ -296,7 +295,7 @@ namespace DalraNia.Exporters
                                         B.Append("B+=\" />" + ER + "\";" + E);
                                     }
                                 }
-                                else if (MyResource.Type == LibraryItemTypes.Select)
+                                else if (MyResource.Type == LibraryItemTypes.InputSelect)
                                 {
                                     InputSelect Value = (InputSelect)MyResource;
                                     // Select items are written as a text input with the same
@@ -348,7 +347,7 @@ namespace DalraNia.Exporters
                                             else
                                             {
                                                 //If image is external and Play image is embedded, use Play image. If both images are embedded, use themselves.
-                                                B.Append(GetVariableName("Poster") + "=MF+\"Video_" + GetImageFilename(MySprite.ItemName + "_Play", ImageExport.PNG) + "\";" + LogicC + "{" + GetVariableName("Poster") + "=MF+\"Video_" + GetImageFilename(MySprite.ItemName, ImageExport.PNG) + "\";};" + E);
+                                                B.Append(GetVariableName("Poster") + "=MF+\"Video_" + GetImageFilename(MySprite.ItemName + "_Play", ImageExport.ImageExportPNG32) + "\";" + LogicC + "{" + GetVariableName("Poster") + "=MF+\"Video_" + GetImageFilename(MySprite.ItemName, ImageExport.ImageExportPNG32) + "\";};" + E);
                                             }
                                             //IE10 on Win8.1 creates a transparent rectangle over the whole Video tag and steals all mouse events, regardless of the opacity: 0; or display:none
                                             //So remove the Video source in IE on mobile and only show the poster, letting the A tag break it open in a player.
@@ -450,7 +449,7 @@ namespace DalraNia.Exporters
                                         // Runtime values such as MF and escape(document.location)
                                         // are spliced in by closing and reopening the script
                                         // string.
-                                        string Args="DetailsId=" + ParentId + "C" + H + "L" + L + "S" + S + "&MP4Url=" + MP4UrlA + "&PreviewImage=\"+MF+\"Video_" + GetImageFilename(MySprite.ItemName, ImageExport.PNG) + "&Loop=" + Tools.StringToLower(Value.Loop.ToString()) + "&AutoPlay=" + Tools.StringToLower(Value.AutoPlay.ToString()) + "&ShowControls=" + Tools.StringToLower(Value.ShowControls.ToString()) + "&BaseUrl=\"+escape(document.location)+\"";
+                                        string Args="DetailsId=" + ParentId + "C" + H + "L" + L + "S" + S + "&MP4Url=" + MP4UrlA + "&PreviewImage=\"+MF+\"Video_" + GetImageFilename(MySprite.ItemName, ImageExport.ImageExportPNG32) + "&Loop=" + Tools.StringToLower(Value.Loop.ToString()) + "&AutoPlay=" + Tools.StringToLower(Value.AutoPlay.ToString()) + "&ShowControls=" + Tools.StringToLower(Value.ShowControls.ToString()) + "&BaseUrl=\"+escape(document.location)+\"";
                                         if (!Value.Loop && !string.IsNullOrEmpty(Value.OnEnd))
                                         {
                                             // Removing "();" leaves a bare function name for the
@@ -465,7 +464,7 @@ namespace DalraNia.Exporters
                                         {
                                             if (!string.IsNullOrEmpty(Value.PreviewImage) && MyMovie.Library.Contains(Value.PreviewImage))
                                             {
-                                                B.Append("B+=\"<a href=\\\"javascript:" + GetButtonFunction(MySprite.ItemName + "_OnEndUrl", Value.OnEnd) + "\\\" ><img src=\\\"\"+MF+\"Video_" + GetImageFilename(MySprite.ItemName, ImageExport.PNG) + "\\\" style=\\\"display:block;\\\" alt=\\\"" + Tools.HtmlEncode(MyMovie.Library.GetName(Value)) + "\\\" />test</a>" + ER + "\";" + E);
+                                                B.Append("B+=\"<a href=\\\"javascript:" + GetButtonFunction(MySprite.ItemName + "_OnEndUrl", Value.OnEnd) + "\\\" ><img src=\\\"\"+MF+\"Video_" + GetImageFilename(MySprite.ItemName, ImageExport.ImageExportPNG32) + "\\\" style=\\\"display:block;\\\" alt=\\\"" + Tools.HtmlEncode(MyMovie.Library.GetName(Value)) + "\\\" />test</a>" + ER + "\";" + E);
                                             }
                                             else
                                             {
@@ -479,7 +478,7 @@ namespace DalraNia.Exporters
                                             {
                                                 // Inside the object, a link to the MP4 is the
                                                 // content shown when the plugin is not available.
-                                                B.Append("B+=\"<a href=\\\"" + Tools.AttEncode(Value.MP4Url) + "\\\" ><img src=\\\"\"+MF+\"Video_" + GetImageFilename(MySprite.ItemName, ImageExport.PNG) + "\\\" style=\\\"display:block;\\\" alt=\\\"" + Tools.HtmlEncode(MyMovie.Library.GetName(Value)) + "\\\" />test</a>" + ER + "\";" + E);
+                                                B.Append("B+=\"<a href=\\\"" + Tools.AttEncode(Value.MP4Url) + "\\\" ><img src=\\\"\"+MF+\"Video_" + GetImageFilename(MySprite.ItemName, ImageExport.ImageExportPNG32) + "\\\" style=\\\"display:block;\\\" alt=\\\"" + Tools.HtmlEncode(MyMovie.Library.GetName(Value)) + "\\\" />test</a>" + ER + "\";" + E);
                                             }
                                             else
                                             {
@@ -503,7 +502,7 @@ namespace DalraNia.Exporters
 
                                     B.Append("B+=\"<table id=\\\"" + ParentId + "C" + H + "L" + L + "S" + S + "\\\"" + Tooltip + "><tr><td class=\\\"" + GetRepeatStyle(RepeatStyle, MySprite.ItemName + "TableStyle") + "\\\"><a onclick=\\\"" + GetButtonFunction(MySprite.ItemName + "_OnClick", Value.OnClick, true) + "\\\" class=\\\"" + GetRepeatStyle(RepeatStyle, MySprite.ItemName + "Style") + "\\\">" + Tools.HtmlEncode((String)MyResource.Value) + "</a></td></tr></table>" + ER + "\";" + E);
                                 }
-                                else if (MyResource.Type == LibraryItemTypes.Bitmap)
+                                else if (MyResource.Type == LibraryItemTypes.Image)
                                 {
                                     B.Append("if(IE>-1&&IE<9){" + E);
                                     B.Append("B+=\"<v:image id=\\\"" + ParentId + "C" + H + "L" + L + "S" + S + "\\\" class=\\\"" + GetRepeatStyle(RepeatStyle, MySprite.ItemName + "Style") + "\\\" ></v:image>" + ER + "\";" + E);
@@ -511,7 +510,7 @@ namespace DalraNia.Exporters
                                     B.Append("B+=\"<img id=\\\"" + ParentId + "C" + H + "L" + L + "S" + S + "\\\" class=\\\"" + GetRepeatStyle(RepeatStyle, MySprite.ItemName + "Style") + "\\\" />" + ER + "\";" + E);
                                     B.Append("}" + E);
                                 }
-                                else if (MyResource.Type == LibraryItemTypes.Vector)
+                                else if (MyResource.Type == LibraryItemTypes.GIF)
                                 {
                                     B.Append("if(IE>-1&&IE<9){" + E);
                                     B.Append("B+=\"<v:image id=\\\"" + ParentId + "C" + H + "L" + L + "S" + S + "\\\" class=\\\"" + GetRepeatStyle(RepeatStyle, MySprite.ItemName + "Style") + "\\\" ></v:image>" + ER + "\";" + E);
@@ -542,7 +541,7 @@ namespace DalraNia.Exporters
                                     {
                                         ReleaseString = GetButtonFunction(MySprite.ItemName + "_OnClick", Value.OnClick, true, Value.UseMouseOver);
                                     }
-                                    if (Value.FillType == ButtonFillTypes.Text)
+                                    if (Value.FillType == ButtonFillTypes.HTML)
                                     {
                                         if (Value.UseMouseOver)
                                         {
@@ -646,7 +645,7 @@ namespace DalraNia.Exporters
                                         B.Append("}" + E);
                                     }
                                 }
-                                else if (MyResource.Type == LibraryItemTypes.Toggle)
+                                else if (MyResource.Type == LibraryItemTypes.ToggleButton)
                                 {
                                     Button Value = (Button)MyResource;
                                     String Tooltip = null;
@@ -654,7 +653,7 @@ namespace DalraNia.Exporters
                                     {
                                         Tooltip = " title=\\\"" + Tools.AttEncode(Value.Tooltip) + "\\\"";
                                     }
-                                    if (Value.FillType == ButtonFillTypes.Text)
+                                    if (Value.FillType == ButtonFillTypes.HTML)
                                     {
                                         if (Value.UseRelease)
                                         {
@@ -834,7 +833,7 @@ namespace DalraNia.Exporters
                                         B.Append("B+=\"<div id=\\\"" + ParentId + "C" + H + "L" + L + "S" + S + "\\\" class=\\\"" + GetRepeatStyle(RepeatStyle, MySprite.ItemName + "Style") + "\\\"" + Tooltip+" \"+MouseDown+\"=\\\"" + MouseMDown + "\\\" \"+MouseUp+\"=\\\"" + ReleaseString + "\\\" >&nbsp;</div>" + ER + "\";" + E);
                                     }
                                 }
-                                else if (MyResource.Type == LibraryItemTypes.CheckBox || MyResource.Type == LibraryItemTypes.RadioButton)
+                                else if (MyResource.Type == LibraryItemTypes.InputCheckbox || MyResource.Type == LibraryItemTypes.InputOption)
                                 {
                                     InputCheckbox Value = (InputCheckbox)MyResource;
 
@@ -1080,11 +1079,11 @@ namespace DalraNia.Exporters
                                         B.Append("}" + E);
                                     }
                                 }
-                                else if (MyResource.Type == LibraryItemTypes.VideoLink)
+                                else if (MyResource.Type == LibraryItemTypes.YouTube)
                                 {
                                     B.Append("B+=\"<iframe id=\\\"" + ParentId + "C" + H + "L" + L + "S" + S + "\\\" class=\\\"youtube-player\\\" type=\\\"text/html\\\" frameborder=\\\"0\\\" scrolling=\\\"no\\\"></iframe>" + ER + "\";" + E);
                                 }
-                                else if (MyResource.Type == LibraryItemTypes.ExternalLink)
+                                else if (MyResource.Type == LibraryItemTypes.Vimeo)
                                 {
                                     B.Append("B+=\"<iframe id=\\\"" + ParentId + "C" + H + "L" + L + "S" + S + "\\\" class=\\\"vimeo-player\\\" type=\\\"text/html\\\" frameborder=\\\"0\\\" scrolling=\\\"no\\\" ></iframe>" + ER + "\";" + E);
                                 }
@@ -1131,7 +1130,7 @@ namespace DalraNia.Exporters
                                         }
                                     }
                                 }
-                                else if (MyResource.Type == LibraryItemTypes.ImageOverlay)
+                                else if (MyResource.Type == LibraryItemTypes.ImageSequence)
                                 {
                                     B.Append("B+=\"<div id=\\\"" + ParentId + "C" + H + "L" + L + "S" + S + "\\\"><div class=\\\"ViewInner\\\"><img class=\\\"ViewImg\\\" style=\\\"display:block;\\\" /></div></div>" + ER + "\";" + E);
                                 }
@@ -1198,7 +1197,7 @@ namespace DalraNia.Exporters
                                         B.Append("B+=\"</span>" + ER + "\";" + E);
                                     }
                                 }
-                                else if (MyResource.Type == LibraryItemTypes.ExternalPage)
+                                else if (MyResource.Type == LibraryItemTypes.Page)
                                 {
                                     Page Value = (Page)MyResource;
                                     string Scroll = null;
@@ -1303,7 +1302,7 @@ namespace DalraNia.Exporters
                                         {
                                             B.Append("<v:fill opacity=\\\"0%\\\" />");
                                         }
-                                        else if (Line.IsClosed && Line.FillType == FillTypes.Linear)
+                                        else if (Line.IsClosed && Line.FillType == FillTypes.Gradient)
                                         {
                                             // This converts alpha 0..255 to a whole percent,
                                             // truncated. An alpha of 255 gives 100 and 128 gives
@@ -1311,7 +1310,7 @@ namespace DalraNia.Exporters
                                             // tool's rotation into VML's gradient angle.
                                             B.Append("<v:fill opacity=\\\"" + (int)(Line.Color.A / 2.55) + "%\\\"  opacity2=\\\"" + (int)(Line.GradientColor.A / 2.55) + "%\\\" color2=\\\"" + Tools.FromSolidColor(Line.GradientColor) + "\\\" type=\\\"gradient\\\" angle=\\\"" + (-Line.GradientAngle) + "\\\" />");
                                         }
-                                        else if (Line.IsClosed && Line.FillType == FillTypes.Radial)
+                                        else if (Line.IsClosed && Line.FillType == FillTypes.RadialGradient)
                                         {
                                             // Gradient centre offsets are shifted by 50 and
                                             // divided by 100 to become a 0..1 focus position,
@@ -1327,7 +1326,7 @@ namespace DalraNia.Exporters
                                         {
                                             B.Append("<v:stroke opacity=\\\"" + (int)(Line.BorderColor.A / 2.55) + "%\\\" dashstyle=\\\"shortdash\\\" />");
                                         }
-                                        else if (Line.BorderType == BorderTypes.Dots)
+                                        else if (Line.BorderType == BorderTypes.Dotted)
                                         {
                                             B.Append("<v:stroke opacity=\\\"" + (int)(Line.BorderColor.A / 2.55) + "%\\\" dashstyle=\\\"shortdot\\\" />");
                                         }
@@ -1350,7 +1349,7 @@ namespace DalraNia.Exporters
                                         B.Append("S" + SourceVarIndex + "+=\"<svg id=\\\"{id}\\\" viewBox=\\\"0 0 " + ((int)Math.Ceiling(AveRatio * 100) + MinBorderWidth + MinBorderWidth + 1) + " " + ((101 + MinBorderWidth + MinBorderWidth)) + "\\\" preserveAspectRatio=\\\"none\\\" >" + ER + "\";" + E);
 
 
-                                        if (Line.IsClosed && Line.FillType == FillTypes.Linear)
+                                        if (Line.IsClosed && Line.FillType == FillTypes.Gradient)
                                         {
                                             // The constant is π/180, so this converts degrees to
                                             // radians. The extra 90 rotates the tool's zero angle
@@ -1367,7 +1366,7 @@ namespace DalraNia.Exporters
                                             int DY2 = 50 + (int)(50 * Math.Sin(Degrees + Math.PI));
                                             B.Append("S" + SourceVarIndex + "+=\"<defs><linearGradient id=\\\"" + ParentId + "C" + H + "L" + L + "S" + S + "Gradient\\\" x1=\\\"" + DX2 + "%\\\" y1=\\\"" + DY2 + "%\\\" x2=\\\"" + DX + "%\\\" y2=\\\"" + DY + "%\\\" ><stop offset=\\\"0%\\\" style=\\\"stop-color:" + Tools.FromSolidColor(Line.Color) + ";stop-opacity:" + Tools.ToMoney(Line.Color.A / 255d) + ";\\\"/><stop offset=\\\"100%\\\" style=\\\"stop-color:" + Tools.FromSolidColor(Line.GradientColor) + ";stop-opacity:" + Tools.ToMoney(Line.GradientColor.A / 255d) + ";\\\"/></linearGradient></defs>" + ER + "\";" + E);
                                         }
-                                        else if (Line.IsClosed && Line.FillType == FillTypes.Radial)
+                                        else if (Line.IsClosed && Line.FillType == FillTypes.RadialGradient)
                                         {
                                             // ceil(sqrt(5000)) is 71, just over the distance from
                                             // the centre to a corner (sqrt(50²+50²) ≈ 70.7). This
@@ -1385,7 +1384,7 @@ namespace DalraNia.Exporters
                                             // evenodd makes overlapping sub-paths cut holes
                                             // instead of filling twice.
                                             B.Append(" fill-rule=\\\"evenodd\\\"");
-                                            if (Line.FillType == LordaNo.Animation.FillTypes.Linear || Line.FillType == LordaNo.Animation.FillTypes.Radial)
+                                            if (Line.FillType == LordaNo.Animation.FillTypes.Gradient || Line.FillType == LordaNo.Animation.FillTypes.RadialGradient)
                                             {
                                                 B.Append(" fill=\\\"url(#" + ParentId + "C" + H + "L" + L + "S" + S + "Gradient)\\\"");
                                             }
@@ -1406,7 +1405,7 @@ namespace DalraNia.Exporters
                                             //Allow Zoom to set the width instead of blanket JPG export width
                                             B.Append(" stroke-opacity=\\\"" + Tools.ToMoney(Line.BorderColor.A / 255d) + "\\\"");
                                             B.Append(" stroke-width=\\\"" + ToDoubleString(Width) + "\\\"");
-                                            if (Line.BorderType == BorderTypes.Dots)
+                                            if (Line.BorderType == BorderTypes.Dotted)
                                             {
                                                 // Dots use on and off segments equal to the stroke
                                                 // width. Dashes use twice the width.
@@ -1513,11 +1512,11 @@ namespace DalraNia.Exporters
                                             {
                                                 B.Append("<v:fill opacity=\\\"0%\\\" />");
                                             }
-                                            else if (Value.IsClosed(G) && Value.FillType(G) == FillTypes.Linear)
+                                            else if (Value.IsClosed(G) && Value.FillType(G) == FillTypes.Gradient)
                                             {
                                                 B.Append("<v:fill opacity=\\\"" + (int)(Value.Color(G).A / 2.55) + "%\\\" opacity2=\\\"" + (int)(Value.GradientColor(G).A / 2.55) + "%\\\" color2=\\\"" + Tools.FromSolidColor(Value.GradientColor(G)) + "\\\" type=\\\"gradient\\\" angle=\\\"" + (-Value.GradientAngle(G)) + "\\\" />");
                                             }
-                                            else if (Value.IsClosed(G) && Value.FillType(G) == FillTypes.Radial)
+                                            else if (Value.IsClosed(G) && Value.FillType(G) == FillTypes.RadialGradient)
                                             {
                                                 B.Append("<v:fill opacity=\\\"" + (int)(Value.Color(G).A / 2.55) + "%\\\" opacity2=\\\"" + (int)(Value.GradientColor(G).A / 2.55) + "%\\\" color2=\\\"" + Tools.FromSolidColor(Value.GradientColor(G)) + "\\\" type=\\\"gradientRadial\\\" method=\\\"sigma\\\" focus=\\\"100%\\\" focusposition=\\\"" + Tools.ToDoubleOrInt((Value.GradientCenterX(G) + 50) / 100) + "," + Tools.ToDoubleOrInt((Value.GradientCenterY(G) + 50) / 100) + "\\\" focussize=\\\"0, 0\\\" />");
                                             }
@@ -1533,7 +1532,7 @@ namespace DalraNia.Exporters
                                             {
                                                 B.Append("<v:stroke opacity=\\\"" + (int)(Value.BorderColor(G).A / 2.55) + "%\\\" dashstyle=\\\"shortdash\\\" />");
                                             }
-                                            else if (Value.BorderType(G) == BorderTypes.Dots)
+                                            else if (Value.BorderType(G) == BorderTypes.Dotted)
                                             {
                                                 B.Append("<v:stroke opacity=\\\"" + (int)(Value.BorderColor(G).A / 2.55) + "%\\\" dashstyle=\\\"shortdot\\\" />");
                                             }
@@ -1564,7 +1563,7 @@ namespace DalraNia.Exporters
 
                                             for (int V = 0; V < Value.Count; V++)
                                             {
-                                                if (Value.IsClosed(V) && Value.FillType(V) == FillTypes.Linear)
+                                                if (Value.IsClosed(V) && Value.FillType(V) == FillTypes.Gradient)
                                                 {
                                                     Double Degrees = (0.017453292519943295 * (Value.GradientAngle(V) + 90));
                                                     // Unlike the single-shape case, gradient coordinates
@@ -1578,7 +1577,7 @@ namespace DalraNia.Exporters
                                                     // example is C0L1S2D0Gradient.
                                                     B.Append("<linearGradient id=\\\"" + ParentId + "C" + H + "L" + L + "S" + S + "D" + V + "Gradient\\\" x1=\\\"" + DX2 + "%\\\" y1=\\\"" + DY2 + "%\\\" x2=\\\"" + DX + "%\\\" y2=\\\"" + DY + "%\\\" ><stop offset=\\\"0%\\\" style=\\\"stop-color:" + Tools.FromSolidColor(Value.Color(V)) + ";stop-opacity:" + Tools.ToMoney(Value.Color(V).A / 255d) + ";\\\"/><stop offset=\\\"100%\\\" style=\\\"stop-color:" + Tools.FromSolidColor(Value.GradientColor(V)) + ";stop-opacity:" + Tools.ToMoney(Value.GradientColor(V).A / 255d) + ";\\\"/></linearGradient>");
                                                 }
-                                                else if (Value.IsClosed(V) && Value.FillType(V) == FillTypes.Radial)
+                                                else if (Value.IsClosed(V) && Value.FillType(V) == FillTypes.RadialGradient)
                                                 {
                                                     int Radius = (int)Math.Ceiling(Math.Sqrt(5000));
                                                     B.Append("<radialGradient id=\\\"" + ParentId + "C" + H + "L" + L + "S" + S + "D" + V + "Gradient\\\" cx=\\\"50%\\\" cy=\\\"50%\\\" r=\\\"" + Radius + "%\\\" fx=\\\"" + Tools.ToDoubleOrInt(Value.GradientCenterX(V) + 50) + "%\\\" fy=\\\"" + Tools.ToDoubleOrInt(Value.GradientCenterY(V) + 50) + "%\\\"><stop offset=\\\"0%\\\" style=\\\"stop-color:" + Tools.FromSolidColor(Value.Color(V)) + ";stop-opacity:" + Tools.ToMoney(Value.Color(V).A / 255d) + ";\\\"/><stop offset=\\\"100%\\\" style=\\\"stop-color:" + Tools.FromSolidColor(Value.GradientColor(V)) + ";stop-opacity:" + Tools.ToMoney(Value.GradientColor(V).A / 255d) + ";\\\"/></radialGradient>");
@@ -1591,7 +1590,7 @@ namespace DalraNia.Exporters
                                             B.Append("S" + SourceVarIndex + "+=SG" + SourceVarIndex + "+\"" + Value.GetSVG(G,MinBorderWidth,AveRatio) + "\\\"");
                                             if (Value.IsClosed(G) && Value.FillType(G) != LordaNo.Animation.FillTypes.None)
                                             {
-                                                if (Value.FillType(G) == LordaNo.Animation.FillTypes.Linear || Value.FillType(G) == LordaNo.Animation.FillTypes.Radial)
+                                                if (Value.FillType(G) == LordaNo.Animation.FillTypes.Gradient || Value.FillType(G) == LordaNo.Animation.FillTypes.RadialGradient)
                                                 {
                                                     // This references the gradient defined above for the
                                                     // same child index G.
@@ -1617,7 +1616,7 @@ namespace DalraNia.Exporters
                                                 double Width = Value.BorderWidth(G) * (AveRatioD / AveRatioCD);
                                                 B.Append(" stroke-opacity=\\\"" + Tools.ToMoney(Value.BorderColor(G).A / 255d) + "\\\"");
                                                 B.Append(" stroke-width=\\\"" + ToDoubleString(Width) + "\\\"");
-                                                if (Value.BorderType(G) == BorderTypes.Dots)
+                                                if (Value.BorderType(G) == BorderTypes.Dotted)
                                                 {
                                                     B.Append(" stroke-dasharray=\\\"" + ToDoubleString(Width) + " " + ToDoubleString(Width) + "\\\"");
                                                 }
@@ -1642,7 +1641,7 @@ namespace DalraNia.Exporters
                                         MySourceIds.Add(MyResource, "S" + SourceVarIndex);
                                     }
                                 }
-                                else if (MyResource is LordaNo.Animation.SoundItem || MyResource.Type == LibraryItemTypes.Speech || MyResource.Type == LibraryItemTypes.ExternalSound)
+                                else if (MyResource is LordaNo.Animation.SoundItem || MyResource.Type == LibraryItemTypes.Ogg || MyResource.Type == LibraryItemTypes.SoundLink)
                                 {
                                     //Sound does nothing in HTML5
                                 }
@@ -1654,7 +1653,7 @@ namespace DalraNia.Exporters
                                 }
                             }
                         }
-                        if (MyMovie.ChangeName == ISceneNames.Change)
+                        if (MyMovie.ChangeName == ISceneNames.Timeline)
                         {
                             B.Append("B+=\"</span>" + ER + "\";" + E);
                         }

@@ -93,7 +93,7 @@ namespace DalraNia.Exporters
 							MySprite=MyScene[LayerIndex][ItemIndex];
 							if(MySprite.Count>0&&!String.IsNullOrEmpty(MySprite.ItemName)&&MySceneHolder.Library.Contains(MySprite.ItemName)){
 								MyItem=MySceneHolder.Library[MySprite.ItemName];
-								if(MyItem!=null&&(MyItem.Type==LibraryItemTypes.CheckBox||MyItem.Type==LibraryItemTypes.RadioButton)){
+								if(MyItem!=null&&(MyItem.Type==LibraryItemTypes.InputCheckbox||MyItem.Type==LibraryItemTypes.InputOption)){
 									MyCheckbox=(InputCheckbox)MyItem;
 									// Items that use native style get no Checked or Focused
 									// variable and never join a group, so the generated uncheck
@@ -234,7 +234,7 @@ namespace DalraNia.Exporters
 									// This lookup has no Contains guard, unlike the scene walks
 									// above.
 									ILibraryItem SoundOrMovie=MySceneHolder.Library[MySprite.ItemName];
-									if(SoundOrMovie.Type==LibraryItemTypes.Sound||SoundOrMovie.Type==LibraryItemTypes.Movie){
+									if(SoundOrMovie.Type==LibraryItemTypes.Sound||SoundOrMovie.Type==LibraryItemTypes.SoundLink){
 										for(Int32 Index=0;Index<MySprite.Count;Index++){
 											Frame MyFrame=MySprite[Index];
 											// Each frame on a sound or movie sprite becomes a cue
@@ -364,7 +364,7 @@ namespace DalraNia.Exporters
 					Functions.Append("B+=\""+"Img.style.top=((("+MyImageGrid.ImageHeight+"*"+GetVariableName("PScale")+")-(Details.ImgHeights[i]*ScaleY))/2)+"+GetVariableName("PX")+";"+ER+"\";"+E);
 					Functions.Append("B+=\""+"Img.style.width=(Details.ImgWidths[i]*ScaleX)+"+GetVariableName("PX")+";"+ER+"\";"+E);
 					Functions.Append("B+=\""+"Img.style.height=(Details.ImgHeights[i]*ScaleY)+"+GetVariableName("PX")+";"+ER+"\";"+E);
-					if(MyImageGrid.ArrangeType==GridArrangeTypes.Horizontal||MyImageGrid.ArrangeType==GridArrangeTypes.DiagonalLtoR){
+					if(MyImageGrid.ArrangeType==GridArrangeTypes.Horizontal||MyImageGrid.ArrangeType==GridArrangeTypes.HorizontalScroll){
 						// Horizontal and left-to-right diagonal layouts fill rows and wrap to the
 						// next row when the next cell's right edge plus padding would pass
 						// InnerWidth. Every other layout fills columns the same way along the
@@ -516,8 +516,8 @@ namespace DalraNia.Exporters
 												Directions.Add(MyImageViewer.TransitionDirection,true);
 											}
 										}else{
-											if(!Directions.ContainsKey(ImageViewTransitionDirection.Right))
-											{Directions.Add(ImageViewTransitionDirection.Right,true);}
+											if(!Directions.ContainsKey(ImageViewTransitionDirection.RightToLeft))
+											{Directions.Add(ImageViewTransitionDirection.RightToLeft,true);}
 										}
 									}
 									Functions.Append("B+=\""+"var "+ParentId+"C"+SceneIndex+"L"+LayerIndex+"S"+ItemIndex+"Details=new function "+GetFunctionName("CreateIV")+"(){this.State=\\\"Loading\\\";this.StateTime=0;this.IPlaying="
@@ -568,7 +568,7 @@ namespace DalraNia.Exporters
 							Functions.Append("B+=\""+"function "+GetFunctionName("IVEndSwipe"+Pair.Key+"M")+"(Id,e){e="+GetFunctionName("GetEvent")+"(e);if(e!=null&&"+GetVariableName("GrabX")+">0){return "+GetFunctionName("IVEndSwipe"+Pair.Key)+"(Id,e.clientX-"+GetVariableName("GrabX")+",e.clientY-"+GetVariableName("GrabY")+");}else{return false;}}"+ER+"\";"+E);
 							Functions.Append("B+=\""+"function "+GetFunctionName("IVEndSwipe"+Pair.Key)+"(Id,MX,MY){"+ER+"\";"+E);
 							switch(Pair.Key){
-								case ImageViewTransitionDirection.Right:
+								case ImageViewTransitionDirection.RightToLeft:
 									// For Right, dragging left goes to the next image and dragging
 									// right to the previous one. Other directions mirror this. A
 									// swipe is taken only in the Waiting state, and only within
@@ -578,15 +578,15 @@ namespace DalraNia.Exporters
 									// runs its motion in the opposite direction.
 									Functions.Append("B+=\""+"if(MX>"+SwipeVariance+"){"+GetVariableName("GrabX")+"=-1;var Details=window[Id+\\\"Details\\\"];if(Details.State==\\\"Waiting\\\"&&(Details.Loop||Details.Img>0)){Details.Img--;if(Details.Img<0){Details.Img=Details.Imgs.length-1;}Details.MoveNext=false;"+GetFunctionName("IVSetImg")+"(Id,"+GetFunctionName("GetElement")+"(Id),Details.Img,false);return true;}}"+ER+"\";"+E);
 								break;
-								case ImageViewTransitionDirection.Left:
+								case ImageViewTransitionDirection.LeftToRight:
 									Functions.Append("B+=\""+"if(MX>"+SwipeVariance+"){"+GetVariableName("GrabX")+"=-1;var Details=window[Id+\\\"Details\\\"];if(Details.State==\\\"Waiting\\\"&&(Details.Loop||Details.Img<Details.Imgs.length-1)){Details.Img++;if(Details.Img>=Details.Imgs.length){Details.Img=0;}"+GetFunctionName("IVSetImg")+"(Id,"+GetFunctionName("GetElement")+"(Id),Details.Img,false);return true;}}"+ER+"\";"+E);
 									Functions.Append("B+=\""+"if(MX<-"+SwipeVariance+"){"+GetVariableName("GrabX")+"=-1;var Details=window[Id+\\\"Details\\\"];if(Details.State==\\\"Waiting\\\"&&(Details.Loop||Details.Img>0)){Details.Img--;if(Details.Img<0){Details.Img=Details.Imgs.length-1;}Details.MoveNext=false;"+GetFunctionName("IVSetImg")+"(Id,"+GetFunctionName("GetElement")+"(Id),Details.Img,false);return true;}}"+ER+"\";"+E);
 								break;
-								case ImageViewTransitionDirection.Up:
+								case ImageViewTransitionDirection.BottomToTop:
 									Functions.Append("B+=\""+"if(MY<-"+SwipeVariance+"){"+GetVariableName("GrabX")+"=-1;var Details=window[Id+\\\"Details\\\"];if(Details.State==\\\"Waiting\\\"&&(Details.Loop||Details.Img<Details.Imgs.length-1)){Details.Img++;if(Details.Img>=Details.Imgs.length){Details.Img=0;}"+GetFunctionName("IVSetImg")+"(Id,"+GetFunctionName("GetElement")+"(Id),Details.Img,false);return true;}}"+ER+"\";"+E);
 									Functions.Append("B+=\""+"if(MY>"+SwipeVariance+"){"+GetVariableName("GrabX")+"=-1;var Details=window[Id+\\\"Details\\\"];if(Details.State==\\\"Waiting\\\"&&(Details.Loop||Details.Img>0)){Details.Img--;if(Details.Img<0){Details.Img=Details.Imgs.length-1;}Details.MoveNext=false;"+GetFunctionName("IVSetImg")+"(Id,"+GetFunctionName("GetElement")+"(Id),Details.Img,false);return true;}}"+ER+"\";"+E);
 								break;
-								case ImageViewTransitionDirection.Down:
+								case ImageViewTransitionDirection.TopToBottom:
 									Functions.Append("B+=\""+"if(MY>"+SwipeVariance+"){"+GetVariableName("GrabX")+"=-1;var Details=window[Id+\\\"Details\\\"];if(Details.State==\\\"Waiting\\\"&&(Details.Loop||Details.Img<Details.Imgs.length-1)){Details.Img++;if(Details.Img>=Details.Imgs.length){Details.Img=0;}"+GetFunctionName("IVSetImg")+"(Id,"+GetFunctionName("GetElement")+"(Id),Details.Img,false);return true;}}"+ER+"\";"+E);
 									Functions.Append("B+=\""+"if(MY<-"+SwipeVariance+"){"+GetVariableName("GrabX")+"=-1;var Details=window[Id+\\\"Details\\\"];if(Details.State==\\\"Waiting\\\"&&(Details.Loop||Details.Img>0)){Details.Img--;if(Details.Img<0){Details.Img=Details.Imgs.length-1;}Details.MoveNext=false;"+GetFunctionName("IVSetImg")+"(Id,"+GetFunctionName("GetElement")+"(Id),Details.Img,false);return true;}}"+ER+"\";"+E);
 								break;
@@ -679,9 +679,9 @@ namespace DalraNia.Exporters
 							// Tran runs from 0 to 1 over the transition length. Values above 1 can
 							// appear on the last frame before the state switches back.
 							Functions.Append("B+=\""+("var Tran=Details.StateTime/"+MyImageViewer.TransitionLength+";")+ER+"\";"+E);
-							if(MyImageViewer.EasingType!=EasingTypes.None&&MyImageViewer.EasingStrength==100){
+							if(MyImageViewer.EasingType!=EasingTypes.EaseLinear&&MyImageViewer.EasingStrength==100){
 								Functions.Append("B+=\""+("Tran="+GetFunctionName(MyImageViewer.EasingType.ToString())+"(Tran);")+ER+"\";"+E);
-							}else if(MyImageViewer.EasingType!=EasingTypes.None&&MyImageViewer.EasingStrength>0){
+							}else if(MyImageViewer.EasingType!=EasingTypes.EaseLinear&&MyImageViewer.EasingStrength>0){
 								// Partial easing mixes linear and eased progress. For example,
 								// strength 40 gives 0.6*Tran+0.4*ease(Tran).
 								Functions.Append("B+=\""+("Tran=("+(1-0.01*MyImageViewer.EasingStrength)+"*Tran)+("+(0.01*MyImageViewer.EasingStrength)+"*"+GetFunctionName(MyImageViewer.EasingType.ToString())+"(Tran));")+ER+"\";"+E);
@@ -689,7 +689,7 @@ namespace DalraNia.Exporters
 							
 							Functions.Append("B+=\""+("if(Details.State==\\\"Transition\\\"){")+ER+"\";"+E);
 							switch(MyImageViewer.ImageTransition){
-								case ImageViewTransition.Opacity:
+								case ImageViewTransition.Fade:
 									Functions.Append("B+=\""+("InnerA.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerA.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerA.style.width=InnerWidth+"+GetVariableName("PX")+";")+ER+"\";"+E);
@@ -709,7 +709,7 @@ namespace DalraNia.Exporters
 									Functions.Append("B+=\""+("ImgB.style.opacity=Tran;")+ER+"\";"+E);
 									Functions.Append("}"+E);
 									break;
-								case ImageViewTransition.Push:
+								case ImageViewTransition.SlideOver:
 									Functions.Append("B+=\""+("InnerA.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerA.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerA.style.width=InnerWidth+"+GetVariableName("PX")+";")+ER+"\";"+E);
@@ -718,33 +718,33 @@ namespace DalraNia.Exporters
 										// For Left, the incoming image starts one width to the
 										// left and ends at the padding. A backward move starts it
 										// from the right instead.
-										case ImageViewTransitionDirection.Left:Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.left=("+(MyImageViewer.Padding)+"-Div.clientWidth+(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}else{InnerB.style.left=("+(MyImageViewer.Padding)+"+Div.clientWidth-(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}")+ER+"\";"+E);Functions.Append("B+=\""+("InnerB.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);break;
-										case ImageViewTransitionDirection.Right:Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.left=("+(MyImageViewer.Padding)+"+Div.clientWidth-(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}else{InnerB.style.left=("+(MyImageViewer.Padding)+"-Div.clientWidth+(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}")+ER+"\";"+E);Functions.Append("B+=\""+("InnerB.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);break;
-										case ImageViewTransitionDirection.Down:Functions.Append("B+=\""+("InnerB.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.top=("+(MyImageViewer.Padding)+"-Div.clientHeight+(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}else{InnerB.style.top=("+(MyImageViewer.Padding)+"+Div.clientHeight-(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}")+ER+"\";"+E);break;
-										case ImageViewTransitionDirection.Up:Functions.Append("B+=\""+("InnerB.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.top=("+(MyImageViewer.Padding)+"+Div.clientHeight-(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}else{InnerB.style.top=("+(MyImageViewer.Padding)+"-Div.clientHeight+(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}")+ER+"\";"+E);break;
+										case ImageViewTransitionDirection.LeftToRight:Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.left=("+(MyImageViewer.Padding)+"-Div.clientWidth+(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}else{InnerB.style.left=("+(MyImageViewer.Padding)+"+Div.clientWidth-(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}")+ER+"\";"+E);Functions.Append("B+=\""+("InnerB.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);break;
+										case ImageViewTransitionDirection.RightToLeft:Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.left=("+(MyImageViewer.Padding)+"+Div.clientWidth-(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}else{InnerB.style.left=("+(MyImageViewer.Padding)+"-Div.clientWidth+(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}")+ER+"\";"+E);Functions.Append("B+=\""+("InnerB.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);break;
+										case ImageViewTransitionDirection.TopToBottom:Functions.Append("B+=\""+("InnerB.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.top=("+(MyImageViewer.Padding)+"-Div.clientHeight+(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}else{InnerB.style.top=("+(MyImageViewer.Padding)+"+Div.clientHeight-(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}")+ER+"\";"+E);break;
+										case ImageViewTransitionDirection.BottomToTop:Functions.Append("B+=\""+("InnerB.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.top=("+(MyImageViewer.Padding)+"+Div.clientHeight-(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}else{InnerB.style.top=("+(MyImageViewer.Padding)+"-Div.clientHeight+(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}")+ER+"\";"+E);break;
 									}
 									Functions.Append("B+=\""+("InnerB.style.width=InnerWidth+"+GetVariableName("PX")+";")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerB.style.height=InnerHeight+"+GetVariableName("PX")+";")+ER+"\";"+E);
 									break;
 								case ImageViewTransition.Slide:
 									switch(MyImageViewer.TransitionDirection){
-										case ImageViewTransitionDirection.Left:Functions.Append("B+=\""+("if(Details.MoveNext){InnerA.style.left=("+(MyImageViewer.Padding)+"+(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}else{InnerA.style.left=("+(MyImageViewer.Padding)+"-(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}")+ER+"\";"+E);Functions.Append("B+=\""+("InnerA.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);break;
-										case ImageViewTransitionDirection.Right:Functions.Append("B+=\""+("if(Details.MoveNext){InnerA.style.left=("+(MyImageViewer.Padding)+"-(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}else{InnerA.style.left=("+(MyImageViewer.Padding)+"+(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}")+ER+"\";"+E);Functions.Append("B+=\""+("InnerA.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);break;
-										case ImageViewTransitionDirection.Down:Functions.Append("B+=\""+("InnerA.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);Functions.Append("B+=\""+("if(Details.MoveNext){InnerA.style.top=("+(MyImageViewer.Padding)+"+(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}else{InnerA.style.top=("+(MyImageViewer.Padding)+"-(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}")+ER+"\";"+E);break;
-										case ImageViewTransitionDirection.Up:Functions.Append("B+=\""+("InnerA.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);Functions.Append("B+=\""+("if(Details.MoveNext){InnerA.style.top=("+(MyImageViewer.Padding)+"-(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}else{InnerA.style.top=("+(MyImageViewer.Padding)+"+(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}")+ER+"\";"+E);break;
+										case ImageViewTransitionDirection.LeftToRight:Functions.Append("B+=\""+("if(Details.MoveNext){InnerA.style.left=("+(MyImageViewer.Padding)+"+(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}else{InnerA.style.left=("+(MyImageViewer.Padding)+"-(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}")+ER+"\";"+E);Functions.Append("B+=\""+("InnerA.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);break;
+										case ImageViewTransitionDirection.RightToLeft:Functions.Append("B+=\""+("if(Details.MoveNext){InnerA.style.left=("+(MyImageViewer.Padding)+"-(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}else{InnerA.style.left=("+(MyImageViewer.Padding)+"+(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}")+ER+"\";"+E);Functions.Append("B+=\""+("InnerA.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);break;
+										case ImageViewTransitionDirection.TopToBottom:Functions.Append("B+=\""+("InnerA.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);Functions.Append("B+=\""+("if(Details.MoveNext){InnerA.style.top=("+(MyImageViewer.Padding)+"+(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}else{InnerA.style.top=("+(MyImageViewer.Padding)+"-(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}")+ER+"\";"+E);break;
+										case ImageViewTransitionDirection.BottomToTop:Functions.Append("B+=\""+("InnerA.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);Functions.Append("B+=\""+("if(Details.MoveNext){InnerA.style.top=("+(MyImageViewer.Padding)+"-(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}else{InnerA.style.top=("+(MyImageViewer.Padding)+"+(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}")+ER+"\";"+E);break;
 									}
 									Functions.Append("B+=\""+("InnerA.style.width=InnerWidth+"+GetVariableName("PX")+";")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerA.style.height=InnerHeight+"+GetVariableName("PX")+";")+ER+"\";"+E);
 									switch(MyImageViewer.TransitionDirection){
-										case ImageViewTransitionDirection.Left:Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.left=("+(MyImageViewer.Padding)+"-Div.clientWidth+(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}else{InnerB.style.left=("+(MyImageViewer.Padding)+"+Div.clientWidth-(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}")+ER+"\";"+E);Functions.Append("B+=\""+("InnerB.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);break;
-										case ImageViewTransitionDirection.Right:Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.left=("+(MyImageViewer.Padding)+"+Div.clientWidth-(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}else{InnerB.style.left=("+(MyImageViewer.Padding)+"-Div.clientWidth+(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}")+ER+"\";"+E);Functions.Append("B+=\""+("InnerB.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);break;
-										case ImageViewTransitionDirection.Down:Functions.Append("B+=\""+("InnerB.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.top=("+(MyImageViewer.Padding)+"-Div.clientHeight+(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}else{InnerB.style.top=("+(MyImageViewer.Padding)+"+Div.clientHeight-(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}")+ER+"\";"+E);break;
-										case ImageViewTransitionDirection.Up:Functions.Append("B+=\""+("InnerB.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.top=("+(MyImageViewer.Padding)+"+Div.clientHeight-(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}else{InnerB.style.top=("+(MyImageViewer.Padding)+"-Div.clientHeight+(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}")+ER+"\";"+E);break;
+										case ImageViewTransitionDirection.LeftToRight:Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.left=("+(MyImageViewer.Padding)+"-Div.clientWidth+(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}else{InnerB.style.left=("+(MyImageViewer.Padding)+"+Div.clientWidth-(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}")+ER+"\";"+E);Functions.Append("B+=\""+("InnerB.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);break;
+										case ImageViewTransitionDirection.RightToLeft:Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.left=("+(MyImageViewer.Padding)+"+Div.clientWidth-(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}else{InnerB.style.left=("+(MyImageViewer.Padding)+"-Div.clientWidth+(Tran*Div.clientWidth))+"+GetVariableName("PX")+";}")+ER+"\";"+E);Functions.Append("B+=\""+("InnerB.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);break;
+										case ImageViewTransitionDirection.TopToBottom:Functions.Append("B+=\""+("InnerB.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.top=("+(MyImageViewer.Padding)+"-Div.clientHeight+(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}else{InnerB.style.top=("+(MyImageViewer.Padding)+"+Div.clientHeight-(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}")+ER+"\";"+E);break;
+										case ImageViewTransitionDirection.BottomToTop:Functions.Append("B+=\""+("InnerB.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);Functions.Append("B+=\""+("if(Details.MoveNext){InnerB.style.top=("+(MyImageViewer.Padding)+"+Div.clientHeight-(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}else{InnerB.style.top=("+(MyImageViewer.Padding)+"-Div.clientHeight+(Tran*Div.clientHeight))+"+GetVariableName("PX")+";}")+ER+"\";"+E);break;
 									}
 									Functions.Append("B+=\""+("InnerB.style.width=InnerWidth+"+GetVariableName("PX")+";")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerB.style.height=InnerHeight+"+GetVariableName("PX")+";")+ER+"\";"+E);
 									break;
-								case ImageViewTransition.Reveal:
+								case ImageViewTransition.FlipHorizontal:
 									// Reveal shrinks A toward the center during the first half and
 									// grows B from the center during the second half. At Tran 0.25
 									// with InnerWidth 200, A is 100 wide at left padding+50.
@@ -762,7 +762,7 @@ namespace DalraNia.Exporters
 									Functions.Append("B+=\""+(""+GetFunctionName("SizeImg"+MyImageViewer.ImageScale)+"(ImgB,Details.ImgBWidth,Details.ImgBHeight,InnerWidth* ((Tran * 2)-1),InnerHeight);")+ER+"\";"+E);
 									Functions.Append("B+=\""+("}")+ER+"\";"+E);
 									break;
-								case ImageViewTransition.Uncover:
+								case ImageViewTransition.FlipVertical:
 									Functions.Append("B+=\""+("if(Tran<.5){")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerA.style.top=("+(MyImageViewer.Padding)+"+(InnerHeight*Tran))+"+GetVariableName("PX")+";")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerA.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);
@@ -777,7 +777,7 @@ namespace DalraNia.Exporters
 									Functions.Append("B+=\""+(""+GetFunctionName("SizeImg"+MyImageViewer.ImageScale)+"(ImgB,Details.ImgBWidth,Details.ImgBHeight,InnerWidth,InnerHeight* ((Tran * 2)-1));")+ER+"\";"+E);
 									Functions.Append("B+=\""+("}")+ER+"\";"+E);
 									break;
-								case ImageViewTransition.Shrink:
+								case ImageViewTransition.TurnHorizontal:
 									Functions.Append("B+=\""+("InnerA.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerA.style.height=InnerHeight+"+GetVariableName("PX")+";")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerB.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);
@@ -800,7 +800,7 @@ namespace DalraNia.Exporters
 									Functions.Append("B+=\""+(""+GetFunctionName("SizeImg"+MyImageViewer.ImageScale)+"(ImgA,Details.ImgBWidth,Details.ImgBHeight,InnerWidth* (1-Tran),InnerHeight);")+ER+"\";"+E);
 									Functions.Append("B+=\""+("}")+ER+"\";"+E);
 									break;
-								case ImageViewTransition.Collapse:
+								case ImageViewTransition.TurnVertical:
 									Functions.Append("B+=\""+("InnerA.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerA.style.width=InnerWidth+"+GetVariableName("PX")+";")+ER+"\";"+E);
 									Functions.Append("B+=\""+("InnerB.style.left=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);
@@ -830,8 +830,8 @@ namespace DalraNia.Exporters
 						Functions.Append("B+=\""+("InnerB.style.top=\\\""+(MyImageViewer.Padding)+"px\\\";")+ER+"\";"+E);
 						Functions.Append("B+=\""+("InnerB.style.width=InnerWidth+"+GetVariableName("PX")+";")+ER+"\";"+E);
 						Functions.Append("B+=\""+("InnerB.style.height=InnerHeight+"+GetVariableName("PX")+";")+ER+"\";"+E);
-						if(MyImageViewer.ImageTransition==ImageViewTransition.Reveal||MyImageViewer.ImageTransition==ImageViewTransition.Uncover
-						   ||MyImageViewer.ImageTransition==ImageViewTransition.Collapse||MyImageViewer.ImageTransition==ImageViewTransition.Shrink){
+						if(MyImageViewer.ImageTransition==ImageViewTransition.FlipHorizontal||MyImageViewer.ImageTransition==ImageViewTransition.FlipVertical
+						   ||MyImageViewer.ImageTransition==ImageViewTransition.TurnVertical||MyImageViewer.ImageTransition==ImageViewTransition.TurnHorizontal){
 							Functions.Append("B+=\""+("" +GetFunctionName("SizeImg"+MyImageViewer.ImageScale)+"(ImgA,Details.ImgAWidth,Details.ImgAHeight,InnerWidth,InnerHeight);")+ER+"\";"+E);
 							Functions.Append("B+=\""+("" +GetFunctionName("SizeImg"+MyImageViewer.ImageScale)+"(ImgB,Details.ImgBWidth,Details.ImgBHeight,InnerWidth,InnerHeight);")+ER+"\";"+E);
 						}
@@ -839,8 +839,8 @@ namespace DalraNia.Exporters
 							Functions.Append("B+=\""+"}"+ER+"\";"+E);
 						}
 						
-						if(MyImageViewer.ImageTransition!=ImageViewTransition.Reveal&&MyImageViewer.ImageTransition!=ImageViewTransition.Uncover
-						   &&MyImageViewer.ImageTransition!=ImageViewTransition.Collapse&&MyImageViewer.ImageTransition!=ImageViewTransition.Shrink){
+						if(MyImageViewer.ImageTransition!=ImageViewTransition.FlipHorizontal&&MyImageViewer.ImageTransition!=ImageViewTransition.FlipVertical
+						   &&MyImageViewer.ImageTransition!=ImageViewTransition.TurnVertical&&MyImageViewer.ImageTransition!=ImageViewTransition.TurnHorizontal){
 							Functions.Append("B+=\""+("" +GetFunctionName("SizeImg"+MyImageViewer.ImageScale)+"(ImgA,Details.ImgAWidth,Details.ImgAHeight,InnerWidth,InnerHeight);")+ER+"\";"+E);
 							Functions.Append("B+=\""+("" +GetFunctionName("SizeImg"+MyImageViewer.ImageScale)+"(ImgB,Details.ImgBWidth,Details.ImgBHeight,InnerWidth,InnerHeight);")+ER+"\";"+E);
 						}

@@ -1,9 +1,7 @@
-using DalraNia.Data;
 using PeldeLia;
 using LordaNo.Animation;
 using System.Drawing.Imaging;
 using System.Collections.Generic;
-using LordaNo.Collections.List;
 
 namespace DalraNia.Exporters {
 	/// <summary>
@@ -34,10 +32,10 @@ namespace DalraNia.Exporters {
 			
 			// NoScaleY hides only horizontal overflow so the page can scroll vertically; NoScaleX
 			// does the reverse, and every other scale mode hides both.
-			if (MyMovie.Scale == MovieScale.NoScaleY) {
+			if (MyMovie.Scale == MovieScale.VerticalDocument) {
 				StyleHTML.Append("body{margin:0;overflow-x:hidden;background-color:" + BackgroundColor + ";}" + FullscreenStyles + ER + "\";" + E);
 			}
-			else if (MyMovie.Scale == MovieScale.NoScaleX) {
+			else if (MyMovie.Scale == MovieScale.HorizontalDocument) {
 				StyleHTML.Append("body{margin:0;overflow-y:hidden;background-color:" + BackgroundColor + ";}" + FullscreenStyles + ER + "\";" + E);
 			}
 			else {
@@ -46,7 +44,7 @@ namespace DalraNia.Exporters {
 
 			// Loader CSS is emitted only for custom loaders and wrapped in a runtime ShowLoader
 			// check, so the page decides at load time whether it applies.
-			if (MyMovie.Loader.LoaderType != LoaderTypes.Default && MyMovie.Loader.LoaderType != LoaderTypes.None) {
+			if (MyMovie.Loader.LoaderType != LoaderTypes.Blank && MyMovie.Loader.LoaderType != LoaderTypes.None) {
 				StyleHTML.Append("if(ShowLoader){" + E);
 				// With a transparent movie background the loader is drawn against light gray
 				// instead of the movie's own back colour.

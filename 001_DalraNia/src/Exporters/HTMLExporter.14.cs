@@ -46,7 +46,7 @@ namespace DalraNia.Exporters
 			{
 				Scene CurrentScene = MyMovie[C];
 				// Scene ids are listed only when the movie switches by scene name.
-				if(MyMovie.ChangeName == ISceneNames.SceneName)
+				if(MyMovie.ChangeName == ISceneNames.Movie)
 				{
 					// A null ObjectList marks the first entry, so no leading comma is written. A
 					// non-null empty string passed in would start the list with a comma.
@@ -68,7 +68,7 @@ namespace DalraNia.Exporters
 							// Timelines, character scenes and groups are containers. They are not
 							// listed as elements themselves; a timeline's children are listed by
 							// the recursive call below.
-							if(T.Type != LibraryItemTypes.Timeline && T.Type != LibraryItemTypes.CharacterScene && T.Type != LibraryItemTypes.Group)
+							if(T.Type != LibraryItemTypes.Timeline && T.Type != LibraryItemTypes.Timeline && T.Type != LibraryItemTypes.Timeline)
 							{
 								if(ObjectList != null) ObjectList += ",";
 								// Element ids are built as parent id + C<scene> + L<layer> +
@@ -151,12 +151,12 @@ namespace DalraNia.Exporters
 										if(CreatedTextBox.Scroll) B.Append("display:block;position:relative;overflow:auto;width:100%;height:100%;");
 										// A fixed pixel size is written only when scaling applies
 										// to all items.
-										if(CreatedTextBox.TextScale == TextScaleTypes.AllItems) B.Append("font-size:" + ToDoubleString(CreatedTextBox.Font.FontSize) +"px;");
+										if(CreatedTextBox.TextScale == TextScaleTypes.TextScaleNone) B.Append("font-size:" + ToDoubleString(CreatedTextBox.Font.FontSize) +"px;");
 										B.Append("}" + ER + "\";" + E);
 									}
 								}
 							}
-							else if(T.Type == LibraryItemTypes.InputText || T.Type == LibraryItemTypes.InputPassword || T.Type == LibraryItemTypes.InputTextArea)
+							else if(T.Type == LibraryItemTypes.InputText || T.Type == LibraryItemTypes.InputPassword || T.Type == LibraryItemTypes.InputMultilineText)
 							{
 								InputText CurrentInputText = (InputText)T;
 								if(!StylesAdded.ContainsKey(S.ItemName))
@@ -451,7 +451,7 @@ namespace DalraNia.Exporters
 										// The None test is redundant with the Color test; only a
 										// solid colour fill is written here, and other fill types
 										// are left to other code.
-										if(CreatedImageViewer.FillType != BasicFillTypes.None && CreatedImageViewer.FillType == BasicFillTypes.Color)
+										if(CreatedImageViewer.FillType != BasicFillTypes.None && CreatedImageViewer.FillType == BasicFillTypes.Solid)
 											B.Append("background-color:" + Tools.FromColor(CreatedImageViewer.Color) + ";");
 										if(CreatedImageViewer.BorderType != BorderTypes.None && CreatedImageViewer.BorderWidth > 0)
 										{
@@ -512,10 +512,10 @@ namespace DalraNia.Exporters
 										
 										B.Append("B+=\"." + GetVariableName(S.ItemName + "Style") + "{");
 										// List layouts scroll; other layouts clip.
-										if(CreatedImageGrid.ArrangeType == GridArrangeTypes.VerticalList || CreatedImageGrid.ArrangeType == GridArrangeTypes.HorizontalList)
+										if(CreatedImageGrid.ArrangeType == GridArrangeTypes.VerticalScroll || CreatedImageGrid.ArrangeType == GridArrangeTypes.HorizontalScroll)
 											B.Append("overflow:auto;");
 										else B.Append("overflow:hidden;");
-										if(CreatedImageGrid.FillType != BasicFillTypes.None && CreatedImageGrid.FillType == BasicFillTypes.Color)
+										if(CreatedImageGrid.FillType != BasicFillTypes.None && CreatedImageGrid.FillType == BasicFillTypes.Solid)
 											B.Append("background-color:" + Tools.FromColor(CreatedImageGrid.Color) + ";");
 										if(CreatedImageGrid.BorderType != BorderTypes.None && CreatedImageGrid.BorderWidth > 0)
 										{
@@ -571,7 +571,7 @@ namespace DalraNia.Exporters
 									}
 								}
 							}
-							else if(T.Type == LibraryItemTypes.HTMLItem)
+							else if(T.Type == LibraryItemTypes.HTML)
 							{
 								if(!StylesAdded.ContainsKey(S.ItemName))
 								{
@@ -595,7 +595,7 @@ namespace DalraNia.Exporters
 										CreatedHTMLSprites.Add(S.ItemName + "Style", CreatedHTMLSprite);
 										
 										B.Append("B+=\"." + GetVariableName(S.ItemName + "Style") + "{");
-										if(CreatedHTMLSprite.FillType != BasicFillTypes.None && CreatedHTMLSprite.FillType == BasicFillTypes.Color)
+										if(CreatedHTMLSprite.FillType != BasicFillTypes.None && CreatedHTMLSprite.FillType == BasicFillTypes.Solid)
 											B.Append("background-color:" + Tools.FromColor(CreatedHTMLSprite.Color) + ";");
 										if(CreatedHTMLSprite.BorderType != BorderTypes.None && CreatedHTMLSprite.BorderWidth > 0)
 										{
@@ -652,12 +652,12 @@ namespace DalraNia.Exporters
 									}
 								}
 							}
-							else if(T.Type == LibraryItemTypes.Button || T.Type == LibraryItemTypes.ImageButton)
+							else if(T.Type == LibraryItemTypes.Button || T.Type == LibraryItemTypes.ToggleButton)
 							{
 								Button CurrentButton = (Button)T;
 								// Only CSS-filled buttons get colour and border rules. Image
 								// buttons fall to the branch below, which sets only the cursor.
-								if(CurrentButton.FillType == ButtonFillTypes.CSS)
+								if(CurrentButton.FillType == ButtonFillTypes.HTML)
 								{
 									if(!StylesAdded.ContainsKey(S.ItemName))
 									{
@@ -712,7 +712,7 @@ namespace DalraNia.Exporters
 											}
 											B.Append("cursor:" + Library.GetCSSCursor(CurrentButton.Cursor, CurrentButton.CustomCursor) + ";");
 											
-											CustomValues.CSS CSS = CurrentButton.CSS;
+											LordaNo.CustomValues.CSS CSS = CurrentButton.CSS;
 											// Without custom CSS the rule is closed here.
 											// Otherwise the B+= string is ended open and the
 											// custom CSS plus the closing brace are added through
@@ -744,7 +744,7 @@ namespace DalraNia.Exporters
 											}
 											B.Append("cursor:" + Library.GetCSSCursor(CurrentButton.Cursor, CurrentButton.CustomCursor) + ";");
 											
-											CustomValues.CSS CSS = CurrentButton.OverCSS;
+											LordaNo.CustomValues.CSS CSS = CurrentButton.OverCSS;
 											if(string.IsNullOrEmpty(CSS.Value))
 												B.Append("}" + ER + "\";" + E);
 											else
@@ -771,7 +771,7 @@ namespace DalraNia.Exporters
 											}
 											B.Append("cursor:" + Library.GetCSSCursor(CurrentButton.Cursor, CurrentButton.CustomCursor) + ";");
 											
-											CustomValues.CSS CSS = CurrentButton.PressCSS;
+											LordaNo.CustomValues.CSS CSS = CurrentButton.PressCSS;
 											if(string.IsNullOrEmpty(CSS.Value))
 												B.Append("}" + ER + "\";" + E);
 											else
@@ -845,7 +845,7 @@ namespace DalraNia.Exporters
 									}
 								}
 							}
-							else if(T.Type == LibraryItemTypes.Bitmap)
+							else if(T.Type == LibraryItemTypes.Image)
 							{
 								BitmapItem CurrentBitmap = (BitmapItem)T;
 								if(!StylesAdded.ContainsKey(S.ItemName))

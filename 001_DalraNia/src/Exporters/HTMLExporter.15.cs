@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LordaNo.Exporters;
 using LordaNo.Animation;
 using PeldeLia;
 using LordaNo.CustomValues;
@@ -37,10 +36,10 @@ namespace DalraNia.Exporters
 			if (ShowErrors) {
 				builder.Append("B+=\"" + GetVariableName("StackTrace") + "=\\\"Loop\\\";" + ER + "\";" + E);
 			}
-			if (MyMovie.Scale == MovieScale.ScaleToFitProportionateWidth) {
+			if (MyMovie.Scale == MovieScale.VerticalDocument) {
 				builder.Append("B+=\"if(" + GetFunctionName("GetPageWidth") + "()!=" + GetVariableName("PageWidth") + "){" + GetFunctionName("OnResize") + "();}" + ER + "\";" + E);
 			} else {
-				if (MyMovie.Scale == MovieScale.ScaleToFitProportionateHeight) {
+				if (MyMovie.Scale == MovieScale.HorizontalDocument) {
 					builder.Append("B+=\"if(" + GetFunctionName("GetPageHeight") + "()!=" + GetVariableName("PageHeight") + "){" + GetFunctionName("OnResize") + "();}" + ER + "\";" + E);
 				}
 			}
@@ -219,11 +218,11 @@ namespace DalraNia.Exporters
 									}
 									// Sounds and animated GIFs get no placement code here. Sounds
 									// are handled in the IntTime switch below.
-									if ((item.Type != LibraryItemTypes.SoundEffect) && (item.Type != LibraryItemTypes.BackgroundSound) && (item.Type != LibraryItemTypes.AnimatedGif)) {
+									if ((item.Type != LibraryItemTypes.Sound) && (item.Type != LibraryItemTypes.SoundLink) && (item.Type != LibraryItemTypes.Ogg)) {
 										// Vector items get a Y zoom multiplier of 0, so every Y
 										// zoom value emitted for them is 0. Other items scale zoom
 										// by 100.
-										if (item.Type == LibraryItemTypes.Vector) {
+										if (item.Type == LibraryItemTypes.Line) {
 											zoomYScale = 0;
 										} else {
 											zoomYScale = 100;
@@ -258,10 +257,10 @@ namespace DalraNia.Exporters
 													// Strengths between 1 and 99 blend it with linear.
 													// At 40, Pos becomes 0.6*Pos+0.4*ease(Pos), and a
 													// strength of 0 stays linear.
-													if ((frame.EasingType != EasingTypes.Linear) && (frame.EasingStrength == 100)) {
+													if ((frame.EasingType != EasingTypes.EaseLinear) && (frame.EasingStrength == 100)) {
 														builder.Append("Pos=" + GetFunctionName(frame.EasingType.ToString()) + "(Pos);");
 													} else {
-														if ((frame.EasingType != EasingTypes.Linear) && (frame.EasingStrength > 0)) {
+														if ((frame.EasingType != EasingTypes.EaseLinear) && (frame.EasingStrength > 0)) {
 															builder.Append(string.Concat(new object[] { "Pos=(", 1.0 - (0.01 * frame.EasingStrength), "*Pos)+(", 0.01 * frame.EasingStrength, "*", GetFunctionName(frame.EasingType.ToString()), "(Pos));" }));
 														}
 													}
@@ -437,16 +436,16 @@ namespace DalraNia.Exporters
 												}
 												builder.Append(FontBorderParams(item, spriteId));
 												builder.Append(");");
-												if (item.Type == LibraryItemTypes.VideoFormat) {
+												if (item.Type == LibraryItemTypes.ImageViewer) {
 													// Video, slideshow and gallery items also get a
 													// per-tick update while the sprite is visible, with
 													// Span passed in.
 													builder.Append(IsSpriteVisible(sprite, string.Empty + GetVariableName("Time") + string.Empty, GetFunctionName("IVUpdate" + sprite.ItemName) + "(\\\"" + spriteId + "\\\",Span);"));
 												} else {
-													if (item.Type == LibraryItemTypes.Slideshow) {
+													if (item.Type == LibraryItemTypes.ImageSequence) {
 														builder.Append(IsSpriteVisible(sprite, string.Empty + GetVariableName("Time") + string.Empty, GetFunctionName("ISUpdate" + sprite.ItemName) + "(\\\"" + spriteId + "\\\",Span);"));
 													} else {
-														if (item.Type == LibraryItemTypes.Gallery) {
+														if (item.Type == LibraryItemTypes.ImageGrid) {
 															builder.Append(IsSpriteVisible(sprite, string.Empty + GetVariableName("Time") + string.Empty, GetFunctionName("IGUpdate" + sprite.ItemName) + "(\\\"" + spriteId + "\\\",Span);"));
 														}
 													}
@@ -506,7 +505,7 @@ namespace DalraNia.Exporters
 								// item is skipped.
 								item = MyMovie.Library[sprite.ItemName];
 								if (item != null) {
-									if ((item.Type == LibraryItemTypes.SoundEffect) || (item.Type == LibraryItemTypes.BackgroundSound)) {
+									if ((item.Type == LibraryItemTypes.Sound) || (item.Type == LibraryItemTypes.SoundLink)) {
 										for (int frameIndex = 0; frameIndex < sprite.Count; frameIndex++) {
 											frame = sprite[frameIndex];
 											if (frame.Play) {

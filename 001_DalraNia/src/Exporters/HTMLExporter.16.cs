@@ -69,7 +69,7 @@ namespace DalraNia.Exporters
 								{
 									ILibraryItem Item = TD.Library[SP.ItemName];
 									
-									if (Item.Type != LibraryItemTypes.TimelineMask && Item.Type != LibraryItemTypes.HitArea && Item.Type != LibraryItemTypes.Sound)
+									if (Item.Type != LibraryItemTypes.SoundLink && Item.Type != LibraryItemTypes.Ogg && Item.Type != LibraryItemTypes.Sound)
 									{
 										// SpriteId has to match the ids the page uses for each
 										// item under its parent, in the form
@@ -175,7 +175,7 @@ namespace DalraNia.Exporters
 												// child's id added to ParentId. Its argument list
 												// therefore never gets the skew values, which
 												// matches the check further down.
-												if (Item.Type == LibraryItemTypes.Group)
+												if (Item.Type == LibraryItemTypes.Timeline)
 													builder.Append(String.Empty + GetFunctionName("ShowTimeline" + SP.ItemName) + 
 													               "(Span,ParentId+\\\"" + SpriteId + "\\\"");
 												else
@@ -208,7 +208,7 @@ namespace DalraNia.Exporters
 													// angle, then skew and pivot only when those
 													// features are on, and finally the font and border
 													// values.
-													if (HasSkew && Item.Type != LibraryItemTypes.Group)
+													if (HasSkew && Item.Type != LibraryItemTypes.Timeline)
 													{
 														builder.Append("," + FrameVar.SkewX);
 														builder.Append("," + FrameVar.SkewY);
@@ -304,7 +304,7 @@ namespace DalraNia.Exporters
 													}
 													
 													
-													if (HasSkew && Item.Type != LibraryItemTypes.Group)
+													if (HasSkew && Item.Type != LibraryItemTypes.Timeline)
 													{
 														if (NextFrame.SkewX == FrameVar.SkewX)
 															builder.Append("," + FrameVar.SkewX);
@@ -337,7 +337,7 @@ namespace DalraNia.Exporters
 												builder.Append(FontBorderParams(Item,null));
 												builder.Append(");");
 												
-												if (Item.Type == LibraryItemTypes.ImageSlider)
+												if (Item.Type == LibraryItemTypes.ImageSequence)
 													builder.Append(GetFunctionName("ISUpdate" + SP.ItemName) + "(ParentId+\\\"" + SpriteId + "\\\",Span);");
 											}
 											else
@@ -376,7 +376,7 @@ namespace DalraNia.Exporters
 								{
 									ILibraryItem Item = TD.Library[SP.ItemName];
 									
-									if (Item.Type != LibraryItemTypes.TimelineMask && Item.Type != LibraryItemTypes.HitArea && Item.Type != LibraryItemTypes.Sound)
+									if (Item.Type != LibraryItemTypes.SoundLink && Item.Type != LibraryItemTypes.Ogg && Item.Type != LibraryItemTypes.Sound)
 									{
 										SpriteId = "C" + C + "L" + L + "S" + Z;
 										builder.Append("B+=\"" + GetFunctionName("HideSprite") + "(" + (Int32)GetShowHideType(Item) + ",window[ParentId+\\\"" +
@@ -414,7 +414,7 @@ namespace DalraNia.Exporters
 				case RotationDirection.Clockwise:
 					Dir = true;
 					break;
-				case RotationDirection.Closest:
+				case RotationDirection.Shortest:
 					
 					// A is the sweep going up from StartAngle and B the sweep going down; Closest
 					// takes whichever is shorter. Example: from 10 to 350, A is 340 and B is 20,
@@ -433,7 +433,7 @@ namespace DalraNia.Exporters
 					}
 					
 					break;
-				case RotationDirection.ForceAnticlockwise:
+				case RotationDirection.Longest:
 					// ForceAnticlockwise uses the same A and B as Closest but with each comparison
 					// reversed, so it picks the longer sweep.
 					if (EndAngle > StartAngle)
@@ -473,7 +473,7 @@ namespace DalraNia.Exporters
 		private static string FontBorderParams(ILibraryItem Item, String ItemId)
 		{
 			HCStringBuilder builder = new HCStringBuilder();
-			if (Item.Type == LibraryItemTypes.Group)
+			if (Item.Type == LibraryItemTypes.Timeline)
 			{
 			}
 			else if (Item.Type == LibraryItemTypes.Text)
@@ -481,9 +481,9 @@ namespace DalraNia.Exporters
 				Text Txt = (Text)Item;
 				if (Txt.ConvertToImage)
 					builder.Append(",0,0");
-				else if (Txt.TextScale == TextScaleTypes.Fill)
+				else if (Txt.TextScale == TextScaleTypes.TextScaleFrame)
 					builder.Append("," + ToDoubleString(Txt.Font.FontSize) + ",0");
-				else if (Txt.TextScale == TextScaleTypes.None)
+				else if (Txt.TextScale == TextScaleTypes.TextScaleNone)
 					builder.Append(",0,0");
 				else
 					builder.Append("," + ToDoubleString(-Txt.Font.FontSize) + ",0");
@@ -493,21 +493,21 @@ namespace DalraNia.Exporters
 				TextBox TB = (TextBox)Item;
 				if (!String.IsNullOrEmpty(ItemId))
 				{
-					if (TB.TextScale == TextScaleTypes.Fill)
+					if (TB.TextScale == TextScaleTypes.TextScaleFrame)
 						builder.Append("," + ItemId + "FontSize,0");
-					else if (TB.TextScale == TextScaleTypes.None)
+					else if (TB.TextScale == TextScaleTypes.TextScaleNone)
 						builder.Append(",0,0");
 					else
 						builder.Append(",-" + ItemId + "FontSize,0");
 				}
-				else if (TB.TextScale == TextScaleTypes.Fill)
+				else if (TB.TextScale == TextScaleTypes.TextScaleFrame)
 					builder.Append("," + ToDoubleString(TB.Font.FontSize) + ",0");
-				else if (TB.TextScale == TextScaleTypes.None)
+				else if (TB.TextScale == TextScaleTypes.TextScaleNone)
 					builder.Append(",0,0");
 				else
 					builder.Append(",-" + ToDoubleString(TB.Font.FontSize) + ",0");
 			}
-			else if (Item.Type == LibraryItemTypes.InputText || Item.Type == LibraryItemTypes.InputTextArea || Item.Type == LibraryItemTypes.InputPassword)
+			else if (Item.Type == LibraryItemTypes.InputText || Item.Type == LibraryItemTypes.InputMultilineText || Item.Type == LibraryItemTypes.InputPassword)
 			{
 				if (((InputText)Item).ScaleFontSize)
 					builder.Append("," + ToDoubleString(((InputText)Item).Font.FontSize) + ",");
@@ -552,7 +552,7 @@ namespace DalraNia.Exporters
 				else
 					builder.Append(",0,0");
 			}
-			else if (Item.Type == LibraryItemTypes.HTMLItem)
+			else if (Item.Type == LibraryItemTypes.HTML)
 			{
 				if (((HTMLItem)Item).BorderType != BorderTypes.None)
 					builder.Append(",0," + ((HTMLItem)Item).BorderWidth);
@@ -566,10 +566,10 @@ namespace DalraNia.Exporters
 				else
 					builder.Append(",0,0");
 			}
-			else if (Item.Type == LibraryItemTypes.Button || Item.Type == LibraryItemTypes.SelectableButton)
+			else if (Item.Type == LibraryItemTypes.Button || Item.Type == LibraryItemTypes.ToggleButton)
 			{
 				Button B = (Button)Item;
-				if (B.FillType == ButtonFillTypes.Vector)
+				if (B.FillType == ButtonFillTypes.HTML)
 				{
 					Int32 FontSize = B.Font.FontSize;
 					builder.Append("," + ToDoubleString(FontSize) + "," + ((Button)Item).BorderWidth);

@@ -4,18 +4,9 @@ using System.IO;
 using LordaNo;
 using LordaNo.Animation;
 using LordaNo.CustomValues;
-using LordaNo.Exporters;
-using LordaNo.Translator;
 using LordaNo.Utilities;
-using LordaNo.Values;
 using PeldeLia;
-using PeldeLia.Animation;
-using PeldeLia.Encoding;
-using PeldeLia.Translator;
 using PeldeLia.Utilities;
-using PeldeLia.Values;
-using HippoGame.Runtime.JSON;
-using SVGItemList = System.Collections.Generic.Dictionary<string, LordaNo.Animation.SVGPath[]>;
 
 namespace DalraNia.Exporters
 {
@@ -49,14 +40,14 @@ namespace DalraNia.Exporters
                     }
                 }
 
-                if (movie.Cursor == MovieCursors.Custom && !string.IsNullOrEmpty(movie.CustomCursor)) {
+                if (movie.Cursor == MovieCursors.CursorCustom && !string.IsNullOrEmpty(movie.CustomCursor)) {
                     details = AddImageEI(movie, null, movie.CustomCursor, ImageDetails, false, false);
                 }
-                else if (movie.Cursor == MovieCursors.None) {
+                else if (movie.Cursor == MovieCursors.CursorNone) {
                     HasCursorNone = true;
                 }
 
-                if (movie.Loader.LoaderType == LoaderTypes.ImageLoader && movie.Loader.ShowLoaderImage && !string.IsNullOrEmpty(movie.Loader.LoaderImage)) {
+                if (movie.Loader.LoaderType == LoaderTypes.Custom && movie.Loader.ShowLoaderImage && !string.IsNullOrEmpty(movie.Loader.LoaderImage)) {
                     details = AddImageEI(SceneHolder, null, movie.Loader.LoaderImage, ImageDetails, true, false, CanEmbedImage(movie, movie.Loader.LoaderImage));
                 }
 
@@ -102,13 +93,13 @@ namespace DalraNia.Exporters
                                     HasCustomStyles = true;
                                 }
 
-                                if (item.Type == LibraryItemTypes.BitmapItem)
+                                if (item.Type == LibraryItemTypes.Image)
                                 {
                                     // Embedding follows the bitmap's own flag. GIFs are never
                                     // passed an embed value.
                                     AddImageEI(SceneHolder, sprite, sprite.ItemName, ImageDetails, false, ((BitmapItem)item).Preload, ((BitmapItem)item).Embed);
                                 }
-                                else if (item.Type == LibraryItemTypes.GIFItem)
+                                else if (item.Type == LibraryItemTypes.GIF)
                                 {
                                     AddImageEI(SceneHolder, sprite, sprite.ItemName, ImageDetails, false, ((GIFItem)item).Preload);
                                 }
@@ -123,7 +114,7 @@ namespace DalraNia.Exporters
                                         // Images that are missing from the library or are not
                                         // bitmaps are still registered, but without embedding,
                                         // since only a BitmapItem carries an Embed setting.
-                                        if (imgitem == null || imgitem.Type != LibraryItemTypes.BitmapItem)
+                                        if (imgitem == null || imgitem.Type != LibraryItemTypes.Image)
                                         {
                                             AddImageEI(SceneHolder, sprite, imgv.ImageList[im].Name, ImageDetails, false, false);
                                         }
@@ -142,7 +133,7 @@ namespace DalraNia.Exporters
                                     for (int im = 0; im < imgs.ImageList.Count; im++)
                                     {
                                         imgitem = SceneHolder.Library[imgs.ImageList[im].Name];
-                                        if (imgitem == null || imgitem.Type != LibraryItemTypes.BitmapItem)
+                                        if (imgitem == null || imgitem.Type != LibraryItemTypes.Image)
                                         {
                                             // Sequence frames are registered for preloading,
                                             // unlike image viewer entries, which are registered
@@ -193,40 +184,40 @@ namespace DalraNia.Exporters
                                         }
                                     }
                                 }
-                                else if (item.Type == LibraryItemTypes.Buttons)
+                                else if (item.Type == LibraryItemTypes.HotSpot)
                                 {
                                     HasButton = true;
                                     var btns = (LordaNo.Animation.HotSpot)item;
-                                    if (btns.Cursor == MovieCursors.Custom && !string.IsNullOrEmpty(btns.CustomCursor)) {
+                                    if (btns.Cursor == MovieCursors.CursorCustom && !string.IsNullOrEmpty(btns.CustomCursor)) {
                                         details = AddImageEI(SceneHolder, null, btns.CustomCursor, ImageDetails, false, false);
                                     }
-                                    else if (btns.Cursor == MovieCursors.None) {
+                                    else if (btns.Cursor == MovieCursors.CursorNone) {
                                         HasCursorNone = true;
                                     }
                                 }
-                                else if (item.Type == LibraryItemTypes.BitmapItem) {
+                                else if (item.Type == LibraryItemTypes.Image) {
                                     BitmapItem bmp = (BitmapItem)item;
 
-                                    if (bmp.Cursor == MovieCursors.Custom && !string.IsNullOrEmpty(bmp.CustomCursor)) {
+                                    if (bmp.Cursor == MovieCursors.CursorCustom && !string.IsNullOrEmpty(bmp.CustomCursor)) {
                                         details = AddImageEI(SceneHolder, null, bmp.CustomCursor, ImageDetails, false, false);
                                     }
-                                    else if (bmp.Cursor == MovieCursors.None) {
+                                    else if (bmp.Cursor == MovieCursors.CursorNone) {
                                         HasCursorNone = true;
                                     }
                                 }
-                                else if (item.Type == LibraryItemTypes.GIFItem) {
+                                else if (item.Type == LibraryItemTypes.GIF) {
                                     GIFItem gif = (GIFItem)item;
 
-                                    if (gif.Cursor == MovieCursors.Custom && !string.IsNullOrEmpty(gif.CustomCursor)) {
+                                    if (gif.Cursor == MovieCursors.CursorCustom && !string.IsNullOrEmpty(gif.CustomCursor)) {
                                         details = AddImageEI(SceneHolder, null, gif.CustomCursor, ImageDetails, false, false);
                                     }
-                                    else if (gif.Cursor == MovieCursors.None) {
+                                    else if (gif.Cursor == MovieCursors.CursorNone) {
                                         HasCursorNone = true;
                                     }
                                 }
-                                else if (item.Type == LibraryItemTypes.Button || item.Type == LibraryItemTypes.Toggle)
+                                else if (item.Type == LibraryItemTypes.Button || item.Type == LibraryItemTypes.ToggleButton)
                                 {
-                                    if (item.Type == LibraryItemTypes.Toggle)
+                                    if (item.Type == LibraryItemTypes.ToggleButton)
                                     {
                                         HasToggle = true;
                                     }
@@ -234,19 +225,19 @@ namespace DalraNia.Exporters
                                     HasButton = true;
                                     b = (Button)item;
 
-                                    if (b.Cursor == MovieCursors.Custom && !string.IsNullOrEmpty(b.CustomCursor)) {
+                                    if (b.Cursor == MovieCursors.CursorCustom && !string.IsNullOrEmpty(b.CustomCursor)) {
                                         details = AddImageEI(SceneHolder, null, b.CustomCursor, ImageDetails, false, false);
                                     }
-                                    else if (b.Cursor == MovieCursors.None) {
+                                    else if (b.Cursor == MovieCursors.CursorNone) {
                                         HasCursorNone = true;
                                     }
 
                                     // SVG buttons need no bitmap. MouseOver buttons export their
                                     // separate state images instead of a single image named after
                                     // the item.
-                                    if (b.FillType != ButtonFillTypes.SVG)
+                                    if (b.FillType != ButtonFillTypes.HTML)
                                     {
-                                        if (b.FillType != ButtonFillTypes.MouseOver)
+                                        if (b.FillType != ButtonFillTypes.Image)
                                         {
                                             AddImageEI(SceneHolder, sprite, sprite.ItemName, ImageDetails, false, true, b.Embed);
                                         }
@@ -264,7 +255,7 @@ namespace DalraNia.Exporters
                                         }
                                     }
                                 }
-                                else if (item.Type == LibraryItemTypes.InputCheckbox || item.Type == LibraryItemTypes.InputRadio)
+                                else if (item.Type == LibraryItemTypes.InputCheckbox || item.Type == LibraryItemTypes.InputOption)
                                 {
                                     HasCheckbox = true;
                                     HasKeys = true;
@@ -276,7 +267,7 @@ namespace DalraNia.Exporters
                                         AddImageEI(SceneHolder, sprite, sprite.ItemName, ImageDetails, false, true, e.Embed);
                                     }
                                 }
-                                else if (item.Type == LibraryItemTypes.Graph)
+                                else if (item.Type == LibraryItemTypes.Link)
                                 {
                                     HasText = true;
                                     AddSpriteEI(sprite);
@@ -287,7 +278,7 @@ namespace DalraNia.Exporters
 
                                     // The ContainsKey check keeps each Google font in the list
                                     // once, no matter how many text items use it.
-                                    if (txt.Font.FontType == FontTypes.Google && !GoogleFonts.ContainsKey(txt.Font.GoogleFont)) {
+                                    if (txt.Font.FontType == FontTypes.GoogleFont && !GoogleFonts.ContainsKey(txt.Font.GoogleFont)) {
                                         GoogleFonts.Add(txt.Font.GoogleFont, true);
                                     }
 
@@ -306,19 +297,19 @@ namespace DalraNia.Exporters
                                 else if (item.Type == LibraryItemTypes.TextBox)
                                 {
                                     TextBox txt = (TextBox)item;
-                                    if (txt.Font.FontType == FontTypes.Google && !GoogleFonts.ContainsKey(txt.Font.GoogleFont)) {
+                                    if (txt.Font.FontType == FontTypes.GoogleFont && !GoogleFonts.ContainsKey(txt.Font.GoogleFont)) {
                                         GoogleFonts.Add(txt.Font.GoogleFont, true);
                                     }
 
                                     HasText = true;
                                     AddSpriteEI(sprite);
                                 }
-                                else if (item.Type == LibraryItemTypes.InputText || item.Type == LibraryItemTypes.InputPassword || item.Type == LibraryItemTypes.InputTextarea)
+                                else if (item.Type == LibraryItemTypes.InputText || item.Type == LibraryItemTypes.InputPassword || item.Type == LibraryItemTypes.InputMultilineText)
                                 {
                                     HasText = true;
                                     HasKeys = true;
                                     InputText txt = (InputText)item;
-                                    if (txt.Font.FontType == FontTypes.Google && !GoogleFonts.ContainsKey(txt.Font.GoogleFont))
+                                    if (txt.Font.FontType == FontTypes.GoogleFont && !GoogleFonts.ContainsKey(txt.Font.GoogleFont))
                                     {
                                         GoogleFonts.Add(txt.Font.GoogleFont, true);
                                     }
@@ -340,7 +331,7 @@ namespace DalraNia.Exporters
                                     HasText = true;
                                     HasKeys = true;
                                     InputSelect field = (InputSelect)item;
-                                    if (field.Font.FontType == FontTypes.Google && !GoogleFonts.ContainsKey(field.Font.GoogleFont))
+                                    if (field.Font.FontType == FontTypes.GoogleFont && !GoogleFonts.ContainsKey(field.Font.GoogleFont))
                                     {
                                         GoogleFonts.Add(field.Font.GoogleFont, true);
                                     }
@@ -367,7 +358,7 @@ namespace DalraNia.Exporters
                                     }
                                     AddImageEI(SceneHolder, f, sprite);
                                 }
-                                else if (item.Type == LibraryItemTypes.YoutubeVideo)
+                                else if (item.Type == LibraryItemTypes.YouTube)
                                 {
                                     HasYouTube = true;
                                 }
@@ -393,7 +384,7 @@ namespace DalraNia.Exporters
                                         HasWebMUrl = true;
                                     }
                                 }
-                                else if (item.Type == LibraryItemTypes.VimeoVideo)
+                                else if (item.Type == LibraryItemTypes.Vimeo)
                                 {
                                     HasVimeo = true;
                                 }
@@ -401,11 +392,11 @@ namespace DalraNia.Exporters
                                 {
                                     HasPage = true;
                                 }
-                                else if (item.Type == LibraryItemTypes.SoundFile || item.Type == LibraryItemTypes.MovieSoundFile)
+                                else if (item.Type == LibraryItemTypes.Sound || item.Type == LibraryItemTypes.SoundLink)
                                 {
                                     // Sounds on the main scene list and sounds inside nested
                                     // timelines turn on separate playback features.
-                                    if (SceneHolder.ChangeName == ISceneNames.Scene)
+                                    if (SceneHolder.ChangeName == ISceneNames.Movie)
                                     {
                                         HasMovieTimelineSounds = true;
                                     }
@@ -459,7 +450,7 @@ namespace DalraNia.Exporters
                         if (!entry.Value)
                         {
                             ILibraryItem l = SceneHolder.Library.Items[entry.Key];
-                            if (l.Type == LibraryItemTypes.SoundFile)
+                            if (l.Type == LibraryItemTypes.Sound)
                             {
                                 SoundItem sound = (SoundItem)l;
 
@@ -522,7 +513,7 @@ namespace DalraNia.Exporters
         private static bool CanEmbedImage(ISceneHolder SceneHolder, string Name)
         {
             ILibraryItem i = SceneHolder.Library[Name];
-            return (i != null && i.Type == LibraryItemTypes.BitmapItem && ((BitmapItem)i).Embed);
+            return (i != null && i.Type == LibraryItemTypes.Image && ((BitmapItem)i).Embed);
         }
     }
 }

@@ -61,7 +61,7 @@ namespace DalraNia.Exporters
 
                     // JPEG and the other formats share the same resize steps, but only the JPEG
                     // path flattens onto the background and passes a quality value.
-                    if (ImageKVP.Value.ImageExport == ImageExport.JPEG)
+                    if (ImageKVP.Value.ImageExport == ImageExport.ImageExportJPEG)
                     {
                         if (!ImageKVP.Value.BackgroundImage)
                         {
@@ -308,7 +308,7 @@ namespace DalraNia.Exporters
                         Storage.Append("B+=\"var " + GetBase64VariableName(ImageKVP.Key) + "=\\\"" + HTMLExportItems.Base64ToString(Content, "\\\"") + "\\\";" + ER + "\";" + E);
                     }
 
-                    Files.Add(LibraryItemTypes.Text + "_" + GetImageFilename(ImageKVP.Key, ImageExport.PNG));
+                    Files.Add(LibraryItemTypes.Text + "_" + GetImageFilename(ImageKVP.Key, ImageExport.ImageExportPNG32));
                 }
                 else if (Item.Type == LibraryItemTypes.Video)
                 {
@@ -320,7 +320,7 @@ namespace DalraNia.Exporters
                     if ((Item as Video).Embed)
                         Storage.Append("var " + GetBase64VariableName(ImageKVP.Key) + "=\"" + HTMLExportItems.Base64ToString(Content, "\"") + "\";" + E);
 
-                    Files.Add(LibraryItemTypes.Video + "_" + GetImageFilename(ImageKVP.Key, ImageExport.PNG));
+                    Files.Add(LibraryItemTypes.Video + "_" + GetImageFilename(ImageKVP.Key, ImageExport.ImageExportPNG32));
 
                     // A second poster, the one with the play overlay, is rendered under the key
                     // plus "_Play". The embedded variable and the file list entry use that
@@ -332,9 +332,9 @@ namespace DalraNia.Exporters
                     if ((Item as Video).Embed)
                         Storage.Append("var " + GetBase64VariableName(ImageKVP.Key + "_Play") + "=\"" + HTMLExportItems.Base64ToString(Content, "\"") + "\";" + E);
 
-                    Files.Add(LibraryItemTypes.Video + "_" + GetImageFilename(ImageKVP.Key + "_Play", ImageExport.PNG));
+                    Files.Add(LibraryItemTypes.Video + "_" + GetImageFilename(ImageKVP.Key + "_Play", ImageExport.ImageExportPNG32));
                 }
-                else if (Item.Type == LibraryItemTypes.PlaySoundButton || Item.Type == LibraryItemTypes.InputButton)
+                else if (Item.Type == LibraryItemTypes.Button || Item.Type == LibraryItemTypes.ToggleButton)
                 {
                     New = (Item as Button);
                     string Use = null;
@@ -369,12 +369,12 @@ namespace DalraNia.Exporters
                                 Storage.Append("B+=\"var ButtonOver_" + GetBase64VariableName(ImageKVP.Key) + "=\\\"" + HTMLExportItems.Base64ToString(Content[2], "\\\"") + "\\\";" + ER + "\";" + E);
                         }
 
-                        Files.Add(Item.Type + "_" + GetImageFilename(ImageKVP.Key, ImageExport.PNG));
+                        Files.Add(Item.Type + "_" + GetImageFilename(ImageKVP.Key, ImageExport.ImageExportPNG32));
                         
                         if (New.UseMouseOver)
-                            Files.Add(Item.Type + "Over_" + GetImageFilename(ImageKVP.Key, ImageExport.PNG));
+                            Files.Add(Item.Type + "Over_" + GetImageFilename(ImageKVP.Key, ImageExport.ImageExportPNG32));
                         
-                        Files.Add(Item.Type + "Press_" + GetImageFilename(ImageKVP.Key, ImageExport.PNG));
+                        Files.Add(Item.Type + "Press_" + GetImageFilename(ImageKVP.Key, ImageExport.ImageExportPNG32));
                     }
                     else
                     {
@@ -383,7 +383,7 @@ namespace DalraNia.Exporters
                         RepeatButtons.Add(ImageKVP.Key, Use);
                     }
                 }
-                else if (Item.Type == LibraryItemTypes.Checkbox || Item.Type == LibraryItemTypes.Radiobutton)
+                else if (Item.Type == LibraryItemTypes.InputCheckbox || Item.Type == LibraryItemTypes.InputOption)
                 {
                     NewCheckbox = (Item as InputCheckbox);
                     string Use = null;
@@ -426,13 +426,13 @@ namespace DalraNia.Exporters
 
                         // Only the normal, over and focus files are listed here. No checked-state
                         // filenames are added.
-                        Files.Add(Item.Type + "_" + GetImageFilename(ImageKVP.Key, ImageExport.PNG));
+                        Files.Add(Item.Type + "_" + GetImageFilename(ImageKVP.Key, ImageExport.ImageExportPNG32));
                        
                         if (NewCheckbox.UseMouseOver)
-                            Files.Add(Item.Type + "Over_" + GetImageFilename(ImageKVP.Key, ImageExport.PNG));
+                            Files.Add(Item.Type + "Over_" + GetImageFilename(ImageKVP.Key, ImageExport.ImageExportPNG32));
 
                         if (NewCheckbox.UseFocus)
-                            Files.Add(Item.Type + "Focus_" + GetImageFilename(ImageKVP.Key, ImageExport.PNG));
+                            Files.Add(Item.Type + "Focus_" + GetImageFilename(ImageKVP.Key, ImageExport.ImageExportPNG32));
                     }
                     else
                     {
@@ -442,13 +442,13 @@ namespace DalraNia.Exporters
                 else if (Item is Shape)
                 {
                     PNGRender.Shape(SceneHolder, (Item as Shape), ImageKVP.Key, ImageKVP.Value.MaxZoomX, ImageKVP.Value.MaxZoomY, ImageKVP.Value.MaxZoom, ImageKVP.Value.AveRatio, ImageFolder);
-                    Files.Add(Item.Type + "_" + GetImageFilename(ImageKVP.Key, ImageExport.PNG));
+                    Files.Add(Item.Type + "_" + GetImageFilename(ImageKVP.Key, ImageExport.ImageExportPNG32));
                     
                 }
                 else if (Item.Type == LibraryItemTypes.Drawing)
                 {
                     PNGRender.Drawing(SceneHolder, (Item as Drawing), ImageKVP.Key, ImageKVP.Value.MaxZoomX, ImageKVP.Value.MaxZoomY, ImageKVP.Value.MaxZoom, ImageKVP.Value.AveRatio, ImageFolder);
-                    Files.Add(Item.Type + "_" + GetImageFilename(ImageKVP.Key, ImageExport.PNG));
+                    Files.Add(Item.Type + "_" + GetImageFilename(ImageKVP.Key, ImageExport.ImageExportPNG32));
                 }
             }
 
@@ -471,7 +471,7 @@ namespace DalraNia.Exporters
             if (Item is Shape || Item is Shapes)
                 EI.IsShape = true;
 
-            if (Item.Type == LibraryItemTypes.PlaySoundButton || Item.Type == LibraryItemTypes.InputButton)
+            if (Item.Type == LibraryItemTypes.Button || Item.Type == LibraryItemTypes.ToggleButton)
                 EI.HasMouseOver = (Item as Button).UseMouseOver;
 
             // Every frame of the sprite is scanned. Exporter-wide flags such as HasSkew, HasPivot
@@ -499,7 +499,7 @@ namespace DalraNia.Exporters
                 if (f.CRadius > 0)
                     HasPivot = true;
 
-                if (((Item.Type == LibraryItemTypes.PlaySoundButton || Item.Type == LibraryItemTypes.InputButton) && ((Item as Button).ExportSize == ExportSizeTypes.Custom)))
+                if (((Item.Type == LibraryItemTypes.Button || Item.Type == LibraryItemTypes.ToggleButton) && ((Item as Button).ExportSize == ExportSizeTypes.Custom)))
                 {
                     Button T = (Item as Button);
                     // A custom export size is in percent; e.g. 300x150 gives MaxZoom 3, with X 3
@@ -510,7 +510,7 @@ namespace DalraNia.Exporters
                     EI.MaxZoomY = T.ExportHeight * 0.01;
                     EI.AddAverageSize(T.ExportWidth * 0.01, T.ExportHeight * 0.01);
                 }
-                else if (Item.Type == LibraryItemTypes.Image && ((Item as BitmapItem).ExportSize == ImageExportSizeTypes.CustomSize))
+                else if (Item.Type == LibraryItemTypes.Image && ((Item as BitmapItem).ExportSize == ImageExportSizeTypes.Custom))
                 {
                     BitmapItem T = (Item as BitmapItem);
                     EI.MaxZoom = Math.Max(T.ExportWidth * 0.01, T.ExportHeight * 0.01);
@@ -518,7 +518,7 @@ namespace DalraNia.Exporters
                     EI.MaxZoomY = T.ExportHeight * 0.01;
                     EI.AddAverageSize(T.ExportWidth * 0.01, T.ExportHeight * 0.01);
                 }
-                else if (Item.Type == LibraryItemTypes.Image && ((Item as BitmapItem).ExportSize == ImageExportSizeTypes.FullSize))
+                else if (Item.Type == LibraryItemTypes.Image && ((Item as BitmapItem).ExportSize == ImageExportSizeTypes.Original))
                 {
                     BitmapItem T = (Item as BitmapItem);
                     // A full-size image takes its item size as the zoom, so 800x600 gives MaxZoom

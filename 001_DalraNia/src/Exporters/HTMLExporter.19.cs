@@ -5,29 +5,12 @@ using LordaNo.Animation;
 using PeldeLia;
 using PeldeLia.Utilities;
 
-using LordaNo.Sound;
 using LordaNo.Utilities;
 
-using CL = LordaNo.Library;
-using LordaNo.Toolbox;
-using LordaNo.Themes;
 using LordaNo.CustomValues;
 
 namespace DalraNia.Exporters {
-	internal class HTMLExporter {
-		static string E;
-		static string ER;
-
-		static bool HasOpacity;
-		static bool HasRotate;
-		static bool HasSkew;
-		static bool HasSVG;
-		static bool HasFlipH;
-		static bool HasFlipV;
-		static bool HasOuterBorder;
-		static bool HasKeys;
-		static bool HasPivot;
-
+	internal partial class HTMLExporter {
 		// Shared
 		private static ExporterImageDetails AddImageEI(ISceneHolder MyMovie, Sprite S, string ItemName, Dictionary<string, ExporterImageDetails> ImageDetails, bool InLoader, bool Preload, bool Embed) {
 			ExporterImageDetails EI = null;
@@ -119,7 +102,7 @@ namespace DalraNia.Exporters {
 		/// scene holder.
 		/// </summary>
 		private static void AddImageEI(ISceneHolder SceneHolder, ExporterImageDetails EI, bool InLoader) {
-			if (InLoader && SceneHolder.ChangeName == ISceneNames.Loader) {
+			if (InLoader && SceneHolder.ChangeName == ISceneNames.Movie) {
 				int Size = 120;
 				// The ChangeName check assumes only a Movie reports the loader name; any other
 				// holder would fail this cast.
@@ -193,7 +176,7 @@ namespace DalraNia.Exporters {
 					Art.DrawImageInCentre(g, (HCImage)li.Value, new HCRectangle(0, 0, 144, 144));
 					g.Dispose();
 
-					ImageCompress.SaveHCImage(im, ImageFolder + "Icon144.png", ImageExport.Auto, false);
+					ImageCompress.SaveHCImage(im, ImageFolder + "Icon144.png", ImageExport.ImageExportAuto, false);
 					im.Dispose();
 
 					SB.Append(@"<link rel=""apple-touch-icon"" href=""" + Tools.AttEncode(ImageFolderName + "Icon144.png") + @""" />" + E);
@@ -218,13 +201,13 @@ namespace DalraNia.Exporters {
 				// from the media folder held in MF.
 				if (CanEmbedImage(MyMovie, MyMovie.BackgroundImage)) {
 					switch (MyMovie.BackgroundImageScale) {
-						case BackImageScale.Auto:
+						case BackImageScale.Tile:
 							SB.Append(@"B+=""" + GetVariableName("BackgroundImage") + @".style.cssText=\""background-image:url('\""+" + GetBase64VariableName(MyMovie.BackgroundImage) + @"+\""');\"";" + ER + @""";" + E);
 							break;
-						case BackImageScale.RepeatHorizontally:
+						case BackImageScale.TileHorizontal:
 							SB.Append(@"B+=""" + GetVariableName("BackgroundImage") + @".style.cssText=\""background-image:url('\""+" + GetBase64VariableName(MyMovie.BackgroundImage) + @"+\""');background-repeat:repeat-x;\"";" + ER + @""";" + E);
 							break;
-						case BackImageScale.RepeatVertically:
+						case BackImageScale.TileVertical:
 							SB.Append(@"B+=""" + GetVariableName("BackgroundImage") + @".style.cssText=\""background-image:url('\""+" + GetBase64VariableName(MyMovie.BackgroundImage) + @"+\""');background-repeat:repeat-y;\"";" + ER + @""";" + E);
 							break;
 						default:
@@ -234,13 +217,13 @@ namespace DalraNia.Exporters {
 				}
 				else {
 					switch (MyMovie.BackgroundImageScale) {
-						case BackImageScale.Auto:
+						case BackImageScale.Tile:
 							SB.Append(@"B+=""" + GetVariableName("BackgroundImage") + @".style.cssText=\""background-image:url('\""+MF+\""" + GetImageFilename(MyMovie.BackgroundImage, FindExport(MyMovie, MyMovie.BackgroundImage)) + @"');\"";" + ER + @""";" + E);
 							break;
-						case BackImageScale.RepeatHorizontally:
+						case BackImageScale.TileHorizontal:
 							SB.Append(@"B+=""" + GetVariableName("BackgroundImage") + @".style.cssText=\""background-image:url('\""+MF+\""" + GetImageFilename(MyMovie.BackgroundImage, FindExport(MyMovie, MyMovie.BackgroundImage)) + @"');background-repeat:repeat-x;\"";" + ER + @""";" + E);
 							break;
-						case BackImageScale.RepeatVertically:
+						case BackImageScale.TileVertical:
 							SB.Append(@"B+=""" + GetVariableName("BackgroundImage") + @".style.cssText=\""background-image:url('\""+MF+\""" + GetImageFilename(MyMovie.BackgroundImage, FindExport(MyMovie, MyMovie.BackgroundImage)) + @"');background-repeat:repeat-y;\"";" + ER + @""";" + E);
 							break;
 						default:
@@ -309,13 +292,13 @@ namespace DalraNia.Exporters {
 										}
 										break;
 									}
-									case LibraryItemTypes.BitmapItem: {
+									case LibraryItemTypes.Image: {
 										BitmapItem bi = (BitmapItem)li;
 										if (bi.Embed) SB.Append(@"B+=""" + K + @".src=" + GetBase64VariableName(S.ItemName) + @";" + ER + @""";" + E);
 										else SB.Append(@"B+=""" + K + @".src=MF+\""" + GetImageFilename(S.ItemName, FindExport(Holder, S.ItemName)) + @"\"";" + ER + @""";" + E);
 										break;
 									}
-									case LibraryItemTypes.Animated: {
+									case LibraryItemTypes.GIF: {
 										SB.Append(@"B+=""" + K + @".src=MF+\""" + GetGIFFilename(S.ItemName) + @"\"";" + ER + @""";" + E);
 										break;
 									}
@@ -345,17 +328,17 @@ namespace DalraNia.Exporters {
 									}
 
 									// The images would have been set up ready to go
-									case LibraryItemTypes.InputVideo: {
+									case LibraryItemTypes.ImageViewer: {
 										// Pre-load image with first frame (i)
 										SB.Append(@"B+=""" + GetFunctionName("IVSetImg") + @"(\""" + K + @"\""," + K + @",0,true);" + ER + @""";" + E);
 										break;
 									}
-									case LibraryItemTypes.InputSlideShow: {
+									case LibraryItemTypes.ImageSequence: {
 										// Pre-load image with first image {i}
 										SB.Append(@"B+=""" + GetFunctionName("ISSetImg") + @"(\""" + K + @"\""," + K + @",0);" + ER + @""";" + E);
 										break;
 									}
-									case LibraryItemTypes.InputGrid: {
+									case LibraryItemTypes.ImageGrid: {
 										ImageGrid IG = (ImageGrid)li;
 										for (int k = 0; k < IG.ImageList.Count; k++) {
 											// Thumbnails should all be embeded also to make them load really quickly
@@ -366,12 +349,12 @@ namespace DalraNia.Exporters {
 										break;
 									}
 									case LibraryItemTypes.Button:
-									case LibraryItemTypes.InputButton: {
+									case LibraryItemTypes.ToggleButton: {
 										// Multi-Part Buttons
 										Button B = (Button)li;
-										if (B.FillType != ButtonFillTypes.Native) {
+										if (B.FillType != ButtonFillTypes.HTML) {
 											// Check for repeated versions of images across all animations
-											if (B.FillType != ButtonFillTypes.SingleImage) {
+											if (B.FillType != ButtonFillTypes.Image) {
 												// For any non-changing images we need to use the Repeat Version of the image
 												if (B.Embed) {
 													string BI5 = "Button_" + GetBase64VariableName(GetRepeatButtonImage(RepeatButtons, S.ItemName));
@@ -476,7 +459,7 @@ namespace DalraNia.Exporters {
 		/// specific to least, and web pages before the normal case.
 		/// </summary>
 		private static ShowHideTypes GetShowHideType(ILibraryItem Item) {
-			if (Item.Type == LibraryItemTypes.Shape || Item is Shape || Item is Shapes || Item.Type == LibraryItemTypes.BitmapItem || (Item is Button && ((Button)Item).FillType != ButtonFillTypes.Native)) return ShowHideTypes.Shape;
+			if (Item.Type == LibraryItemTypes.GIF || Item is Shape || Item is Shapes || Item.Type == LibraryItemTypes.Image || (Item is Button && ((Button)Item).FillType != ButtonFillTypes.HTML)) return ShowHideTypes.Shape;
 			else if (Item.RotateDivision == 0 && Item.HasVerticalText) return ShowHideTypes.VText;
 			else if (Item.RotateDivision == 90 && Item.HasOuterBorder && Item.HasVerticalText) return ShowHideTypes.Rotate90HasOuterBorderVText;
 			else if (Item.RotateDivision == 90 && Item.HasVerticalText) return ShowHideTypes.Rotate90VText;

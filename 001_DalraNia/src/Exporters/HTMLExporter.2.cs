@@ -133,16 +133,16 @@ namespace DalraNia.Exporters
 			switch(MyMovie.Scale)
 			{
 				// Only the horizontal axis is centred here; the movie is pinned to the top.
-				case MovieScale.NoScaleTop:
+				case MovieScale.Top:
 					//offset the horizontal to start in middle
 					MyData.Append("B+=\"Mouse.X-=("+GetVariableName("PageWidth")+"-"+MyMovie.Width+")/2;"+ER+"\";"+E);
 					break;
-				case MovieScale.OriginalScale:
+				case MovieScale.Center:
 					//offset the horizontal and vertical to start in middle
 					MyData.Append("B+=\"Mouse.X-=("+GetVariableName("PageWidth")+"-"+MyMovie.Width+")/2;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y-=("+GetVariableName("PageHeight")+"-"+MyMovie.Height+")/2;"+ER+"\";"+E);
 					break;
-				case MovieScale.ShowAll:
+				case MovieScale.Fill:
 					// Example: page 1000x600, movie 800x600 gives Scale=max(1.25,1)=1.25. The X
 					// offset is (1000-1250/1.25*1.25... i.e. (1000-1000)/2=0, and X is then
 					// divided by 1.25.
@@ -150,13 +150,13 @@ namespace DalraNia.Exporters
 					MyData.Append("B+=\"Mouse.X=(Mouse.X-("+GetVariableName("PageWidth")+"-(Scale*"+MyMovie.Width+"))/2)/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+"))/2)/Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.NoBorder:
+				case MovieScale.Fit:
 					MyData.Append("B+=\"var Scale=Math.min("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X=(Mouse.X-("+GetVariableName("PageWidth")+"-(Scale*"+MyMovie.Width+"))/2)/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+"))/2)/Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.ExactFit:
-				case MovieScale.ExactFitWidth:
+				case MovieScale.VerticalDocument:
+				case MovieScale.HorizontalDocument:
 					// One scale taken from the width is applied to both axes, matching OnResize,
 					// which derives the page height from the width for ExactFit.
 					MyData.Append("B+=\"var Scale=("+GetVariableName("PageWidth")+"/"+MyMovie.Width+");"+ER+"\";"+E);
@@ -166,113 +166,113 @@ namespace DalraNia.Exporters
 				case MovieScale.None:
 					//no change in mouse
 					break;
-				case MovieScale.NoScaleRight:
+				case MovieScale.TopRight:
 					//offset by the difference between the page width and the movie width
 					MyData.Append("B+=\"Mouse.X-="+GetVariableName("PageWidth")+"-"+MyMovie.Width+";"+ER+"\";"+E);
 					break;
-				case MovieScale.NoScaleBottom:
+				case MovieScale.BottomLeft:
 					//offset by the difference between the page height and the movie height
 					MyData.Append("B+=\"Mouse.Y-="+GetVariableName("PageHeight")+"-"+MyMovie.Height+";"+ER+"\";"+E);
 					break;
-				case MovieScale.NoScaleLeft:
+				case MovieScale.Left:
 					//offset the vertical to start in middle
 					MyData.Append("B+=\"Mouse.Y-=("+GetVariableName("PageHeight")+"-"+MyMovie.Height+")/2;"+ER+"\";"+E);
 					break;
-				case MovieScale.NoScaleTopRight:
+				case MovieScale.Right:
 					//offset by the difference between the page width and the movie width
 					MyData.Append("B+=\"Mouse.X-="+GetVariableName("PageWidth")+"-"+MyMovie.Width+";"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y-=("+GetVariableName("PageHeight")+"-"+MyMovie.Height+")/2;"+ER+"\";"+E);
 					break;
-				case MovieScale.NoScaleBottomLeft:
+				case MovieScale.BottomRight:
 					//offset by the difference between the page width and the movie width
 					MyData.Append("B+=\"Mouse.X-="+GetVariableName("PageWidth")+"-"+MyMovie.Width+";"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y-="+GetVariableName("PageHeight")+"-"+MyMovie.Height+";"+ER+"\";"+E);
 					break;
-				case MovieScale.NoScaleBottomMiddle:
+				case MovieScale.Bottom:
 					//offset by the difference between the page width and the movie width
 					MyData.Append("B+=\"Mouse.X-=("+GetVariableName("PageWidth")+"-"+MyMovie.Width+")/2;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y-="+GetVariableName("PageHeight")+"-"+MyMovie.Height+";"+ER+"\";"+E);
 					break;
 				// With no offset the square variants anchor at the top left. The variants below
 				// subtract the full leftover for right or bottom, or half for middle.
-				case MovieScale.ShowAllSquare:
+				case MovieScale.FillTopLeft:
 					MyData.Append("B+=\"var Scale=Math.max("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X/=Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y/=Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.ShowAllSquareTop:
+				case MovieScale.FillTop:
 					MyData.Append("B+=\"var Scale=Math.max("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X=(Mouse.X-("+GetVariableName("PageWidth")+"-(Scale*"+MyMovie.Width+"))/2)/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y/=Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.ShowAllSquareRight:
+				case MovieScale.FillTopRight:
 					MyData.Append("B+=\"var Scale=Math.max("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					// No /2 here: a right anchor places all leftover width on the left side.
 					MyData.Append("B+=\"Mouse.X=(Mouse.X-("+GetVariableName("PageWidth")+"-(Scale*"+MyMovie.Width+")))/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y/=Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.ShowAllSquareTopRight:
+				case MovieScale.FillRight:
 					MyData.Append("B+=\"var Scale=Math.max("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X=(Mouse.X-("+GetVariableName("PageWidth")+"-(Scale*"+MyMovie.Width+")))/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+"))/2)/Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.ShowAllSquareBottomRight:
+				case MovieScale.FillBottomRight:
 					MyData.Append("B+=\"var Scale=Math.max("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X=(Mouse.X-("+GetVariableName("PageWidth")+"-(Scale*"+MyMovie.Width+")))/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+")))/Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.ShowAllSquareTopLeft:
+				case MovieScale.FillBottom:
 					MyData.Append("B+=\"var Scale=Math.max("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X=(Mouse.X-("+GetVariableName("PageWidth")+"-(Scale*"+MyMovie.Width+"))/2)/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+")))/Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.ShowAllSquareBottomLeft:
+				case MovieScale.FillBottomLeft:
 					MyData.Append("B+=\"var Scale=Math.max("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X/=Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+")))/Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.ShowAllSquareBottomMiddle:
+				case MovieScale.FillLeft:
 					MyData.Append("B+=\"var Scale=Math.max("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X/=Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+"))/2)/Scale;"+ER+"\";"+E);
 					break;
 				// NoBorder variants use min of the two ratios, where ShowAll variants use max.
-				case MovieScale.NoBorderBottom:
+				case MovieScale.FitTopLeft:
 					MyData.Append("B+=\"var Scale=Math.min("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X/=Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y/=Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.NoBorderTop:
+				case MovieScale.FitTop:
 					MyData.Append("B+=\"var Scale=Math.min("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X=(Mouse.X-("+GetVariableName("PageWidth")+"-(Scale*"+MyMovie.Width+"))/2)/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y/=Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.NoBorderRight:
+				case MovieScale.FitTopRight:
 					MyData.Append("B+=\"var Scale=Math.min("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X=(Mouse.X-("+GetVariableName("PageWidth")+"-(Scale*"+MyMovie.Width+")))/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y/=Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.NoBorderTopRight:
+				case MovieScale.FitRight:
 					MyData.Append("B+=\"var Scale=Math.min("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X=(Mouse.X-("+GetVariableName("PageWidth")+"-(Scale*"+MyMovie.Width+")))/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+"))/2)/Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.NoBorderBottomRight:
+				case MovieScale.FitBottomRight:
 					MyData.Append("B+=\"var Scale=Math.min("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X=(Mouse.X-("+GetVariableName("PageWidth")+"-(Scale*"+MyMovie.Width+")))/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+")))/Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.NoBorderTopLeft:
+				case MovieScale.FitBottom:
 					MyData.Append("B+=\"var Scale=Math.min("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X=(Mouse.X-("+GetVariableName("PageWidth")+"-(Scale*"+MyMovie.Width+"))/2)/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+")))/Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.NoBorderBottomLeft:
+				case MovieScale.FitBottomLeft:
 					MyData.Append("B+=\"var Scale=Math.min("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X/=Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+")))/Scale;"+ER+"\";"+E);
 					break;
-				case MovieScale.NoBorderBottomMiddle:
+				case MovieScale.FitLeft:
 					MyData.Append("B+=\"var Scale=Math.min("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X/=Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+"))/2)/Scale;"+ER+"\";"+E);
@@ -382,7 +382,7 @@ namespace DalraNia.Exporters
 			{
 				// Only the width is measured; the height follows from the movie's aspect ratio.
 				// Example: movie 800x600, page width 1000 gives PageHeight 1000*0.75=750.
-				case MovieScale.ExactFit:
+				case MovieScale.VerticalDocument:
 					MyData.Append("B+=\"function "+GetFunctionName("OnResize")+"() {"+GetVariableName("PageWidth")+
 										"="+GetFunctionName("GetPageWidth")+"();"+GetVariableName("PageHeight")+
 										"="+GetVariableName("PageWidth")+"*"+
@@ -396,7 +396,7 @@ namespace DalraNia.Exporters
 					break;
 				// The reverse of ExactFit: the height is measured and the width derived. Example:
 				// movie 800x600, page height 600 gives PageWidth 600*1.3333=800.
-				case MovieScale.ExactFitWidth:
+				case MovieScale.HorizontalDocument:
 					MyData.Append("B+=\"function "+GetFunctionName("OnResize")+"() {"+GetVariableName("PageHeight")+
 								  "="+GetFunctionName("GetPageHeight")+"();"+GetVariableName("PageWidth")+
 								  "="+GetVariableName("PageHeight")+"*"+

@@ -89,7 +89,7 @@ namespace DalraNia.Exporters
             // leave coordinates unchanged.
             switch (MyMovie.Scale)
             {
-                case MovieScale.NoScale:
+                case MovieScale.Center:
                     // Without clipping, the scene fills the whole page, so the movie is centred by
                     // offsetting each sprite. With clipping, the scene element itself is centred
                     // in ShowScene, so no offset is needed here.
@@ -102,9 +102,9 @@ namespace DalraNia.Exporters
                 // Borders and fonts cannot be stretched per axis, so they use the smaller factor.
                 // Example: a 1600x900 page and an 800x600 movie give ScaleX 2, ScaleY 1.5 and
                 // PScale 1.5.
-                case MovieScale.ScaleCenter:
-                case MovieScale.ScaleStretch:
-                case MovieScale.ScaleExactFit:
+                case MovieScale.Stretch:
+                case MovieScale.HorizontalDocument:
+                case MovieScale.VerticalDocument:
                     HtmlBuilder.Append("B+=\"var ScaleX=(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"var ScaleY=(" + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.min(ScaleX,ScaleY);" + ER + "\";" + E);
@@ -114,7 +114,7 @@ namespace DalraNia.Exporters
                 // The whole movie stays visible with its aspect ratio kept, using the smaller of
                 // the two ratios. Example: a 1000x600 page and an 800x600 movie give PScale
                 // min(1.25,1)=1.
-                case MovieScale.ScaleHide:
+                case MovieScale.Fit:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     if (MyMovie.Clip)
                     {
@@ -130,7 +130,7 @@ namespace DalraNia.Exporters
                 // is cut off by the scene's overflow:hidden. Example: a 1000x600 page and an
                 // 800x600 movie give PScale 1.25. Y then gains (600-750)/2=-75, so the top and
                 // bottom are cropped equally.
-                case MovieScale.ScaleCrop:
+                case MovieScale.Fill:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"X=(" + GetVariableName("PageWidth") + "-(" + MyMovie.Width + "*" + GetVariableName("PScale") + "))/2+(X*" + GetVariableName("PScale") + ");Y=(" + GetVariableName("PageHeight") + "-(" + MyMovie.Height + "*" + GetVariableName("PScale") + "))/2+(Y*" + GetVariableName("PScale") + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
@@ -138,7 +138,7 @@ namespace DalraNia.Exporters
                 // The ShowAll modes share one pattern. PScale is the smaller ratio. When clipping,
                 // the scene element is placed by ShowScene and sprites are only scaled. Otherwise
                 // the offset for that alignment is added to the scaled coordinates here.
-                case MovieScale.ScaleShowAllTopLeft:
+                case MovieScale.FitTopLeft:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     if (MyMovie.Clip)
                     {
@@ -150,7 +150,7 @@ namespace DalraNia.Exporters
                     }
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllTop:
+                case MovieScale.FitTop:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     if (MyMovie.Clip)
                     {
@@ -162,7 +162,7 @@ namespace DalraNia.Exporters
                     }
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllTopRight:
+                case MovieScale.FitTopRight:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     if (MyMovie.Clip)
                     {
@@ -174,7 +174,7 @@ namespace DalraNia.Exporters
                     }
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllBottomLeft:
+                case MovieScale.FitRight:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     if (MyMovie.Clip)
                     {
@@ -186,7 +186,7 @@ namespace DalraNia.Exporters
                     }
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllBottomRight:
+                case MovieScale.FitBottomRight:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     if (MyMovie.Clip)
                     {
@@ -198,7 +198,7 @@ namespace DalraNia.Exporters
                     }
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllBottom:
+                case MovieScale.FitBottom:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     if (MyMovie.Clip)
                     {
@@ -210,7 +210,7 @@ namespace DalraNia.Exporters
                     }
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllCenter:
+                case MovieScale.FitBottomLeft:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     if (MyMovie.Clip)
                     {
@@ -222,7 +222,7 @@ namespace DalraNia.Exporters
                     }
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllBottomCenter:
+                case MovieScale.FitLeft:
                     HtmlBuilder.Append("B+=\"var " + GetVariableName("PScale") + "=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     if (MyMovie.Clip)
                     {
@@ -237,43 +237,43 @@ namespace DalraNia.Exporters
                 // The ShowAll Center modes do not scale. They only shift sprites by all or half of
                 // the spare page space, and only when not clipping. When clipping, ShowScene
                 // places the scene element instead.
-                case MovieScale.ScaleShowAllCenterLeft:
+                case MovieScale.Top:
                     if (!MyMovie.Clip)
                     {
                         HtmlBuilder.Append("B+=\"X+=(" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ")/2;" + ER + "\";" + E);
                     }
                     break;
-                case MovieScale.ScaleShowAllCenterRight:
+                case MovieScale.TopRight:
                     if (!MyMovie.Clip)
                     {
                         HtmlBuilder.Append("B+=\"X+=(" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ");" + ER + "\";" + E);
                     }
                     break;
-                case MovieScale.ScaleShowAllCenterTop:
+                case MovieScale.Right:
                     if (!MyMovie.Clip)
                     {
                         HtmlBuilder.Append("B+=\"X+=(" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ");Y+=(" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ")/2;" + ER + "\";" + E);
                     }
                     break;
-                case MovieScale.ScaleShowAllCenterBottom:
+                case MovieScale.BottomRight:
                     if (!MyMovie.Clip)
                     {
                         HtmlBuilder.Append("B+=\"X+=(" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ");Y+=(" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ");" + ER + "\";" + E);
                     }
                     break;
-                case MovieScale.ScaleShowAllCenterCenter:
+                case MovieScale.Bottom:
                     if (!MyMovie.Clip)
                     {
                         HtmlBuilder.Append("B+=\"X+=(" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ")/2;Y+=(" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ");" + ER + "\";" + E);
                     }
                     break;
-                case MovieScale.ScaleShowAllTopCenter:
+                case MovieScale.BottomLeft:
                     if (!MyMovie.Clip)
                     {
                         HtmlBuilder.Append("B+=\"Y+=(" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ");" + ER + "\";" + E);
                     }
                     break;
-                case MovieScale.ScaleShowAllCenterTopCenter:
+                case MovieScale.Left:
                     if (!MyMovie.Clip)
                     {
                         HtmlBuilder.Append("B+=\"Y+=(" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ")/2;" + ER + "\";" + E);
@@ -282,42 +282,42 @@ namespace DalraNia.Exporters
                 // The Crop modes always scale by the larger ratio and always add their alignment
                 // offset, because they do not check Clip. ShowScene gives these modes a page-sized
                 // scene element either way.
-                case MovieScale.ScaleCropLeft:
+                case MovieScale.FillTopLeft:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"X=(X*" + GetVariableName("PScale") + ");Y=(Y*" + GetVariableName("PScale") + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleCropTopRight:
+                case MovieScale.FillTop:
                     HtmlBuilder.Append("B+=\"var " + GetVariableName("PScale") + "=Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"X=(" + GetVariableName("PageWidth") + "-(" + MyMovie.Width + "*" + GetVariableName("PScale") + "))/2+(X*" + GetVariableName("PScale") + ");Y=(Y*" + GetVariableName("PScale") + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleCropRight:
+                case MovieScale.FillTopRight:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"X=(" + GetVariableName("PageWidth") + "-(" + MyMovie.Width + "*" + GetVariableName("PScale") + "))+(X*" + GetVariableName("PScale") + ");Y=(Y*" + GetVariableName("PScale") + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleCropTop:
+                case MovieScale.FillRight:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"X=(" + GetVariableName("PageWidth") + "-(" + MyMovie.Width + "*" + GetVariableName("PScale") + "))+(X*" + GetVariableName("PScale") + ");Y=(" + GetVariableName("PageHeight") + "-(" + MyMovie.Height + "*" + GetVariableName("PScale") + "))/2+(Y*" + GetVariableName("PScale") + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleCropBottom:
+                case MovieScale.FillBottomRight:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"X=(" + GetVariableName("PageWidth") + "-(" + MyMovie.Width + "*" + GetVariableName("PScale") + "))+(X*" + GetVariableName("PScale") + ");Y=(" + GetVariableName("PageHeight") + "-(" + MyMovie.Height + "*" + GetVariableName("PScale") + "))+(Y*" + GetVariableName("PScale") + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleCropCenter:
+                case MovieScale.FillBottom:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"X=(" + GetVariableName("PageWidth") + "-(" + MyMovie.Width + "*" + GetVariableName("PScale") + "))/2+(X*" + GetVariableName("PScale") + ");Y=(" + GetVariableName("PageHeight") + "-(" + MyMovie.Height + "*" + GetVariableName("PScale") + "))+(Y*" + GetVariableName("PScale") + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleCropTopLeft:
+                case MovieScale.FillBottomLeft:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"X=(X*" + GetVariableName("PScale") + ");Y=(" + GetVariableName("PageHeight") + "-(" + MyMovie.Height + "*" + GetVariableName("PScale") + "))+(Y*" + GetVariableName("PScale") + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleCropTopCenter:
+                case MovieScale.FillLeft:
                     HtmlBuilder.Append("B+=\"" + GetVariableName("PScale") + "=Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"X=(X*" + GetVariableName("PScale") + ");Y=(" + GetVariableName("PageHeight") + "-(" + MyMovie.Height + "*" + GetVariableName("PScale") + "))/2+(Y*" + GetVariableName("PScale") + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
@@ -374,7 +374,7 @@ namespace DalraNia.Exporters
                 // Old Internet Explorer: the angle is first normalised into 0..360. Image sprites
                 // use the element's rotation property, and the first child gets the opposite
                 // angle.
-                HtmlBuilder.Append("B+=\"if(Angle!=0){while(Angle>360){Angle-=360;}while(Angle<0){Angle+=360;}if(Type==" + (int)SpriteType.Image + "){Div.style.rotation=Angle;if(Div.firstChild!=null){Div.firstChild.angle=-Angle;}}else{" + ER + "\";" + E);
+                HtmlBuilder.Append("B+=\"if(Angle!=0){while(Angle>360){Angle-=360;}while(Angle<0){Angle+=360;}if(Type==" + (int)ShowHideTypes.Shape + "){Div.style.rotation=Angle;if(Div.firstChild!=null){Div.firstChild.angle=-Angle;}}else{" + ER + "\";" + E);
                 // Other sprites on old Internet Explorer get a rotation matrix filter with auto
                 // expand. The centre is shifted by the box growth, in the same way as for skew.
                 // Example: Angle 90 with Width 200 and Height 100 gives C=0 and S=1. Then
@@ -395,7 +395,7 @@ namespace DalraNia.Exporters
             {
                 // With outer borders, rectangles and text boxes are moved by the border width and
                 // shrunk by twice that width. The border then sits inside the stored outline.
-                HtmlBuilder.Append("B+=\"if(Type==" + (int)SpriteType.Rectangle + "||Type==" + (int)SpriteType.Textbox + "){X-=BorderWidth;Y-=BorderWidth;Width-=BorderWidth*2;Height-=BorderWidth*2;}" + ER + "\";" + E);
+                HtmlBuilder.Append("B+=\"if(Type==" + (int)ShowHideTypes.Rotate90HasOuterBorder + "||Type==" + (int)ShowHideTypes.Rotate90HasOuterBorderVText + "){X-=BorderWidth;Y-=BorderWidth;Width-=BorderWidth*2;Height-=BorderWidth*2;}" + ER + "\";" + E);
             }
             // The style is written only when it has changed, so unchanged frames do not rewrite
             // the element's style. This must come before left, top, width and height are set,
@@ -427,7 +427,7 @@ namespace DalraNia.Exporters
             {
                 // Newer browsers also size the first TD or DIV found along the chain of first
                 // children of text sprites. This lets the inner content fill the new box.
-                HtmlBuilder.Append("B+=\"if((IE==-1||IE>=9)&&(Type==" + (int)SpriteType.Text + "||Type==" + (int)SpriteType.Textbox + "||Type==" + (int)SpriteType.TextControl + ")){var IDiv=Div.firstChild;while(IDiv!=null){if(IDiv.nodeName.toUpperCase()=='TD'||IDiv.nodeName.toUpperCase()=='DIV'){IDiv.style.width=Width.toFixed(2)+" + GetVariableName("PX") + ";IDiv.style.height=Height.toFixed(2)+" + GetVariableName("PX") + ";break;}IDiv=IDiv.firstChild;}}" + ER + "\";" + E);
+                HtmlBuilder.Append("B+=\"if((IE==-1||IE>=9)&&(Type==" + (int)ShowHideTypes.VText + "||Type==" + (int)ShowHideTypes.Rotate90HasOuterBorderVText + "||Type==" + (int)ShowHideTypes.Rotate90VText + ")){var IDiv=Div.firstChild;while(IDiv!=null){if(IDiv.nodeName.toUpperCase()=='TD'||IDiv.nodeName.toUpperCase()=='DIV'){IDiv.style.width=Width.toFixed(2)+" + GetVariableName("PX") + ";IDiv.style.height=Height.toFixed(2)+" + GetVariableName("PX") + ";break;}IDiv=IDiv.firstChild;}}" + ER + "\";" + E);
             }
             // Newer browsers show table elements with display set to the Table value and
             // everything else with Visible. Old Internet Explorer always uses Visible. The else
@@ -443,7 +443,7 @@ namespace DalraNia.Exporters
                 // Page sprites are loaded only when shown. The real address is taken from the
                 // title and put into src. HideSprite sets it back to about:blank, which unloads
                 // the page.
-                HtmlBuilder.Append("B+=\"if(Type==" + (int)SpriteType.Page + "&&Div.src==\\\"about:blank\\\"){Div.src=Div.title;};" + ER + "\";" + E);
+                HtmlBuilder.Append("B+=\"if(Type==" + (int)ShowHideTypes.WebPage + "&&Div.src==\\\"about:blank\\\"){Div.src=Div.title;};" + ER + "\";" + E);
             }
             HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
 
@@ -454,7 +454,7 @@ namespace DalraNia.Exporters
             HtmlBuilder.Append("B+=\"if(Div.style.cssText!=" + GetVariableName("Style") + "){Div.style.cssText=" + GetVariableName("Style") + ";}" + ER + "\";" + E);
             if (HasPage || HasYouTube || HasVimeo)
             {
-                HtmlBuilder.Append("B+=\"if(Type==" + (int)SpriteType.Page + "&&Div.src!=\\\"about:blank\\\"){Div.src=\\\"about:blank\\\";};" + ER + "\";" + E);
+                HtmlBuilder.Append("B+=\"if(Type==" + (int)ShowHideTypes.WebPage + "&&Div.src!=\\\"about:blank\\\"){Div.src=\\\"about:blank\\\";};" + ER + "\";" + E);
             }
             HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
 
@@ -502,30 +502,30 @@ namespace DalraNia.Exporters
             {
                 // Crop and per-axis stretch modes always use a container the size of the page,
                 // whatever Clip is.
-                case MovieScale.ScaleCrop:
-                case MovieScale.ScaleCenter:
-                case MovieScale.ScaleStretch:
-                case MovieScale.ScaleExactFit:
-                case MovieScale.ScaleCropLeft:
-                case MovieScale.ScaleCropTopRight:
-                case MovieScale.ScaleCropRight:
-                case MovieScale.ScaleCropTop:
-                case MovieScale.ScaleCropBottom:
-                case MovieScale.ScaleCropCenter:
-                case MovieScale.ScaleCropTopLeft:
-                case MovieScale.ScaleCropTopCenter:
+                case MovieScale.Fill:
+                case MovieScale.Stretch:
+                case MovieScale.HorizontalDocument:
+                case MovieScale.VerticalDocument:
+                case MovieScale.FillTopLeft:
+                case MovieScale.FillTop:
+                case MovieScale.FillTopRight:
+                case MovieScale.FillRight:
+                case MovieScale.FillBottomRight:
+                case MovieScale.FillBottom:
+                case MovieScale.FillBottomLeft:
+                case MovieScale.FillLeft:
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     break;
                 // When clipping, the container is the size of the movie and centred on the page.
                 // Otherwise it covers the page and the sprites carry the offset.
-                case MovieScale.NoScale:
+                case MovieScale.Center:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:\\\"+((" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ")/2)+\\\"px;top:\\\"+((" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ")/2)+\\\"px;width:" + MyMovie.Width + "px;height:" + MyMovie.Height + "px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}else{" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleNoBorder:
+                case MovieScale.None:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:" + MyMovie.Width + "px;height:" + MyMovie.Height + "px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}else{" + ER + "\";" + E);
@@ -535,7 +535,7 @@ namespace DalraNia.Exporters
                 // When clipping, the container is the scaled movie, centred. Example: a 1000x600
                 // page and an 800x600 movie give Scale 1, so the container is at left 100, top 0,
                 // with size 800x600.
-                case MovieScale.ScaleHide:
+                case MovieScale.Fit:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"var Scale=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:\\\"+((" + GetVariableName("PageWidth") + "-(Scale*" + MyMovie.Width + "))/2)+\\\"px;top:\\\"+((" + GetVariableName("PageHeight") + "-(Scale*" + MyMovie.Height + "))/2)+\\\"px;width:\\\"+(Scale*" + MyMovie.Width + ")+\\\"px;height:\\\"+(Scale*" + MyMovie.Height + ")+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
@@ -546,7 +546,7 @@ namespace DalraNia.Exporters
                 // The other ShowAll modes follow the same pattern. When clipping, the container is
                 // the movie scaled by the smaller ratio, placed at that mode's corner or edge.
                 // Otherwise it covers the page.
-                case MovieScale.ScaleShowAllTopLeft:
+                case MovieScale.FitTopLeft:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"var Scale=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+(Scale*" + MyMovie.Width + ")+\\\"px;height:\\\"+(Scale*" + MyMovie.Height + ")+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
@@ -554,7 +554,7 @@ namespace DalraNia.Exporters
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllTop:
+                case MovieScale.FitTop:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"var Scale=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:\\\"+((" + GetVariableName("PageWidth") + "-(Scale*" + MyMovie.Width + "))/2)+\\\"px;top:0px;width:\\\"+(Scale*" + MyMovie.Width + ")+\\\"px;height:\\\"+(Scale*" + MyMovie.Height + ")+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
@@ -562,7 +562,7 @@ namespace DalraNia.Exporters
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllTopRight:
+                case MovieScale.FitTopRight:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"var Scale=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:\\\"+((" + GetVariableName("PageWidth") + "-(Scale*" + MyMovie.Width + ")))+\\\"px;top:0px;width:\\\"+(Scale*" + MyMovie.Width + ")+\\\"px;height:\\\"+(Scale*" + MyMovie.Height + ")+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
@@ -570,7 +570,7 @@ namespace DalraNia.Exporters
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllBottomLeft:
+                case MovieScale.FitRight:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"var Scale=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:\\\"+((" + GetVariableName("PageWidth") + "-(Scale*" + MyMovie.Width + ")))+\\\"px;top:\\\"+((" + GetVariableName("PageHeight") + "-(Scale*" + MyMovie.Height + "))/2)+\\\"px;width:\\\"+(Scale*" + MyMovie.Width + ")+\\\"px;height:\\\"+(Scale*" + MyMovie.Height + ")+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
@@ -578,7 +578,7 @@ namespace DalraNia.Exporters
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllBottomRight:
+                case MovieScale.FitBottomRight:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"var Scale=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:\\\"+((" + GetVariableName("PageWidth") + "-(Scale*" + MyMovie.Width + ")))+\\\"px;top:\\\"+((" + GetVariableName("PageHeight") + "-(Scale*" + MyMovie.Height + ")))+\\\"px;width:\\\"+(Scale*" + MyMovie.Width + ")+\\\"px;height:\\\"+(Scale*" + MyMovie.Height + ")+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
@@ -586,7 +586,7 @@ namespace DalraNia.Exporters
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllBottom:
+                case MovieScale.FitBottom:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"var Scale=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:\\\"+((" + GetVariableName("PageWidth") + "-(Scale*" + MyMovie.Width + "))/2)+\\\"px;top:\\\"+((" + GetVariableName("PageHeight") + "-(Scale*" + MyMovie.Height + ")))+\\\"px;width:\\\"+(Scale*" + MyMovie.Width + ")+\\\"px;height:\\\"+(Scale*" + MyMovie.Height + ")+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
@@ -594,7 +594,7 @@ namespace DalraNia.Exporters
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllCenter:
+                case MovieScale.FitBottomLeft:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"var Scale=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:\\\"+((" + GetVariableName("PageHeight") + "-(Scale*" + MyMovie.Height + ")))+\\\"px;width:\\\"+(Scale*" + MyMovie.Width + ")+\\\"px;height:\\\"+(Scale*" + MyMovie.Height + ")+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
@@ -602,7 +602,7 @@ namespace DalraNia.Exporters
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllBottomCenter:
+                case MovieScale.FitLeft:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"var Scale=Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:\\\"+((" + GetVariableName("PageHeight") + "-(Scale*" + MyMovie.Height + "))/2)+\\\"px;width:\\\"+(Scale*" + MyMovie.Width + ")+\\\"px;height:\\\"+(Scale*" + MyMovie.Height + ")+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
@@ -612,7 +612,7 @@ namespace DalraNia.Exporters
                     break;
                 // When clipping, the container is the unscaled movie at the top-left corner. When
                 // not clipping, it covers the whole page.
-                case MovieScale.NoScaleTopLeft:
+                case MovieScale.TopLeft:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:" + MyMovie.Width + "px;height:" + MyMovie.Height + "px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}else{" + ER + "\";" + E);
@@ -622,49 +622,49 @@ namespace DalraNia.Exporters
                 // The unscaled ShowAll Center modes place a container the size of the movie,
                 // offset by all or half of the spare page space, which matches the sprite offsets
                 // used when not clipping.
-                case MovieScale.ScaleShowAllCenterLeft:
+                case MovieScale.Top:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:\\\"+((" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ")/2)+\\\"px;top:0px;width:" + MyMovie.Width + "px;height:" + MyMovie.Height + "px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}else{" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllCenterRight:
+                case MovieScale.TopRight:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:\\\"+((" + GetVariableName("PageWidth") + "-" + MyMovie.Width + "))+\\\"px;top:0px;width:" + MyMovie.Width + "px;height:" + MyMovie.Height + "px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}else{" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllCenterTop:
+                case MovieScale.Right:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:\\\"+((" + GetVariableName("PageWidth") + "-" + MyMovie.Width + "))+\\\"px;top:\\\"+((" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ")/2)+\\\"px;width:" + MyMovie.Width + "px;height:" + MyMovie.Height + "px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}else{" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllCenterBottom:
+                case MovieScale.BottomRight:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:\\\"+((" + GetVariableName("PageWidth") + "-" + MyMovie.Width + "))+\\\"px;top:\\\"+((" + GetVariableName("PageHeight") + "-" + MyMovie.Height + "))+\\\"px;width:" + MyMovie.Width + "px;height:" + MyMovie.Height + "px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}else{" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllCenterCenter:
+                case MovieScale.Bottom:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:\\\"+((" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ")/2)+\\\"px;top:\\\"+((" + GetVariableName("PageHeight") + "-" + MyMovie.Height + "))+\\\"px;width:" + MyMovie.Width + "px;height:" + MyMovie.Height + "px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}else{" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllTopCenter:
+                case MovieScale.BottomLeft:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:\\\"+((" + GetVariableName("PageHeight") + "-" + MyMovie.Height + "))+\\\"px;width:" + MyMovie.Width + "px;height:" + MyMovie.Height + "px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}else{" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                case MovieScale.ScaleShowAllCenterTopCenter:
+                case MovieScale.Left:
                     HtmlBuilder.Append("B+=\"if(Clip){" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:\\\"+((" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ")/2)+\\\"px;width:" + MyMovie.Width + "px;height:" + MyMovie.Height + "px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}else{" + ER + "\";" + E);

@@ -116,8 +116,8 @@ namespace DalraNia.Exporters
 			// stored width and height.
 			switch(MyMovie.Scale)
 			{
-				case MovieScale.Ratio4v3: H = (int)(W * 0.75); break;
-				case MovieScale.Ratio3v4: W = (int)(H / 0.75); break;
+				case MovieScale.VerticalDocument: H = (int)(W * 0.75); break;
+				case MovieScale.HorizontalDocument: W = (int)(H / 0.75); break;
 			}
 
 			// A transparent movie needs both allowtransparency and a transparent background on the

@@ -129,7 +129,7 @@ namespace DalraNia.Exporters
                                 case LibraryItemTypes.Button:
                                 // SMButton items are cast to Button, so the shared handler code
                                 // relies on SMButton being a Button.
-                                case LibraryItemTypes.SMButton:
+                                case LibraryItemTypes.ToggleButton:
                                     {
                                         Button B = ((Button)MyLibraryItem);
                                         if (!string.IsNullOrEmpty(B.OnClick))
@@ -174,7 +174,7 @@ namespace DalraNia.Exporters
                                         }
                                     }
                                     break;
-                                case LibraryItemTypes.TimelineWrapper:
+                                case LibraryItemTypes.Timeline:
                                     {
                                         Timeline TW = ((Timeline)MyLibraryItem);
                                         if (TW.TimelineData != null && TW.TimelineData.CurrentScene != null)
@@ -219,7 +219,7 @@ namespace DalraNia.Exporters
                                 case LibraryItemTypes.InputCheckbox:
                                 // Radio items are cast to InputCheckbox, so this branch relies on
                                 // the radio type sharing that class.
-                                case LibraryItemTypes.InputRadio:
+                                case LibraryItemTypes.InputOption:
                                     {
                                         InputCheckbox B = ((InputCheckbox)MyLibraryItem);
                                         if (!string.IsNullOrEmpty(B.OnChange))
@@ -255,7 +255,7 @@ namespace DalraNia.Exporters
                                 case LibraryItemTypes.InputText:
                                 // TextArea and InputPassword are cast to InputText and share its
                                 // handler set.
-                                case LibraryItemTypes.TextArea:
+                                case LibraryItemTypes.InputMultilineText:
                                 case LibraryItemTypes.InputPassword:
                                     {
                                         InputText B = ((InputText)MyLibraryItem);

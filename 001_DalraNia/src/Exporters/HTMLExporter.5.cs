@@ -65,9 +65,9 @@ namespace DalraNia.Exporters
 
 									if (Item.Type == LibraryItemTypes.ImageViewer)
 										on = GetFunctionName("IVUpdate" + Sprite.ItemName);
-									else if (Item.Type == LibraryItemTypes.SoundViewer)
+									else if (Item.Type == LibraryItemTypes.ImageSequence)
 										on = GetFunctionName("ISUpdate" + Sprite.ItemName);
-									else if (Item.Type == LibraryItemTypes.SpriteViewer)
+									else if (Item.Type == LibraryItemTypes.ImageGrid)
 										on = GetFunctionName("IGUpdate" + Sprite.ItemName);
 									else if (Item.Type == LibraryItemTypes.Timeline)
 									{
@@ -131,7 +131,7 @@ namespace DalraNia.Exporters
 				{
 					key = MyMovie.Library[iLibrary];
 					Item = MyMovie.Library[key];
-					if (Item.Type == LibraryItemTypes.Sound || Item.Type == LibraryItemTypes.Music)
+					if (Item.Type == LibraryItemTypes.Sound || Item.Type == LibraryItemTypes.SoundLink)
 					{
 						s = Tools.StringToLower(key);
 						if (!SoundsUsed.ContainsKey(key))
@@ -469,100 +469,100 @@ namespace DalraNia.Exporters
 
 			while (EnumEasing.MoveNext())
 			{
-				if (EnumEasing.Current.Key != EasingTypes.None)
+				if (EnumEasing.Current.Key != EasingTypes.EaseLinear)
 				{
 					switch (EnumEasing.Current.Key)
 					{
-						case EasingTypes.Quad_In:
+						case EasingTypes.EaseInQuad:
 							Func = "return Pos * Pos;";
 							break;
-						case EasingTypes.Quad_Out:
+						case EasingTypes.EaseOutQuad:
 							Func = "return -Pos * (Pos - 2);";
 							break;
-						case EasingTypes.Quad_InOut:
+						case EasingTypes.EaseInOutQuad:
 							Func = "if ((Pos /= .5) < 1) return .5 * Pos * Pos;return -.5 * ((--Pos) * (Pos - 2) - 1);";
 							break;
-						case EasingTypes.Cubic_In:
+						case EasingTypes.EaseInCubic:
 							Func = "return Pos * Pos * Pos;";
 							break;
-						case EasingTypes.Cubic_Out:
+						case EasingTypes.EaseOutCubic:
 							Func = "return ((Pos = Pos - 1) * Pos * Pos + 1);";
 							break;
-						case EasingTypes.Cubic_InOut:
+						case EasingTypes.EaseInOutCubic:
 							Func = "if ((Pos /= .5) < 1) { return .5 * Pos * Pos * Pos; }return .5 * ((Pos -= 2) * Pos * Pos + 2);";
 							break;
-						case EasingTypes.Quart_In:
+						case EasingTypes.EaseInQuart:
 							Func = "return (Pos /= 1) * Pos * Pos * Pos;";
 							break;
-						case EasingTypes.Quart_Out:
+						case EasingTypes.EaseOutQuart:
 							Func = "return -((Pos = Pos - 1) * Pos * Pos * Pos - 1);";
 							break;
-						case EasingTypes.Quart_InOut:
+						case EasingTypes.EaseInOutQuart:
 							Func = "if ((Pos /= .5) < 1) { return .5 * Pos * Pos * Pos * Pos; }return -.5 * ((Pos -= 2) * Pos * Pos * Pos - 2);";
 							break;
-						case EasingTypes.Quint_In:
+						case EasingTypes.EaseInQuint:
 							Func = "return Pos * Pos * Pos * Pos * Pos;";
 							break;
-						case EasingTypes.Quint_Out:
+						case EasingTypes.EaseOutQuint:
 							Func = "return ((Pos = Pos - 1) * Pos * Pos * Pos * Pos + 1);";
 							break;
-						case EasingTypes.Quint_InOut:
+						case EasingTypes.EaseInOutQuint:
 							Func = "if ((Pos /= .5) < 1) { return .5 * Pos * Pos * Pos * Pos * Pos; }return .5 * ((Pos -= 2) * Pos * Pos * Pos * Pos + 2);";
 							break;
-						case EasingTypes.Sine_In:
+						case EasingTypes.EaseInSine:
 							Func = "return -Math.cos(Pos * (Math.PI / 2)) + 1;";
 							break;
-						case EasingTypes.Sine_Out:
+						case EasingTypes.EaseOutSine:
 							Func = "return Math.sin(Pos * (Math.PI / 2));";
 							break;
-						case EasingTypes.Sine_InOut:
+						case EasingTypes.EaseInOutSine:
 							Func = "return -.5 * (Math.cos(Math.PI * Pos) - 1);";
 							break;
-						case EasingTypes.Exponential_In:
+						case EasingTypes.EaseInExpo:
 							Func = "if (Pos == 0) { return 0; } else { return 1 * Math.pow(2, 10 * (Pos / 1 - 1)); }";
 							break;
-						case EasingTypes.Exponential_Out:
+						case EasingTypes.EaseOutExpo:
 							Func = "if (Pos == 1) { return 1; } else { return 1 * (-Math.pow(2, -10 * Pos / 1) + 1); }";
 							break;
-						case EasingTypes.Exponential_InOut:
+						case EasingTypes.EaseInOutExpo:
 							Func = "if (Pos == 0) { return 0; }if (Pos == 1) { return 1; };if ((Pos /= .5) < 1) { return .5 * Math.pow(2, 10 * (Pos - 1)); }return .5 * (-Math.pow(2, -10 * --Pos) + 2);";
 							break;
-						case EasingTypes.Circle_In:
+						case EasingTypes.EaseInCirc:
 							Func = "return -(Math.sqrt(1 - Pos * Pos) - 1);";
 							break;
-						case EasingTypes.Circle_Out:
+						case EasingTypes.EaseOutCirc:
 							Func = "return Math.sqrt(1 - (Pos = Pos - 1) * Pos);";
 							break;
-						case EasingTypes.Circle_InOut:
+						case EasingTypes.EaseInOutCirc:
 							Func = "if ((Pos /= .5) < 1) return -.5 * (Math.sqrt(1 - Pos * Pos) - 1);return .5 * (Math.sqrt(1 - (Pos -= 2) * Pos) + 1);";
 							break;
-						case EasingTypes.Elastic_In:
+						case EasingTypes.EaseInElastic:
 							Func = "if (Pos == 0) { return 0; }if (Pos == 1) { return 1; }var p = .3;var s = p / (2 * Math.PI) * Math.asin(1);return -(1 * Math.pow(2, 10 * (Pos -= 1)) * Math.sin((Pos * 1 - s) * (2 * Math.PI) / p));";
 							break;
-						case EasingTypes.Elastic_Out:
+						case EasingTypes.EaseOutElastic:
 							Func = "if (Pos == 0) { return 0; }if (Pos == 1) { return 1; }var p = .3;var s = p / (2 * Math.PI) * Math.asin(1);return 1 * Math.pow(2, -10 * Pos) * Math.sin((Pos * 1 - s) * (2 * Math.PI) / p) + 1;";
 							break;
-						case EasingTypes.Elastic_InOut:
+						case EasingTypes.EaseInOutElastic:
 							Func = "if (Pos == 0) { return 0; }if ((Pos /= .5) == 2) { return 1; }var p = (.3 * 1.5);var s = p / (2 * Math.PI) * Math.asin(1);if (Pos < 1) { return -.5 * (Math.pow(2, 10 * (Pos -= 1)) * Math.sin((Pos * 1 - s) * (2 * Math.PI) / p)); }return Math.pow(2, -10 * (Pos -= 1)) * Math.sin((Pos * 1 - s) * (2 * Math.PI) / p) * .5 + 1;";
 							break;
-						case EasingTypes.Back_In:
+						case EasingTypes.EaseInBack:
 							Func = "var s = 1.70158;return (Pos) * Pos * ((s + 1) * Pos - s);";
 							break;
-						case EasingTypes.Back_Out:
+						case EasingTypes.EaseOutBack:
 							Func = "var s = 1.70158;return ((Pos = Pos - 1) * Pos * ((s + 1) * Pos + s) + 1);";
 							break;
-						case EasingTypes.Back_InOut:
+						case EasingTypes.EaseInOutBack:
 							Func = "var s = 1.70158;if ((Pos /= .5) < 1) return .5 * (Pos * Pos * (((s *= (1.525)) + 1) * Pos - s));return .5 * ((Pos -= 2) * Pos * (((s *= (1.525)) + 1) * Pos + s) + 2);";
 							break;
-						case EasingTypes.Bounce_In:
+						case EasingTypes.EaseInBounce:
 							Func = "return " + GetFunctionName("InBounceF") + "(Pos);";
 							HasBounce = true;
 							break;
-						case EasingTypes.Bounce_Out:
+						case EasingTypes.EaseOutBounce:
 							Func = "return " + GetFunctionName("OutBounceF") + "(Pos);";
 							HasBounce = true;
 							break;
-						case EasingTypes.Bounce_InOut:
+						case EasingTypes.EaseInOutBounce:
 							Func = "if (Pos < .5) { return " + GetFunctionName("InBounceF") + "(Pos * 2) * .5; }return " + GetFunctionName("OutBounceF") + "(Pos * 2 - 1) * .5 + 1 * .5;";
 							HasBounce = true;
 							break;

@@ -17,14 +17,14 @@ namespace DalraNia.Exporters
 
 			switch (MyMovie.Scale)
 			{
-				case MovieScale.Percent:
+				case MovieScale.Center:
 					// Unscaled modes offset by the raw size difference. For a 1000-wide page and
 					// an 800-wide movie, x = (1000-800)/-2 = -100. The width and height stay the
 					// page size.
 					return new String[] { "(" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ")/-2", "(" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ")/-2", GetVariableName("PageWidth"), GetVariableName("PageHeight") };
 				case MovieScale.None:
 					return new String[] { "0", "0", GetVariableName("PageWidth"), GetVariableName("PageHeight") };
-				case MovieScale.HeightCenter:
+				case MovieScale.Fit:
 					// The Height* modes take the smaller of the two page-to-movie ratios, so the
 					// whole movie fits inside the page. For a 1000x600 page and an 800x400 movie,
 					// Ratio = min(1.25, 1.5) = 1.25, x = (1000-1000)/-2 = 0, y = (600-500)/-2 =
@@ -33,41 +33,41 @@ namespace DalraNia.Exporters
 					// Ratio is pasted in as text, so Math.min is evaluated once for each place it
 					// appears in the generated expression.
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-2)", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-2)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.HeightFill:
+				case MovieScale.FitTopLeft:
 					Ratio = "Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "0", "0", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.HeightLeft:
+				case MovieScale.FitTop:
 					Ratio = "Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-2)", "0", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.HeightLeftFill:
+				case MovieScale.FitTopRight:
 					Ratio = "Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-1)", "0", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.HeightTop:
+				case MovieScale.FitLeft:
 					Ratio = "Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "0", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-2)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.HeightTopFill:
+				case MovieScale.FitBottomLeft:
 					Ratio = "Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "0", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-1)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.HeightCenterFill:
+				case MovieScale.FitBottom:
 					Ratio = "Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-2)", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-1)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.HeightBottomRightFill:
+				case MovieScale.FitBottomRight:
 					Ratio = "Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-1)", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-1)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.HeightRightFill:
+				case MovieScale.FitRight:
 					Ratio = "Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-1)", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-2)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.WidthCenter:
+				case MovieScale.Fill:
 					// The Width* modes take the larger ratio instead, so the movie covers the
 					// whole page and the overflow is cropped. With the same 1000x600 page and
 					// 800x400 movie, Ratio = max(1.25, 1.5) = 1.5, x = (1000-1200)/-2 = 100 and
 					// width = 1000/1.5 ≈ 667.
 					Ratio = "Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-2)", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-2)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.WidthFill:
+				case MovieScale.FillTopLeft:
 					Ratio = "Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "0", "0", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.WidthLeft:
+				case MovieScale.FillTop:
 					Ratio = "Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-2)", "0", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
 				// The returned array holds four JavaScript expressions, not numbers: x offset, y
@@ -75,39 +75,39 @@ namespace DalraNia.Exporters
 				// against the live page size, so every piece is joined as text. A divisor of -2
 				// centres the movie on that axis, -1 pushes it to the far edge, and "0" pins it to
 				// the near edge.
-				case MovieScale.WidthLeftFill:
+				case MovieScale.FillTopRight:
 					Ratio = "Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-1)", "0", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.WidthTop:
+				case MovieScale.FillLeft:
 					Ratio = "Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "0", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-2)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.WidthTopFill:
+				case MovieScale.FillBottomLeft:
 					Ratio = "Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "0", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-1)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.WidthCenterFill:
+				case MovieScale.FillBottom:
 					Ratio = "Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-2)", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-1)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.WidthBottomRightFill:
+				case MovieScale.FillBottomRight:
 					Ratio = "Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-1)", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-1)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
-				case MovieScale.WidthRightFill:
+				case MovieScale.FillRight:
 					Ratio = "Math.max(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-1)", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-2)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
 				case MovieScale.TopLeft:
 					return new String[] { "0", "0", GetVariableName("PageWidth"), GetVariableName("PageHeight") };
-				case MovieScale.TopRight:
+				case MovieScale.Top:
 					return new String[] { "(" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ")/-2", "0", GetVariableName("PageWidth"), GetVariableName("PageHeight") };
-				case MovieScale.TopRightFill:
+				case MovieScale.TopRight:
 					return new String[] { "(" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ")/-1", "0", GetVariableName("PageWidth"), GetVariableName("PageHeight") };
-				case MovieScale.BottomRight:
+				case MovieScale.Right:
 					return new String[] { "(" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ")/-1", "(" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ")/-2", GetVariableName("PageWidth"), GetVariableName("PageHeight") };
-				case MovieScale.BottomRightFill:
+				case MovieScale.BottomRight:
 					return new String[] { "(" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ")/-1", "(" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ")/-1", GetVariableName("PageWidth"), GetVariableName("PageHeight") };
-				case MovieScale.BottomCenter:
+				case MovieScale.Bottom:
 					return new String[] { "(" + GetVariableName("PageWidth") + "-" + MyMovie.Width + ")/-2", "(" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ")/-1", GetVariableName("PageWidth"), GetVariableName("PageHeight") };
-				case MovieScale.LeftCenter:
+				case MovieScale.BottomLeft:
 					return new String[] { "0", "(" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ")/-1", GetVariableName("PageWidth"), GetVariableName("PageHeight") };
-				case MovieScale.LeftBottom:
+				case MovieScale.Left:
 					return new String[] { "0", "(" + GetVariableName("PageHeight") + "-" + MyMovie.Height + ")/-2", GetVariableName("PageWidth"), GetVariableName("PageHeight") };
 				default:
 					// Any mode not listed draws at the origin using the movie's own fixed pixel

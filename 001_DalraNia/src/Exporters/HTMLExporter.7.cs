@@ -161,7 +161,7 @@ namespace DalraNia.Exporters
             IEnumerator<KeyValuePair<string, ScriptFile>> ScriptFilesEnumerator = ScriptFiles.GetEnumerator();
             ScriptFilesEnumerator = ScriptFiles.GetEnumerator();
             while (ScriptFilesEnumerator.MoveNext())
-                if (ScriptFilesEnumerator.Current.Value.LinkFile == LinkFileTypes.Web)
+                if (ScriptFilesEnumerator.Current.Value.LinkFile == LinkFileTypes.External)
                     B.Append("B+=\"<script src=\\\"\"+MF+\"" + ScriptFilesEnumerator.Current.Key + ".js\\\" type=\\\"text/javascript\\\" ><\"+\"/script>" + ER + "\";" + E);
 
             Dictionary<string, CSSFile> CSSFiles = MyMovie.Library.GetCSSFiles();
@@ -169,12 +169,12 @@ namespace DalraNia.Exporters
             // Web CSS files are written beside the images and linked with the MF prefix. Internal
             // CSS files are inlined into a style element instead.
             while (CSSFilesEnumerator.MoveNext())
-                if (CSSFilesEnumerator.Current.Value.LinkFile == LinkFileTypes.Web)
+                if (CSSFilesEnumerator.Current.Value.LinkFile == LinkFileTypes.External)
                 {
                     HCIO.Save(ImageFolder + CSSFilesEnumerator.Current.Key + ".css", (string)CSSFiles[CSSFilesEnumerator.Current.Key].CSS);
                     B.Append("B+=\"<link href=\\\"\"+MF+\"" + CSSFilesEnumerator.Current.Key + ".css\\\" rel=\\\"stylesheet\\\" type=\\\"text/css\\\" />" + ER + "\";" + E);
                 }
-                else if (CSSFilesEnumerator.Current.Value.LinkFile == LinkFileTypes.Internal)
+                else if (CSSFilesEnumerator.Current.Value.LinkFile == LinkFileTypes.Embedded)
                 {
                     B.Append("B+=\"<style type=\\\"text/css\\\">" + ER + "\";" + E);
                     AddScriptToB(B, (string)CSSFiles[CSSFilesEnumerator.Current.Key].CSS, CSSFilesEnumerator.Current.Key, ShowErrors, E, ER);
@@ -197,10 +197,10 @@ namespace DalraNia.Exporters
 
             B.Append(EmbeddedImages);
 
-            bool MyBar = (MyMovie.Loader.ShowLoaderBar && MyMovie.Loader.LoaderType == LoaderTypes.Image && MyMovie.Loader.LoaderBarSize.X >= 1 && MyMovie.Loader.LoaderBarSize.Y >= 1) || MyMovie.Loader.LoaderType == LoaderTypes.DefaultBar;
-            bool MyPercent = MyMovie.Loader.ShowLoaderPercentage && MyMovie.Loader.LoaderType == LoaderTypes.Image;
-            bool MyText = MyMovie.Loader.ShowLoaderText && MyMovie.Loader.LoaderType == LoaderTypes.Image && !string.IsNullOrEmpty(MyMovie.Loader.LoaderText);
-            bool MyImage = Loader.ShowHippo || (MyMovie.Loader.ShowLoaderImage && MyMovie.Loader.LoaderType == LoaderTypes.Image && !string.IsNullOrEmpty(MyMovie.Loader.LoaderImage) && MyMovie.Library.Contains(MyMovie.Loader.LoaderImage));
+            bool MyBar = (MyMovie.Loader.ShowLoaderBar && MyMovie.Loader.LoaderType == LoaderTypes.Custom && MyMovie.Loader.LoaderBarSize.X >= 1 && MyMovie.Loader.LoaderBarSize.Y >= 1) || MyMovie.Loader.LoaderType == LoaderTypes.Basic;
+            bool MyPercent = MyMovie.Loader.ShowLoaderPercentage && MyMovie.Loader.LoaderType == LoaderTypes.Custom;
+            bool MyText = MyMovie.Loader.ShowLoaderText && MyMovie.Loader.LoaderType == LoaderTypes.Custom && !string.IsNullOrEmpty(MyMovie.Loader.LoaderText);
+            bool MyImage = Loader.ShowHippo || (MyMovie.Loader.ShowLoaderImage && MyMovie.Loader.LoaderType == LoaderTypes.Custom && !string.IsNullOrEmpty(MyMovie.Loader.LoaderImage) && MyMovie.Library.Contains(MyMovie.Loader.LoaderImage));
 
             // The loader variables declared here are assigned at line 238, so both blocks must
             // keep the same conditions.
@@ -228,7 +228,7 @@ namespace DalraNia.Exporters
             // appear in the emitted script.
             B.Append(BasicFunctions(MyMovie, Anchor_Class, ImageFolderName, Rate, UsePlugins, E, ER, (ScriptsUsed.Count > 0)));
 
-            B.Append(AddAudioVarObjects());
+            B.Append(AddAudioVarObjects(E, ER));
 
             Dictionary<string, bool> Images = new Dictionary<string, bool>();
             B.Append(DynamicFunctions(MyMovie, null, ImageFolderName, ImageDetails, Images, App, E, ER));
@@ -245,7 +245,7 @@ namespace DalraNia.Exporters
             // already linked in the head at line 144.
             ScriptFilesEnumerator = ScriptFiles.GetEnumerator();
             while (ScriptFilesEnumerator.MoveNext())
-                if (ScriptFilesEnumerator.Current.Value.LinkFile == LinkFileTypes.Internal)
+                if (ScriptFilesEnumerator.Current.Value.LinkFile == LinkFileTypes.Embedded)
                     AddScriptToB(B, (string)ScriptFilesEnumerator.Current.Value.Script, ScriptFilesEnumerator.Current.Key, ShowErrors, E, ER);
 
             B.Append("B+=\"function " + GetFunctionName("Load") + "(){" + ER + "\";" + E);
@@ -290,7 +290,7 @@ namespace DalraNia.Exporters
 
             B.Append("B+=\"" + GetElements(MyMovie, null) + ER + "\";" + E);
 
-            B.Append(AddAudioObjects(UsePlugins));
+            B.Append(AddAudioObjects(UsePlugins, E, ER));
 
             // The last size is reset to -1 before OnResize is called at load.
             B.Append("B+=\"" + GetVariableName("LastWidth") + "=-1;" + GetVariableName("LastHeight") + "=-1;" + GetFunctionName("OnResize") + "();" + ER + "\";" + E);
@@ -386,7 +386,7 @@ namespace DalraNia.Exporters
                 Scene TheScene = MyMovie[i];
                 // Scene container variables are only emitted when scenes are renamed. The first
                 // scene becomes the current scene.
-                if (MyMovie.ChangeName == ISceneNames.RenameScenes)
+                if (MyMovie.ChangeName == ISceneNames.Movie)
                 {
                     B.Append("C" + i + "=" + GetFunctionName("GetElement") + "(\\\"C" + i + "\\\");");
                     if (i == 0)
@@ -409,7 +409,7 @@ namespace DalraNia.Exporters
                             {
                                 B.Append(GetElements(((Timeline)Itm).TimelineData, "C" + i + "L" + j + "S" + k));
                             }
-                            else if (Itm.Type != LibraryItemTypes.Video && Itm.Type != LibraryItemTypes.Textbox)
+                            else if (Itm.Type != LibraryItemTypes.Video && Itm.Type != LibraryItemTypes.TextBox)
                                 B.Append(ParentId + "C" + i + "L" + j + "S" + k + "=" + GetFunctionName("GetElement") + "(\\\"" + ParentId + "C" + i + "L" + j + "S" + k + "\\\");");
                         }
                     }
@@ -418,7 +418,7 @@ namespace DalraNia.Exporters
         }
 
         /// <summary>
-        /// Only bitmap items carry an export setting. Every other item type reports ImageExport.No.
+        /// Only bitmap items carry an export setting. Every other item type reports ImageExport.ImageExportAuto.
         /// </summary>
         private static ImageExport FindExport(ISceneHolder MyMovie, string ItemName)
         {
@@ -426,7 +426,7 @@ namespace DalraNia.Exporters
             if (Itm is BitmapItem)
                 return ((BitmapItem)Itm).Export;
             else
-                return ImageExport.No;
+                return ImageExport.ImageExportAuto;
         }
         #endregion
 
@@ -473,6 +473,11 @@ namespace DalraNia.Exporters
             }
         }
 
+        private static string GetButtonFunction(string FunctionName, Script NewScript)
+        {
+            return GetButtonFunction(FunctionName, NewScript, false, false);
+        }
+
         private static string GetButtonFunction(string FunctionName, Script NewScript, bool StopBubble)
         {
             return GetButtonFunction(FunctionName, NewScript, StopBubble, false);
@@ -506,6 +511,11 @@ namespace DalraNia.Exporters
         /// This returns null when there is neither a script nor a bubble stop, so callers can omit
         /// the handler. Key is passed to the emitted function.
         /// </summary>
+        private static string GetKeyButtonFunction(string FunctionName, Script NewScript)
+        {
+            return GetKeyButtonFunction(FunctionName, NewScript, false);
+        }
+
         private static string GetKeyButtonFunction(string FunctionName, Script NewScript, bool StopBubble)
         {
             if (StopBubble)
@@ -537,6 +547,11 @@ namespace DalraNia.Exporters
         /// This returns null for an empty script when StopBubble is off. Index and Image are passed
         /// through.
         /// </summary>
+        private static string GetIndexImageButtonFunction(string FunctionName, Script NewScript)
+        {
+            return GetIndexImageButtonFunction(FunctionName, NewScript, false);
+        }
+
         private static string GetIndexImageButtonFunction(string FunctionName, Script NewScript, bool StopBubble)
         {
             if (StopBubble)

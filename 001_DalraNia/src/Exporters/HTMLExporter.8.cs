@@ -21,13 +21,13 @@ namespace DalraNia.Exporters
         {
             // Library loaders always get a bar; code loaders need it switched on and a bar at
             // least 1x1, since a zero-sized bar shows nothing.
-            bool HasProgressBar = MyMovie.Loader.ShowLoaderBar && MyMovie.Loader.LoaderType == LoaderTypes.Code && MyMovie.Loader.LoaderBarSize.X >= 1 && MyMovie.Loader.LoaderBarSize.Y >= 1
-                || MyMovie.Loader.LoaderType == LoaderTypes.Library;
-            bool HasPercentage = MyMovie.Loader.ShowLoaderPercentage && MyMovie.Loader.LoaderType == LoaderTypes.Code;
-            bool HasLoaderText = MyMovie.Loader.ShowLoaderText && MyMovie.Loader.LoaderType == LoaderTypes.Code && !string.IsNullOrEmpty(MyMovie.Loader.LoaderText);
+            bool HasProgressBar = MyMovie.Loader.ShowLoaderBar && MyMovie.Loader.LoaderType == LoaderTypes.Custom && MyMovie.Loader.LoaderBarSize.X >= 1 && MyMovie.Loader.LoaderBarSize.Y >= 1
+                || MyMovie.Loader.LoaderType == LoaderTypes.Basic;
+            bool HasPercentage = MyMovie.Loader.ShowLoaderPercentage && MyMovie.Loader.LoaderType == LoaderTypes.Custom;
+            bool HasLoaderText = MyMovie.Loader.ShowLoaderText && MyMovie.Loader.LoaderType == LoaderTypes.Custom && !string.IsNullOrEmpty(MyMovie.Loader.LoaderText);
             // Loader.ShowHippo forces the image on for every loader type; otherwise a code
             // loader's image counts only when it names an item that is in the library.
-            bool HasImage = Loader.ShowHippo || MyMovie.Loader.ShowLoaderImage && MyMovie.Loader.LoaderType == LoaderTypes.Code && !string.IsNullOrEmpty(MyMovie.Loader.LoaderImage) && MyMovie.Library.Contains(MyMovie.Loader.LoaderImage);
+            bool HasImage = Loader.ShowHippo || MyMovie.Loader.ShowLoaderImage && MyMovie.Loader.LoaderType == LoaderTypes.Custom && !string.IsNullOrEmpty(MyMovie.Loader.LoaderImage) && MyMovie.Library.Contains(MyMovie.Loader.LoaderImage);
 
             HCStringBuilder Output = new HCStringBuilder();
             // With no loader nothing is emitted, so the caller gets an empty string and the page
@@ -94,7 +94,7 @@ namespace DalraNia.Exporters
 
                         // Plain image or shape entries whose library item is neither a movie nor a
                         // GIF load as button faces under the Button_ prefix.
-                        if ((ImageIterator.Current.Value.ItemType == LibraryItemTypes.Image || ImageIterator.Current.Value.ItemType == LibraryItemTypes.Shape) && Item.Type != LibraryItemTypes.Movie && Item.Type != LibraryItemTypes.GIF)
+                        if ((ImageIterator.Current.Value.ItemType == LibraryItemTypes.Image || ImageIterator.Current.Value.ItemType == LibraryItemTypes.Button) && Item.Type != LibraryItemTypes.Video && Item.Type != LibraryItemTypes.GIF)
                         {
                             // Repeated buttons are left out and add nothing to Total, so no
                             // completion callback is expected for them.
@@ -107,7 +107,7 @@ namespace DalraNia.Exporters
                         else
                         {
                             Output.Append(string.Empty + GetVariableName("Total") + "++;" + E);
-                            if (InSVG || ImageIterator.Current.Value.ItemType == LibraryItemTypes.ButtonShape)
+                            if (InSVG || ImageIterator.Current.Value.ItemType == LibraryItemTypes.ToggleButton)
                             {
                                 // Under the SVG guard, and for button shapes, the file name
                                 // carries the item type as its prefix.
@@ -143,7 +143,7 @@ namespace DalraNia.Exporters
                     if (ImageIterator.Current.Value.Preload)
                     {
                         var Item = MyMovie.Library[ImageIterator.Current.Key];
-                        if ((ImageIterator.Current.Value.ItemType == LibraryItemTypes.Image || ImageIterator.Current.Value.ItemType == LibraryItemTypes.Shape) && Item.Type != LibraryItemTypes.Movie && Item.Type != LibraryItemTypes.GIF)
+                        if ((ImageIterator.Current.Value.ItemType == LibraryItemTypes.Image || ImageIterator.Current.Value.ItemType == LibraryItemTypes.Button) && Item.Type != LibraryItemTypes.Video && Item.Type != LibraryItemTypes.GIF)
                         {
                             if (!RepeatButtons.ContainsKey(ImageIterator.Current.Key))
                             {
@@ -192,15 +192,15 @@ namespace DalraNia.Exporters
                     // cannot stall the loader.
                     switch (MyMovie.BackgroundImageScale)
                     {
-                        case BackImageScale.Centered:
+                        case BackImageScale.Tile:
                             Output.Append(
                                 "B+=\"if(Wait){I.onload=function(){" + GetVariableName("BackgroundImage") + ".style.cssText=\\\"background-image:url('\\\"+MF+\\\"" + GetImageFilename(MyMovie.BackgroundImage, FindExport(MyMovie, MyMovie.BackgroundImage)) + "');\\\";" + GetFunctionName("ResizedBackground") + "();" + GetVariableName("LoaderIndex") + "++;};I.onerror=function(){" + GetVariableName("LoaderIndex") + "++;" + Alert + "};}" + ER + "\";" + E);
                             break;
-                        case BackImageScale.Tile:
+                        case BackImageScale.TileHorizontal:
                             Output.Append(
                                 "B+=\"if(Wait){I.onload=function(){" + GetVariableName("BackgroundImage") + ".style.cssText=\\\"background-image:url('\\\"+MF+\\\"" + GetImageFilename(MyMovie.BackgroundImage, FindExport(MyMovie, MyMovie.BackgroundImage)) + "');background-repeat:repeat-x;\\\";" + GetFunctionName("ResizedBackground") + "();" + GetVariableName("LoaderIndex") + "++;};I.onerror=function(){" + GetVariableName("LoaderIndex") + "++;" + Alert + "};}" + ER + "\";" + E);
                             break;
-                        case BackImageScale.Stretch:
+                        case BackImageScale.TileVertical:
                             Output.Append(
                                 "B+=\"if(Wait){I.onload=function(){" + GetVariableName("BackgroundImage") + ".style.cssText=\\\"background-image:url('\\\"+MF+\\\"" + GetImageFilename(MyMovie.BackgroundImage, FindExport(MyMovie, MyMovie.BackgroundImage)) + "');background-repeat:repeat-y;\\\";" + GetFunctionName("ResizedBackground") + "();" + GetVariableName("LoaderIndex") + "++;};I.onerror=function(){" + GetVariableName("LoaderIndex") + "++;" + Alert + "};}" + ER + "\";" + E);
                             break;

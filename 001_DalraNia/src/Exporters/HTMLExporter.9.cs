@@ -32,9 +32,9 @@ namespace DalraNia.Exporters
 						// inline style, so it clears left, top, width and height left over from
 						// the previous resize. The stretch modes instead set display alone and
 						// keep their other styles.
-						if (MyMovie.BackgroundImageScale != BackImageScale.FillStretchX &&
-							MyMovie.BackgroundImageScale != BackImageScale.FillStretchY &&
-								MyMovie.BackgroundImageScale != BackImageScale.FillStretchXY)//4
+						if (MyMovie.BackgroundImageScale != BackImageScale.TileHorizontal &&
+							MyMovie.BackgroundImageScale != BackImageScale.TileVertical &&
+								MyMovie.BackgroundImageScale != BackImageScale.Tile)//4
 						{
 							Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.cssText=\\\"display:block;\\\";" + ER + "\";" + E);
 						}//4
@@ -48,7 +48,7 @@ namespace DalraNia.Exporters
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-" + MyImage.Width + ")/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-" + MyImage.Height + ")/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitProportional:
+							case BackImageScale.Fill:
 								// Math.max scales the image up until it covers the whole page, so
 								// one side may overflow. For a page of 800x600 and an image of
 								// 400x100, the zoom is max(2,6)=6, giving 2400x600 with left
@@ -59,7 +59,7 @@ namespace DalraNia.Exporters
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitInProportion:
+							case BackImageScale.Fit:
 								// Math.min fits the whole image inside the page. For the same page
 								// of 800x600 and image of 400x100, the zoom is min(2,6)=2, giving
 								// 800x200 with top (600-200)/2=200.
@@ -69,58 +69,58 @@ namespace DalraNia.Exporters
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FillStretch:
+							case BackImageScale.Stretch:
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=" + GetVariableName("PageWidth") + "+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=" + GetVariableName("PageHeight") + "+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FillStretchX:
-							case BackImageScale.FillStretchY:
-							case BackImageScale.FillStretchXY:
+							case BackImageScale.TileHorizontal:
+							case BackImageScale.TileVertical:
+							case BackImageScale.Tile:
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.display=" + GetVariableName("Visible") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=" + GetVariableName("PageWidth") + "+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=" + GetVariableName("PageHeight") + "+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.CenterTop:
+							case BackImageScale.Top:
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-" + MyImage.Width + ")/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.RightTop:
+							case BackImageScale.TopRight:
 								// Right alignment puts the image's right edge on the page edge.
 								// With a page width of 800 and an image width of 300, left is 500.
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-" + MyImage.Width + "))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.RightCenter:
+							case BackImageScale.Right:
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-" + MyImage.Width + "))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-" + MyImage.Height + ")/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.RightBottom:
+							case BackImageScale.BottomRight:
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-" + MyImage.Width + "))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-" + MyImage.Height + "))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.CenterBottom:
+							case BackImageScale.Bottom:
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-" + MyImage.Width + ")/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-" + MyImage.Height + "))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.LeftBottom:
+							case BackImageScale.BottomLeft:
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-" + MyImage.Height + "))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.LeftCenter:
+							case BackImageScale.Left:
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-" + MyImage.Height + ")/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
 							// FitInProportionX, FitProportionalX and the ...LeftTop and
 							// ...LeftBottom variants set no left value. After the display reset
 							// above, left falls back to whatever the stylesheet gives.
-							case BackImageScale.FitInProportionX:
+							case BackImageScale.FitTopLeft:
 								Sb.Append("B+=\"var BIZoom=Math.min(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitInProportionY:
+							case BackImageScale.FitTop:
 								Sb.Append("B+=\"var BIZoom=Math.min(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-(BIZoom*" + MyImage.Width + "))/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitInProportionXCenterTop:
+							case BackImageScale.FitTopRight:
 								Sb.Append("B+=\"var BIZoom=Math.min(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								// In this mode and the other ...CenterTop, ...CenterCenter and
 								// ...CenterBottom modes, left is the full remaining width, not
@@ -130,14 +130,14 @@ namespace DalraNia.Exporters
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitInProportionXCenterCenter:
+							case BackImageScale.FitRight:
 								Sb.Append("B+=\"var BIZoom=Math.min(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-(BIZoom*" + MyImage.Width + ")))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-(BIZoom*" + MyImage.Height + "))/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitInProportionXCenterBottom:
+							case BackImageScale.FitBottomRight:
 								Sb.Append("B+=\"var BIZoom=Math.min(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-(BIZoom*" + MyImage.Width + ")))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-(BIZoom*" + MyImage.Height + ")))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
@@ -145,70 +145,70 @@ namespace DalraNia.Exporters
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
 								
-							case BackImageScale.FitInProportionYLeftCenter:
+							case BackImageScale.FitBottom:
 								Sb.Append("B+=\"var BIZoom=Math.min(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-(BIZoom*" + MyImage.Width + "))/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-(BIZoom*" + MyImage.Height + ")))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitInProportionYLeftBottom:
+							case BackImageScale.FitBottomLeft:
 								Sb.Append("B+=\"var BIZoom=Math.min(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-(BIZoom*" + MyImage.Height + ")))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitInProportionYLeftTop:
+							case BackImageScale.FitLeft:
 								Sb.Append("B+=\"var BIZoom=Math.min(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-(BIZoom*" + MyImage.Height + "))/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitProportionalX:
+							case BackImageScale.FillTopLeft:
 								Sb.Append("B+=\"var BIZoom=Math.max(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitProportionalY:
+							case BackImageScale.FillTop:
 								Sb.Append("B+=\"var BIZoom=Math.max(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-(BIZoom*" + MyImage.Width + "))/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitProportionalXCenterTop:
+							case BackImageScale.FillTopRight:
 								Sb.Append("B+=\"var BIZoom=Math.max(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-(BIZoom*" + MyImage.Width + ")))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitProportionalXCenterCenter:
+							case BackImageScale.FillRight:
 								Sb.Append("B+=\"var BIZoom=Math.max(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-(BIZoom*" + MyImage.Width + ")))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-(BIZoom*" + MyImage.Height + "))/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitProportionalXCenterBottom:
+							case BackImageScale.FillBottomRight:
 								Sb.Append("B+=\"var BIZoom=Math.max(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-(BIZoom*" + MyImage.Width + ")))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-(BIZoom*" + MyImage.Height + ")))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitProportionalYLeftCenter:
+							case BackImageScale.FillBottom:
 								Sb.Append("B+=\"var BIZoom=Math.max(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-(BIZoom*" + MyImage.Width + "))/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-(BIZoom*" + MyImage.Height + ")))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitProportionalYLeftBottom:
+							case BackImageScale.FillBottomLeft:
 								Sb.Append("B+=\"var BIZoom=Math.max(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-(BIZoom*" + MyImage.Height + ")))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							case BackImageScale.FitProportionalYLeftTop:
+							case BackImageScale.FillLeft:
 								Sb.Append("B+=\"var BIZoom=Math.max(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-(BIZoom*" + MyImage.Height + "))/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
@@ -353,13 +353,13 @@ namespace DalraNia.Exporters
 		}
 		private static string GetImageFilename(string Filename, ImageExport Export)
 		{
-			if (Export == ImageExport.JPEG)
+			if (Export == ImageExport.ImageExportJPEG)
 			{
 				return EncodeFilename(Filename) + ".jpg";
 			}
-			else if (Export == ImageExport.PNG32)
+			else if (Export == ImageExport.ImageExportAuto)
 			{
-				// For PNG32 only, MyChangeExtension can replace the extension. It is looked up by
+				// For Auto only, MyChangeExtension can replace the extension. It is looked up by
 				// the raw filename, before quotes are removed.
 				if (MyChangeExtension.ContainsKey(Filename))
 				{
@@ -367,7 +367,7 @@ namespace DalraNia.Exporters
 				}
 				return EncodeFilename(Filename) + ".png";
 			}
-			return EncodeFilename(Filename) + ".png";//else MyImage.Export==ImageExport.PNG32Clip
+			return EncodeFilename(Filename) + ".png";
 		}
 		private static string GetGIFFilename(string Filename)
 		{

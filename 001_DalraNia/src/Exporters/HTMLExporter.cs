@@ -159,7 +159,7 @@ namespace DalraNia.Exporters
 				foreach (KeyValuePair<string, ScriptFile> scriptFile in MyMovie.Library.GetScriptFiles())
 				{
 					HTMLExporter.AddScript(MyMovie, scriptFile.Value.Script, dc);
-					if (scriptFile.Value.LinkFile == LinkFileTypes.Library)
+					if (scriptFile.Value.LinkFile == LinkFileTypes.External)
 					{
 						// Only scripts linked as library files are also written out as separate
 						// .js files in the media folder.
@@ -168,7 +168,7 @@ namespace DalraNia.Exporters
 				}
 				foreach (KeyValuePair<string, XMLFile> xmlFile in MyMovie.Library.GetXMLFiles())
 				{
-					if (xmlFile.Value.LinkFile == LinkOnlyFileTypes.Library)
+					if (xmlFile.Value.LinkFile == LinkOnlyFileTypes.External)
 					{
 						HCIO.Save(mediaFolder + xmlFile.Key + ".xml", xmlFile.Value.XML);
 					}
@@ -270,7 +270,7 @@ namespace DalraNia.Exporters
 				}
 				// When ShowDrarevex is set, the fixed description and author link replace the
 				// movie's own author and description.
-				if (Loader.ShowDrarevex)
+				if (Loader.ShowHippo)
 				{
 					html.Append("<meta name=\"Description\" content=\"" + Tools.AttEncode(Lang.Get("FreeVersionMovieDescription")) + "\" />" + HTMLExporter.E);
 					html.Append("<link rel=\"author\" href=\"http://www.animstudio.example?Link=FV\" />" + HTMLExporter.E);
@@ -293,10 +293,10 @@ namespace DalraNia.Exporters
 					html.Append("<meta http-equiv=\"pragma\" content=\"no-cache\">" + HTMLExporter.E);
 				}
 				string viewportExtra = ",minimal-ui";
-				// Advanced and Standard scale pin the viewport to the movie's own size. Other
-				// modes add a fixed-scale viewport only for Gestures.No and Gestures.Scale, and no
+				// The document scales pin the viewport to the movie's own size. Other modes add
+				// a fixed-scale viewport only for GestureBlockAll and GestureBlockZoom, and no
 				// viewport tag otherwise.
-				if (MyMovie.Scale == MovieScale.Advanced || MyMovie.Scale == MovieScale.Standard)
+				if (MyMovie.Scale == MovieScale.HorizontalDocument || MyMovie.Scale == MovieScale.VerticalDocument)
 				{
 					html.Append(string.Concat(new object[]
 					{
@@ -311,13 +311,13 @@ namespace DalraNia.Exporters
 				}
 				else
 				{
-					if (MyMovie.AllowGestures == Gestures.No)
+					if (MyMovie.AllowGestures == Gestures.GestureBlockAll)
 					{
 						html.Append("<meta id=\"viewport\" name=\"viewport\" content=\"minimum-scale=1.0, maximum-scale=1.0,initial-scale=1.0,user-scalable=no" + viewportExtra + "\">" + HTMLExporter.E);
 					}
 					else
 					{
-						if (MyMovie.AllowGestures == Gestures.Scale)
+						if (MyMovie.AllowGestures == Gestures.GestureBlockZoom)
 						{
 							html.Append("<meta id=\"viewport\" name=\"viewport\" content=\"minimum-scale=1.0,maximum-scale=1.0,initial-scale=1.0,user-scalable=no" + viewportExtra + "\">" + HTMLExporter.E);
 						}
@@ -336,8 +336,8 @@ namespace DalraNia.Exporters
 				// below. That means the iframe setup and the Doc.write(B) call run inside the
 				// function it opens, which relies on B being defined there.
 				html.Append(HTMLExporter.CreateMovie(MyMovie, Name, Folder, ImageFolderName, mediaFolder, frameInterval, images, buttonScripts.ToString(), dc, mediaNames, mediaFiles, usedMedia, mediaData, App, Orientation, UsePlugins, ShowErrors));
-				// Only the scaled modes let the iframe scroll. The other modes use scrolling="no".
-				if (MyMovie.Scale == MovieScale.Advanced || MyMovie.Scale == MovieScale.Standard)
+				// Only the document modes let the iframe scroll. The other modes use scrolling="no".
+				if (MyMovie.Scale == MovieScale.HorizontalDocument || MyMovie.Scale == MovieScale.VerticalDocument)
 				{
 					if (MyMovie.TransparentBackground)
 					{

@@ -46,6 +46,9 @@ namespace DalraNia.Exporters
          }
 
          int i = 0;
+         // Running frame number across scenes: with scenes of 10 and 5 frames, q runs 0 to 14
+         // while i restarts at 0 in each scene.
+         int q = 0;
 
          Scene SaveScene = MyMovie.CurrentScene;
 
@@ -59,10 +62,6 @@ namespace DalraNia.Exporters
             int R = 100;
             int OutWidth = (int)Math.Ceiling(R / 100.0f * MyMovie.Width);
             int OutHeight = (int)Math.Ceiling(R / 100.0f * MyMovie.Height);
-
-            // Running frame number across scenes: with scenes of 10 and 5 frames, q runs 0 to 14
-            // while i restarts at 0 in each scene.
-            int q = 0;
 
             for (int lp = 0;lp < MyMovie.SceneCount;lp++)
             {
@@ -87,7 +86,7 @@ namespace DalraNia.Exporters
                      SaveGraphics.Dispose();
                      // The file name is Name followed by the global frame number with no padding,
                      // e.g. "Walk12.png".
-                     SaveImage.Save(Test + Name + q.ToString() + ".png",HCImageFormats.PNG);
+                     SaveImage.Save(Test + Name + q.ToString() + ".png",HCImageFormats.Png);
                      SaveImage.Dispose();                  
                   }
                   q++;
@@ -96,9 +95,7 @@ namespace DalraNia.Exporters
          }
          catch (Exception ex)
          {
-            // This reports the scene-local index i, which can differ from the global number in the
-            // failing file's name.
-            MessageForm.Show(NewParent,Languages.Lang.Get("ErrorSaveImage") + "\r\n\r\n" + Test + Name + i.ToString() + ".png\r\n\r\n" + ex.Message,Languages.Lang.Get("Export"),"Export",MessageBoxButtons.OK);
+            MessageForm.Show(NewParent,Languages.Lang.Get("ErrorSaveImage") + "\r\n\r\n" + Test + Name + q.ToString() + ".png\r\n\r\n" + ex.Message,Languages.Lang.Get("Export"),"Export",MessageBoxButtons.OK);
             return false;
          }
          // Reached only on success; an exception returns before animated items are reset or the

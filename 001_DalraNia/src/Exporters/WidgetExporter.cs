@@ -5,7 +5,7 @@ using PeldeLia;
 using PeldeLia.Xml;
 using PeldeLia.Utilities;
 using LordaNo.CustomValues;
-using LordaNo.ZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using LordaNo.Utilities;
 using Languages = PeldeLia.Languages;
 
@@ -89,14 +89,14 @@ namespace DalraNia.Exporters
                   HCGraphics Graphics = HCGraphics.FromImage(Icon);
                   Art.DrawImageInCentre(Graphics,(HCImage)Item.Value,new HCRectangle(0,0,144,144));
                   Graphics.Dispose();
-                  ImageCompress.SaveHCImage(Icon,Folder + "icon.png",ImageExport.Default,false);
+                  ImageCompress.SaveHCImage(Icon,Folder + "icon.png",ImageExport.ImageExportAuto,false);
                   Icon.Dispose();
                   Saved = true;
                }
             }
             if (!Saved)
             {
-               ImageCompress.SaveHCImage(ImageManager.Get("Widget"),Folder + "icon.png",ImageExport.Default,false);
+               ImageCompress.SaveHCImage(ImageManager.Get("Widget"),Folder + "icon.png",ImageExport.ImageExportAuto,false);
             }
 
             // Make XML

@@ -6,7 +6,6 @@ using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
 using PeldeLia.Xml;
-using PeldeLia.UndoRedo;
 
 namespace DalraNia.Forms
 {
@@ -36,7 +35,7 @@ namespace DalraNia.Forms
       {
          MySiteChoice = SoftwareSettings.GetString("ClipArtSite","OpenClipArt.org");
 
-         MyList.GridSize = GridSizes.Small;
+         MyList.GridSize = GridSizes.Symbol;
 
          MyScroll.Bars = ScrollControlBars.Vertical;
          Controls.Add(MyScroll);
@@ -97,13 +96,13 @@ namespace DalraNia.Forms
             // this tab.
             for (int i = 0;i < MyList.Count;i++)
             {
-               if (MyList[i] is Animator.Controls.ClipArtButton)
+               if (MyList[i] is DalraNia.Controls.ClipArtButton)
                {
-                  ((Animator.Controls.ClipArtButton)MyList[i]).Click -= new VObject(B_Click);
+                  ((DalraNia.Controls.ClipArtButton)MyList[i]).Click -= new VObject(B_Click);
                }
                else
                {
-                  ((Animator.Controls.NextListButton)MyList[i]).Click -= new VObject(N_Click);
+                  ((DalraNia.Controls.NextListButton)MyList[i]).Click -= new VObject(N_Click);
                }
             }
             MyList.Clear();
@@ -177,7 +176,7 @@ namespace DalraNia.Forms
                   // The page is stepped back and a Next button for the same page is offered, so
                   // the user can retry after throttling.
                   MyPage--;
-                  Animator.Controls.NextListButton N = new Animator.Controls.NextListButton(MyPage + 1,true);
+                  DalraNia.Controls.NextListButton N = new DalraNia.Controls.NextListButton(MyPage + 1,true);
                   N.Click += new VObject(N_Click);
                   MyList.Add(N);
                }
@@ -201,7 +200,7 @@ namespace DalraNia.Forms
             JElement Images = ResponseData.GetElement("results");
             for (int lp = 0;lp < Images.CountChildren;lp++)
             {
-               Animator.Controls.ClipArtButton B = new Animator.Controls.ClipArtButton(Images.GetChild(lp));
+               DalraNia.Controls.ClipArtButton B = new DalraNia.Controls.ClipArtButton(Images.GetChild(lp));
                if (!string.IsNullOrEmpty(B.Url) && !string.IsNullOrEmpty(B.Title))
                {
                   MyList.Add(B);
@@ -211,7 +210,7 @@ namespace DalraNia.Forms
             // A full page of 8 suggests more results exist; a short page ends paging.
             if (Images.CountChildren == 8)
             {
-               Animator.Controls.NextListButton N = new Animator.Controls.NextListButton(MyPage + 1,true);
+               DalraNia.Controls.NextListButton N = new DalraNia.Controls.NextListButton(MyPage + 1,true);
                N.Click += new VObject(N_Click);
                MyList.Add(N);
             }
@@ -241,7 +240,7 @@ namespace DalraNia.Forms
             MyList.Error = null;
             for (int lp = 0;lp < Items.Count;lp++)
             {
-               Animator.Controls.ClipArtButton B = new Animator.Controls.ClipArtButton(Items[lp]);
+               DalraNia.Controls.ClipArtButton B = new DalraNia.Controls.ClipArtButton(Items[lp]);
                if (!string.IsNullOrEmpty(B.Url) && !string.IsNullOrEmpty(B.Title))
                {
                   MyList.Add(B);
@@ -251,7 +250,7 @@ namespace DalraNia.Forms
             // This service pages by 20 items, so only a full page gets a Next button.
             if (Items.Count == 20)
             {
-               Animator.Controls.NextListButton N = new Animator.Controls.NextListButton(MyPage + 1,true);
+               DalraNia.Controls.NextListButton N = new DalraNia.Controls.NextListButton(MyPage + 1,true);
                N.Click += new VObject(N_Click);
                MyList.Add(N);
             }
@@ -268,7 +267,7 @@ namespace DalraNia.Forms
 
       private void B_Click(object Value)
       {
-         Animator.Controls.ClipArtButton B = (Animator.Controls.ClipArtButton)Value;
+         DalraNia.Controls.ClipArtButton B = (DalraNia.Controls.ClipArtButton)Value;
          if (OnDownload != null) OnDownload.Invoke(this,B.Url);
       }
 
@@ -277,7 +276,7 @@ namespace DalraNia.Forms
          // The Next button is always the last item, so it is detached and removed before the next
          // page is appended.
          MyPage++;
-         ((Animator.Controls.NextListButton)MyList[MyList.Count - 1]).Click -= new VObject(N_Click);
+         ((DalraNia.Controls.NextListButton)MyList[MyList.Count - 1]).Click -= new VObject(N_Click);
          MyList.RemoveAt(MyList.Count - 1);
          if (!string.IsNullOrEmpty(MyCurrentSearch))
          {

@@ -1,11 +1,8 @@
-using PeldeLia.UndoRedo;
 using System;
 using PeldeLia;
 using PeldeLia.Utilities;
-using PeldeLia.Controls;
 using PeldeLia.Languages;
 using LordaNo.Animation;
-using LordaNo.Drawing;
 using LordaNo.Utilities;
 using LordaNo.Controls;
 using LordaNo.CustomValues;
@@ -59,7 +56,7 @@ namespace DalraNia.Forms
 
          // These handlers are never detached, so the static events keep a reference to each form
          // created.
-         HippoSettings.OnLanguageChanged +=new VEmpty(HippoSettings_OnLanguageChanged);
+         DrarevexSettings.OnLanguageChanged +=new VEmpty(HippoSettings_OnLanguageChanged);
          Art.OnInterfaceSizeChanged +=new VEmpty(Art_OnInterfaceSizeChanged);
       }
 

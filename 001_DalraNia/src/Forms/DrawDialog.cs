@@ -2,7 +2,6 @@ using System;
 using PeldeLia;
 using LordaNo;
 using PeldeLia.Utilities;
-using PeldeLia.Builder;
 using PeldeLia.Languages;
 
 namespace DalraNia.Forms
@@ -58,9 +57,9 @@ namespace DalraNia.Forms
 			int cs = (int)((bs + ss) / 3f - ss);
 
 			Canvas.SaveState();
-			// Clipping by Difference limits painting to outside Box, with the state saved so
+			// Clipping by Exclude limits painting to outside Box, with the state saved so
 			// RestoreState can undo it.
-			Canvas.ClipRectangle(Box, GraphicsClipTypes.Difference);
+			Canvas.ClipRectangle(Box, GraphicsClipTypes.Exclude);
 
 			HCPath GP = new HCPath();
 

@@ -65,7 +65,7 @@ namespace DalraNia.Forms
 			MyGridColor.Value = NewData.GridColor;
 			MyGridColor.OnChanged += new PeldeLia.VObject(MyGridColor_OnChanged);
 
-			AddDefaultDialogButton(DialogButtonTypes.Ok);
+			AddDefaultDialogButton(DialogButtonTypes.AutoOK);
 
 			SetInnerSize(new HCSize(300, LM.GetFormHeight(300)));
 

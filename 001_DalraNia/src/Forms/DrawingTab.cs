@@ -1,7 +1,5 @@
 using System;
 using PeldeLia;
-using PeldeLia.Forms;
-using PeldeLia.Forms.FileBrowse;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
 using LordaNo.Controls;
@@ -64,7 +62,7 @@ namespace DalraNia.Forms
 			MyPanelProperties.TitleControl = MyPropertyTitle;
 			MyPanelProperties.Text = new PeldeLia.Languages.LangText("~Properties");
 
-			MyScrollProperties.Bars = ScrollControlBars.Vertical | ScrollControlBars.MouseWheel;
+			MyScrollProperties.Bars = ScrollControlBars.Vertical;
 			MyScrollProperties.Control = MyProperties;
 
 			//### View panel
@@ -77,8 +75,8 @@ namespace DalraNia.Forms
 			//### Layer panel
 			MyPanelLayers.Control = MyScrollLayers;
 			MyPanelLayers.Text = new LangText("~DrawingLayers");
-			MyPanelLayers.AddButton("DrawShape", "~DrawShapeHelp", Core.Utilities.ImageManager.Get("ShapeLayer"));
-			MyPanelLayers.AddButton("DrawLines", "~DrawLinesHelp", Core.Utilities.ImageManager.Get("LineLayer"));
+			MyPanelLayers.AddButton("DrawShape", "~DrawShapeHelp", ImageManager.Get("ShapeLayer"));
+			MyPanelLayers.AddButton("DrawLines", "~DrawLinesHelp", ImageManager.Get("LineLayer"));
 			MyPanelLayers.OnSelect += new VString(MyPanelSelect);
 
 			MyScrollLayers.Bars = ScrollControlBars.Vertical;

@@ -55,7 +55,7 @@ namespace DalraNia.Forms
             LoadMax(true);
             // Static events keep a reference to this form; they are hooked once per instance, in
             // the constructor only.
-            HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+            DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
 

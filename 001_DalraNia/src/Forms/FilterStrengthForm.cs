@@ -46,7 +46,7 @@ namespace DalraNia.Forms
             SetInnerSize(new HCSize(300, LM.GetFormHeight(300)));
             CenterParent();
             LoadMax(true);
-            HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+            DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
 

@@ -6,7 +6,6 @@ using LordaNo.Utilities;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
-using LordaNo.LocalManagers;
 using System;
 
 namespace DalraNia.Forms
@@ -66,7 +65,7 @@ namespace DalraNia.Forms
             MyGuideColor.Value = NewMovie.GuideColor;
             MyGuideColor.OnChanged += MyGuideColor_OnChanged;
 
-            AddDefaultDialogButton(DialogButtonTypes.Close);
+            AddDefaultDialogButton(DialogButtonTypes.AutoOK);
             SetInnerSize(new HCSize(300, LM.GetFormHeight(300)));
             LoadMax(true);
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;

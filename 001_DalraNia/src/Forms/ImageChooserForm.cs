@@ -3,7 +3,6 @@ using LordaNo;
 using LordaNo.Animation;
 using LordaNo.Controls;
 using LordaNo.Utilities;
-using LordaNo.LocalManagers;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;

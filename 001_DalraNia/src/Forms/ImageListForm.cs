@@ -3,7 +3,6 @@ using LordaNo;
 using LordaNo.Animation;
 using LordaNo.CustomValues;
 using LordaNo.Utilities;
-using LordaNo.LocalManagers;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
@@ -35,7 +34,7 @@ namespace DalraNia.Forms
             MyChooser.Library = NewLibrary;
             MyChooser.ImageList = NewImageList.Duplicate();
 
-            AddDialogButton(DialogButtonTypes.Close);
+            AddDialogButton(DialogButtonTypes.AutoOK);
             AddDefaultDialogButton(DialogButtonTypes.Add);
             SetInnerSize(new HCSize(300, 300));
             CenterParent();

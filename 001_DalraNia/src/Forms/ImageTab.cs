@@ -51,7 +51,7 @@ namespace DalraNia.Forms
 			MyPanelManager.SetControls(MyPanelImageViewer, MyPanelProperties, null, null);
 			MyPanelProperties.Control = MyScrollProperties;
 			MyPanelProperties.Text = new LangText("~Properties");
-			MyScrollProperties.Bars = ScrollControlBars.Default;
+			MyScrollProperties.Bars = ScrollControlBars.Both;
 			MyScrollProperties.Control = MyProperties;
 			MyProperties.OnSetScroll += new VEmpty(MyProperties_OnSetScroll);
 			MyProperties.OnGetScroll += new VEmpty(MyProperties_OnGetScroll);

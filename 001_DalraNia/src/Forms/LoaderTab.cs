@@ -28,7 +28,7 @@ namespace DalraNia.Forms
 		{
             Controls.Add(MyPanelManager);
 			MyProperties.OnCustomChoice += new StringArrayString(MyProperties_OnCustomChoice);
-			MyPropertiesScroll.Bars = ScrollControlBars.Default;
+			MyPropertiesScroll.Bars = ScrollControlBars.Both;
 			MyPropertiesScroll.Control = MyProperties;
 			MyPreviewPanel.Control = MyPreview;
 			MyPropertiesPanel.Control = MyPropertiesScroll;

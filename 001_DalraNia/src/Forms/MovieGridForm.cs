@@ -52,7 +52,7 @@ namespace DalraNia.Forms
 			MyGridColor.Help = new LangText("~GridColorHelp");
 			MyGridColor.Value = NewMovie.GridColor;
 			MyGridColor.OnChanged += new VObject(MyGridColor_OnChanged);
-			AddDefaultDialogButton(DialogButtonTypes.Close);
+			AddDefaultDialogButton(DialogButtonTypes.AutoOK);
 			SetInnerSize(new HCSize(300, LM.GetFormHeight(300)));
 			LoadMax(true);
 			Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);

@@ -57,7 +57,7 @@ namespace DalraNia.Forms
 			SetInnerSize(new HCSize(NewWidth, LM.GetFormHeight(NewWidth)));
 			CenterParent();
 			LoadMax(true);
-			HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
 			Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
 		} // Constructor
 

@@ -60,8 +60,8 @@ namespace DalraNia.Forms
                 MyPropertyEditor.SetObject(null, null);
             }
 
-            AddDialogButton(DialogButtonTypes.Apply);
-            AddDefaultDialogButton(DialogButtonTypes.Cancel);
+            AddDialogButton(DialogButtonTypes.Add);
+            AddDefaultDialogButton(DialogButtonTypes.AutoOK);
             SetInnerSize(new HCSize(500, 330));
             CenterParent();
             LoadMax(true);

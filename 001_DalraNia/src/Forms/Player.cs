@@ -97,7 +97,7 @@ namespace DalraNia.Forms
         void MyMovie_OnOpenWebPage(string Value1, string Value2, Dictionary<string, string> Dic)
         {
             Rendering = false;
-            SetState(PlayerState.Webpage);
+            SetState(PlayerState.WebPage);
             MyPage.ForceUrl(Value1, Dic);
             MyPage.FrameName = Value2;
             MyControls.Address = Value1;
@@ -127,7 +127,7 @@ namespace DalraNia.Forms
                 Rendering = false;
                 switch (NewState)
                 {
-                    case PlayerState.Movie:
+                    case PlayerState.Playing:
                         MyDebugH.HideDebug();
                         MyDebugH.Visible = true;
                         MyControls.ShowControls(NewState);
@@ -161,7 +161,7 @@ namespace DalraNia.Forms
                         OnResize(null);
                         SystemInformation.DoEvents();
                         break;
-                    case PlayerState.Webpage:
+                    case PlayerState.WebPage:
                         MyDebugH.Visible = false;
                         if (MyPage == null)
                         {
@@ -196,7 +196,7 @@ namespace DalraNia.Forms
 
         void MyControls_OnScene(int Index)
         {
-            SetState(PlayerState.Movie);
+            SetState(PlayerState.Playing);
             MyMovie.SetScene(Index);
         }
 
@@ -254,9 +254,9 @@ namespace DalraNia.Forms
         /// </summary>
         void MyControls_OnRestart()
         {
-            if (State != PlayerState.Movie)
+            if (State != PlayerState.Playing)
             {
-                SetState(PlayerState.Movie);
+                SetState(PlayerState.Playing);
             }
             else
             {
@@ -285,7 +285,7 @@ namespace DalraNia.Forms
                 MyDebugH.Clear();
                 MyMovie.Movie = value;
                 MyStartScene = MyMovie.Movie.CurrentScene;
-                SetState(PlayerState.Movie);
+                SetState(PlayerState.Playing);
                 HCSize ns = new HCSize(600, 400);
                 MyControls.ShowDebug = true;
                 MyControls.ShowCookies = true;
@@ -296,12 +296,12 @@ namespace DalraNia.Forms
                     MyControls.Visible = true;
                     switch (MyMovie.Movie.Scale)
                     {
-                        case MovieScale.Widescreen:
+                        case MovieScale.VerticalDocument:
                             // Widescreen uses a 4:3 height from the width, e.g. width 800 gives
                             // 600 + 28 = 628.
                             ns = new HCSize(MyMovie.Movie.Width, (int)(MyMovie.Movie.Width * 0.75) + ControlsHeight);
                             break;
-                        case MovieScale.Square:
+                        case MovieScale.HorizontalDocument:
                             // Square derives the width from the height, e.g. height 300 gives 400.
                             ns = new HCSize((int)(MyMovie.Movie.Height / 0.75), MyMovie.Movie.Height + ControlsHeight);
                             break;
@@ -315,10 +315,10 @@ namespace DalraNia.Forms
                     MyControls.Visible = false;
                     switch (MyMovie.Movie.Scale)
                     {
-                        case MovieScale.Widescreen:
+                        case MovieScale.VerticalDocument:
                             ns = new HCSize(MyMovie.Movie.Width, (int)(MyMovie.Movie.Width * 0.75));
                             break;
-                        case MovieScale.Square:
+                        case MovieScale.HorizontalDocument:
                             ns = new HCSize((int)(MyMovie.Movie.Height / 0.75), MyMovie.Movie.Height);
                             break;
                         default:

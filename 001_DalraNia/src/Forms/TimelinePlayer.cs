@@ -45,7 +45,7 @@ namespace DalraNia.Forms {
 			MyControls.OnFullscreen += MyControls_OnFullscreen;
 			MyMovie.OnPlayingChanged += MyMovie_OnPlayingChanged;
 			MyMovie.OnPositionChanged += MyMovie_OnPositionChanged;
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 		}
 
 		void HippoSettings_OnLanguageChanged() {
@@ -104,11 +104,11 @@ namespace DalraNia.Forms {
 				if (!SoftwareSettings.GetBoolean("ShowMovieControls", true)) {
 					MyControls.Visible = false;
 					switch (MyMovie.Movie.Scale) {
-						case MovieScale.Scaled_4_3:
+						case MovieScale.VerticalDocument:
 							// 4:3 from width: 800 wide gives 600 high.
 							MySize = new HCSize(MyMovie.Movie.Width, (int)(MyMovie.Movie.Width * 0.75));
 							break;
-						case MovieScale.ScaledH_4_3:
+						case MovieScale.HorizontalDocument:
 							// 4:3 from height: 600 high gives 800 wide.
 							MySize = new HCSize((int)(MyMovie.Movie.Height / 0.75), MyMovie.Movie.Height);
 							break;
@@ -119,10 +119,10 @@ namespace DalraNia.Forms {
 				} else {
 					MyControls.Visible = true;
 					switch (MyMovie.Movie.Scale) {
-						case MovieScale.Scaled_4_3:
+						case MovieScale.VerticalDocument:
 							MySize = new HCSize(MyMovie.Movie.Width, (int)(MyMovie.Movie.Width * 0.75) + ControlsHeight);
 							break;
-						case MovieScale.ScaledH_4_3:
+						case MovieScale.HorizontalDocument:
 							MySize = new HCSize((int)(MyMovie.Movie.Height / 0.75), MyMovie.Movie.Height + ControlsHeight);
 							break;
 						default:

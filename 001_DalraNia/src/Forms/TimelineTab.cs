@@ -3,24 +3,15 @@ using System.Collections.Generic;
 using System.Text;
 
 using DalraNia.Controls;
-using DalraNia.Storytimes;
 using LordaNo;
 using LordaNo.Animation;
 using LordaNo.Controls;
-using LordaNo.CSS;
 using LordaNo.CustomValues;
-using LordaNo.Events;
-using LordaNo.Text;
-using LordaNo.Text.HTML;
 using LordaNo.Utilities;
 using LordaNo.VectorDrawing;
 using PeldeLia;
-using PeldeLia.Collections;
-using PeldeLia.Controls;
-using PeldeLia.Drawing;
 using PeldeLia.Languages;
 using PeldeLia.Menus;
-using PeldeLia.Types;
 using PeldeLia.Utilities;
 
 namespace DalraNia.Forms
@@ -172,9 +163,9 @@ namespace DalraNia.Forms
 			MyMovie.Movie.ZoomY = 100 * ((double)MyScrollMovie.VerticalValue / MyScrollMovie.VerticalMax);
 		}
 
-		public ISceneHolder Movie
+		public TimelineData Movie
         {
-            get { return MyMovie.Movie; }
+            get { return (TimelineData)MyMovie.Movie; }
         }
 
 		private void MyLibrary_OnEdit(object Value1, string Value2)
@@ -659,15 +650,15 @@ namespace DalraNia.Forms
 		{
 			switch (keyData)
 			{
-				case ShortcutKey.ControlRight:
+				case var k when k == ShortcutKey.ControlRight:
 					MyScrollTimeLine.IncreaseTime();
 					return true;
 
-				case ShortcutKey.ControlLeft:
+				case var k when k == ShortcutKey.ControlLeft:
 					MyScrollTimeLine.DecreaseTime();
 					return true;
 
-				case ShortcutKey.ControlV:
+				case var k when k == ShortcutKey.ControlV:
 					// A failed clipboard paste is ignored, but the shortcut still counts as
 					// handled so the key is not passed on.
 					if (HCClipboard.ContainsImage())
@@ -689,14 +680,14 @@ namespace DalraNia.Forms
 						return true;
 					}
 					break;
-                case ShortcutKey.ControlPlus:
+                case var k when k == ShortcutKey.ControlPlus:
                     if (LocalChange.Get(MyMovie.Movie).SelectedFrame != null)
                     {
                         MyScrollTimeLine.TimeLine.MoveSprite("Move Forward");
                         return true;
                     }
                     break;
-                 case ShortcutKey.ControlMinus:
+                 case var k when k == ShortcutKey.ControlMinus:
                     if (LocalChange.Get(MyMovie.Movie).SelectedFrame != null)
                     {
                         MyScrollTimeLine.TimeLine.MoveSprite("Move Backward");
@@ -1511,7 +1502,7 @@ namespace DalraNia.Forms
 		private void AddScriptFile()
 		{
 			string NewName = null;
-			ScriptFile NewFile = MyParentMovie.Library.AddScriptFile(ref NewName);
+			ScriptFile NewFile = MyParentMovie.Library.AddScriptFile(out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 			Rendering = false;
 			GlobalChange.ChangeItem("Library");
@@ -1524,7 +1515,7 @@ namespace DalraNia.Forms
 		private void AddCSSFile()
 		{
 			string NewName = null;
-            CSSFile NewFile = MyParentMovie.Library.AddCSSFile(ref NewName);
+            CSSFile NewFile = MyParentMovie.Library.AddCSSFile(out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 			Rendering = false;
 			GlobalChange.ChangeItem("Library");
@@ -1537,7 +1528,7 @@ namespace DalraNia.Forms
 		private void AddXMLFile()
 		{
 			string NewName = null;
-			XMLFile NewFile = MyParentMovie.Library.AddXMLFile(ref NewName);
+			XMLFile NewFile = MyParentMovie.Library.AddXMLFile(out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 			Rendering = false;
 			GlobalChange.ChangeItem("Library");
@@ -1550,7 +1541,7 @@ namespace DalraNia.Forms
 		private void AddText()
 		{
 			string NewName = null;
-			Text NewFile = MyParentMovie.Library.AddText("Text", ref NewName);
+			Text NewFile = MyParentMovie.Library.AddText("Text", out NewName);
             NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1566,7 +1557,7 @@ namespace DalraNia.Forms
 		private void AddTextBox()
 		{
 			string NewName = null;
-			TextBox NewFile = MyParentMovie.Library.AddTextBox("Text", ref NewName);
+			TextBox NewFile = MyParentMovie.Library.AddTextBox("Text", out NewName);
             NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1580,7 +1571,7 @@ namespace DalraNia.Forms
 		private void AddInputText()
 		{
 			string NewName = null;
-			InputText NewFile = MyParentMovie.Library.AddInputText("", ref NewName);
+			InputText NewFile = MyParentMovie.Library.AddInputText("", out NewName);
             NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1594,7 +1585,7 @@ namespace DalraNia.Forms
 		private void AddInputMultilineText()
 		{
 			string NewName = null;
-			InputText NewFile = MyParentMovie.Library.AddInputMultilineText("", ref NewName);
+			InputText NewFile = MyParentMovie.Library.AddInputMultilineText("", out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1608,7 +1599,7 @@ namespace DalraNia.Forms
 		private void AddInputPassword()
 		{
 			string NewName = null;
-			InputText NewFile = MyParentMovie.Library.AddInputPassword("", ref NewName);
+			InputText NewFile = MyParentMovie.Library.AddInputPassword("", out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1622,7 +1613,7 @@ namespace DalraNia.Forms
 		private void AddInputHidden()
 		{
 			string NewName = null;
-			InputHidden NewFile = MyParentMovie.Library.AddInputHidden("", ref NewName);
+			InputHidden NewFile = MyParentMovie.Library.AddInputHidden("", out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1636,7 +1627,7 @@ namespace DalraNia.Forms
 		private void AddLink()
 		{
 			string NewName = null;
-            Link NewFile = MyParentMovie.Library.AddLink("Link", ref NewName);
+            Link NewFile = MyParentMovie.Library.AddLink("Link", out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1650,7 +1641,7 @@ namespace DalraNia.Forms
 		private void AddBox()
 		{
 			string NewName = null;
-			Box NewFile = MyParentMovie.Library.AddBox(ref NewName);
+			Box NewFile = MyParentMovie.Library.AddBox(out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1664,7 +1655,7 @@ namespace DalraNia.Forms
 		private void AddRoundBox()
 		{
 			string NewName = null;
-			RoundBox NewFile = MyParentMovie.Library.AddRoundBox(ref NewName);
+			RoundBox NewFile = MyParentMovie.Library.AddRoundBox(out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1678,7 +1669,7 @@ namespace DalraNia.Forms
 		private void AddLine()
 		{
 			string NewName = null;
-			Line NewFile = MyParentMovie.Library.AddLine(ref NewName);
+			Line NewFile = MyParentMovie.Library.AddLine(out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1692,7 +1683,7 @@ namespace DalraNia.Forms
 		private void AddShape(Shape NewShape)
 		{
 			string NewName = null;
-			Shape NewFile = MyParentMovie.Library.AddShape(NewShape, ref NewName);
+			Shape NewFile = MyParentMovie.Library.AddShape(NewShape, out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1719,7 +1710,7 @@ namespace DalraNia.Forms
 		private void AddTimeline()
 		{
 			string NewName = null;
-			Timeline NewFile = MyMovie.Movie.Library.AddTimeline(MyParentMovie, ref NewName);
+			Timeline NewFile = MyMovie.Movie.Library.AddTimeline(MyParentMovie, out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 			// A new nested timeline gets one layer at once, so sprites can be dropped on it
 			// without creating a layer first.
@@ -1736,7 +1727,7 @@ namespace DalraNia.Forms
 		private void AddHotSpot()
 		{
 			string NewName = null;
-			HotSpot NewFile = MyMovie.Movie.Library.AddHotSpot(ref NewName);
+			HotSpot NewFile = MyMovie.Movie.Library.AddHotSpot(out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1750,7 +1741,7 @@ namespace DalraNia.Forms
 		private void AddButton()
 		{
 			string NewName = null;
-            Button NewFile = MyParentMovie.Library.AddButton("Text", ref NewName);
+            Button NewFile = MyParentMovie.Library.AddButton("Text", out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1764,7 +1755,7 @@ namespace DalraNia.Forms
 		private void AddToggleButton()
 		{
 			string NewName = null;
-            Button NewFile = MyParentMovie.Library.AddToggleButton("Text", ref NewName);
+            Button NewFile = MyParentMovie.Library.AddToggleButton("Text", out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1778,7 +1769,7 @@ namespace DalraNia.Forms
 		private void AddYouTube()
 		{
 			string NewName = null;
-			YouTube NewFile = MyParentMovie.Library.AddYouTube(ref NewName);
+			YouTube NewFile = MyParentMovie.Library.AddYouTube(out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1792,7 +1783,7 @@ namespace DalraNia.Forms
 		private void AddVimeo()
 		{
 			string NewName = null;
-			Vimeo NewFile = MyParentMovie.Library.AddVimeo(ref NewName);
+			Vimeo NewFile = MyParentMovie.Library.AddVimeo(out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1806,7 +1797,7 @@ namespace DalraNia.Forms
 		private void AddImageViewer()
 		{
 			string NewName = null;
-			ImageViewer NewFile = MyParentMovie.Library.AddImageViewer(ref NewName);
+			ImageViewer NewFile = MyParentMovie.Library.AddImageViewer(out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1820,7 +1811,7 @@ namespace DalraNia.Forms
 		private void AddImageSequence()
 		{
 			string NewName = null;
-			ImageSequence NewFile = MyParentMovie.Library.AddImageSequence(ref NewName);
+			ImageSequence NewFile = MyParentMovie.Library.AddImageSequence(out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;
@@ -1834,7 +1825,7 @@ namespace DalraNia.Forms
 		private void AddPage()
 		{
 			string NewName = null;
-            Page NewFile = MyParentMovie.Library.AddPage(ref NewName);
+            Page NewFile = MyParentMovie.Library.AddPage(out NewName);
 			NewFile.Folder = MyLibrary.CurrentFolderName;
 
 			Rendering = false;

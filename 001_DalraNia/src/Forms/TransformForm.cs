@@ -37,7 +37,7 @@ namespace DalraNia.Forms {
    MyWidth.IsPercent = true;
    MyWidth.Min = 1;
    MyWidth.Max = 1000;
-   MyWidth.Value = new Common.CustomValues.Percent(100);
+   MyWidth.Value = new LordaNo.CustomValues.Percent(100);
    MyWidth.OnChanged += new VObject(MyWidth_OnChanged);
    Controls.Add(MyHeight);
    LM.AddInput(MyHeight);
@@ -46,7 +46,7 @@ namespace DalraNia.Forms {
    MyHeight.IsPercent = true;
    MyHeight.Min = 1;
    MyHeight.Max = 1000;
-   MyHeight.Value = new Common.CustomValues.Percent(100);
+   MyHeight.Value = new LordaNo.CustomValues.Percent(100);
    MyHeight.OnChanged += new VObject(MyHeight_OnChanged);
    Controls.Add(MyLockRatio);
    LM.AddInput(MyLockRatio);
@@ -87,13 +87,13 @@ namespace DalraNia.Forms {
     InitialWidth[i] = MyFrames[i].ZoomX;
     InitialHeight[i] = MyFrames[i].ZoomY;
    }
-   MyWidth.Value = new Common.CustomValues.Percent(100);
-   MyHeight.Value = new Common.CustomValues.Percent(100);
+   MyWidth.Value = new LordaNo.CustomValues.Percent(100);
+   MyHeight.Value = new LordaNo.CustomValues.Percent(100);
    MyLockRatio.Value = NewMovie.LockRatio;
   }
   void Art_OnInterfaceSizeChanged() { SetInnerSize(new HCSize(300, LM.GetFormHeight(300))); }
   void MyWidth_OnChanged(object Value) {
-   HippoSettings.StartRender();
+   DrarevexSettings.StartRender();
    // Drawing stays suspended while several frames change, so the redraw happens once, between
    // StartRender and EndRender.
    Rendering = false;
@@ -115,10 +115,10 @@ namespace DalraNia.Forms {
     }
    }
    Rendering = true;
-   HippoSettings.EndRender();
+   DrarevexSettings.EndRender();
   }
   void MyHeight_OnChanged(object Value) {
-   HippoSettings.StartRender();
+   DrarevexSettings.StartRender();
    Rendering = false;
    ITimelineFrame[] MyFrames = LocalChange.Get(MyMovie).GetSelectedFrames(true);
    LocalChange.Get(MyMovie).Undo.ChangeTwoProperties(MyFrames, "ZoomX", InitialWidth, "ZoomY", InitialHeight);
@@ -131,7 +131,7 @@ namespace DalraNia.Forms {
     }
    }
    Rendering = true;
-   HippoSettings.EndRender();
+   DrarevexSettings.EndRender();
   }
   void MyLockRatio_OnChanged(object Value) {
    // The lock setting is saved with the movie, and the project is marked as unsaved.

@@ -15,14 +15,14 @@ namespace LordaNo.Animation
 		}
 
 		// Methods
-		public static void AlignTops(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignTops(ISceneHolder MyMovie)
 		{
 			// The active frame is the reference: the other frames line up with its edge. Half the
 			// extent is 50 * ZoomY, taken as absolute so that a negative (flipped) zoom still
 			// gives a positive half height.
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
 				// The undo record has to be taken before the loop writes Y, or undo would restore
 				// the new values.
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "Y");
@@ -36,11 +36,11 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignBottoms(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignBottoms(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "Y");
 				double boty = LocalChange.Get(MyMovie).SelectedFrame.Y + Math.Abs((double)(LocalChange.Get(MyMovie).SelectedFrame.ZoomY * 50));
 				for (int i = 0; i < sel.Length; i++)
@@ -50,11 +50,11 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignLefts(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignLefts(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "X");
 				double leftx = LocalChange.Get(MyMovie).SelectedFrame.X - Math.Abs((double)(LocalChange.Get(MyMovie).SelectedFrame.ZoomX * 50));
 				for (int i = 0; i < sel.Length; i++)
@@ -64,11 +64,11 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignRights(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignRights(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "X");
 				double rightx = LocalChange.Get(MyMovie).SelectedFrame.X + Math.Abs((double)(LocalChange.Get(MyMovie).SelectedFrame.ZoomX * 50));
 				for (int i = 0; i < sel.Length; i++)
@@ -78,11 +78,11 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignVCenters(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignVCenters(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "X");
 				for (int i = 0; i < sel.Length; i++)
 				{
@@ -93,11 +93,11 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignHCenters(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignHCenters(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "Y");
 				for (int i = 0; i < sel.Length; i++)
 				{
@@ -107,11 +107,11 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignWidths(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignWidths(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "ZoomX");
 				for (int i = 0; i < sel.Length; i++)
 				{
@@ -120,11 +120,11 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignHeights(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignHeights(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "ZoomY");
 				for (int i = 0; i < sel.Length; i++)
 				{
@@ -133,11 +133,11 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignSizes(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignSizes(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(false);
 				// Both zoom values are recorded in a single undo step so that one undo restores
 				// the width and the height together.
 				LocalChange.Get(MyMovie).Undo.ChangeTwoProperties(sel, "ZoomX", "ZoomY");
@@ -149,13 +149,13 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignSpaceH(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignSpaceH(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
 				// The true argument here differs from the plain align commands, which pass false
 				// to GetSelectedFrames.
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(true);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "X");
 				// The bounds start from the active frame's extent and are then widened by every
 				// selected frame.
@@ -164,7 +164,7 @@ namespace LordaNo.Animation
 				double a = 0;
 				double b = 0;
 				double widths = 0;
-				List<PeldeLia.ITimelineFrame> ord = new List<PeldeLia.ITimelineFrame>();
+				List<ITimelineFrame> ord = new List<ITimelineFrame>();
 				int j;
 				for (j = 0; j < sel.Length; j++)
 				{
@@ -188,7 +188,7 @@ namespace LordaNo.Animation
 				// exceed the span the gap is negative and the frames overlap. The
 				// SelectedFrameCount > 1 check is what keeps the divisor from being zero.
 				double spaceh = ((maxx - minx) - widths) / (sel.Length - 1);
-				PeldeLia.ITimelineFrame temp = null;
+				ITimelineFrame temp = null;
 				bool cont = false;
 				// A bubble sort by centre X keeps the left-to-right order of the objects, so they
 				// are only respaced and never swapped.
@@ -217,18 +217,18 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignSpaceV(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignSpaceV(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(true);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "Y");
 				double miny = LocalChange.Get(MyMovie).SelectedFrame.Y - Math.Abs((double)(50 * LocalChange.Get(MyMovie).SelectedFrame.ZoomY));
 				double maxy = LocalChange.Get(MyMovie).SelectedFrame.Y + Math.Abs((double)(50 * LocalChange.Get(MyMovie).SelectedFrame.ZoomY));
 				double a = 0;
 				double b = 0;
 				double heights = 0;
-				List<PeldeLia.ITimelineFrame> ord = new List<PeldeLia.ITimelineFrame>();
+				List<ITimelineFrame> ord = new List<ITimelineFrame>();
 				int j;
 				for (j = 0; j < sel.Length; j++)
 				{
@@ -248,7 +248,7 @@ namespace LordaNo.Animation
 				// This is the vertical twin of AlignSpaceH: the free height is divided into count
 				// - 1 equal gaps, and the frames are packed from top to bottom after sorting by Y.
 				double spacev = ((maxy - miny) - heights) / (sel.Length - 1);
-				PeldeLia.ITimelineFrame temp = null;
+				ITimelineFrame temp = null;
 				bool cont = false;
 				do
 				{
@@ -272,16 +272,16 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignSpaceCentersH(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignSpaceCentersH(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(true);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "X");
 				double minx = LocalChange.Get(MyMovie).SelectedFrame.X;
 				double maxx = LocalChange.Get(MyMovie).SelectedFrame.X;
 				double a = 0;
-				List<PeldeLia.ITimelineFrame> ord = new List<PeldeLia.ITimelineFrame>();
+				List<ITimelineFrame> ord = new List<ITimelineFrame>();
 				int j;
 				for (j = 0; j < sel.Length; j++)
 				{
@@ -299,7 +299,7 @@ namespace LordaNo.Animation
 				// The spacing is between centres, not edges, so sizes are ignored. Example:
 				// centres at 0, 10 and 100 become 0, 50 and 100.
 				double sep = (maxx - minx) / (sel.Length - 1);
-				PeldeLia.ITimelineFrame temp = null;
+				ITimelineFrame temp = null;
 				bool cont = false;
 				do
 				{
@@ -325,16 +325,16 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignSpaceCentersV(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignSpaceCentersV(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(true);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "Y");
 				double miny = LocalChange.Get(MyMovie).SelectedFrame.Y;
 				double maxy = LocalChange.Get(MyMovie).SelectedFrame.Y;
 				double a = 0;
-				List<PeldeLia.ITimelineFrame> ord = new List<PeldeLia.ITimelineFrame>();
+				List<ITimelineFrame> ord = new List<ITimelineFrame>();
 				int j;
 				for (j = 0; j < sel.Length; j++)
 				{
@@ -350,7 +350,7 @@ namespace LordaNo.Animation
 					ord.Add(sel[j]);
 				}
 				double sep = (maxy - miny) / (sel.Length - 1);
-				PeldeLia.ITimelineFrame temp = null;
+				ITimelineFrame temp = null;
 				bool cont = false;
 				do
 				{
@@ -374,16 +374,16 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignCenterH(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignCenterH(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(true);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "X");
 				double minx = LocalChange.Get(MyMovie).SelectedFrame.X;
 				double maxx = LocalChange.Get(MyMovie).SelectedFrame.X;
 				double a = 0;
-				List<PeldeLia.ITimelineFrame> ord = new List<PeldeLia.ITimelineFrame>();
+				List<ITimelineFrame> ord = new List<ITimelineFrame>();
 				int j;
 				for (j = 0; j < sel.Length; j++)
 				{
@@ -408,16 +408,16 @@ namespace LordaNo.Animation
 			}
 		}
 
-		public static void AlignCenterV(PeldeLia.ISceneHolder MyMovie)
+		public static void AlignCenterV(ISceneHolder MyMovie)
 		{
 			if ((LocalChange.Get(MyMovie).SelectedFrameCount > 1) && (!LocalChange.Get(MyMovie).SelectedFrame.IsScript))
 			{
-				PeldeLia.ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+				ITimelineFrame[] sel = LocalChange.Get(MyMovie).GetSelectedFrames(true);
 				LocalChange.Get(MyMovie).Undo.ChangeProperty(sel, "Y");
 				double miny = LocalChange.Get(MyMovie).SelectedFrame.Y;
 				double maxy = LocalChange.Get(MyMovie).SelectedFrame.Y;
 				double a = 0;
-				List<PeldeLia.ITimelineFrame> ord = new List<PeldeLia.ITimelineFrame>();
+				List<ITimelineFrame> ord = new List<ITimelineFrame>();
 				int j;
 				for (j = 0; j < sel.Length; j++)
 				{

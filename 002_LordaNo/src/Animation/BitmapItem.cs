@@ -640,11 +640,11 @@ namespace LordaNo.Animation
 			{
 				HCStringBuilder.Append(" source=\"" + Tools.AttEncode(MySource) + "\"");
 			}
-			if (Export != ImageExport.ImageExportPNG)
+			if (Export != ImageExport.ImageExportAuto)
 			{
 				HCStringBuilder.Append(" export=\"" + Export + "\"");
 			}
-			if (MyExportSize != ImageExportSizeTypes.Actual)
+			if (MyExportSize != ImageExportSizeTypes.Automatic)
 			{
 				HCStringBuilder.Append(" exportsize=\"" + MyExportSize + "\"");
 			}
@@ -668,7 +668,7 @@ namespace LordaNo.Animation
 			{
 				HCStringBuilder.Append(" embed=\"" + MyEmbed + "\"");
 			}
-			if (MyCursor != MovieCursors.Normal)
+			if (MyCursor != MovieCursors.CursorArrow)
 			{
 				HCStringBuilder.Append(" cursor=\"" + MyCursor + "\"");
 			}

@@ -2,10 +2,8 @@ using System;
 using PeldeLia;
 using LordaNo.CustomValues;
 using PeldeLia.Xml;
-using PeldeLia.Animation;
 using PeldeLia.Utilities;
 using PeldeLia.Languages;
-using PeldeLia.Animation.Paths;
 using LordaNo.Utilities;
 using LordaNo.Controls;
 
@@ -51,10 +49,10 @@ namespace LordaNo.Animation
         
         private ButtonFillTypes			MyFillType = ButtonFillTypes.Solid;
         private MovieCursors			MyCursor = MovieCursors.CursorPointer;
-        private BorderTypes				MyBorderType = BorderTypes.Line;
+        private BorderTypes				MyBorderType = BorderTypes.Solid;
         private IconAligns				MyIconAlign = IconAligns.Left;
-        private Symbols					MyIconSymbol = Symbols.starsymbol;
-        private Symbols           		MyPressIconSymbol = Symbols.uparrowsymbol;
+        private Symbols					MyIconSymbol = Symbols.Star;
+        private Symbols           		MyPressIconSymbol = Symbols.Up;
         
         private int             		MyBorderWidth = 1;
         
@@ -96,7 +94,7 @@ namespace LordaNo.Animation
             {
                 MyText       = Lang.Get("Off");
                 MyPressText  = Lang.Get("On");
-                MyIconSymbol = Symbols.rightbuttonoffsymbol;
+                MyIconSymbol = Symbols.RoundClose;
             }
         }
         
@@ -113,7 +111,7 @@ namespace LordaNo.Animation
             MyUseRelease = NewToggle;
             if(NewToggle)
             {
-                MyIconSymbol = Symbols.rightbuttonoffsymbol;
+                MyIconSymbol = Symbols.RoundClose;
             }
                 
             if(N["folder"] != null) MyFolder = N["folder"].Value;
@@ -1810,7 +1808,7 @@ namespace LordaNo.Animation
             if(NewButton.Color != Color && NewButton.FillType != ButtonFillTypes.Solid) return false;
             // Border colour and width are compared only when BorderType is neither Line nor
             // differs between the two buttons. With Line, only the type is compared.
-            if(NewButton.BorderType != BorderType || (NewButton.BorderType != BorderTypes.Line &&
+            if(NewButton.BorderType != BorderType || (NewButton.BorderType != BorderTypes.Solid &&
                 (NewButton.BorderColor != BorderColor || NewButton.BorderWidth != BorderWidth)))
                 return false;
 
@@ -1866,7 +1864,7 @@ namespace LordaNo.Animation
             if(!NewButton.Font.Matches(Font) || NewButton.FontOverColor != FontOverColor) return false;
 
             if(NewButton.OverColor != OverColor && NewButton.FillType != ButtonFillTypes.Solid) return false;
-            if(NewButton.BorderType != BorderType || (NewButton.BorderType != BorderTypes.Line &&
+            if(NewButton.BorderType != BorderType || (NewButton.BorderType != BorderTypes.Solid &&
                 (NewButton.BorderOverColor != BorderOverColor || NewButton.BorderWidth != BorderWidth)))
                 return false;
 
@@ -1893,7 +1891,7 @@ namespace LordaNo.Animation
             if(!NewButton.Font.Matches(Font) || NewButton.FontPressColor != FontPressColor) return false;
 
             if(NewButton.PressColor != PressColor && NewButton.FillType != ButtonFillTypes.Solid) return false;
-            if(NewButton.BorderType != BorderType || (NewButton.BorderType != BorderTypes.Line &&
+            if(NewButton.BorderType != BorderType || (NewButton.BorderType != BorderTypes.Solid &&
                 (NewButton.BorderPressColor != BorderPressColor || NewButton.BorderWidth != BorderWidth)))
                 return false;
 
@@ -1975,7 +1973,7 @@ namespace LordaNo.Animation
             if(MyCursor != MovieCursors.CursorPointer) B.Append(" cursor=\"" + MyCursor.ToString() + "\"");
             if(!String.IsNullOrEmpty(CustomCursor)) B.Append(" customcursor=\"" + MyCustomCursor.AttEncode() + "\"");
             if(MyShape != ButtonShapes.Box) B.Append(" shape=\"" + MyShape.ToString() + "\"");
-            if(MyBorderType != BorderTypes.Line) B.Append(" bordertype=\"" + MyBorderType.ToString() + "\"");
+            if(MyBorderType != BorderTypes.Solid) B.Append(" bordertype=\"" + MyBorderType.ToString() + "\"");
             if(MyBorderWidth != 1) B.Append(" borderwidth=\"" + MyBorderWidth.ToString() + "\"");
             if(MyTextEffect != TextEffects.None) B.Append(" texteffect=\"" + MyTextEffect.ToString() + "\"");
             if(MyExportSize != ExportSizeTypes.Automatic) B.Append(" exportsize=\"" + MyExportSize.ToString() + "\"");
@@ -1983,8 +1981,8 @@ namespace LordaNo.Animation
             if(MyExportHeight != 100) B.Append(" exportheight=\"" + MyExportHeight + "\"");
             if(MyIconType != IconTypes.None) B.Append(" icontype=\"" + MyIconType.ToString() + "\"");
             if(MyIconAlign != IconAligns.Left) B.Append(" iconalign=\"" + MyIconAlign.ToString() + "\"");
-            if(MyIconSymbol != Symbols.starsymbol) B.Append(" iconsymbol=\"" + MyIconSymbol.ToString() + "\"");
-            if(MyPressIconSymbol != Symbols.uparrowsymbol) B.Append(" pressiconsymbol=\"" + MyPressIconSymbol.ToString() + "\"");
+            if(MyIconSymbol != Symbols.Star) B.Append(" iconsymbol=\"" + MyIconSymbol.ToString() + "\"");
+            if(MyPressIconSymbol != Symbols.Up) B.Append(" pressiconsymbol=\"" + MyPressIconSymbol.ToString() + "\"");
             if(!String.IsNullOrEmpty(IconImage)) B.Append(" iconimage=\"" + MyIconImage.AttEncode() + "\""); 
             if(!String.IsNullOrEmpty(PressIconImage)) B.Append(" pressiconimage=\"" + MyPressIconImage.AttEncode() + "\"");    
             // A Percent is compared with 0 here, not with its initializer, so IconSize,
@@ -2216,7 +2214,7 @@ namespace LordaNo.Animation
 
             // The over image is used only when UseMouseOver is on. Otherwise hovering shows the
             // normal image.
-            if(Mouse == PeldeLia.PushButtonState.Press)
+            if(Mouse == PeldeLia.PushButtonState.Pressed)
                 Button = Utilities.PNGRender.ButtonPressImage((Library)State, this, new HCSize(R.Width, R.Height), buttonratio, buttonratio, false);
             else if(Mouse == PeldeLia.PushButtonState.Over && UseMouseOver)
                 Button = Utilities.PNGRender.ButtonOverImage((Library)State, this, new HCSize(R.Width, R.Height), buttonratio, buttonratio, false);

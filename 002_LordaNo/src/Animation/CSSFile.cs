@@ -3,7 +3,6 @@ using System;
 using PeldeLia;
 using PeldeLia.Utilities;
 using PeldeLia.Xml;
-using PeldeLia.Streams;
 using PeldeLia.Languages;
 
 using LordaNo.CustomValues;

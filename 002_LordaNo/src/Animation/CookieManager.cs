@@ -4,7 +4,6 @@ using System.Text;
 using System.IO;
 
 using PeldeLia;
-using PeldeLia.Streams;
 
 namespace LordaNo.Animation
 {
@@ -29,7 +28,7 @@ namespace LordaNo.Animation
         /// Reads one Cookie element; a missing name gives an empty name, which Load then drops, and
         /// a missing expiry gives today, so the entry lives until the day ends.
         /// </summary>
-        public CookieValue(Core.Xml.XmlNode N)
+        public CookieValue(PeldeLia.Xml.XmlNode N)
         {
             Text = N.InnerText;
             if (N["name"] != null) Name = N["name"].Value;
@@ -88,9 +87,9 @@ namespace LordaNo.Animation
                 {
                     try
                     {
-                        Core.Xml.XmlDocument Doc = new PeldeLia.Xml.XmlDocument();
+                        PeldeLia.Xml.XmlDocument Doc = new PeldeLia.Xml.XmlDocument();
                         Doc.LoadXml(HCIO.Load(FileName));
-                        Core.Xml.XmlNode Node;
+                        PeldeLia.Xml.XmlNode Node;
                         DateTime Today = DateTime.Today;
                         for(Node = Doc.DocumentElement.FirstChild; Node != null; Node = Node.NextSibling)
                         {

@@ -6,7 +6,6 @@ using System.IO;
 using PeldeLia;
 using PeldeLia.Utilities;
 using PeldeLia.Xml;
-using PeldeLia.Streams;
 using PeldeLia.Languages;
 
 using LordaNo.CustomValues;

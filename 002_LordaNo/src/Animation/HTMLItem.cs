@@ -16,7 +16,7 @@ namespace LordaNo.Animation
     {
         private string MyFolder;
         private bool MyShowScrollbars;
-        private HTMLSource MyHTML = null;
+        private HTMLSource MyHTML;
         private HCColor MyColor = HCColors.LightGray;
         private HCColor MyBorderColor = HCColors.DarkGray;
         private BasicFillTypes MyFillType = BasicFillTypes.Solid;
@@ -451,7 +451,7 @@ namespace LordaNo.Animation
         /// The editor limits this to 0 to 100, but XML load goes through Tools.ToInt and skips that
         /// range check.
         /// </summary>
-        [Editable(RequiresValue=new string[] { "BorderType", "!None" }, Min=0.0, Max=100.0, Help="~BorderWidthHelp")]
+        [Editable(RequiresValue=new string[] { "BorderType", "!None" }, Min=0, Max=100, Help="~BorderWidthHelp")]
         public int BorderWidth
         {
             get
@@ -468,7 +468,7 @@ namespace LordaNo.Animation
             }
         }
 
-        [Editable(Min=0.0, Max=100.0, Help="~PaddingHelp")]
+        [Editable(Min=0, Max=100, Help="~PaddingHelp")]
         public int Padding
         {
             get

@@ -390,7 +390,7 @@ namespace LordaNo.Animation
 
             MyBox = new HCRectangle(Box.Left + Box.Width / 2 - (int)(Ratio * 100 * 0.5), Box.Top + Box.Height / 2 - (int)(Ratio * 100 * 0.5), (int)(Ratio * 100), (int)(Ratio * 100));
             HCPen PenToUse = new HCPen(PeldeLia.Utilities.IconColors.Red, 2);
-            PenToUse.DashStyle = BorderTypes.Dash;
+            PenToUse.DashStyle = BorderTypes.Dashed;
             Canvas.DrawRectangle(PenToUse, MyBox);
             // The pen is disposed here, once the rectangle has been drawn.
             PenToUse.Dispose();

@@ -890,7 +890,7 @@ namespace LordaNo.Animation
             {
                 Result.Append(" folder=\"" + Tools.AttEncode(MyFolder) + "\"");
             }
-            if (MyImageScale != ImageViewScale.Proportional)
+            if (MyImageScale != ImageViewScale.Center)
             {
                 Result.Append(" imagescale=\"" + MyImageScale.ToString() + "\"");
             }
@@ -944,7 +944,7 @@ namespace LordaNo.Animation
             {
                 Result.Append(" padding=\"" + MyPadding.ToString() + "\"");
             }
-            if (MyArrangeType != GridArrangeTypes.LeftToRight)
+            if (MyArrangeType != GridArrangeTypes.Vertical)
             {
                 Result.Append(" arrangetype=\"" + MyArrangeType.ToString() + "\"");
             }

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 
 using PeldeLia;
 using PeldeLia.Xml;
-using PeldeLia.Errors;
 using PeldeLia.Utilities;
 
 using PeldeLia.Languages;
 
-using LordaNo.Script;
 using LordaNo.CustomValues;
 
 namespace LordaNo.Animation
@@ -642,7 +640,7 @@ namespace LordaNo.Animation
             // Attributes equal to their defaults are left out when writing. The constructor
             // restores the defaults when they are missing, except imagescale, which is written
             // whenever it is not ZoomIn.
-            if (MyImageScale != ImageViewScale.ZoomIn)
+            if (MyImageScale != ImageViewScale.Center)
             {
                 Data.Append(" imagescale=\"" + MyImageScale.ToString() + "\"");
             }
@@ -692,9 +690,9 @@ namespace LordaNo.Animation
         {
             // The shadow and the thumbnail are square, with a side of Box.Height - 2, so the
             // preview width depends on the row height.
-            Canvas.FillRectangle(Utilities.ArtColors.ShadowBrush, new HCRectangle(Box.Left + 3, Box.Top + 3, Box.Height - 2, Box.Height - 2));
+            Canvas.FillRectangle(ArtColors.ShadowBrush, new HCRectangle(Box.Left + 3, Box.Top + 3, Box.Height - 2, Box.Height - 2));
             HCRectangle ThumbNailBox = new HCRectangle(Box.Left + 1, Box.Top + 1, Box.Height - 2, Box.Height - 2);
-            Canvas.FillRectangle(Utilities.ArtColors.InputBrush, ThumbNailBox);
+            Canvas.FillRectangle(ArtColors.InputBrush, ThumbNailBox);
 
             if (ImageList.Count > 0)
             {
@@ -711,17 +709,17 @@ namespace LordaNo.Animation
 
                             if (Testimg != null)
                             {
-                                Utilities.Art.DrawImageInCentre(Canvas, Testimg, new HCRectangle(ThumbNailBox.Left + 2, ThumbNailBox.Top + 2, ThumbNailBox.Width - 4, ThumbNailBox.Height - 4));
+                                Art.DrawImageInCentre(Canvas, Testimg, new HCRectangle(ThumbNailBox.Left + 2, ThumbNailBox.Top + 2, ThumbNailBox.Width - 4, ThumbNailBox.Height - 4));
                             }
                         }
                     }
                 }
             }
-            Canvas.DrawRectangle(Utilities.ArtColors.InputEdgePen, ThumbNailBox);
+            Canvas.DrawRectangle(ArtColors.InputEdgePen, ThumbNailBox);
 
             // The name and script id fill the rest of the row to the right of the square
             // thumbnail.
-            Utilities.Art.DrawScriptId(Canvas, Name, ScriptId, Utilities.Art.TextHeight, TextBrush, new HCRectangle(Box.Left + Box.Height + 4, Box.Top, Box.Width - 4 - Box.Height, Box.Height));
+            Art.DrawScriptId(Canvas, Name, ScriptId, Art.TextHeight, TextBrush, new HCRectangle(Box.Left + Box.Height + 4, Box.Top, Box.Width - 4 - Box.Height, Box.Height));
         }
 
         #endregion

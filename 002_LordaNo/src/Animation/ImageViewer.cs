@@ -853,7 +853,7 @@ namespace LordaNo.Animation
                 }
             }
         }
-        ImageViewScale MyImageScale = ImageViewScale.Original;
+        ImageViewScale MyImageScale = ImageViewScale.Center;
         [Editable(Help = "~ImageScaleHelp")]
         public ImageViewScale ImageScale
         {
@@ -1051,7 +1051,7 @@ namespace LordaNo.Animation
             {
                 tstr.Append(" padding=\"" + MyPadding.ToString() + "\"");
             }
-            if (MyImageScale != ImageViewScale.Original)
+            if (MyImageScale != ImageViewScale.Center)
             {
                 tstr.Append(" imagescale=\"" + MyImageScale.ToString() + "\"");
             }

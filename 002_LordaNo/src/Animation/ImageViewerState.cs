@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using AppKit;
-using Foundation;
-using ImageIO;
+using MonoMac.AppKit;
+using MonoMac.Foundation;
 
 using LordaNo.CustomValues;
 using PeldeLia;

@@ -3,7 +3,6 @@ using PeldeLia;
 using System.Xml;
 using PeldeLia.Languages;
 using LordaNo.Utilities;
-using LordaNo.Toolbox.Tools;
 using LordaNo.CustomValues;
 using PeldeLia.Utilities;
 using PeldeLia.Xml;

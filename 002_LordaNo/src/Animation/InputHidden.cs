@@ -226,7 +226,7 @@ namespace LordaNo.Animation
 			HCRectangle HC = new HCRectangle(Box.Left + (Box.Width - H) / 2, Box.Top + (Box.Height - W) / 2, H, W);
 
 			HCPen HP = new HCPen(IconColors.Purple, 2.0f);
-			HP.DashStyle = BorderTypes.Dot;
+			HP.DashStyle = BorderTypes.Dotted;
 			Canvas.DrawRectangle(HP, HC);
 			HP.Dispose();
 

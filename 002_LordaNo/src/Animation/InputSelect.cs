@@ -661,7 +661,7 @@ namespace LordaNo.Animation
 					ArtColors.CurrentGUI.GetAdjustBrush(0), -1, -1);
 				MyFont.VerticalAlign = v;
 				// The arrow fills the right half of the square, starting at its horizontal centre.
-				Canvas.FillPath(ArtColors.InputTextBrush, ArtSymbols.Get(Symbols.ArrowDown,
+				Canvas.FillPath(ArtColors.InputTextBrush, ArtSymbols.Get(Symbols.Down,
 					new HCRectangleD(R.Left + R.Width / 2, R.Top, R.Width / 2, R.Height)));
 				Canvas.RestoreState();
 			}
@@ -676,7 +676,7 @@ namespace LordaNo.Animation
 				MyFont.Render(Canvas, str, Tb, R, 1, true, false, true,
 					ArtColors.CurrentGUI.GetAdjustBrush(0), -1, -1);
 				MyFont.VerticalAlign = v;
-				Canvas.FillPath(Tb, ArtSymbols.Get(Symbols.ArrowDown,
+				Canvas.FillPath(Tb, ArtSymbols.Get(Symbols.Down,
 					new HCRectangleD(R.Left + R.Width / 2, R.Top, R.Width / 2, R.Height)));
 				Canvas.RestoreState();
 				// The brushes are created for each preview and released here, after RestoreState.

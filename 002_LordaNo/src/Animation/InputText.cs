@@ -967,15 +967,15 @@ namespace LordaNo.Animation
 		{
 			if( MyPassword )
 			{
-				return Core.Utilities.ImageManager.Get( "InputPassword" );
+				return PeldeLia.Utilities.ImageManager.Get( "InputPassword" );
 			}
 			else if( MyMultiline )
 			{
-				return Core.Utilities.ImageManager.Get( "InputMultilineText" );
+				return PeldeLia.Utilities.ImageManager.Get( "InputMultilineText" );
 			}
 			else
 			{
-				return Core.Utilities.ImageManager.Get( "InputText" );
+				return PeldeLia.Utilities.ImageManager.Get( "InputText" );
 			}
 		}
 		public LangText GetEditorName()
@@ -1171,7 +1171,7 @@ namespace LordaNo.Animation
 				Canvas.SaveState();
 				Canvas.ClipRectangle( Box );
 				VAligns OldFontAlign = MyFont.VerticalAlign;
-				Font.Render( Canvas, Text, ArtColors.InputTextBrush, Rect, 1, true, false, TextBrush: ArtColors.CurrentGUI.GetAdjustBrush( 0 ) );
+				Font.Render( Canvas, Text, ArtColors.InputTextBrush, Rect, 1, true, false, true, ArtColors.CurrentGUI.GetAdjustBrush( 0 ), -1, -1 );
 				MyFont.VerticalAlign = OldFontAlign;
 				Canvas.RestoreState();
 			}
@@ -1185,7 +1185,7 @@ namespace LordaNo.Animation
 				Canvas.SaveState();
 				Canvas.ClipRectangle( Box );
 				VAligns OldFontAlign = MyFont.VerticalAlign;
-				Font.Render( Canvas, Text, FontBrush, Rect, 1, true, false, TextBrush: ArtColors.CurrentGUI.GetAdjustBrush( 0 ) );
+				Font.Render( Canvas, Text, FontBrush, Rect, 1, true, false, true, ArtColors.CurrentGUI.GetAdjustBrush( 0 ), -1, -1 );
 				MyFont.VerticalAlign = OldFontAlign;
 				Canvas.RestoreState();
 
@@ -1282,7 +1282,7 @@ namespace LordaNo.Animation
 				VAligns OldFontAlign = MyFont.VerticalAlign;
 				// The 2000 px width lets long text run on to the right. The clip set to Rect trims
 				// whatever falls outside the field.
-				Font.Render( Canvas, Text, ArtColors.InputTextBrush, new HCRectangle( Rect.Left + 2, Rect.Top, 2000, Rect.Height ), 1, true, false, TextBrush: ArtColors.CurrentGUI.GetAdjustBrush( 0 ) );
+				Font.Render( Canvas, Text, ArtColors.InputTextBrush, new HCRectangle( Rect.Left + 2, Rect.Top, 2000, Rect.Height ), 1, true, false, true, ArtColors.CurrentGUI.GetAdjustBrush( 0 ), -1, -1 );
 				MyFont.VerticalAlign = OldFontAlign;
 				Canvas.RestoreState();
 			}
@@ -1296,7 +1296,7 @@ namespace LordaNo.Animation
 				Canvas.SaveState();
 				Canvas.ClipRectangle( Rect );
 				VAligns OldFontAlign = MyFont.VerticalAlign;
-				Font.Render( Canvas, Text, FontBrush, new HCRectangle( Rect.Left + 2, Rect.Top, 2000, Rect.Height ), 1, true, false, TextBrush: ArtColors.CurrentGUI.GetAdjustBrush( 0 ) );
+				Font.Render( Canvas, Text, FontBrush, new HCRectangle( Rect.Left + 2, Rect.Top, 2000, Rect.Height ), 1, true, false, true, ArtColors.CurrentGUI.GetAdjustBrush( 0 ), -1, -1 );
 				MyFont.VerticalAlign = OldFontAlign;
 				Canvas.RestoreState();
 

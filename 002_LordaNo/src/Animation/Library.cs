@@ -7,9 +7,6 @@ using PeldeLia.Languages;
 using LordaNo;
 using LordaNo.CustomValues;
 using LordaNo.VectorDrawing;
-using LordaNo.Actions;
-using LordaNo.Animation.Shapes;
-using LordaNo.Animation.Controls;
 
 namespace LordaNo.Animation {
 	/// <summary>
@@ -661,7 +658,7 @@ namespace LordaNo.Animation {
 			Dictionary<string, XMLFile> TheList = new Dictionary<string, XMLFile>();
 			foreach (KeyValuePair<string, ILibraryItem> Pair in MyItems) {
 				if (Pair.Value.Type == LibraryItemTypes.XMLFile) {
-					if (((XMLFile)Pair.Value).LinkFile != LinkFileTypes.None) {
+					if (((XMLFile)Pair.Value).LinkFile != LinkOnlyFileTypes.None) {
 						TheList.Add(Pair.Key, (XMLFile)Pair.Value);
 					}
 				}
@@ -1661,7 +1658,7 @@ namespace LordaNo.Animation {
 					}
 				} catch (Exception E) {
 					Tools.TrackError("Save Media " + E.ToString() + " " + FileName);
-					MessageForm.Show(null, Lang.Get("ErrorSaveMedia", Path.GetFileNameWithoutExtension(FileName), Path.GetDirectoryName(FileName)) + "\r\n\r\n" + E.Message, Lang.Get("Save"), "Save", MessageBoxButtons.OK);
+					MessageForm.Show((HCForm)null, Lang.Get("ErrorSaveMedia", Path.GetFileNameWithoutExtension(FileName), Path.GetDirectoryName(FileName)) + "\r\n\r\n" + E.Message, Lang.Get("Save"), "Save", MessageBoxButtons.OK);
 				}
 			}
 		}
@@ -1805,15 +1802,15 @@ namespace LordaNo.Animation {
 		public static HCCursor GetHCCursor(MovieCursors Cursor) {
 			switch (Cursor) {
 				case MovieCursors.CursorCrosshair:
-					return HCCursor.Crosshair;
+					return HCCursor.Cross;
 				case MovieCursors.CursorPointer:
-					return HCCursor.Pointer;
+					return HCCursor.Hand;
 				case MovieCursors.CursorMove:
-					return HCCursor.Move;
+					return HCCursor.SizeAll;
 				case MovieCursors.CursorNSResize:
 					return HCCursor.SizeNS;
 				case MovieCursors.CursorEWResize:
-					return HCCursor.SizeEW;
+					return HCCursor.SizeWE;
 				case MovieCursors.CursorNESWResize:
 					return HCCursor.SizeNESW;
 				case MovieCursors.CursorNWSEResize:

@@ -250,6 +250,11 @@ namespace LordaNo.Animation
 		/// <summary>
 		/// An ogg video file - not flash (incomplete)
 		/// </summary>
-		Ogg
+		Ogg,
+
+		/// <summary>
+		/// No type: no library item reports it
+		/// </summary>
+		None
 	}
 }

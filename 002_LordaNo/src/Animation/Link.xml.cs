@@ -414,7 +414,7 @@ namespace LordaNo.Animation
 		{
 			HCBrush LinkBrush;
 			// Pressed wins over hover. Hover only changes the colour when UseMouseOver is set.
-			if ( Mouse == PushButtonState.Down )
+			if ( Mouse == PushButtonState.Pressed )
 			{
 				LinkBrush = new HCBrush( PressColor );
 			}

@@ -456,7 +456,7 @@ namespace LordaNo.Animation {
             Single ImageScale = 1.0f;
             if (DoImage) {
                 ILibraryItem I = Lib[this.LoaderImage];
-                if (I.Type == LibraryItemType.Bitmap) {
+                if (I.Type == LibraryItemTypes.Image) {
                     BitmapItem MyPic = (BitmapItem)I;
                     if (MyPic.Bitmap != null) {
                         MyImage = MyPic.Bitmap;
@@ -475,14 +475,14 @@ namespace LordaNo.Animation {
             int LoaderTextHeight = 0;
             // Centred format is the default. Left and Right alignment switch to the matching
             // format.
-            HCSFormat LoaderTextFormat = Utilities.Art.SCFormat;
+            HCSFormat LoaderTextFormat = Art.SCFormat;
             HCFont LoaderTextFont = null;
             if (DoText) {
                 LoaderTextFont = new HCFont(this.MyLoaderTextFont.GetFontName(), this.MyLoaderTextFont.FontSize, this.MyLoaderTextFont.GetFontStyle());
                 if (this.MyLoaderTextFont.Align == HAligns.Left) {
-                    LoaderTextFormat = Utilities.Art.SFormat;
+                    LoaderTextFormat = Art.SFormat;
                 } else if (this.MyLoaderTextFont.Align == HAligns.Right) {
-                    LoaderTextFormat = Utilities.Art.SRFormat;
+                    LoaderTextFormat = Art.SRFormat;
                 }
                 // Text is measured against the bar width, so it wraps to the same column as the
                 // bar.
@@ -500,14 +500,14 @@ namespace LordaNo.Animation {
             }
 
             int PercentHeight = 0;
-            HCSFormat PercentFormat = Utilities.Art.SCFormat;
+            HCSFormat PercentFormat = Art.SCFormat;
             HCFont PercentFont = null;
             if (DoPercent) {
                 PercentFont = new HCFont(this.MyLoaderPercentageFont.GetFontName(), this.MyLoaderPercentageFont.FontSize, this.MyLoaderPercentageFont.GetFontStyle());
                 if (this.MyLoaderPercentageFont.Align == HAligns.Left) {
-                    PercentFormat = Utilities.Art.SFormat;
+                    PercentFormat = Art.SFormat;
                 } else if (this.MyLoaderPercentageFont.Align == HAligns.Right) {
-                    PercentFormat = Utilities.Art.SRFormat;
+                    PercentFormat = Art.SRFormat;
                 }
                 // The percentage is measured and drawn with the fixed sample "75%", which matches
                 // the 75 percent fill drawn on the bar.
@@ -558,19 +558,19 @@ namespace LordaNo.Animation {
                     // stored colours. A dark background, with mean RGB under 128, gets a darker
                     // track and lighter fill and border. A light background gets the reverse.
                     if (((BackColor.R + BackColor.G + BackColor.B) / 3) < 128) {
-                        BackColor1 = Utilities.Art.Adjust(BackColor, -20);
+                        BackColor1 = Art.Adjust(BackColor, -20);
                     } else {
-                        BackColor1 = Utilities.Art.Adjust(BackColor, 20);
+                        BackColor1 = Art.Adjust(BackColor, 20);
                     }
                     if (((BackColor.R + BackColor.G + BackColor.B) / 3) < 128) {
-                        BorderColor = Utilities.Art.Adjust(BackColor, +60);
+                        BorderColor = Art.Adjust(BackColor, +60);
                     } else {
-                        BorderColor = Utilities.Art.Adjust(BackColor, -60);
+                        BorderColor = Art.Adjust(BackColor, -60);
                     }
                     if (((BackColor.R + BackColor.G + BackColor.B) / 3) < 128) {
-                        BarColor = Utilities.Art.Adjust(BackColor, +30);
+                        BarColor = Art.Adjust(BackColor, +30);
                     } else {
-                        BarColor = Utilities.Art.Adjust(BackColor, -30);
+                        BarColor = Art.Adjust(BackColor, -30);
                     }
                 }
 

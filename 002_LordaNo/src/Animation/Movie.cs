@@ -5,9 +5,8 @@ using LordaNo.CustomValues;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Xml;
-using PeldeLia.Collections;
 using PeldeLia.Utilities;
-using LordaNo.ZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 
 namespace LordaNo.Animation
 {
@@ -218,7 +217,7 @@ namespace LordaNo.Animation
                             loadVersion = new Version(xLoad["version"].Value);
                             if (loadVersion.Build > Tools.Version.Build)
                             {
-                                MessageForm.Show(NewParent, Lang.Get("MovieNewerVersion", Path.GetFileName(NewFilename)), Lang.Get("Open"), "Info", MessageBoxButtons.Ok);
+                                MessageForm.Show(NewParent, Lang.Get("MovieNewerVersion", Path.GetFileName(NewFilename)), Lang.Get("Open"), "Info", MessageBoxButtons.OK);
                             }
                         }
                         catch
@@ -241,7 +240,7 @@ namespace LordaNo.Animation
                 }
                 catch (Exception ex)
                 {
-                    MessageForm.Show(NewParent, Lang.Get("ErrorLoadMovie", Path.GetFileName(NewFilename)) + "\r\n\r\n" + ex.Message, "Load Movie", "Open", MessageBoxButtons.Ok);
+                    MessageForm.Show(NewParent, Lang.Get("ErrorLoadMovie", Path.GetFileName(NewFilename)) + "\r\n\r\n" + ex.Message, "Load Movie", "Open", MessageBoxButtons.OK);
                 }
                 try
                 {
@@ -384,7 +383,7 @@ namespace LordaNo.Animation
                         loadVersion = new Version(xLoad["version"].Value);
                         if (loadVersion.Build > Tools.Version.Build)
                         {
-                            MessageForm.Show(NewParent, Lang.Get("MovieNewerVersion", Path.GetFileName(Filename)), Lang.Get("Open"), "Info", MessageBoxButtons.Ok);
+                            MessageForm.Show(NewParent, Lang.Get("MovieNewerVersion", Path.GetFileName(Filename)), Lang.Get("Open"), "Info", MessageBoxButtons.OK);
                         }
                     }
                     catch
@@ -743,7 +742,7 @@ namespace LordaNo.Animation
                     }
                     Tools.TrackError("Load " + NewFilename + "-" + ex.ToString() + s);
                 }
-                MessageForm.Show(NewParent, Lang.Get("ErrorLoadMovie", Path.GetFileName(NewFilename)) + "\r\n\r\n" + ex.Message, Lang.Get("Open"), "Open", MessageBoxButtons.Ok);
+                MessageForm.Show(NewParent, Lang.Get("ErrorLoadMovie", Path.GetFileName(NewFilename)) + "\r\n\r\n" + ex.Message, Lang.Get("Open"), "Open", MessageBoxButtons.OK);
             }
             // The extracted folder is removed whether the load succeeded or failed. Cleanup errors
             // are ignored.
@@ -1038,7 +1037,7 @@ namespace LordaNo.Animation
             if (CurrentFrame != null && !CurrentFrame.IsScript)
             {
                 GrabDetails G = CurrentFrame.Parent.OnMouseMove(this, Lib, Edit, X, Y);
-                if (G != null && G.Type != GrabTypes.None)
+                if (G != null && G.Type != GrabType.None)
                 {
                     return G;
                 }

@@ -3,7 +3,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing;
 using System.IO;
 using PeldeLia;
-using PeldeLia.Forms;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
 using PeldeLia.Xml;

@@ -2,7 +2,6 @@ using System;
 using System.Drawing.Drawing2D;
 using System.Drawing;
 using PeldeLia;
-using PeldeLia.Forms;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
 using PeldeLia.Xml;

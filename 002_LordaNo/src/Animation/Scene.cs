@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Hippo;
 using PeldeLia;
 using PeldeLia.Xml;
-using PeldeLia.Units;
-using PeldeLia.Collections;
 using PeldeLia.Languages;
 using LordaNo;
 using LordaNo.Controls;
@@ -685,7 +682,7 @@ namespace LordaNo.Animation
                         Canvas.SaveState();
                         // Clip to the thumbnail so Fill and 1:1 modes never paint outside it;
                         // RestoreState undoes this.
-                        Canvas.ClipRectangle(Bounds, GraphicsClipTypes.Set);
+                        Canvas.ClipRectangle(Bounds, GraphicsClipTypes.Replace);
                         HCBrush BGB;
                         if (!Parent.TransparentBackground)
                         {
@@ -703,21 +700,21 @@ namespace LordaNo.Animation
                                 float Sz;
                                 switch (BS)
                                 {
-                                    case BackImageScale.Original:
+                                    case BackImageScale.None:
                                         // Scales the image by thumbnail width over movie width,
                                         // the same factor the movie is shrunk by.
                                         Sz = (float)Bounds.Width / (float)Width;
                                         Canvas.DrawImage(BGI, Bounds.Left, Bounds.Top, (int)(Sz * BGI.Width), (int)(Sz * BGI.Height));
                                         break;
-                                    case BackImageScale.OriginalCenter:
-                                    case BackImageScale.OriginalBottom:
-                                    case BackImageScale.OriginalBottomLeft:
-                                    case BackImageScale.OriginalBottomRight:
-                                    case BackImageScale.OriginalLeft:
-                                    case BackImageScale.OriginalRight:
-                                    case BackImageScale.OriginalTop:
-                                    case BackImageScale.OriginalTopLeft:
-                                    case BackImageScale.OriginalTopRight:
+                                    case BackImageScale.Center:
+                                    case BackImageScale.Bottom:
+                                    case BackImageScale.BottomLeft:
+                                    case BackImageScale.BottomRight:
+                                    case BackImageScale.Left:
+                                    case BackImageScale.Right:
+                                    case BackImageScale.Top:
+                                    case BackImageScale.TopLeft:
+                                    case BackImageScale.TopRight:
                                         Sz = (float)Bounds.Width / (float)Width;
                                         Canvas.DrawImage(BGI, Bounds.Left + (float)(Bounds.Width - (Sz * BGI.Width)) / 2,
                                             Bounds.Top + (float)(Bounds.Height - (Sz * BGI.Height)) / 2,
@@ -754,21 +751,21 @@ namespace LordaNo.Animation
                                     case BackImageScale.Stretch:
                                         Canvas.DrawImage(BGI, Bounds);
                                         break;
-                                    case BackImageScale.HorizontalTiled:
+                                    case BackImageScale.Tile:
                                         // Tiled modes fill BgBounds, the scaled movie area, rather
                                         // than the whole thumbnail.
                                         BGB = new HCBrush(BGI);
                                         Canvas.FillRectangle(BGB, BgBounds);
                                         BGB.Dispose();
                                         break;
-                                    case BackImageScale.HorizontalFixedTiled:
+                                    case BackImageScale.TileHorizontal:
                                         BGB = new HCBrush(BGI);
                                         Canvas.FillRectangle(BGB,
                                             new HCRectangle(BgBounds.Left, BgBounds.Top, BgBounds.Width,
                                                 Math.Min(BgBounds.Height, BGI.Height)));
                                         BGB.Dispose();
                                         break;
-                                    case BackImageScale.VerticalTiled:
+                                    case BackImageScale.TileVertical:
                                         BGB = new HCBrush(BGI);
                                         Canvas.FillRectangle(BGB,
                                             new HCRectangle(BgBounds.Left, BgBounds.Top,

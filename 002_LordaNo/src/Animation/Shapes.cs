@@ -345,7 +345,7 @@ namespace LordaNo.Animation
 
 		public virtual BorderTypes BorderType(int Index)
 		{
-			return BorderTypes.Thin;
+			return BorderTypes.Solid;
 		}
 		
 		public virtual int BorderWidth(int Index)

@@ -9,7 +9,6 @@ using PeldeLia.Xml;
 using LordaNo.CustomValues;
 using LordaNo.Controls;
 using LordaNo.Utilities;
-using LordaNo.Project;
 
 namespace LordaNo.Animation
 {

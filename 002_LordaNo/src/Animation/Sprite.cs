@@ -9,7 +9,6 @@ using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
 using PeldeLia.Xml;
-using PeldeLia.Fonts;
 
 namespace LordaNo.Animation
 {
@@ -1539,7 +1538,7 @@ namespace LordaNo.Animation
                     {
                         DrawShape(Canvas, (Shape)Item, NextFrame, EndFrame, Time, SBounds, Edit);
                     }
-                    else if (Item.Type == LibraryItemTypes.Bitmap)
+                    else if (Item.Type == LibraryItemTypes.Image)
                     {
                         DrawHCImage(Canvas, (BitmapItem)Item, NextFrame, EndFrame, Time, SBounds, Edit);
                     }
@@ -2154,7 +2153,7 @@ namespace LordaNo.Animation
                     // layouts fill columns top to bottom and wrap to the right. For example, with
                     // a 100-pixel box, 30-pixel items and 5-pixel spacing, X runs 0, 35, 70; 105
                     // passes 70, so the row wraps.
-                    if (NewImageGrid.ArrangeType == GridArrangeTypes.HorizontalShrink || NewImageGrid.ArrangeType == GridArrangeTypes.VerticalScroll)
+                    if (NewImageGrid.ArrangeType == GridArrangeTypes.Horizontal || NewImageGrid.ArrangeType == GridArrangeTypes.VerticalScroll)
                     {
                         CurrentX = CurrentX + ItemWidth + Spacing;
                         if (CurrentX > Box.Right - ItemWidth)
@@ -2188,14 +2187,14 @@ namespace LordaNo.Animation
             string Url = CacheItem.Url;
             if (Tools.CheckStr(Url))
             {
-                return ImageCache.GetImage(Url, CacheTypes.Software);
+                return ImageCache.GetImage(Url, CacheTypes.Forever);
             }
             else
             {
                 ImageListItem ItemCacheItem = NewImageGrid.ImageList[Index];
                 string ItemName = ItemCacheItem.Name;
                 ILibraryItem FoundItem = Lib[ItemName];
-                if (FoundItem != null && FoundItem.Type == LibraryItemTypes.Bitmap)
+                if (FoundItem != null && FoundItem.Type == LibraryItemTypes.Image)
                 {
                     BitmapItem SelectedItem = (BitmapItem)FoundItem;
                     if (SelectedItem.Value != null)
@@ -2310,14 +2309,14 @@ namespace LordaNo.Animation
             string Url = CacheItem.Url;
             if (Tools.CheckStr(Url))
             {
-                return ImageCache.GetImage(Url, CacheTypes.Software);
+                return ImageCache.GetImage(Url, CacheTypes.Forever);
             }
             else
             {
                 ImageListItem ItemCacheItem = NewImageSequence.ImageList[Index];
                 string ItemName = ItemCacheItem.Name;
                 ILibraryItem FoundItem = Lib[ItemName];
-                if (FoundItem != null && FoundItem.Type == LibraryItemTypes.Bitmap)
+                if (FoundItem != null && FoundItem.Type == LibraryItemTypes.Image)
                 {
                     BitmapItem SelectedItem = (BitmapItem)FoundItem;
                     if (SelectedItem.Value != null)
@@ -2477,7 +2476,7 @@ namespace LordaNo.Animation
                     // Multi is the transition progress, 0 at the start and 1 at the end, before
                     // easing.
                     float Multi = (float)(ViewState.CurrentStateTime / NewImageViewer.TransitionLength);
-                    if (NewImageViewer.EasingType != EasingTypes.Linear)
+                    if (NewImageViewer.EasingType != EasingTypes.EaseLinear)
                     {
                         Multi = (float)EasingFunctions.Calculate(NewImageViewer.EasingType, Multi, (int)NewImageViewer.EasingStrength);
                     }
@@ -2683,14 +2682,14 @@ namespace LordaNo.Animation
             string Url = CacheItem.Url;
             if (Tools.CheckStr(Url))
             {
-                return ImageCache.GetImage(Url, CacheTypes.Software);
+                return ImageCache.GetImage(Url, CacheTypes.Forever);
             }
             else
             {
                 ImageListItem ItemCacheItem = NewImageViewer.ImageList[Index];
                 string ItemName = ItemCacheItem.Name;
                 ILibraryItem FoundItem = Lib[ItemName];
-                if (FoundItem != null && FoundItem.Type == LibraryItemTypes.Bitmap)
+                if (FoundItem != null && FoundItem.Type == LibraryItemTypes.Image)
                 {
                     BitmapItem SelectedItem = (BitmapItem)FoundItem;
                     if (SelectedItem.Value != null)
@@ -2929,7 +2928,7 @@ namespace LordaNo.Animation
                     }
 
                     Canvas.DrawImage(ImageManager.Get("Vimeo"), Box.Left + ((Box.Width - Small) / 2), Box.Top + ((Box.Height - Small) / 2) + (Small / 4), Small / 2, Small / 2);
-                    Canvas.FillPath(HCBrush.White, ArtSymbols.Get(Core.Utilities.Symbols.Pencil, new HCRectangle(Box.Left + ((Box.Width - Small) / 2) + (Small / 2), Box.Top + ((Box.Height - Small) / 2) + (Small / 4), Small / 2, Small / 2)));
+                    Canvas.FillPath(HCBrush.White, ArtSymbols.Get(PeldeLia.Utilities.Symbols.Play, new HCRectangle(Box.Left + ((Box.Width - Small) / 2) + (Small / 2), Box.Top + ((Box.Height - Small) / 2) + (Small / 4), Small / 2, Small / 2)));
                 }
                 else
                 {
@@ -3107,7 +3106,7 @@ namespace LordaNo.Animation
                     }
 
                     Canvas.DrawImage(ImageManager.Get("YouTube"), Box.Left + ((Box.Width - Small) / 2), Box.Top + ((Box.Height - Small) / 2) + (Small / 4), Small / 2, Small / 2);
-                    Canvas.FillPath(HCBrush.White, ArtSymbols.Get(Core.Utilities.Symbols.Pencil, new HCRectangle(Box.Left + ((Box.Width - Small) / 2) + (Small / 2), Box.Top + ((Box.Height - Small) / 2) + (Small / 4), Small / 2, Small / 2)));
+                    Canvas.FillPath(HCBrush.White, ArtSymbols.Get(PeldeLia.Utilities.Symbols.Play, new HCRectangle(Box.Left + ((Box.Width - Small) / 2) + (Small / 2), Box.Top + ((Box.Height - Small) / 2) + (Small / 4), Small / 2, Small / 2)));
                 }
                 else
                 {
@@ -3337,7 +3336,7 @@ namespace LordaNo.Animation
                 HCRectangle VirtualBox = new HCRectangle();
                 if (Edit)
                 {
-                    VirtualBox = LinkItem.Font.Render(Canvas, LinkItem.Content, FontColor, Box, SBounds.ZoomY, false, false, false, ArtColors.ShadowBrush);
+                    VirtualBox = LinkItem.Font.Render(Canvas, LinkItem.Content, FontColor, Box, SBounds.ZoomY, false, false, false, ArtColors.ShadowBrush, 1, 1);
                 }
                 else
                 {
@@ -3345,7 +3344,7 @@ namespace LordaNo.Animation
                     // then restored, because the font object belongs to the shared library item.
                     double TempFontSize = LinkItem.Font.FontSize;
                     LinkItem.Font.FontSize = (int)Math.Round(LinkItem.GetFontSize(ScriptId));
-                    VirtualBox = LinkItem.Font.Render(Canvas, LinkItem.GetContent(ScriptId), FontColor, Box, SBounds.ZoomY, false, false, false, ArtColors.ShadowBrush);
+                    VirtualBox = LinkItem.Font.Render(Canvas, LinkItem.GetContent(ScriptId), FontColor, Box, SBounds.ZoomY, false, false, false, ArtColors.ShadowBrush, 1, 1);
                     LinkItem.Font.FontSize = (int)TempFontSize;
                 }
 
@@ -3415,7 +3414,7 @@ namespace LordaNo.Animation
                     OuterPath.AddLine(Box.Right, Box.Bottom, Box.Left, Box.Bottom);
                     OuterPath.CloseAllFigures();
                     HCPen BoxPen = new HCPen(new HCColor(Tools.GetArgbPart(Opacity, 2.55), IconColors.Red), (float)SBounds.ZoomY * 2f);
-                    BoxPen.DashStyle = BorderTypes.Dash;
+                    BoxPen.DashStyle = BorderTypes.Dashed;
                     Canvas.DrawPath(BoxPen, OuterPath);
                     BoxPen.Dispose();
                     if (Edit && Opacity < 10 && DrawHiddenVisible(M, Time))
@@ -3552,7 +3551,7 @@ namespace LordaNo.Animation
                     OuterPath.AddLine(Box.Right, Box.Bottom, Box.Left, Box.Bottom);
                     OuterPath.CloseAllFigures();
                     HCPen BoxPen = new HCPen(new HCColor(Tools.GetArgbPart(Opacity, 2.55), IconColors.Purple), (float)SBounds.ZoomY * 2f);
-                    BoxPen.DashStyle = BorderTypes.Dash;
+                    BoxPen.DashStyle = BorderTypes.Dashed;
                     Canvas.DrawPath(BoxPen, OuterPath);
                     BoxPen.Dispose();
 
@@ -3563,7 +3562,7 @@ namespace LordaNo.Animation
                         if (Edit)
                         {
                             string TempText = InputHiddenItem.Content;
-                            InputHiddenItem.Font.Render(Canvas, TempText, ArtColors.InputTextBrush, new HCRectangle(Box.Left + 1, Box.Top + 1, Box.Width - 2, Box.Height - 2), SBounds.ZoomY, false, false, false, false, ArtColors.ShadowBrush);
+                            InputHiddenItem.Font.Render(Canvas, TempText, ArtColors.InputTextBrush, new HCRectangle(Box.Left + 1, Box.Top + 1, Box.Width - 2, Box.Height - 2), SBounds.ZoomY, false, false, false, false, ArtColors.ShadowBrush, 1, 1);
                         }
 
                         Canvas.RestoreState();
@@ -3738,7 +3737,7 @@ namespace LordaNo.Animation
                     // edge.
                     int ArrowWidth = (int)(Box.Height * 0.7);
 
-                    Canvas.FillPath(NewFontColor, ArtSymbols.Get(Core.Utilities.Symbols.ChevronDown, new HCRectangleD(Box.Right - HalfPen - Box.Height + ((Box.Height - HalfPen - HalfPen - ArrowWidth) / 2), Box.Top + HalfPen + ((Box.Height - HalfPen - HalfPen - ArrowWidth) / 2), ArrowWidth, ArrowWidth)));
+                    Canvas.FillPath(NewFontColor, ArtSymbols.Get(PeldeLia.Utilities.Symbols.Down, new HCRectangleD(Box.Right - HalfPen - Box.Height + ((Box.Height - HalfPen - HalfPen - ArrowWidth) / 2), Box.Top + HalfPen + ((Box.Height - HalfPen - HalfPen - ArrowWidth) / 2), ArrowWidth, ArrowWidth)));
 
                     if (Tools.CheckStr(Response))
                     {
@@ -3748,7 +3747,7 @@ namespace LordaNo.Animation
                             HalfPen = HalfPen + 1;
                             Canvas.SaveState();
                             Canvas.ClipRectangle(new HCRectangle(Box.Left + HalfPen, Box.Top + HalfPen, Box.Width - HalfPen - HalfPen - Box.Height + ((Box.Height - HalfPen - HalfPen - ArrowWidth) / 2), Box.Height - HalfPen - HalfPen));
-                            InputSelectItem.Font.Render(Canvas, Response, NewFontColor, new HCRectangle(Box.Left + HalfPen, Box.Top + HalfPen, Box.Width - HalfPen - HalfPen - Box.Height + ((Box.Height - HalfPen - HalfPen - ArrowWidth) / 2), Box.Height - HalfPen - HalfPen), SBounds.ZoomY, false, false, false, false, ArtColors.ShadowBrush);
+                            InputSelectItem.Font.Render(Canvas, Response, NewFontColor, new HCRectangle(Box.Left + HalfPen, Box.Top + HalfPen, Box.Width - HalfPen - HalfPen - Box.Height + ((Box.Height - HalfPen - HalfPen - ArrowWidth) / 2), Box.Height - HalfPen - HalfPen), SBounds.ZoomY, false, false, false, false, ArtColors.ShadowBrush, 1, 1);
                             Canvas.RestoreState();
                         }
                     }
@@ -3886,7 +3885,7 @@ namespace LordaNo.Animation
                             {
                                 // Multiline inputs align text to the top. The shared font's
                                 // alignment is put back right after rendering.
-                                InputTextItem.Font.VerticalAlign = VAligns.VTop;
+                                InputTextItem.Font.VerticalAlign = VAligns.Top;
                             }
 
                             string TempText = Response;
@@ -3897,7 +3896,7 @@ namespace LordaNo.Animation
                                 TempText = new string('•', InputTextItem.Content.Length);
                             }
 
-                            InputTextItem.Font.Render(Canvas, TempText, NewFontColor, new HCRectangle(Box.Left + HalfPen, Box.Top + HalfPen, Box.Width - HalfPen - HalfPen, Box.Height - HalfPen - HalfPen), SBounds.ZoomY, false, false, false, false, ArtColors.ShadowBrush);
+                            InputTextItem.Font.Render(Canvas, TempText, NewFontColor, new HCRectangle(Box.Left + HalfPen, Box.Top + HalfPen, Box.Width - HalfPen - HalfPen, Box.Height - HalfPen - HalfPen), SBounds.ZoomY, false, false, false, false, ArtColors.ShadowBrush, 1, 1);
                             InputTextItem.Font.VerticalAlign = OldVerticalAlign;
                         }
 
@@ -3999,7 +3998,7 @@ namespace LordaNo.Animation
                     {
                         if (TextBoxItem.Scroll)
                         {
-                            TextBoxItem.Font.VerticalAlign = VAligns.VTop;
+                            TextBoxItem.Font.VerticalAlign = VAligns.Top;
                         }
 
                         // Resolve Font Scale
@@ -4019,13 +4018,13 @@ namespace LordaNo.Animation
                         // At playback the size comes from the script-driven value for this
                         // sprite's id.
                         TextBoxItem.Font.FontSize = (int)Math.Round(UsedFontZoom * TextBoxItem.GetFontSize(ScriptId));
-                        TextBoxItem.Font.Render(Canvas, TextBoxItem.GetContent(ScriptId), NewBrush, new HCRectangle(Box.Left, Box.Top, Box.Width + ScrollExtra, Box.Height), UsedFontZoom, false, false, false, TextBoxItem.AllowWrap, ArtColors.ShadowBrush);
+                        TextBoxItem.Font.Render(Canvas, TextBoxItem.GetContent(ScriptId), NewBrush, new HCRectangle(Box.Left, Box.Top, Box.Width + ScrollExtra, Box.Height), UsedFontZoom, false, false, false, TextBoxItem.AllowWrap, ArtColors.ShadowBrush, 1, 1);
                     }
                     else if (Edit)
                     {
                         if (TextBoxItem.Scroll)
                         {
-                            TextBoxItem.Font.VerticalAlign = VAligns.VTop;
+                            TextBoxItem.Font.VerticalAlign = VAligns.Top;
                         }
 
                         // Resolve Font Scale
@@ -4040,7 +4039,7 @@ namespace LordaNo.Animation
                         }
 
                         TextBoxItem.Font.FontSize = (int)Math.Round(UsedFontZoom * TextBoxItem.Font.FontSize);
-                        TextBoxItem.Font.Render(Canvas, TextBoxItem.Content, NewBrush, new HCRectangle(Box.Left, Box.Top, Box.Width + ScrollExtra, Box.Height), UsedFontZoom, false, false, false, TextBoxItem.AllowWrap, ArtColors.ShadowBrush);
+                        TextBoxItem.Font.Render(Canvas, TextBoxItem.Content, NewBrush, new HCRectangle(Box.Left, Box.Top, Box.Width + ScrollExtra, Box.Height), UsedFontZoom, false, false, false, TextBoxItem.AllowWrap, ArtColors.ShadowBrush, 1, 1);
                     }
 
                     TextBoxItem.Font.VerticalAlign = TempVerticalAlign;
@@ -4238,7 +4237,7 @@ namespace LordaNo.Animation
                         UsedFontZoom = Math.Min((double)Box.Width / (double)200, (double)Box.Height / (double)50);
                     }
 
-                    TextItem.Font.Render(Canvas, TextItem.Content, NewBrush, Box, UsedFontZoom, false, false, false, TextItem.AllowWrap, ArtColors.ShadowBrush);
+                    TextItem.Font.Render(Canvas, TextItem.Content, NewBrush, Box, UsedFontZoom, false, false, false, TextItem.AllowWrap, ArtColors.ShadowBrush, 1, 1);
                     Canvas.RestoreState();
 
                    NewBrush.Dispose();

@@ -6,12 +6,8 @@ using PeldeLia.Utilities;
 using PeldeLia.Xml;
 using PeldeLia.Languages;
 using LordaNo.CustomValues;
-using LordaNo.Actions;
 using LordaNo.AudioVideo;
-using LordaNo.Movies.Pages;
-using LordaNo.Media;
 using LordaNo.Controls;
-using LordaNo.Movies;
 
 namespace LordaNo.Animation
 {
@@ -516,7 +512,7 @@ namespace LordaNo.Animation
             Canvas.SaveState();
             // Clipping with saved state keeps the timeline drawing inside the square and out of
             // the text area.
-            Canvas.ClipRectangle(PicBox, GraphicsClipTypes.Keep);
+            Canvas.ClipRectangle(PicBox, GraphicsClipTypes.Intersect);
             MyData.Render(Canvas, PicBox, 0, null, false, true, false, false, null);
             Canvas.RestoreState();
 

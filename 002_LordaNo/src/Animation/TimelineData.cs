@@ -374,7 +374,7 @@ namespace LordaNo.Animation
             if (CurrentFrame != null)
             {
                 GrabDetails Temp = CurrentFrame.Parent.OnMouseMove(this, Lib, Edit, X, Y);
-                if (Temp != null && Temp.Type != GrabTypes.None)
+                if (Temp != null && Temp.Type != GrabType.None)
                 {
                     return Temp;
                 }
@@ -410,7 +410,7 @@ namespace LordaNo.Animation
 
         public BackImageScale BackgroundImageScale
         {
-            get { return BackImageScale.Stretched; }
+            get { return BackImageScale.Stretch; }
         }
 
         public MovieScale Scale

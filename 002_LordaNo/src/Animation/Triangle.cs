@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PeldeLia;
 using PeldeLia.Xml;
 using PeldeLia.Utilities;
-using LordaNo.Actions;
 
 namespace LordaNo.Animation
 {

@@ -30,7 +30,7 @@ namespace LordaNo.Animation
 		/// FitKeepRatio is the value ToXml omits, so it must stay the initializer for omitted
 		/// attributes to reload unchanged.
 		/// </summary>
-		BackImageScale MyPreviewImageScale = BackImageScale.FitKeepRatio;
+		BackImageScale MyPreviewImageScale = BackImageScale.Fit;
 
 		public Video()
 		{
@@ -322,7 +322,7 @@ namespace LordaNo.Animation
 			if (string.IsNullOrEmpty(PreviewImage) == false) N.Append(" previewimage=\"" + Tools.AttEncode(PreviewImage) + "\"");
 			// The enum is written by name, which the case-insensitive Enum.Parse in the
 			// constructor reads back.
-			if (MyPreviewImageScale != BackImageScale.FitKeepRatio) N.Append(" previewimagescale=\"" + MyPreviewImageScale + "\"");
+			if (MyPreviewImageScale != BackImageScale.Fit) N.Append(" previewimagescale=\"" + MyPreviewImageScale + "\"");
 			// Loop, autoplay and showcontrols are always written, so their false defaults need no
 			// special handling on load.
 			N.Append(" loop=\"" + Loop + "\" autoplay=\"" + AutoPlay + "\" showcontrols=\"" + ShowControls + "\"");

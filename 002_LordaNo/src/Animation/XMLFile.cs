@@ -15,7 +15,7 @@ namespace LordaNo.Animation
 	public class XMLFile : ILibraryItem, IEditableObject
 	{
 		string MyFolder, MySource;
-		XMLSource MyXMLFile = null;
+		XMLSource MyXMLFile;
 		LinkOnlyFileTypes MyLinkFile = LinkOnlyFileTypes.External;
 
 		public XMLFile(XmlNode N, string NewXMLFile)

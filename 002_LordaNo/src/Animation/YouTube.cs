@@ -1,8 +1,6 @@
 using System;
 using PeldeLia;
-using PeldeLia.CustomValues;
 using PeldeLia.Xml;
-using PeldeLia.Controls;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
 using LordaNo.CustomValues;
@@ -151,9 +149,9 @@ namespace LordaNo.Animation
 			// 76. Boxes narrower than 80 pixels give the bar a zero or negative width.
 			if (ShowControls)
 			{
-				Canvas.FillPath(HCBrush.White, ArtSymbols.Get(Symbols.Backward, new HCRectangle(Box.Left + 4, Box.Bottom - 4 - 20, 20, 20)));
-				Canvas.FillPath(HCBrush.White, ArtSymbols.Get(Symbols.Forward, new HCRectangle(Box.Left + 28, Box.Bottom - 4 - 20, 20, 20)));
-				Canvas.FillPath(HCBrush.White, ArtSymbols.Get(Symbols.Replay, new HCRectangle(Box.Left + 52, Box.Bottom - 4 - 20, 20, 20)));
+				Canvas.FillPath(HCBrush.White, ArtSymbols.Get(Symbols.Rewind, new HCRectangle(Box.Left + 4, Box.Bottom - 4 - 20, 20, 20)));
+				Canvas.FillPath(HCBrush.White, ArtSymbols.Get(Symbols.FastForward, new HCRectangle(Box.Left + 28, Box.Bottom - 4 - 20, 20, 20)));
+				Canvas.FillPath(HCBrush.White, ArtSymbols.Get(Symbols.Loop, new HCRectangle(Box.Left + 52, Box.Bottom - 4 - 20, 20, 20)));
 				Canvas.FillRectangle(HCBrush.White, new HCRectangle(Box.Left + 76, Box.Bottom - 15, Box.Width - 80, 2));
 			}
 		}

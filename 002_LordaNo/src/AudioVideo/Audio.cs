@@ -65,7 +65,7 @@ namespace LordaNo.AudioVideo
 				{
 					try
 					{
-						Assembly A = Assembly.GetCallingAssembly();
+						Assembly A = typeof(Audio).Assembly;
 						Stream S = A.GetManifestResourceStream(typeof(Audio), "Silent.mp3");
 						byte[] By = new byte[S.Length];
 						S.Read(By, 0, By.Length);

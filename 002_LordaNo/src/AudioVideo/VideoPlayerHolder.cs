@@ -21,7 +21,7 @@ namespace LordaNo.AudioVideo
         private MovieControl MyControls = new MovieControl();
         private bool MyShowControls;
         private HCImage MyPreviewImage;
-        private BackImageScale MyPreviewImagescale = BackImageScale.Expand;
+        private BackImageScale MyPreviewImagescale = BackImageScale.Fill;
 
 
         public VideoPlayerHolder()

@@ -3,5 +3,5 @@ namespace LordaNo.Controls
 	/// <summary>
 	/// BoolNestItemString delegate.
 	/// </summary>
-	public delegate bool BoolNestItemString(NestItem Item, string Value);
+	public delegate bool BoolNestItemString(NestItem Item, string NewId);
 }

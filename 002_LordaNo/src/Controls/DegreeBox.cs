@@ -186,8 +186,8 @@ namespace LordaNo.Controls
 			if (Enabled)
 			{
 				if (Pressed) Art.DrawCircleButton(e.Graphics, R, PushButtonState.Pressed);
-				else if (Focused) Art.DrawCircleButton(e.Graphics, R, PushButtonState.Default);
-				else if (MyOver) Art.DrawCircleButton(e.Graphics, R, PushButtonState.Hot);
+				else if (Focused) Art.DrawCircleButton(e.Graphics, R, PushButtonState.Normal);
+				else if (MyOver) Art.DrawCircleButton(e.Graphics, R, PushButtonState.Over);
 				else Art.DrawCircleButton(e.Graphics, R, PushButtonState.Normal);
 			}
 			else Art.DrawCircleButton(e.Graphics, R, PushButtonState.Disabled);
@@ -229,7 +229,7 @@ namespace LordaNo.Controls
 		{
 			get
 			{
-				return KeyControlTypes.Numbers;
+				return KeyControlTypes.Move;
 			}
 		}
 		/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using PeldeLia;
 using PeldeLia.Languages;
-using PeldeLia.Maths;
 using PeldeLia.Xml;
 using PeldeLia.Utilities;
 namespace LordaNo.Controls
@@ -176,8 +175,8 @@ namespace LordaNo.Controls
 			if (Enabled)
 			{
 				if (Pressed) Art.DrawButton(e.Graphics, R, PushButtonState.Pressed);
-				else if (Focused) Art.DrawButton(e.Graphics, R, PushButtonState.Default);
-				else if (MyOver) Art.DrawButton(e.Graphics, R, PushButtonState.Hot);
+				else if (Focused) Art.DrawButton(e.Graphics, R, PushButtonState.Normal);
+				else if (MyOver) Art.DrawButton(e.Graphics, R, PushButtonState.Over);
 				// Draw defaults don't matter
 			}
 			// The top 75% of the inner area holds the preview and the bottom 25% holds the title.
@@ -195,7 +194,7 @@ namespace LordaNo.Controls
 						// Locked samples show a faded preview with the pro badge and label over
 						// its top-left corner.
 						Art.DrawImageCentredDisabled(e.Graphics, Img, ImageArea, 0.3f);
-						Art.DrawAddition(e.Graphics, Additions.ProBasic, new HCRectangle(ImageArea.Left + 2, ImageArea.Top + 2, 20, 20));
+						Art.DrawAddition(e.Graphics, Additions.Pro, new HCRectangle(ImageArea.Left + 2, ImageArea.Top + 2, 20, 20));
 						Art.DrawTextInCenterLeft(e.Graphics, Lang.Get("ProfessionalEdition"), Art.TextHeight * 0.75, ArtColors.TextBrush, new HCRectangle(ImageArea.Left + 24, ImageArea.Top + 2, ImageArea.Width - 26, 20));
 					}
 					else
@@ -208,7 +207,7 @@ namespace LordaNo.Controls
 		}
 		private static HCImage GetDemoImage(string DemoImage)
 		{
-			return ImageCache.GetImage(DemoImage, CacheTypes.WebLazyLoad);
+			return ImageCache.GetImage(DemoImage, CacheTypes.Temp);
 		}
 	}
 }

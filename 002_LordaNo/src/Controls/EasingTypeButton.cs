@@ -2,7 +2,6 @@ using System;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
-using PeldeLia.Maths;
 using LordaNo.CustomValues;
 namespace LordaNo.Controls
 {
@@ -119,8 +118,8 @@ namespace LordaNo.Controls
 			{
 				// Highlight draws the button as pressed so the selected easing type stays marked.
 				if (Pressed || Highlight) Art.DrawButton(e.Graphics, R, PushButtonState.Pressed);
-				else if (Focused) Art.DrawButton(e.Graphics, R, PushButtonState.Default);
-				else if (MyOver) Art.DrawButton(e.Graphics, R, PushButtonState.Hot);
+				else if (Focused) Art.DrawButton(e.Graphics, R, PushButtonState.Normal);
+				else if (MyOver) Art.DrawButton(e.Graphics, R, PushButtonState.Over);
 			}
 			// Border leaves room below for one line of text plus gaps.
 			HCRectangle Border = new HCRectangle(Art.Gap, Art.Gap, Width - Art.Gap - Art.Gap, Height - Art.Gap - Art.Gap - (int)Art.TextHeight - Art.Gap);

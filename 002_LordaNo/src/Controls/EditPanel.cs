@@ -43,7 +43,7 @@ namespace LordaNo.Controls
 		{
 			IsSolid = true;
 			ClipBounds = true;
-			HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
 			Tools.OnFocusChanged += new VEmpty(Tools_OnFocusChanged);
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
 		}
@@ -137,7 +137,7 @@ namespace LordaNo.Controls
 			PanelButton NewButton = new PanelButton();
 			NewButton.Id = NewId;
 			NewButton.Help = new LangText(NewHelp);
-			NewButton.Symbol = Symbols.Dropdown;
+			NewButton.Symbol = Symbols.DownDelta;
 			MyDropButtons.Add(NewButton);
 			this.Controls.Add(NewButton);
 			NewButton.Menu = NewMenu;
@@ -416,7 +416,7 @@ namespace LordaNo.Controls
 					// The hand cursor shows only while the pointer is over the frame already
 					// selected, as a hint that dragging moves it.
 					if (e.X > LabelWidth && lMyValue == Time) Cursor = HCCursor.Hand;
-					else Cursor = HCCursor.Default;
+					else Cursor = HCCursor.Arrow;
 				}
 			}
 			base.OnMouseMove(e);

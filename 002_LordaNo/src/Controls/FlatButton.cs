@@ -16,7 +16,7 @@ namespace LordaNo.Controls
 			// The cursor is "hand".
 			Cursor = HCCursor.Hand;
 			// We want to be informed about language changes, so we can update the text.
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 		}
 		
 		// ** Events
@@ -202,28 +202,28 @@ namespace LordaNo.Controls
 			{
 				// A box symbol fills the whole content width even if that is taller than the
 				// content height.
-				if (Symbol == Symbols.Box)
+				if (Symbol == Symbols.Stop)
 					IconSize = r.Width;
 				else
 					IconSize = (int)Math.Min(r.Width, r.Height * 0.9);
 			}
 			switch (Arrangement)
 			{
-				case ButtonArrangements.Normal:
+				case ButtonArrangements.Text:
 					TextRectangle = new HCRectangle(r.Left, r.Top + Tools.RoundDouble(r.Height * 0.1f), r.Width, Tools.RoundDouble(r.Height * 0.8f));
 					break;
-				case ButtonArrangements.IconLeft:
+				case ButtonArrangements.SymbolLeftText:
 					IconRectangle = new HCRectangle(r.Left + g, r.Top + Tools.RoundDouble(r.Height * 0.5f) - (int)(IconSize / 2), IconSize, IconSize);
 					TextRectangle = new HCRectangle(r.Left + IconSize + 2, r.Top + 2, r.Width - IconSize - 4, r.Height - 4);
 					break;
 				case ButtonArrangements.Symbol:
 					IconRectangle = new HCRectangle(r.Left + Tools.RoundDouble(r.Width * 0.5 - IconSize * 0.5), r.Top + Tools.RoundDouble(r.Height * 0.5f - IconSize * 0.5), IconSize, IconSize);
 					break;
-				case ButtonArrangements.TextAndSubText:
+				case ButtonArrangements.SubText:
 					TextRectangle = new HCRectangle(r.Left, r.Top + Tools.RoundDouble(r.Height * 0.05f), r.Width, Tools.RoundDouble(r.Height * 0.6f) );
 					SubRectangle = new HCRectangle(r.Left, r.Top + Tools.RoundDouble(r.Height * 0.65f), r.Width, Tools.RoundDouble(r.Height * 0.3f));
 					break;
-				case ButtonArrangements.TextAndSubTextWithSymbol:
+				case ButtonArrangements.SubTextTopLeft:
 					TextRectangle = new HCRectangle(r.Left, r.Top + Tools.RoundDouble(r.Height * 0.35f), r.Width, Tools.RoundDouble(r.Height * 0.6f) );
 					// The subtext box here is square, taking 30% of the height as both width and
 					// height, and sits at the top left.
@@ -231,7 +231,7 @@ namespace LordaNo.Controls
 					// The icon frames the subtext box with one extra pixel on each side.
 					IconRectangle = new HCRectangle(SubRectangle.Left - 1, SubRectangle.Top - 1, SubRectangle.Width + 2, SubRectangle.Height + 2);
 					break;
-				case ButtonArrangements.SymbolAndSubText:
+				case ButtonArrangements.SymbolBottom:
 					TextRectangle = new HCRectangle(r.Left, r.Top + Tools.RoundDouble(r.Height * 0.05f), r.Width, Tools.RoundDouble(r.Height * 0.25f) );
 					IconSize = Tools.RoundDouble(r.Height * 0.65f);
 					// The icon is centred horizontally with integer division, so an odd leftover
@@ -243,11 +243,11 @@ namespace LordaNo.Controls
 			// State precedence: disabled wins over pressed, then focused, then hover; only the
 			// idle state draws a plain border.
 			if (!Enabled)
-				Art.DrawButton(e.Graphics, SizeRectangle, PushButtonState.NotEditable); // ** Disabled button.
+				Art.DrawButton(e.Graphics, SizeRectangle, PushButtonState.Disabled); // ** Disabled button.
 			else if (Pressed)
 				Art.DrawButton(e.Graphics, SizeRectangle, PushButtonState.Pressed);  // ** Pressed.
 			else if (Focused)
-				Art.DrawButton(e.Graphics, SizeRectangle, PushButtonState.Focused);  // ** Focused.
+				Art.DrawButton(e.Graphics, SizeRectangle, PushButtonState.Focus);  // ** Focused.
 			else if (MyOver)
 				Art.DrawButton(e.Graphics, SizeRectangle, PushButtonState.Normal);  // ** Over.
 			else

@@ -126,11 +126,11 @@ namespace LordaNo.Controls
 				if (Pressed)
 					Art.DrawButton(e.Graphics, ButtonRectangle, PushButtonState.Pressed);  // ** Pressed.
 				else if (Focused)
-					Art.DrawButton(e.Graphics, ButtonRectangle, PushButtonState.Selected);  // ** Focused.
+					Art.DrawButton(e.Graphics, ButtonRectangle, PushButtonState.Focus);  // ** Focused.
 				else if (MyOver)
-					Art.DrawButton(e.Graphics, ButtonRectangle, PushButtonState.Hot);  // ** Over.
+					Art.DrawButton(e.Graphics, ButtonRectangle, PushButtonState.Over);  // ** Over.
 				else
-					Art.DrawButton(e.Graphics, ButtonRectangle, PushButtonState.Default);  // ** Idle.
+					Art.DrawButton(e.Graphics, ButtonRectangle, PushButtonState.Normal);  // ** Idle.
 				// Only a checked box draws the mark, and a disabled box draws nothing at all.
 				if (Value)
 					Art.DrawCheck(e.Graphics, Value, CheckRectangle, ArtColors.GetControlTextBrush(MyOver, Focused, Pressed, !Enabled));

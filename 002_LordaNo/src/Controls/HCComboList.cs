@@ -223,7 +223,7 @@ namespace LordaNo.Controls
         FontStyle GetFontStyle(string Name, ref bool Found)
         {
             Found = true;
-            return FontStyle.Plain;
+            return FontStyle.Regular;
         }
 
         HCFont GetFont(string Name, float Size)
@@ -262,7 +262,7 @@ namespace LordaNo.Controls
                         }
                         else if (MyCurrentSelected == i)
                         {
-                            Art.DrawFlatButton(e.Graphics, new HCRectangle(r.Left, r.Top, r.Width, r.Height), PushButtonState.Selected);
+                            Art.DrawFlatButton(e.Graphics, new HCRectangle(r.Left, r.Top, r.Width, r.Height), PushButtonState.Focus);
                         }
                         else if (MyOver == i)
                         {
@@ -299,7 +299,7 @@ namespace LordaNo.Controls
         {
             get
             {
-                return KeyControlTypes.List;
+                return KeyControlTypes.Move;
             }
         }
         public override void OnMouseWheel(HCMouseEvent e)

@@ -21,7 +21,7 @@ namespace LordaNo.Controls
 
             // Language and size events are static, so this control stays reachable from them until
             // it unsubscribes; Dispose only removes the language handler.
-            HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+            DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
 
             Controls.Add (MyAllTabs);
@@ -29,7 +29,7 @@ namespace LordaNo.Controls
             MyAllTabs.Menu = MyFunctionMenu;
             MyAllTabs.OnShowMenu += MyAllTabs_OnShowMenu;
             MyAllTabs.Help = new LangText ("~TabListHelp");
-            MyAllTabs.Symbol = Symbols.VDown;
+            MyAllTabs.Symbol = Symbols.DownDelta;
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace LordaNo.Controls
 
         public override void Dispose ()
         {
-            HippoSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+            DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
             base.Dispose ();
         }
 
@@ -431,7 +431,7 @@ namespace LordaNo.Controls
                     if (i != SelectedIndex) {
                         Cursor = HCCursor.Hand;
                     } else {
-                        Cursor = HCCursor.Normal;
+                        Cursor = HCCursor.Arrow;
                     }
                     Over = i;
                     if ((LastOver > -1 && LastOver < MyPages.Count) && !MyPages [LastOver].PressClose) {
@@ -443,7 +443,7 @@ namespace LordaNo.Controls
                 }
             }
             Over = -1;
-            Cursor = HCCursor.Normal;
+            Cursor = HCCursor.Arrow;
         }
 
         /// <summary>
@@ -519,7 +519,7 @@ namespace LordaNo.Controls
                             MyPages [i].CloseBounds = new HCRectangle (R.Right - 2 - (int)Math.Round (R.Height * 0.85),
                                  R.Top + (int)Math.Round (R.Height * 0.15) - 1, (int)Math.Round (R.Height * 0.7), (int)Math.Round (R.Height * 0.7) + 1);
                             if (MyPages [i].PressClose) {
-                                Art.DrawButton (e.Graphics, MyPages [i].CloseBounds, PushButtonState.Press);
+                                Art.DrawButton (e.Graphics, MyPages [i].CloseBounds, PushButtonState.Pressed);
                                 e.Graphics.FillPath (ArtColors.PressTextBrush, ArtSymbols.Get (Symbols.Close,
                                           new HCRectangle (R.Right - 2 - (int)Math.Round (R.Height * 0.7), R.Top + (int)Math.Round (R.Height * 0.3) - 1, (int)Math.Round (R.Height * 0.4), (int)Math.Round (R.Height * 0.4))));
                             } else if (MyPages [i].OverClose) {
@@ -546,7 +546,7 @@ namespace LordaNo.Controls
                         if (MyPages [i].Icon != null) {
                             e.Graphics.SaveState ();
                             e.Graphics.ClipRectangle (new HCRectangle (R.Left + 2, R.Top + 2,
-                                           R.Height - 1, R.Height - 3), GraphicsClipTypes.Overwrite);
+                                           R.Height - 1, R.Height - 3), GraphicsClipTypes.Replace);
                             if (Over == i) {
                                 Art.DrawImageInCentre (e.Graphics, ImageManager.Get (MyPages [i].Icon), new HCRectangle (R.Left + 2,
                                            R.Top + 2, R.Height - 1, R.Height - 1));
@@ -561,7 +561,7 @@ namespace LordaNo.Controls
                             MyPages [i].CloseBounds = new HCRectangle (R.Right - 2 - (int)Math.Round (R.Height * 0.85),
                                 R.Top + (int)Math.Round (R.Height * 0.15) + 1, (int)Math.Round (R.Height * 0.7), (int)Math.Round (R.Height * 0.7) + 1);
                             if (MyPages [i].PressClose) {
-                                Art.DrawButton (e.Graphics, MyPages [i].CloseBounds, PushButtonState.Press);
+                                Art.DrawButton (e.Graphics, MyPages [i].CloseBounds, PushButtonState.Pressed);
                                 e.Graphics.FillPath (ArtColors.PressTextBrush, ArtSymbols.Get (Symbols.Close,
                                                new HCRectangle (R.Right - 2 - (int)Math.Round (R.Height * 0.7), R.Top + (int)Math.Round (R.Height * 0.3) + 1, (int)Math.Round (R.Height * 0.4), (int)Math.Round (R.Height * 0.4))));
                             } else if (MyPages [i].OverClose) {

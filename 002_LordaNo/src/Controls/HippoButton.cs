@@ -9,7 +9,7 @@ namespace LordaNo.Controls
     /// Flat translucent push button that raises Click on mouse release inside its bounds or on
     /// Return key release.
     /// </summary>
-    public class HippoButton : HCControl
+    public class DrarevexButton : HCControl
     {
         /// <summary>
         /// Fills are white with low alpha, so the background shows through; IsSolid is false for
@@ -21,12 +21,12 @@ namespace LordaNo.Controls
         
         public event VObject Click;
         
-        public HippoButton ()
+        public DrarevexButton ()
         {
             Selectable = true;
             Cursor = HCCursor.Hand;
             IsSolid = false;
-            HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+            DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
         }
 
         private bool MyOver;

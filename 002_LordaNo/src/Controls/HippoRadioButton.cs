@@ -8,7 +8,7 @@ namespace LordaNo.Controls
     /// <summary>
     /// A radio button in radio button group.
     /// </summary>
-    public class HippoRadioButton : HCControl
+    public class DrarevexRadioButton : HCControl
     {
         /// <summary>
         /// Alpha 40 gives a faint white fill over whatever lies behind the button, and hover raises
@@ -24,10 +24,10 @@ namespace LordaNo.Controls
         /// <summary>
         /// A radio button in radio button group.
         /// </summary>
-        public HippoRadioButton()
+        public DrarevexRadioButton()
         {
             Selectable = true;
-            Cursor = HCCursors.Hand;
+            Cursor = HCCursor.Hand;
         }
 
         public event VObject Click

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LordaNo.Animation;
 using LordaNo.CustomValues;
-using LordaNo.CustomValues.Values;
 using PeldeLia;
 using PeldeLia.Utilities;
 
@@ -153,11 +152,11 @@ namespace LordaNo.Controls
                     }
                     if (MyCurrentOver == -1)
                     {
-                        Cursor = HCCursors.Default;
+                        Cursor = HCCursor.Arrow;
                     }
                     else
                     {
-                        Cursor = HCCursors.Hand;
+                        Cursor = HCCursor.Hand;
                     }
                 }
             }

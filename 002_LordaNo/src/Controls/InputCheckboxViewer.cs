@@ -7,6 +7,7 @@ using LordaNo.Utilities;
 using LordaNo.CustomValues;
 using PeldeLia.Utilities;
 using PeldeLia.Languages;
+using Keys = System.Windows.Forms.Keys;
 
 namespace LordaNo.Controls
 {
@@ -256,7 +257,7 @@ namespace LordaNo.Controls
                 {
                     // A toggle needs a hand cursor, which is set only when the pointer is over the
                     // hit area. With the native style that area is the centered 15 pixel box.
-                    if (Cursor == HCCursors.Hand)
+                    if (Cursor == HCCursor.Hand)
                     {
                         // An option behaves like a radio button: a click can check it but cannot
                         // uncheck it. A plain checkbox toggles.
@@ -305,11 +306,11 @@ namespace LordaNo.Controls
                 }
                 if (MyRect.Contains(e.X, e.Y))
                 {
-                    Cursor = HCCursors.Hand;
+                    Cursor = HCCursor.Hand;
                 }
                 else
                 {
-                    Cursor = HCCursors.Default;
+                    Cursor = HCCursor.Arrow;
                 }
             }
             base.OnMouseMove(e);
@@ -319,7 +320,7 @@ namespace LordaNo.Controls
         {
             // Hover is drawn only when the pointer is over the hit area, which matches the rule
             // that decides whether a click toggles.
-            PNGRender.DrawCheckbox(e.Graphics, MyInputCheckbox, new HCRectangle(0, 0, Width, Height), 1, 1, Checked, MyOver && Cursor == HCCursors.Hand, this.Focused, false);
+            PNGRender.DrawCheckbox(e.Graphics, MyInputCheckbox, new HCRectangle(0, 0, Width, Height), 1, 1, Checked, MyOver && Cursor == HCCursor.Hand, this.Focused, false);
         }
     }
 }

@@ -3,6 +3,7 @@ using PeldeLia.Menus;
 using PeldeLia.Utilities;
 using System;
 using System.Threading;
+using Keys = System.Windows.Forms.Keys;
 namespace LordaNo.Controls
 {
 	/// <summary>
@@ -396,7 +397,7 @@ namespace LordaNo.Controls
 		public override void OnMouseDown(HCMouseEvent e)
 		{
 			Tools.WriteLine(e.Button);
-			if (e.Button == HCMouseButtons.Right)
+			if (e.Button == MouseButtons.Right)
 			{
 				// Rendering is paused while the popup menu runs, then resumed after ShowPopup
 				// returns.
@@ -407,7 +408,7 @@ namespace LordaNo.Controls
 					base.Invalidate();
 				}
 				this.UpdateMenu();
-				base.Controls.HostControl.ShowPopup(this.MyMenu, this, new HCPoint((double)e.X, (double)e.Y));
+				base.Controls.HostControl.ShowPopup(this.MyMenu, this, new HCPoint(e.X, e.Y));
 				base.Rendering = true;
 			}
 			else
@@ -441,36 +442,36 @@ namespace LordaNo.Controls
 			int num5 = 0;
 			for (int i = 0; i < 3; i++)
 			{
-				HCRectangle hCRectangle = new HCRectangle((double)(i * (num3 + num)), 0.0, (double)num3, (double)base.Height);
+				HCRectangle hCRectangle = new HCRectangle(i * (num3 + num), 0, num3, base.Height);
 				if (base.Focused && i == num4)
 				{
 					e.Graphics.FillRectangle(ArtColors.HighlightBrush, hCRectangle);
-					e.Graphics.FillRectangle(ArtColors.InputBrush, hCRectangle.Left + 2.0, hCRectangle.Top + 2.0, hCRectangle.Width - 4.0, hCRectangle.Height - 4.0);
+					e.Graphics.FillRectangleD(ArtColors.InputBrush, hCRectangle.Left + 2.0, hCRectangle.Top + 2.0, hCRectangle.Width - 4.0, hCRectangle.Height - 4.0);
 				}
 				else
 				{
-					e.Graphics.FillRectangle(ArtColors.InputBrush, hCRectangle.Left + 2.0, hCRectangle.Top + 2.0, hCRectangle.Width - 4.0, hCRectangle.Height - 4.0);
+					e.Graphics.FillRectangleD(ArtColors.InputBrush, hCRectangle.Left + 2.0, hCRectangle.Top + 2.0, hCRectangle.Width - 4.0, hCRectangle.Height - 4.0);
 				}
 				if (i < 2)
 				{
 					if (!base.Enabled)
 					{
-						e.Graphics.FillRectangle(ArtColors.ShadowBrush, hCRectangle.Right + (double)(num / 4), hCRectangle.Top + hCRectangle.Height / 2.0 - 2.0, (double)(num / 2), 4.0);
+						e.Graphics.FillRectangleD(ArtColors.ShadowBrush, hCRectangle.Right + (double)(num / 4), hCRectangle.Top + hCRectangle.Height / 2.0 - 2.0, (double)(num / 2), 4.0);
 					}
 					else
 					{
-						e.Graphics.FillRectangle(HCBrush.White, hCRectangle.Right + (double)(num / 4), hCRectangle.Top + hCRectangle.Height / 2.0 - 2.0, (double)(num / 2), 4.0);
+						e.Graphics.FillRectangleD(HCBrush.White, hCRectangle.Right + (double)(num / 4), hCRectangle.Top + hCRectangle.Height / 2.0 - 2.0, (double)(num / 2), 4.0);
 					}
 				}
-				Art.FillCutout(e.Graphics, ArtColors.ShadowBrush, new HCRectangle(hCRectangle.Left + 2.0, hCRectangle.Top + 2.0, hCRectangle.Width - 4.0, hCRectangle.Height - 4.0));
-				HCRectangle hCRectangle2 = new HCRectangle(hCRectangle.Left + 5.0, hCRectangle.Top + 5.0, hCRectangle.Width - 11.0, hCRectangle.Height - 11.0);
+				Art.FillCutout(e.Graphics, ArtColors.ShadowBrush, new HCRectangle(hCRectangle.Left + 2, hCRectangle.Top + 2, hCRectangle.Width - 4, hCRectangle.Height - 4));
+				HCRectangle hCRectangle2 = new HCRectangle(hCRectangle.Left + 5, hCRectangle.Top + 5, hCRectangle.Width - 11, hCRectangle.Height - 11);
 				num2 = (int)(hCRectangle2.Width / 4.0);
 				e.Graphics.Smooth();
 				for (int j = 0; j < 4; j++)
 				{
 					// Cell index across the whole key, from 0 to 11.
 					num5 = i * 4 + j;
-					HCRectangle hCRectangle3 = new HCRectangle(hCRectangle2.X + (double)(j * num2), hCRectangle2.Y, (double)num2, hCRectangle2.Height);
+					HCRectangle hCRectangle3 = new HCRectangle(hCRectangle2.X + j * num2, hCRectangle2.Y, num2, hCRectangle2.Height);
 					// The cursor cell blinks through ShowHighlight; other cells draw only when a
 					// letter exists.
 					if (base.Focused && num5 == this.Position && this.ShowHighlight)

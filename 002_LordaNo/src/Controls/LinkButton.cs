@@ -115,13 +115,13 @@ namespace LordaNo.Controls
 		{
 			if (!string.IsNullOrEmpty((string)this.Text))
 			{
-				Art.DrawBoldTextInCenterLeft(e.Graphics, (string)this.Text, Art.TextHeight, HCBrush.White, new HCRectangle(0.0, 0.0, (double)base.Width, (double)base.Height));
+				Art.DrawBoldTextInCenterLeft(e.Graphics, (string)this.Text, Art.TextHeight, HCBrush.White, new HCRectangle(0, 0, base.Width, base.Height));
 				if (this.MyOver)
 				{
 					HCSize hCSize = Art.MeasureBoldTextBox(e.Graphics, (string)this.Text, Art.TextHeight, 2000);
 					// The underline sits on the bottom pixel row of the vertically centred text,
 					// and spans the measured width.
-					e.Graphics.DrawLine(HCPen.White, 0.0, (double)((base.Height - hCSize.Height) / 2 + hCSize.Height - 1), (double)hCSize.Width, (double)((base.Height - hCSize.Height) / 2 + hCSize.Height - 1));
+					e.Graphics.DrawLineD(HCPen.White, 0.0, (double)((base.Height - hCSize.Height) / 2 + hCSize.Height - 1), (double)hCSize.Width, (double)((base.Height - hCSize.Height) / 2 + hCSize.Height - 1));
 				}
 			}
 		}
@@ -131,7 +131,7 @@ namespace LordaNo.Controls
 			base.Cursor = HCCursor.Hand;
 			// The static event keeps a reference to this control for as long as the handler stays
 			// subscribed.
-			HippoSettings.OnLanguageChanged += new VEmpty(this.HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged += new VEmpty(this.HippoSettings_OnLanguageChanged);
 		}
 	}
 }

@@ -1,19 +1,9 @@
 using System;
 using PeldeLia;
-using PeldeLia.Resx;
 using System.Drawing;
 using PeldeLia.Utilities;
-using PeldeLia.Caching;
-using PeldeLia.Animation;
-using PeldeLia.Html.HtmlToImage;
-using PeldeLia.Import.Video;
-using PeldeLia.Utilities.IO;
-using PeldeLia.Import;
-using PeldeLia.Animation.Video;
-using PeldeLia.Utilities.Platform;
 using LordaNo.Controls;
 using PeldeLia.Languages;
-using PeldeLia.Scripting;
 
 namespace LordaNo.Controls
 {
@@ -33,7 +23,7 @@ namespace LordaNo.Controls
 			// Tooltip text is re-resolved and the button repainted whenever the UI language
 			// changes; this handler is never removed, so it keeps the button alive as long as the
 			// settings event does.
-			HippoSettings.OnLanguageChanged += () => { MyHelp.Refresh(); Invalidate(); };
+			DrarevexSettings.OnLanguageChanged += () => { MyHelp.Refresh(); Invalidate(); };
 		}
 
 		public LangText Help
@@ -259,7 +249,7 @@ namespace LordaNo.Controls
 			// Pressed outranks focus, which outranks hover; an idle button draws no face at all.
 			if (Pressed)
 			{
-				Art.DrawButton(e.Graphics, R, PushButtonState.Down);
+				Art.DrawButton(e.Graphics, R, PushButtonState.Pressed);
 			}
 			else if (Focused)
 			{
@@ -267,7 +257,7 @@ namespace LordaNo.Controls
 			}
 			else if (MyOver)
 			{
-				Art.DrawButton(e.Graphics, R, PushButtonState.Hot);
+				Art.DrawButton(e.Graphics, R, PushButtonState.Over);
 			}
 
 			// Icons of 3 px or less are skipped as too small to draw.

@@ -1,10 +1,8 @@
 using System;
 using PeldeLia;
-using PeldeLia.Resx;
 using PeldeLia.Utilities;
 using LordaNo.Animation;
 using PeldeLia.Menus;
-using PeldeLia.Caching;
 using Languages = PeldeLia.Languages;
 
 namespace LordaNo.Controls
@@ -45,7 +43,7 @@ namespace LordaNo.Controls
 
 			Controls.Add(MyRestart);
 			MyRestart.Help = new Languages.LangText("~Restart");
-			MyRestart.Symbol = Symbols.Restart;
+			MyRestart.Symbol = Symbols.Refresh;
 
 			Controls.Add(MyPause);
 			MyPause.Help = new Languages.LangText("~Pause");
@@ -64,7 +62,7 @@ namespace LordaNo.Controls
 			Controls.Add(MyScenes);
 			MyScenes.Visible = false;
 			MyScenes.Help = new Languages.LangText("~Edit");
-			MyScenes.Symbol = Symbols.Edit;
+			MyScenes.Symbol = Symbols.List;
 			MyScenes.Click += new VObject(MyScenes_Click);
 
 			Controls.Add(MyProgress);
@@ -77,7 +75,7 @@ namespace LordaNo.Controls
 
 			Controls.Add(MyAudio);
 			MyAudio.Help = new Languages.LangText("~Volume");
-			MyAudio.Symbol = Symbols.Headphone;
+			MyAudio.Symbol = Symbols.Sound;
 			MyAudio.Click += new VObject(MyAudio_Click);
 			MyAudio.Visible = false;
 
@@ -90,7 +88,7 @@ namespace LordaNo.Controls
 
 			Controls.Add(MyFullscreen);
 			MyFullscreen.Help = new Languages.LangText("~Fullscreen");
-			MyFullscreen.Symbol = Symbols.Fullscreen;
+			MyFullscreen.Symbol = Symbols.Maximize;
 			MyFullscreen.Click += new VObject(MyFullscreen_Click);
 		}
 
@@ -108,10 +106,10 @@ namespace LordaNo.Controls
 			{OnVolumeChanged();}
 
 			if (MyAudioProgress.Value == 0)
-			{MyAudio.Symbol = Symbols.HeadphoneOff;}
+			{MyAudio.Symbol = Symbols.Mute;}
 			else
 			{
-				MyAudio.Symbol = Symbols.Headphone;
+				MyAudio.Symbol = Symbols.Sound;
 			}
 		}
 
@@ -189,10 +187,10 @@ namespace LordaNo.Controls
 			{
 				MyAudioProgress.Value = value;
 				if (MyAudioProgress.Value == 0d)
-				{MyAudio.Symbol = Symbols.HeadphoneOff;}
+				{MyAudio.Symbol = Symbols.Mute;}
 				else
 				{
-					MyAudio.Symbol = Symbols.Headphone;
+					MyAudio.Symbol = Symbols.Sound;
 				}
 			}
 		}
@@ -264,10 +262,10 @@ namespace LordaNo.Controls
 			{OnVolumeChanged();}
 
 			if (MyAudioProgress.Value == 0)
-			{MyAudio.Symbol = Symbols.HeadphoneOff;}
+			{MyAudio.Symbol = Symbols.Mute;}
 			else
 			{
-				MyAudio.Symbol = Symbols.Headphone;
+				MyAudio.Symbol = Symbols.Sound;
 			}
 		}
 

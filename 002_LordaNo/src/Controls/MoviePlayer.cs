@@ -10,8 +10,6 @@ using LordaNo.Scripting;
 using LordaNo.Scripting.CustomObjects;
 using LordaNo.Scripting.Objects;
 using LordaNo.Scripting.Objects.Errors;
-using LordaNo.Database;
-using LordaNo.Database.ServerRequests;
 
 namespace LordaNo.Controls
 {
@@ -506,7 +504,7 @@ namespace LordaNo.Controls
             MessageForm.PromptValue = MyAlertValue;
 
             DialogResult R = PeldeLia.MessageForm.Show(FindForm(), MyAlertMessage, T,
-                @"Info", MessageBoxButtons.PromptOKCancel);
+                @"Info", MessageBoxButtons.OKCancelText);
 
             // A cancelled prompt gives the script null, not the default value.
             MyAlertResult = R == DialogResult.Yes;
@@ -884,7 +882,7 @@ namespace LordaNo.Controls
 
                 if (TB.Scroll)
                 {
-                    TRTBox = new TextBoxViewer(TB.Value, TB.Scroll, true, TB.AllowWrap);
+                    TRTBox = new TextBoxViewer(TB.Content, TB.Scroll, true, TB.AllowWrap);
                     TRTBox.ScriptId = S.ScriptId;
 
                     if (S.ScriptId != null && !MyMovieScript.ContainsScriptId(S.ScriptId))

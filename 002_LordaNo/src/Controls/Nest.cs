@@ -19,7 +19,7 @@ namespace LordaNo.Controls
 		{
 			IsSolid = true;
 			// The subscriptions to these static events are never removed in the code shown.
-			HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
 			Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
 		}
 

@@ -7,15 +7,7 @@ using LordaNo.CustomValues;
 
 namespace LordaNo.Controls
 {
-	public delegate void VNestItem (NestItem Item);
-
 	public delegate object ObjNestItem (NestItem Item);
-
-	public delegate bool BoolNestItemString (NestItem Item, string NewId);
-
-	public delegate void VNestItemXY (NestItem Item, int X, int Y);
-
-	public delegate string StringNestItemString (NestItem Item, string NewString);
 
 	public class NestItem : HCControl, IKeyControl
 	{
@@ -23,8 +15,8 @@ namespace LordaNo.Controls
 		{
 			Selectable = true;
 
-			MyMenuButton.Symbol = Symbols.Menu;
-			MyMenuButton.Arrangement = ButtonArrangements.Image;
+			MyMenuButton.Symbol = Symbols.List;
+			MyMenuButton.Arrangement = ButtonArrangements.Symbol;
 			MyMenuButton.Click += MyMenuButton_Click;
 			MyMenuButton.Drag += MyMenuButton_Drag;
 			Controls.Add (MyMenuButton);
@@ -37,8 +29,8 @@ namespace LordaNo.Controls
 		{
 			Selectable = true;
 
-			MyMenuButton.Symbol = Symbols.Cross;
-			MyMenuButton.Arrangement = ButtonArrangements.Image;
+			MyMenuButton.Symbol = Symbols.Close;
+			MyMenuButton.Arrangement = ButtonArrangements.Symbol;
 			Controls.Add (MyMenuButton);
 			MyMenuButton.Visible = false;
 			MyMenuButton.Click += MyMenuButton_Click;
@@ -48,7 +40,7 @@ namespace LordaNo.Controls
 			MyText = NewText;
 
 			GlobalChange.OnValueChanged += HandleOnValueChanged;
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 		}
 
 		public event VNestItem OnFocus;
@@ -777,14 +769,14 @@ namespace LordaNo.Controls
 			}
 			else if (Focused && CanPress)
 			{
-				Art.DrawFlatButton (e.Graphics, new HCRectangle (0, 0, Width - 1, Height - 1), PushButtonState.HotFocused);
+				Art.DrawFlatButton (e.Graphics, new HCRectangle (0, 0, Width - 1, Height - 1), PushButtonState.ControlOver);
 				Brush = ArtColors.OverTextBrush;
 			}
 			else if (MyOver || Chosen)
 			{
 				if (CanPress)
 				{
-					Art.DrawFlatButton (e.Graphics, new HCRectangle (0, 0, Width - 1, Height - 1), PushButtonState.Hot);
+					Art.DrawFlatButton (e.Graphics, new HCRectangle (0, 0, Width - 1, Height - 1), PushButtonState.Over);
 					Brush = ArtColors.OverTextBrush;
 				}
 			}
@@ -808,12 +800,12 @@ namespace LordaNo.Controls
 				Rectangle = new HCRectangle (MidAdjust + 2, (Height - ButtonSize) / 2 - 1, ButtonSize, ButtonSize);
 				if (Open)
 				{
-					e.Graphics.FillPath (Brush, ArtSymbols.Get (Symbols.ArrowDown, Rectangle));
+					e.Graphics.FillPath (Brush, ArtSymbols.Get (Symbols.Down, Rectangle));
 				}
 				else
 				{
 					HCPen Pen = new HCPen (Brush.Color);
-					e.Graphics.DrawPath (Pen, ArtSymbols.Get (Symbols.ArrowRight, Rectangle));
+					e.Graphics.DrawPath (Pen, ArtSymbols.Get (Symbols.Right, Rectangle));
 					Pen.Dispose ();
 				}
 				MidAdjust += ButtonSize + 4;
@@ -883,7 +875,7 @@ namespace LordaNo.Controls
 			}
 			else if (Addition != Additions.None)
 			{
-				if (Addition == Additions.Tick)
+				if (Addition == Additions.Check)
 				{
 					int CheckSize = (int) (Height * 0.5);
 					Art.DrawCheck (e.Graphics, true, new HCRectangle (Width - 4 - CheckSize, (Height - CheckSize) / 2, CheckSize, CheckSize), Brush);
@@ -903,7 +895,7 @@ namespace LordaNo.Controls
 			base.OnRender (e);
 		}
 
-		KeyControlTypes MyKeyControl = KeyControlTypes.ArrowVertical;
+		KeyControlTypes MyKeyControl = KeyControlTypes.Move;
 		public KeyControlTypes AllowedKeyTypes
 		{
 			get { return MyKeyControl; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PeldeLia;
+using ControlStyles = System.Windows.Forms.ControlStyles;
 
 namespace LordaNo.Controls
 {

@@ -27,7 +27,7 @@ namespace LordaNo.Controls
 			Selectable = true;
 			BackColor = HCColors.Transparent;
 			Cursor = HCCursor.Hand;
-			HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
 		}
 
 		public bool Repeat
@@ -52,7 +52,7 @@ namespace LordaNo.Controls
 		{
 			// Unsubscribing from the static language event lets the settings stop holding this
 			// button.
-			HippoSettings.OnLanguageChanged -= new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged -= new VEmpty(HippoSettings_OnLanguageChanged);
 
 			base.Dispose();
 		}
@@ -246,11 +246,11 @@ namespace LordaNo.Controls
 			if (Enabled)
 			{
 				if (Pressed)
-					Art.DrawButton(e.Graphics, Rect, PushButtonState.Down);
+					Art.DrawButton(e.Graphics, Rect, PushButtonState.Pressed);
 				else if (Focused)
 					Art.DrawButton(e.Graphics, Rect, PushButtonState.Focus);
 				else if (MyOver)
-					Art.DrawButton(e.Graphics, Rect, PushButtonState.None);
+					Art.DrawButton(e.Graphics, Rect, PushButtonState.Normal);
 			}
 			
 			if (SymbolRect.Width > 0)

@@ -13,7 +13,7 @@ namespace LordaNo.Controls
 
 		public PanelLabel()
 		{
-			HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
 		}
 
 		void HippoSettings_OnLanguageChanged()

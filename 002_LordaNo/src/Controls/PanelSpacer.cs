@@ -25,7 +25,7 @@ namespace LordaNo.Controls
             HCRectangle Center = default (HCRectangle);
             int S = PeldeLia.Tools.RoundDouble(HCR.Height * 0.75f);
             Center = new HCRectangle(HCR.Left + (HCR.Width - S) / 2, HCR.Top + (HCR.Height - S) / 2, S - 1, S - 1);
-            e.Graphics.FillPath(ArtColors.GetTextBrush(false, Parent.ContainsFocus(), false), ArtSymbols.Get(Symbols.Asterisk, Center));
+            e.Graphics.FillPath(ArtColors.GetTextBrush(false, Parent.ContainsFocus(), false), ArtSymbols.Get(Symbols.Star, Center));
         }
     }
 }

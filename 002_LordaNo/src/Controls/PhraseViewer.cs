@@ -11,7 +11,7 @@ namespace LordaNo.Controls
     /// Lists interface phrases as "Swap" items, optionally filtered by a search, and marks those
     /// whose current translation differs from the original wording for the active language.
     /// </summary>
-    class PhraseViewer : Nest
+    public class PhraseViewer : Nest
     {
         public PhraseViewer()
         {
@@ -76,9 +76,9 @@ namespace LordaNo.Controls
             {
                 if (MyOriginalWords != null && MyOriginalWords.Contains(CurrentID) && Lang.Get(CurrentID) != MyOriginalWords.Get(CurrentID))
                 {
-                    if (Found.Addition != Additions.Changed)
+                    if (Found.Addition != Additions.New)
                     {
-                        Found.Addition = Additions.Changed;
+                        Found.Addition = Additions.New;
                         Found.Invalidate();
                     }
                 }
@@ -115,9 +115,9 @@ namespace LordaNo.Controls
 
             // The originals are reloaded only when the language changed, or when none are loaded
             // yet.
-            if (MyOriginalWords == null || HippoSettings.Language != MyLastLanguage)
+            if (MyOriginalWords == null || DrarevexSettings.Language != MyLastLanguage)
             {
-                MyLastLanguage = HippoSettings.Language;
+                MyLastLanguage = DrarevexSettings.Language;
                 MyOriginalWords = Lang.LoadOriginal(MyLastLanguage);
             }
 
@@ -133,7 +133,7 @@ namespace LordaNo.Controls
                     NestItem i1 = new NestItem("Swap", t);
                     if(MyOriginalWords != null && MyOriginalWords.Contains(t.Value) && Lang.Get(Values[i]) != MyOriginalWords.Get(Values[i]))
                     {
-                        i1.Addition = Additions.Changed;
+                        i1.Addition = Additions.New;
                     }
 
                     Add(i1);
@@ -164,7 +164,7 @@ namespace LordaNo.Controls
                         {
                             Found = true;
                         }
-                        else if (Tools.StringToLower(Lang.GetWords(Value, LanguageNames.English)).IndexOf(Splitted[y]) > -1)
+                        else if (Tools.StringToLower(Lang.GetWords(Value, LanguageNames.USEnglish)).IndexOf(Splitted[y]) > -1)
                         {
                             Found = true;
                         }

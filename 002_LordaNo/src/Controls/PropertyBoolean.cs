@@ -18,7 +18,7 @@ namespace LordaNo.Controls
             Controls.Add(MyCheckBox);
             this.Height = Art.PropertySmallHeight;
             MyCheckBox.OnChanged += MyCheckBox_OnChanged;
-            HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+            DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
 

@@ -20,7 +20,7 @@ namespace LordaNo.Controls
             Controls.Add(MyName);
             this.Height = Art.PropertyMediumHeight;
             MyComboBox.OnSelect += MyComboBox_OnSelect;
-            HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+            DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
 
@@ -137,7 +137,7 @@ namespace LordaNo.Controls
             }
             else if (Focused)
             {
-                Art.DrawButton(e.Graphics, bounds, PushButtonState.Highlighted);
+                Art.DrawButton(e.Graphics, bounds, PushButtonState.Over);
             }
             else if (MyOver)
             {
@@ -294,7 +294,7 @@ namespace LordaNo.Controls
             }
             else
             {
-                Cursor = HCCursor.Normal;
+                Cursor = HCCursor.Arrow;
             }
             base.OnMouseMove(e);
         }
@@ -560,7 +560,7 @@ namespace LordaNo.Controls
         {
             get
             {
-                return KeyControlTypes.Lists;
+                return KeyControlTypes.Move;
             }
         }
 

@@ -17,11 +17,11 @@ namespace LordaNo.Controls
         {
             Controls.Add(MyName);
             Controls.Add(MyMore);
-            MyMore.Symbol = Symbols.Ellipis;
-            MyMore.Arrangement = ButtonArrangements.IconOnly;
+            MyMore.Symbol = Symbols.More;
+            MyMore.Arrangement = ButtonArrangements.Symbol;
             MyMore.Click += MyMore_Click;
             this.Height = Art.PropertyMediumHeight;
-            HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+            DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
 
@@ -116,7 +116,7 @@ namespace LordaNo.Controls
             ColorForm a = ColorForm.Create(MyValue);
             a.AllowAlpha = AllowAlpha; 
             var Result = a.ShowDialog(Controls.HostControl);
-            if (Result == DialogResult.Ok)
+            if (Result == DialogResult.OK)
             {
                 MyValue = a.Color;
                 Invalidate();

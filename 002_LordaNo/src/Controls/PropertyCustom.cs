@@ -9,7 +9,6 @@ using System.Drawing;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
-using LordaNo.Spatial;
 
 namespace LordaNo.Controls
 {
@@ -35,11 +34,11 @@ namespace LordaNo.Controls
 			Controls.Add(MyName);
 			Controls.Add(MyMore);
 			MyMore.Symbol = Symbols.More;
-			MyMore.Arrangement = ButtonArrangements.Right;
+			MyMore.Arrangement = ButtonArrangements.Symbol;
 			MyMore.Click += MyMore_Click;
 			Height = Art.PropertyMediumHeight;
 
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 			Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
 		}
 

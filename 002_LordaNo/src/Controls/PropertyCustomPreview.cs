@@ -43,7 +43,7 @@ namespace LordaNo.Controls
 			if (!NewReadOnly)
 			{
 				Tip = new HCTooltip(new LangText("~Edit"));
-				Cursor = HCCursor.Link;
+				Cursor = HCCursor.Hand;
 				Selectable = true;
 			}
 			else
@@ -251,7 +251,7 @@ namespace LordaNo.Controls
 				e.Graphics.ClipRectangle(Bounds, GraphicsClipTypes.Intersect);
 				PushButtonState State = PushButtonState.Normal;
 				if (Pressed)
-					State = PushButtonState.Pushed;
+					State = PushButtonState.Pressed;
 				else if (MyOver)
 					State = PushButtonState.Over;
 				((IPropertyPreview)Value).Render(e.Graphics, new HCRectangle(Bounds.Left + 5, Bounds.Top + 5, Bounds.Width - 10, Bounds.Height - 10), State, MyState);

@@ -8,7 +8,6 @@ using System.Threading;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
-using LordaNo.Spatial;
 using LordaNo.CustomValues;
 
 namespace LordaNo.Controls
@@ -43,7 +42,7 @@ namespace LordaNo.Controls
 			MyDial.OnChanged += MySlider_OnChanged;
 			Height = Art.PropertyMediumHeight;
 
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 			Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
 		}
 

@@ -8,7 +8,6 @@ using System.Threading;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
-using LordaNo.Spatial;
 
 namespace LordaNo.Controls
 {
@@ -50,7 +49,7 @@ namespace LordaNo.Controls
 			MyTextBox.LostFocus += MyTextBox_LostFocus;
 			MyTextBox.GotFocus += MyTextBox_GotFocus;
 
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 			Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
 		}
 

@@ -1,7 +1,6 @@
 using System;
 
 using PeldeLia;
-using PeldeLia = PeldeLia;
 
 namespace LordaNo.Controls {
     /// <summary>
@@ -30,7 +29,7 @@ namespace LordaNo.Controls {
 
             Height = PeldeLia.Utilities.Art.PropertyMediumHeight;
 
-            PeldeLia.HippoSettings.OnLanguageChanged += new PeldeLia.VEmpty(HippoSettings_OnLanguageChanged);
+            PeldeLia.DrarevexSettings.OnLanguageChanged += new PeldeLia.VEmpty(HippoSettings_OnLanguageChanged);
             PeldeLia.Utilities.Art.OnInterfaceSizeChanged += new PeldeLia.VEmpty(Art_OnInterfaceSizeChanged);
         }
         public event PeldeLia.VObject OnChanged;

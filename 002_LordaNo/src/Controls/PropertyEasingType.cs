@@ -3,7 +3,6 @@ using System;
 using PeldeLia;
 using PeldeLia.Utilities;
 using PeldeLia.Languages;
-using PeldeLia = PeldeLia;
 
 using LordaNo.CustomValues;
 using LordaNo.Forms;
@@ -19,13 +18,13 @@ namespace LordaNo.Controls {
         public PropertyEasingType() {
             Controls.Add(MyName);
             Controls.Add(MyMore);
-            MyMore.Symbol = PeldeLia.Utilities.Symbols.DropDown;
-            MyMore.Arrangement = PeldeLia.ButtonArrangements.Right;
+            MyMore.Symbol = PeldeLia.Utilities.Symbols.DownDelta;
+            MyMore.Arrangement = PeldeLia.ButtonArrangements.Symbol;
             MyMore.Click += new PeldeLia.VObject(MyMore_Click);
 
             Height = PeldeLia.Utilities.Art.PropertyMediumHeight;
 
-            PeldeLia.HippoSettings.OnLanguageChanged += new PeldeLia.VEmpty(HippoSettings_OnLanguageChanged);
+            PeldeLia.DrarevexSettings.OnLanguageChanged += new PeldeLia.VEmpty(HippoSettings_OnLanguageChanged);
             PeldeLia.Utilities.Art.OnInterfaceSizeChanged += new PeldeLia.VEmpty(Art_OnInterfaceSizeChanged);
         }
 

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Collections.Generic;
 using LordaNo.CustomValues;
 using LordaNo.Utilities;
-using LordaNo.Drawings;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;

@@ -17,7 +17,7 @@ namespace LordaNo.Controls
             Controls.Add(MyTextBox);
             Controls.Add(MyMore);
 
-            MyMore.Symbol = Symbols.arrow_down;
+            MyMore.Symbol = Symbols.DownDelta;
             MyMore.Arrangement = ButtonArrangements.Symbol;
             MyMore.Click += new VObject(MyMore_Click);
 
@@ -28,7 +28,7 @@ namespace LordaNo.Controls
             MyTextBox.TextChanged += new VObject(MyTextBox_TextChanged);
             // These handlers are attached to shared static events, so they keep this control
             // reachable for as long as those events hold them.
-            HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+            DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
             Height = Art.PropertyMediumHeight;
         }
@@ -73,7 +73,7 @@ namespace LordaNo.Controls
 
             MyDialog.Description = (string)Name;
             DialogResult Result = MyDialog.ShowDialog(Controls.HostControl);
-            if (Result == DialogResult.Ok)
+            if (Result == DialogResult.OK)
             {
                 // Setting the box text raises TextChanged, which updates MyValue and raises
                 // OnChanged, so picking a folder notifies listeners.

@@ -29,7 +29,7 @@ namespace LordaNo.Controls
             MyTextBox.TextChanged += new VObject(MyTextBox_TextChanged);
             MyTextBox.LostFocus += new VObject(MyTextBox_LostFocus);
             MyTextBox.GotFocus += new VObject(MyTextBox_GotFocus);
-            HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+            DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
         }
         #endregion

@@ -15,13 +15,13 @@ namespace LordaNo.Controls
             Controls.Add(MyName);
             Controls.Add(MyMore);
 
-            MyMore.Symbol = Symbols.arrow_down;
+            MyMore.Symbol = Symbols.DownDelta;
             MyMore.Arrangement = ButtonArrangements.Symbol;
             MyMore.Click += new VObject(MyMore_Click);
 
             Height = Art.PropertyMediumHeight;
 
-            HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+            DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
         }
         #endregion

@@ -27,7 +27,7 @@ namespace LordaNo.Controls
             MySlider.OnChanged += new VObject(MySlider_OnChanged);
 
             Height = Art.PropertyMediumHeight;
-            HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+            DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
         }
         #endregion

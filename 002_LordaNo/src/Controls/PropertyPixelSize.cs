@@ -31,7 +31,7 @@ namespace LordaNo.Controls
 			MyTextX.LostFocus += new VObject(MyTextX_LostFocus);
 			MyTextY.TextChanged += new VObject(MyTextX_TextChanged);
 			MyTextY.LostFocus += new VObject(MyTextX_LostFocus);
-			HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
 			Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
 		}
 

@@ -27,14 +27,14 @@ namespace LordaNo.Controls
 
 			MyTextBox.Multiline = true;
 			MyMore.Symbol = Symbols.Next;
-			MyMore.Arrangement = ButtonArrangements.Group;
+			MyMore.Arrangement = ButtonArrangements.Symbol;
 			MyMore.Click += new VObject(MyMore_Click);
 
 			Height = 40;
 
 			MyTextBox.LostFocus += new VObject(MyTextBox_LostFocus);
 			MyTextBox.TextChanged += new VObject(MyTextBox_TextChanged);
-			HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
 			Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
 		}
 
@@ -57,15 +57,15 @@ namespace LordaNo.Controls
 			{
 				Owner.GetType().GetProperty(Name.Value.Substring(1)).SetValue(Owner,new CSS(MyTextBox.Text),null);
 			}
-			else if (MyTextBox.ParseType == TextBoxParseTypes.HTMLSource)
+			else if (MyTextBox.ParseType == TextBoxParseTypes.HTML)
 			{
 				Owner.GetType().GetProperty(Name.Value.Substring(1)).SetValue(Owner,new HTMLSource(MyTextBox.Text),null);
 			}
-			else if (MyTextBox.ParseType == TextBoxParseTypes.XMLSource)
+			else if (MyTextBox.ParseType == TextBoxParseTypes.XML)
 			{
 				Owner.GetType().GetProperty(Name.Value.Substring(1)).SetValue(Owner,new XMLSource(MyTextBox.Text),null);
 			}
-			else if (MyTextBox.ParseType == TextBoxParseTypes.Text)
+			else if (MyTextBox.ParseType == TextBoxParseTypes.None)
 			{
 				Owner.GetType().GetProperty(Name.Value.Substring(1)).SetValue(Owner,MyTextBox.Text,null);
 			}
@@ -177,9 +177,9 @@ namespace LordaNo.Controls
 				{
 					if (value is Script) {MyTextBox.ParseType = TextBoxParseTypes.Script;}
 					else if (value is CSS) {MyTextBox.ParseType = TextBoxParseTypes.CSS;}
-					else if (value is HTMLSource) {MyTextBox.ParseType = TextBoxParseTypes.HTMLSource;}
-					else if (value is XMLSource) {MyTextBox.ParseType = TextBoxParseTypes.XMLSource;}
-					else {MyTextBox.ParseType = TextBoxParseTypes.Text;}
+					else if (value is HTMLSource) {MyTextBox.ParseType = TextBoxParseTypes.HTML;}
+					else if (value is XMLSource) {MyTextBox.ParseType = TextBoxParseTypes.XML;}
+					else {MyTextBox.ParseType = TextBoxParseTypes.None;}
 
 					// The handler is detached while loading, so setting the value from code does
 					// not write it back onto Owner.

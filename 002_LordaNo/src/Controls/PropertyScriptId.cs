@@ -29,7 +29,7 @@ namespace LordaNo.Controls
 			MyTextBox.Height = Height - 2;
 
 			MyTextBox.TextChanged += new VObject(MyTextBox_TextChanged);
-			HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
 			Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
 		}
 

@@ -2,7 +2,6 @@ using System;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
-using PeldeLia.Maths;
 
 namespace LordaNo.Controls
 {
@@ -24,13 +23,13 @@ namespace LordaNo.Controls
             this.Controls.Add(MyName);
             this.Controls.Add(MyMore);
             //Setup the more button
-            MyMore.Symbol = Symbols.MoreDown;
-            MyMore.Arrangement = ButtonArrangements.Event;
+            MyMore.Symbol = Symbols.DownDelta;
+            MyMore.Arrangement = ButtonArrangements.Symbol;
             MyMore.Click += MyMore_Click;
             //Set height
             this.Height = Art.PropertyMediumHeight;
             //Listen for language change
-            HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+            DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             // Both handlers are static events that hold this control for as long as they stay
             // subscribed.
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;

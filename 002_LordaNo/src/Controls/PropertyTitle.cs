@@ -16,7 +16,7 @@ namespace LordaNo.Controls
             //Work out the height
             this.Height = Art.PropertyTitleHeight;
             //Listen for language change
-            HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+            DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
         void Art_OnInterfaceSizeChanged()

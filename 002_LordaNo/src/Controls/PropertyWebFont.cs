@@ -1,7 +1,6 @@
 using System;
 using PeldeLia;
 using PeldeLia.Languages;
-using PeldeLia.Maths;
 using PeldeLia.Utilities;
 using LordaNo.CustomValues;
 
@@ -25,13 +24,13 @@ namespace LordaNo.Controls
             this.Controls.Add(MyName);
             this.Controls.Add(MyMore);
             //Setup the more button
-            MyMore.Symbol = Symbols.MoreDown;
-            MyMore.Arrangement = ButtonArrangements.Event;
+            MyMore.Symbol = Symbols.DownDelta;
+            MyMore.Arrangement = ButtonArrangements.Symbol;
             MyMore.Click += MyMore_Click;
             //Set height
             this.Height = Art.PropertyMediumHeight;
             //Listen for language change
-            HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+            DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
         public event VObject OnChanged

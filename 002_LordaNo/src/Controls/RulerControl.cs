@@ -1,7 +1,6 @@
 using System;
 using PeldeLia;
 using LordaNo.CustomValues;
-using PeldeLia.Documents;
 using PeldeLia.Utilities;
 
 namespace LordaNo.Controls

@@ -1,6 +1,7 @@
 using System;
 using PeldeLia;
 using PeldeLia.Utilities;
+using ControlStyles = System.Windows.Forms.ControlStyles;
 
 namespace LordaNo.Controls
 {
@@ -394,7 +395,7 @@ namespace LordaNo.Controls
 				if (MyOver > 0)
 					Cursor = HCCursor.Hand;
 				else
-					Cursor = HCCursor.Default;
+					Cursor = HCCursor.Arrow;
 				
 				// Repaints only when the hovered part changed, to avoid redrawing on every mouse
 				// move.
@@ -432,64 +433,64 @@ namespace LordaNo.Controls
 						// Left
 						var R = new HCRectangle(0, 0, Height + 2, Height + 2);
 						if (MyOver == 1)
-							Art.DrawButton(Canvas, R, PushButtonState.Down);
+							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
 						else if (MyPress == 1)
 							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
 						else
-							Art.DrawButton(Canvas, R, PushButtonState.Enabled);
-                        Canvas.FillPath(ArtColors.GetTextBrush(MyOver == 1, MyPress == 1, false), ArtSymbols.Get(Symbols.TriangleLeft, new HCRectangle(R.Left + 1, R.Top + 1, R.Width - 4, R.Height - 4)));
+							Art.DrawButton(Canvas, R, PushButtonState.Normal);
+                        Canvas.FillPath(ArtColors.GetTextBrush(MyOver == 1, MyPress == 1, false), ArtSymbols.Get(Symbols.LeftDelta, new HCRectangle(R.Left + 1, R.Top + 1, R.Width - 4, R.Height - 4)));
 
                         // Right
 						R = new HCRectangle(Width - Height - 1, 0, Height + 2, Height + 2);
                         if (MyOver == 3)
-							Art.DrawButton(Canvas, R, PushButtonState.Down);
+							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
 						else if (MyPress == 3)
 							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
 						else
-							Art.DrawButton(Canvas, R, PushButtonState.Enabled);
-						Canvas.FillPath(ArtColors.GetTextBrush(MyOver == 3, MyPress == 3, false), ArtSymbols.Get(Symbols.TriangleRight, new HCRectangle(R.Left + 1, R.Top + 1, R.Width - 4, R.Height - 4)));
+							Art.DrawButton(Canvas, R, PushButtonState.Normal);
+						Canvas.FillPath(ArtColors.GetTextBrush(MyOver == 3, MyPress == 3, false), ArtSymbols.Get(Symbols.RightDelta, new HCRectangle(R.Left + 1, R.Top + 1, R.Width - 4, R.Height - 4)));
 						
 						// Bar
 						R = new HCRectangle(Height + 1 + Tools.RoundDouble(((float)Value / (Maximum - Minimum)  * (Width - Height - Height - BarLength - 1f))) + 1, 1, BarLength - 2, Height);
 						
 						if (MyOver == 2)
-							Art.DrawButton(Canvas, R, PushButtonState.Down);
+							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
 						else if (MyPress == 2)
 							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
 						else
-							Art.DrawButton(Canvas, R, PushButtonState.Enabled);
+							Art.DrawButton(Canvas, R, PushButtonState.Normal);
 					}
 					else
 					{
 						// Left
 						var R = new HCRectangle(0, 0, Width + 2, Width + 2);
                         if (MyOver == 1)
-							Art.DrawButton(Canvas, R, PushButtonState.Down);
+							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
 						else if (MyPress == 1)
 							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
 						else
-							Art.DrawButton(Canvas, R, PushButtonState.Enabled);
-						Canvas.FillPath(ArtColors.GetTextBrush(MyOver == 1, MyPress == 1, false), ArtSymbols.Get(Symbols.TriangleUp, new HCRectangle(R.Left + 1, R.Top + 1, R.Width - 4, R.Height - 4)));
+							Art.DrawButton(Canvas, R, PushButtonState.Normal);
+						Canvas.FillPath(ArtColors.GetTextBrush(MyOver == 1, MyPress == 1, false), ArtSymbols.Get(Symbols.UpDelta, new HCRectangle(R.Left + 1, R.Top + 1, R.Width - 4, R.Height - 4)));
 
                         // Right
 						R = new HCRectangle(0, Height - Width - 1, Width + 2, Width + 2);
 						if (MyOver == 3)
-							Art.DrawButton(Canvas, R, PushButtonState.Down);
+							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
 						else if (MyPress == 3)
 							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
 						else
-							Art.DrawButton(Canvas, R, PushButtonState.Enabled);
-						Canvas.FillPath(ArtColors.GetTextBrush(MyOver == 3, MyPress == 3, false), ArtSymbols.Get(Symbols.TriangleDown, new HCRectangle(R.Left + 1, R.Top + 1, R.Width - 4, R.Height - 4)));
+							Art.DrawButton(Canvas, R, PushButtonState.Normal);
+						Canvas.FillPath(ArtColors.GetTextBrush(MyOver == 3, MyPress == 3, false), ArtSymbols.Get(Symbols.DownDelta, new HCRectangle(R.Left + 1, R.Top + 1, R.Width - 4, R.Height - 4)));
 
                         // Bar
 						R = new HCRectangle(1, Width + 1 + Tools.RoundDouble(((float)Value / (Maximum - Minimum)  * (Height - Width - Width - BarLength - 1f))) + 1, Width, BarLength - 2);
 						
 						if (MyOver == 2)
-							Art.DrawButton(Canvas, R, PushButtonState.Down);
+							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
 						else if (MyPress == 2)
 							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
 						else
-							Art.DrawButton(Canvas, R, PushButtonState.Enabled);
+							Art.DrawButton(Canvas, R, PushButtonState.Normal);
                     }
                 }
 			}

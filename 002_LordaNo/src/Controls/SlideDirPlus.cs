@@ -169,7 +169,7 @@ namespace LordaNo.Controls
 			else return false;
 		}
 		
-		public KeyControlTypes AllowedKeyTypes => KeyControlTypes.Value;
+		public KeyControlTypes AllowedKeyTypes => KeyControlTypes.Move;
 
 		/// <summary>
 		/// Named shortcuts give the same steps as the arrow keys; unknown ids return false so other
@@ -269,11 +269,11 @@ namespace LordaNo.Controls
 	            if (Pressed)
 					Art.DrawCircleButton(e.Graphics, KnobRect, PushButtonState.Pressed);
 				else if (Focused)
-					Art.DrawCircleButton(e.Graphics, KnobRect, PushButtonState.Down);
+					Art.DrawCircleButton(e.Graphics, KnobRect, PushButtonState.Pressed);
 				else if (MyOver)
-					Art.DrawCircleButton(e.Graphics, KnobRect, PushButtonState.Hot);
+					Art.DrawCircleButton(e.Graphics, KnobRect, PushButtonState.Over);
 				else
-					Art.DrawCircleButton(e.Graphics, KnobRect, PushButtonState.Enabled);
+					Art.DrawCircleButton(e.Graphics, KnobRect, PushButtonState.Normal);
 			}
 		}
 	}

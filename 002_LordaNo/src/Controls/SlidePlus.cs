@@ -1,5 +1,4 @@
 using PeldeLia;
-using PeldeLia.IO;
 using PeldeLia.Menus;
 using PeldeLia.Utilities;
 
@@ -71,7 +70,7 @@ namespace LordaNo.Controls
 		public SlidePlus()
 		{
 			Selectable = true;
-			Cursor = HCCursor.HandOpen;
+			Cursor = HCCursor.Hand;
 		}
 
 		protected override void OnGotFocus()
@@ -147,7 +146,7 @@ namespace LordaNo.Controls
 		}
 
 		public KeyControlTypes AllowedKeyTypes
-		{ get { return KeyControlTypes.Slide; } }
+		{ get { return KeyControlTypes.Move; } }
 
 		public bool RunShortcut(string NewId)
 		{
@@ -282,11 +281,11 @@ namespace LordaNo.Controls
 				// The pressed state takes priority over focus, and focus over hover.
 				if (Pressed)
 				{
-					Art.DrawCircleButton(e.Graphics, rectSlider, PushButtonState.Hover);
+					Art.DrawCircleButton(e.Graphics, rectSlider, PushButtonState.Over);
 				}
 				else if (Focused)
 				{
-					Art.DrawCircleButton(e.Graphics, rectSlider, PushButtonState.Focused);
+					Art.DrawCircleButton(e.Graphics, rectSlider, PushButtonState.Focus);
 				}
 				else if (MyOver)
 				{
@@ -294,7 +293,7 @@ namespace LordaNo.Controls
 				}
 				else
 				{
-					Art.DrawCircleButton(e.Graphics, rectSlider, PushButtonState.Reset);
+					Art.DrawCircleButton(e.Graphics, rectSlider, PushButtonState.Normal);
 				}
 			}
 		}

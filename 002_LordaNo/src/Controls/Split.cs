@@ -1,5 +1,4 @@
 using PeldeLia;
-using PeldeLia.IO;
 using PeldeLia.Utilities;
 
 namespace LordaNo.Controls
@@ -120,11 +119,11 @@ namespace LordaNo.Controls
 		{
 			if (Width > Height)
 			{
-				Cursor = HCCursor.SizeNorthSouth;
+				Cursor = HCCursor.SizeNS;
 			}
 			else
 			{
-				Cursor = HCCursor.SizeWestEast;
+				Cursor = HCCursor.SizeWE;
 			}
 		}
 

@@ -3,5 +3,5 @@ namespace LordaNo.Controls
 	/// <summary>
 	/// StringNestItemString delegate.
 	/// </summary>
-	public delegate string StringNestItemString(NestItem Item, string Value);
+	public delegate string StringNestItemString(NestItem Item, string NewString);
 }

@@ -1,6 +1,5 @@
 using System;
 using PeldeLia;
-using PeldeLia.IO;
 using PeldeLia.Utilities;
 
 namespace LordaNo.Controls
@@ -20,7 +19,7 @@ namespace LordaNo.Controls
 		public SymbolButton(Symbols NewSymbol)
 		{
 			Selectable = true;
-			Cursor = HCCursor.HandOpen;
+			Cursor = HCCursor.Hand;
 
 			MySymbol = NewSymbol;
 		}
@@ -143,11 +142,11 @@ namespace LordaNo.Controls
 			{
 				if (Pressed || Highlight)
 				{
-					Art.DrawButton(e.Graphics, rect, PushButtonState.Hover);
+					Art.DrawButton(e.Graphics, rect, PushButtonState.Over);
 				}
 				else if (Focused)
 				{
-					Art.DrawButton(e.Graphics, rect, PushButtonState.Focused);
+					Art.DrawButton(e.Graphics, rect, PushButtonState.Focus);
 				}
 				else if (MyOver)
 				{

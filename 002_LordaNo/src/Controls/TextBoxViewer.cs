@@ -1,5 +1,4 @@
 using PeldeLia;
-using PeldeLia.IO;
 using PeldeLia.Utilities;
 using LordaNo.CustomValues;
 

@@ -1,6 +1,5 @@
 using System;
 using PeldeLia;
-using PeldeLia.IO;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
 
@@ -62,7 +61,7 @@ namespace LordaNo.Controls
 		public UpDownButton()
 		{
 			Selectable = false;
-			Cursor = HCCursor.HandOpen;
+			Cursor = HCCursor.Hand;
 		}
 
 		#region Input
@@ -209,14 +208,14 @@ namespace LordaNo.Controls
 			}
 			else if (PressedUp)
 			{
-				Art.DrawButton(e.Graphics, rect, PushButtonState.Hover);
+				Art.DrawButton(e.Graphics, rect, PushButtonState.Over);
 			}
 			else if (Focused || ForceFocus)
 			{
 				// The pressed state beats focus, and focus beats hover. ForceFocus lets a partner
 				// control show this stepper as focused, since the stepper itself is not
 				// selectable.
-				Art.DrawButton(e.Graphics, rect, PushButtonState.Selected);
+				Art.DrawButton(e.Graphics, rect, PushButtonState.Focus);
 			}
 			else if (MyOverUp)
 			{
@@ -224,12 +223,12 @@ namespace LordaNo.Controls
 			}
 			else
 			{
-				Art.DrawButton(e.Graphics, rect, PushButtonState.Reset);
+				Art.DrawButton(e.Graphics, rect, PushButtonState.Normal);
 			}
 
 			if (mysymbol.Width > 0)
 			{
-				e.Graphics.FillPath(ArtColors.GetControlTextBrush(MyOverUp, Focused || ForceFocus, PressedUp, !Enabled), ArtSymbols.Get(Symbols.CornerUp, mysymbol));
+				e.Graphics.FillPath(ArtColors.GetControlTextBrush(MyOverUp, Focused || ForceFocus, PressedUp, !Enabled), ArtSymbols.Get(Symbols.UpDelta, mysymbol));
 			}
 
 			rect = new HCRectangle(0, Height / 2, Width, Height / 2);
@@ -240,11 +239,11 @@ namespace LordaNo.Controls
 			}
 			else if (PressedDown)
 			{
-				Art.DrawButton(e.Graphics, rect, PushButtonState.Hover);
+				Art.DrawButton(e.Graphics, rect, PushButtonState.Over);
 			}
 			else if (Focused || ForceFocus)
 			{
-				Art.DrawButton(e.Graphics, rect, PushButtonState.Selected);
+				Art.DrawButton(e.Graphics, rect, PushButtonState.Focus);
 			}
 			else if (MyOverDown)
 			{
@@ -252,13 +251,13 @@ namespace LordaNo.Controls
 			}
 			else
 			{
-				Art.DrawButton(e.Graphics, rect, PushButtonState.Reset);
+				Art.DrawButton(e.Graphics, rect, PushButtonState.Normal);
 			}
 
 			mysymbol = new HCRectangle((Width - mysize) / 2, Height / 2 + 2, mysize, mysize);
 			if (mysymbol.Width > 0)
 			{
-				e.Graphics.FillPath(ArtColors.GetControlTextBrush(MyOverDown, Focused || ForceFocus, PressedDown, !Enabled), ArtSymbols.Get(Symbols.CornerDown, mysymbol));
+				e.Graphics.FillPath(ArtColors.GetControlTextBrush(MyOverDown, Focused || ForceFocus, PressedDown, !Enabled), ArtSymbols.Get(Symbols.DownDelta, mysymbol));
 			}
 		}
 

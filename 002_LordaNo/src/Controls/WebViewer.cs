@@ -2,6 +2,7 @@ using System;
 using PeldeLia;
 using System.Collections.Generic;
 using PeldeLia.Utilities;
+using ControlStyles = System.Windows.Forms.ControlStyles;
 
 namespace LordaNo.Controls
 {
@@ -77,8 +78,8 @@ namespace LordaNo.Controls
 								NewNames.Add(n.ToString());
 								NewValues.Add(v.ToString());
 							}
-							n.Clear();
-							v.Clear();
+							n.Length = 0;
+							v.Length = 0;
 							IsN = true;
 						} else if (IsN) {
 							n.Append(c);
@@ -91,8 +92,8 @@ namespace LordaNo.Controls
 							NewNames.Add(n.ToString());
 							NewValues.Add(v.ToString());
 					}
-					n.Clear();
-					v.Clear();
+					n.Length = 0;
+					v.Length = 0;
 
 					NewUrl = NewUrl.Substring(0,i);
 				}

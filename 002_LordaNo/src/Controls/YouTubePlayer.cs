@@ -66,7 +66,7 @@ namespace LordaNo.Controls
 				}
 				
 				if ((images.Width>0)&&(images.Height>0)) {
-					Canvas.FillPath(HCBrush.White, ArtSymbols.Get(Symbols.PlayCircled, images));
+					Canvas.FillPath(HCBrush.White, ArtSymbols.Get(Symbols.Play, images));
 				}
 
 				HCRectangle r2 = new HCRectangle(tr.Right - tr.Height+2, tr.Top + 2, tr.Height-2, tr.Height-2);
@@ -77,7 +77,7 @@ namespace LordaNo.Controls
 					Art.DrawTextInCenterLeft(Canvas, html, Art.TextHeight, HCBrush.White, text);
 				}
 			} else {
-				Canvas.FillPath(HCBrush.White, ArtSymbols.Get(Symbols.PlayCircled, new HCRectangle(r.Left + (r.Width-one)/2 + one/4, r.Top + (r.Height-one)/2 + one/4, one/2, one/2)));
+				Canvas.FillPath(HCBrush.White, ArtSymbols.Get(Symbols.Play, new HCRectangle(r.Left + (r.Width-one)/2 + one/4, r.Top + (r.Height-one)/2 + one/4, one/2, one/2)));
 			}
 		}
 		

@@ -4,7 +4,6 @@ using System.Reflection;
 using PeldeLia;
 using PeldeLia.Menus;
 using PeldeLia.Languages;
-using PeldeLia.Graphics;
 using PeldeLia.Utilities;
 using LordaNo.Controls;
 using LordaNo.CustomValues;
@@ -171,7 +170,7 @@ namespace LordaNo.Forms
                     // A fresh history is attached before the write-back and the switch, so the old
                     // property's undo stack is not modified while the text box is reloaded.
                     MyValue.History = new TextHistory();
-                    MyType.GetProperty(MyEvent).SetValue(MyOwner, new Common.CustomValues.CSS(MyValue.Text), null);
+                    MyType.GetProperty(MyEvent).SetValue(MyOwner, new LordaNo.CustomValues.CSS(MyValue.Text), null);
                     SetPosition(MyValue.CurrentPosition);
                     // Cleared so SetNewEvent does not write the same text again, which would go to
                     // the new owner's property of that name.
@@ -190,7 +189,7 @@ namespace LordaNo.Forms
             // Writes the text back on every focus loss; the property named by MyEvent must exist
             // on the owner's type and accept a CSS value.
             if (MyEvent != null)
-                MyOwner.GetType().GetProperty(MyEvent).SetValue(MyOwner, new Common.CustomValues.CSS(MyValue.Text), null);
+                MyOwner.GetType().GetProperty(MyEvent).SetValue(MyOwner, new LordaNo.CustomValues.CSS(MyValue.Text), null);
         }
         /// <summary>
         /// Fires when another type has been selected.
@@ -213,7 +212,7 @@ namespace LordaNo.Forms
             if (MyEvent != null)
             {
                 MyValue.History = new TextHistory();
-                MyType.GetProperty(MyEvent).SetValue(MyOwner, new Common.CustomValues.CSS(MyValue.Text), null);
+                MyType.GetProperty(MyEvent).SetValue(MyOwner, new LordaNo.CustomValues.CSS(MyValue.Text), null);
                 SetPosition(MyValue.CurrentPosition);
             }
             MyEvent = NewId;
@@ -394,7 +393,7 @@ namespace LordaNo.Forms
             if (MyEvent != null && Value1 == MyOwner && Value2 == MyEvent)
             {
                 Type MyType = MyOwner.GetType();
-                Common.CustomValues.CSS MyValue2 = (Common.CustomValues.CSS)MyType.GetProperty(MyEvent).GetValue(MyOwner, null);
+                LordaNo.CustomValues.CSS MyValue2 = (LordaNo.CustomValues.CSS)MyType.GetProperty(MyEvent).GetValue(MyOwner, null);
                 if (MyValue2.Value != MyValue.Text)
                 {
                     int Location = MyValue.SelectionStart;
@@ -438,7 +437,7 @@ namespace LordaNo.Forms
         /// <summary>
         /// Gets the CSS value.
         /// </summary>
-        public Common.CustomValues.CSS CSS { get { return new Common.CustomValues.CSS(MyValue.Text); } }
+        public LordaNo.CustomValues.CSS CSS { get { return new LordaNo.CustomValues.CSS(MyValue.Text); } }
         /// <summary>
         /// Fires when the control is being resized.
         /// </summary>
@@ -469,7 +468,7 @@ namespace LordaNo.Forms
             MyOtherEvents.Menu = MyOtherMenu;
             MyOtherEvents.OnShowMenu += new BoolObjectObject(MyOtherEvents_OnShowMenu);
             MyOtherEvents.Help = new LangText("~OtherProperties");
-            MyOtherEvents.Symbol = Symbols.RightArrow;
+            MyOtherEvents.Symbol = Symbols.Right;
         }
         /// <summary>
         /// Fires when the other events menu is about to be shown.

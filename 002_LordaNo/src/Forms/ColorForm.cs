@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Hippo;
 using PeldeLia;
 using PeldeLia.Utilities;
 using PeldeLia.Languages;
@@ -50,7 +49,7 @@ namespace LordaNo.Forms
         {
             this.Icon = ImageManager.GetIconFromImage("Color");
             this.Text = Lang.Get("Color");
-            HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+            DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
             this.AddDefaultDialogButton(DialogButtonTypes.OK);
             this.AddDialogButton(DialogButtonTypes.Cancel);
 			Controls.Add(MyTabs);
@@ -291,7 +290,7 @@ namespace LordaNo.Forms
 
         protected override void Dispose(bool disposing)
         {
-            HippoSettings.OnLanguageChanged -= new VEmpty(HippoSettings_OnLanguageChanged);
+            DrarevexSettings.OnLanguageChanged -= new VEmpty(HippoSettings_OnLanguageChanged);
             Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
             base.Dispose(disposing);
         }

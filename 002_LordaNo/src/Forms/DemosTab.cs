@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PeldeLia;
 using PeldeLia.Xml;
-using PeldeLia.Graphics;
 using PeldeLia.Utilities;
 using PeldeLia.Languages;
 using LordaNo.Controls;

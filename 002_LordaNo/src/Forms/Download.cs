@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using PeldeLia;
-using PeldeLia.Graphics;
 using PeldeLia.Utilities;
 using PeldeLia.Languages;
 using LordaNo.Controls;

@@ -3,7 +3,6 @@ using System.Drawing;
 using PeldeLia;
 using PeldeLia.Utilities;
 using PeldeLia.Languages;
-using PeldeLia.Graphics;
 using LordaNo.CustomValues;
 using LordaNo.Controls;
 

@@ -1,6 +1,5 @@
 using System;
 using PeldeLia;
-using PeldeLia.CustomValues;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
 using System.Security.Cryptography;
@@ -231,7 +230,7 @@ namespace LordaNo.Forms
 						MyTimer.Dispose();
 						MyTimer = null;
 					}
-               DialogResult = PeldeLia.DialogResult.Ok;
+               DialogResult = PeldeLia.DialogResult.OK;
 					Close();
 				}
 			}
@@ -268,7 +267,7 @@ namespace LordaNo.Forms
             }
             Tools.WriteLine("Show Error Form");
             PeldeLia.DialogResult MyResult = MyForm.TSShowDialog();
-            return MyResult == PeldeLia.DialogResult.Ok;
+            return MyResult == PeldeLia.DialogResult.OK;
          }
          catch
          {
@@ -315,13 +314,13 @@ namespace LordaNo.Forms
 			{
 				Art.DrawTextInCenterLeft(e.Graphics,Lang.Get("ApplicationErrorRestart",Seconds),Art.TextHeight,HCBrush.White,new HCRectangle(AvailableBounds.Left+30,AvailableBounds.Top+20,AvailableBounds.Width-30,20));
 
-				e.Graphics.FillPath(HCBrush.White,ArtSymbols.Get(Symbols.Bug,new HCRectangle(AvailableBounds.Left,AvailableBounds.Top+20,20,20)));
+				e.Graphics.FillPath(HCBrush.White,ArtSymbols.Get(Symbols.Info,new HCRectangle(AvailableBounds.Left,AvailableBounds.Top+20,20,20)));
 			}
 			else
 			{
 				Art.DrawTextInCenterLeft(e.Graphics,Lang.Get("ApplicationErrorExit",Seconds),Art.TextHeight,HCBrush.White,new HCRectangle(AvailableBounds.Left+30,AvailableBounds.Top+20,AvailableBounds.Width-30,20));
 
-				e.Graphics.FillPath(HCBrush.White,ArtSymbols.Get(Symbols.Add,new HCRectangle(AvailableBounds.Left,AvailableBounds.Top+20,20,20)));
+				e.Graphics.FillPath(HCBrush.White,ArtSymbols.Get(Symbols.Plus,new HCRectangle(AvailableBounds.Left,AvailableBounds.Top+20,20,20)));
 			}
 		}
 	}

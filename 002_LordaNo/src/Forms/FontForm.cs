@@ -5,7 +5,6 @@ using LordaNo.Controls;
 using PeldeLia.Menus;
 using PeldeLia.Utilities;
 using LordaNo.CustomValues;
-using PeldeLia.CustomValues;
 
 namespace LordaNo.Forms
 {
@@ -38,9 +37,9 @@ namespace LordaNo.Forms
 			Text = Lang.Get("Font");
 			Icon = ImageManager.GetIconFromImage("Text");
          
-			HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
 
-			AddDefaultDialogButton(DialogButtonTypes.Ok);
+			AddDefaultDialogButton(DialogButtonTypes.OK);
 			AddDialogButton(DialogButtonTypes.Cancel);
 
 			Controls.Add(MyPanelManager);

@@ -5,7 +5,6 @@ using PeldeLia.Languages;
 using LordaNo.Controls;
 using LordaNo.CustomValues;
 using System.Reflection;
-using PeldeLia.CustomValues;
 using PeldeLia.Utilities;
 using System.Collections.Generic;
 
@@ -44,7 +43,7 @@ namespace LordaNo.Forms
 			
 			Controls.Add(MyValue);
 			MyValue.Multiline = true;
-			MyValue.ParseType = PeldeLia.TextBoxParseTypes.Normal;
+			MyValue.ParseType = PeldeLia.TextBoxParseTypes.None;
 			MyValue.AllowTab = SoftwareSettings.GetBoolean("AllowTab",true);
 			
 			MyValue.TextChanged += new VObject(MyValue_TextChanged);

@@ -881,7 +881,7 @@ namespace LordaNo.Forms
 					if (Art.InterfaceSize < 5)
 					{
 						Art.InterfaceSize = 5;
-						ArtColors.ToolbarIcons = ToolbarIcons.Small;
+						ArtColors.ToolbarIcons = ToolbarIcons.IconsSmallNoText;
 					}
 				}
 				else if (MyLIntermediate.Checked)
@@ -889,13 +889,13 @@ namespace LordaNo.Forms
 					if (Art.InterfaceSize < 3 || Art.InterfaceSize > 4)
 					{
 						Art.InterfaceSize = 3;
-						ArtColors.ToolbarIcons = ToolbarIcons.Small;
+						ArtColors.ToolbarIcons = ToolbarIcons.IconsSmallNoText;
 					}
 				}
 				else if (Art.InterfaceSize > 2)
 				{
 					Art.InterfaceSize = 1;
-					ArtColors.ToolbarIcons = ToolbarIcons.Big;
+					ArtColors.ToolbarIcons = ToolbarIcons.IconsBigText;
 				}
 				SoftwareSettings.SetString("ToolbarIcons", ArtColors.ToolbarIcons.ToString());
 				SoftwareSettings.SetBoolean("InterfaceChoiceShown", true);

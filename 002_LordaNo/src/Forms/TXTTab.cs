@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using PeldeLia;
-using PeldeLia.Effects;
 using PeldeLia.Menus;
 using PeldeLia.Utilities;
-using PeldeLia.EventArgs;
 using LordaNo.Controls;
 using LordaNo.CustomValues;
-using PeldeLia.Effects.Tweens;
-using PeldeLia.Effects.Enums;
 using PeldeLia.Languages;
 using System.Reflection;
 
@@ -34,7 +30,7 @@ namespace LordaNo.Forms
 
 			Controls.Add(MyValue);
 			MyValue.Multiline = true;
-			MyValue.ParseType = TextBoxParseTypes.Auto;
+			MyValue.ParseType = TextBoxParseTypes.None;
 			MyValue.AllowTab = SoftwareSettings.GetBoolean("AllowTab", true);
 			MyValue.TextChanged += MyValue_TextChanged;
 			MyValue.LostFocus += MyValue_LostFocus;

@@ -25,7 +25,7 @@ namespace LordaNo.Forms
 			MyOtherEvents.Menu = MyOtherMenu;
 			MyOtherEvents.OnShowMenu += new BoolObjectObject(MyOtherEvents_OnShowMenu);
 			MyOtherEvents.Help = new LangText("~OtherProperties");
-			MyOtherEvents.Symbol = Symbols.Properties;
+			MyOtherEvents.Symbol = Symbols.List;
 		}
 
 		private bool MyOtherEvents_OnShowMenu(object Value1, object Value2)

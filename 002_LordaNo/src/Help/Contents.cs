@@ -41,7 +41,7 @@ namespace LordaNo.Help
                             }
                             else if (I.ContainsNew)
                             {
-                                Itm.Addition = PeldeLia.Utilities.Additions.Updated;
+                                Itm.Addition = PeldeLia.Utilities.Additions.ContainsNew;
                             }
                             Add(Itm);
                             if (I.Folder)
@@ -77,7 +77,7 @@ namespace LordaNo.Help
                 }
                 else if (I.ContainsNew)
                 {
-                    Itm.Addition = PeldeLia.Utilities.Additions.Updated;
+                    Itm.Addition = PeldeLia.Utilities.Additions.ContainsNew;
                 }
                 Add(Parent, Itm);
                 if (I.Folder)

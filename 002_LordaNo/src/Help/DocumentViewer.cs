@@ -28,7 +28,7 @@ namespace LordaNo.Help
 			Zoom = SoftwareSettings.GetInteger("HelpZoom", 100);
 			base.Selectable = true;
 			ImageCache.OnImageLoaded += OnVideoImageLoaded;
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 		}
 
 		public event VString OnLinkClick;
@@ -82,7 +82,7 @@ namespace LordaNo.Help
 			{
 				// Text items take a press only from the right button, so a left drag stays free
 				// for text. Other clickable items take either button.
-				if (OverItem.Clickable != ClickableTypes.Text || e.Button == HCMouseButtons.Right)
+				if (OverItem.Clickable != ClickableTypes.Text || e.Button == MouseButtons.Right)
 				{
 					Pressed = true;
 					Invalidate();
@@ -101,7 +101,7 @@ namespace LordaNo.Help
 
 				if (OverItem != null)
 				{
-					if (OverItem.Clickable != ClickableTypes.Text || e.Button == HCMouseButtons.Right)
+					if (OverItem.Clickable != ClickableTypes.Text || e.Button == MouseButtons.Right)
 					{
 						if (OverItem.Click(this, e.Location))
 						{
@@ -342,7 +342,7 @@ namespace LordaNo.Help
 
 					if (MyOverItem == null)
 					{
-						Cursor = HCCursor.Default;
+						Cursor = HCCursor.Arrow;
 					}
 					else
 					{
@@ -488,7 +488,7 @@ namespace LordaNo.Help
 
 					// The language note is measured only when it will be drawn, for a language
 					// other than English, keeping the height in step with OnRender.
-					if (HippoSettings.Language != PeldeLia.LanguageNames.English)
+					if (DrarevexSettings.Language != PeldeLia.LanguageNames.USEnglish)
 					{
 						MyLanguageNote.Measure(CloneCanvas, NewWidth - Spacing - Spacing, Scale, false);
 						NewHeight += MyLanguageNote.Height;
@@ -657,7 +657,7 @@ namespace LordaNo.Help
 
 			// Drawn under the bottom link bar, and only for languages other than English, matching
 			// Refresh.
-			if (HippoSettings.Language != PeldeLia.LanguageNames.English)
+			if (DrarevexSettings.Language != PeldeLia.LanguageNames.USEnglish)
 			{
 				MyLanguageNote.Render(e.Graphics, Spacing, Top, Width - Spacing - Spacing, Scale, false, false, false, null);
 			}
@@ -792,7 +792,7 @@ namespace LordaNo.Help
 				Width = (int)(Scale * 900);
 			}
 
-			if (HippoSettings.LanguageRTL)
+			if (DrarevexSettings.LanguageRTL)
 			{
 				Left = Right - Width;
 			}
@@ -936,7 +936,7 @@ namespace LordaNo.Help
 				Width = (int)(Scale * 900);
 			}
 
-			if (HippoSettings.LanguageRTL)
+			if (DrarevexSettings.LanguageRTL)
 			{
 				Left = Right - Width;
 			}
@@ -1070,7 +1070,7 @@ namespace LordaNo.Help
 				Width = (int)(Scale * 900);
 			}
 
-			if (HippoSettings.LanguageRTL)
+			if (DrarevexSettings.LanguageRTL)
 			{
 				Left = Right - Width;
 			}
@@ -1213,7 +1213,7 @@ namespace LordaNo.Help
 				Width = (int)(Scale * 900);
 			}
 
-			if (HippoSettings.LanguageRTL)
+			if (DrarevexSettings.LanguageRTL)
 			{
 				Left = Right - Width;
 			}

@@ -50,7 +50,7 @@ namespace LordaNo.Help
             bool found = false;
             // In right-to-left layouts the cursor starts at Right and moves left. X then marks the
             // item's right edge, which is why the drawing rectangles subtract the width.
-            bool languageRTL = HippoSettings.LanguageRTL;
+            bool languageRTL = DrarevexSettings.LanguageRTL;
             HCSizeD size = Canvas.MeasureString("A", F, Right - Left, Art.SFormat);
             int height = (int) size.Height;
             int shortcutWidth = ShortcutArt.GetWidth(Key, new HCRectangle(0, 0, Right - Left, height));
@@ -177,7 +177,7 @@ namespace LordaNo.Help
 
         public static void DrawDot(HCGraphics Canvas, HCBrush B, int Left, int Right, ref int X, ref int Y, int Size, int TextHeight)
         {
-            bool languageRTL = HippoSettings.LanguageRTL;
+            bool languageRTL = DrarevexSettings.LanguageRTL;
             if (languageRTL)
             {
                 if (((X - Size) < Left) && (X != Right))
@@ -250,7 +250,7 @@ namespace LordaNo.Help
             }
             bool isSymbolLanguage = IsSymbolLanguage;
             string[] words = SplitText(Text);
-            bool languageRTL = HippoSettings.LanguageRTL;
+            bool languageRTL = DrarevexSettings.LanguageRTL;
             bool found = false;
             int index = 0;
             while (index < words.Length)
@@ -380,25 +380,22 @@ namespace LordaNo.Help
         {
             switch (Type)
             {
-                case CharTypes.Text:
+                case CharTypes.None:
                     return Default;
 
-                case CharTypes.Class:
-                case CharTypes.Function:
+                case CharTypes.DoubleQuote:
                     return IconColors.VeryDarkPurpleBrush;
 
-                case CharTypes.Operator:
-                case CharTypes.Delimiter:
-                case CharTypes.AltText:
+                case CharTypes.SimpleNote:
                     return IconColors.VeryDarkGreenBrush;
 
-                case CharTypes.Numbers:
+                case CharTypes.Symbol:
                     return IconColors.VeryDarkRedBrush;
 
-                case CharTypes.Reserved:
+                case CharTypes.Word:
                     return IconColors.VeryDarkBlueBrush;
 
-                case CharTypes.Comment:
+                case CharTypes.CustomWord:
                     return IconColors.LightishBlueBrush;
             }
             return Default;

@@ -259,7 +259,7 @@ namespace LordaNo.Help
                 Width = (int) (Scale * 600f);
             }
             int right = Left + Width;
-            if (!HippoSettings.LanguageRTL)
+            if (!DrarevexSettings.LanguageRTL)
             {
                 x = Left;
             }

@@ -136,9 +136,9 @@ namespace LordaNo.Help
 		{
 			// The word list is built lazily and rebuilt when the interface language changes,
 			// because page text depends on the current translation.
-			if (MyWords == null || MyWordsLanguage != HippoSettings.Language) {
+			if (MyWords == null || MyWordsLanguage != DrarevexSettings.Language) {
 				MyWords = new Dictionary<string,int>();
-				MyWordsLanguage = HippoSettings.Language;
+				MyWordsLanguage = DrarevexSettings.Language;
 				GetSearchWords(MyRoot, MyWords);
 			}
 			return MyWords;

@@ -176,7 +176,7 @@ namespace LordaNo.Help
 			if (Width > (int)(Scale * 300f)) {
 				Width = (int)(Scale * 300f);
 			}
-			if (HippoSettings.LanguageRTL) {
+			if (DrarevexSettings.LanguageRTL) {
 				Left = Right - Width;
 			}
 			

@@ -209,7 +209,7 @@ namespace LordaNo.Help
 				Width = (int)(Scale * 600f);
 			}
 			
-			if (HippoSettings.LanguageRTL) {
+			if (DrarevexSettings.LanguageRTL) {
 				Left = Right - Width;
 			}
 			

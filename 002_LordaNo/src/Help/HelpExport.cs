@@ -167,7 +167,7 @@ namespace LordaNo.Help
 				Width = (int)(Scale * 300f);
 			}
 			
-			if (HippoSettings.LanguageRTL) {
+			if (DrarevexSettings.LanguageRTL) {
 				Left = Right - Width;
 			}
 			

@@ -170,7 +170,7 @@ namespace LordaNo.Help
 
 			// Item 1 is the second menu entry, hidden for English users unless on a debug machine;
 			// with both texts set that is the title translation, otherwise the plain translation.
-			MyMenu[1].Visible = HippoSettings.Language != LanguageNames.English || Tools.IsDebugPC;
+			MyMenu[1].Visible = DrarevexSettings.Language != LanguageNames.USEnglish || Tools.IsDebugPC;
 			Parent.Controls.HostControl.ShowPopup(MyMenu, Parent, P);
 			// Returning false reports the click as not consumed by a redraw or state change.
 			return false;
@@ -370,21 +370,21 @@ namespace LordaNo.Help
 		/// </summary>
 		public void Render(HCGraphics Canvas, Int32 Left, Int32 Top, Int32 Width, Single Scale, Boolean Over, Boolean Pressed, Boolean Print, List<String> Search)
 		{
-			Boolean RTL = HippoSettings.LanguageRTL;
+			Boolean RTL = DrarevexSettings.LanguageRTL;
 			if (RTL) {
 				// The marker sits just outside the entry, to its right in right-to-left layouts
 				// and to its left otherwise; a pro marker wins over the new-version marker unless
 				// F5 is held.
 				if (Pro && !Keyboard.F5) {
-					Art.DrawAddition(Canvas, Additions.PLUS, new HCRectangle(Left + Width + 2, Top, (Int32) (14*Scale), (Int32) (14*Scale)));
+					Art.DrawAddition(Canvas, Additions.Pro, new HCRectangle(Left + Width + 2, Top, (Int32) (14*Scale), (Int32) (14*Scale)));
 				} else if (Version >= new Version(Tools.Version.Major, Tools.Version.Minor)) {
-					Art.DrawAddition(Canvas, Additions.ADDITION, new HCRectangle(Left + Width + 2, Top, (Int32) (14*Scale), (Int32) (14*Scale)));
+					Art.DrawAddition(Canvas, Additions.New, new HCRectangle(Left + Width + 2, Top, (Int32) (14*Scale), (Int32) (14*Scale)));
 				}
 			} else {
 				if (Pro && !Keyboard.F5) {
-					Art.DrawAddition(Canvas, Additions.PLUS, new HCRectangle(Left - (Int32) (14*Scale) - 2, Top, (Int32) (14*Scale), (Int32) (14*Scale)));
+					Art.DrawAddition(Canvas, Additions.Pro, new HCRectangle(Left - (Int32) (14*Scale) - 2, Top, (Int32) (14*Scale), (Int32) (14*Scale)));
 				} else if (Version >= new Version(Tools.Version.Major, Tools.Version.Minor)) {
-					Art.DrawAddition(Canvas, Additions.ADDITION, new HCRectangle(Left - (Int32) (14*Scale) - 2, Top, (Int32) (14*Scale), (Int32) (14*Scale)));
+					Art.DrawAddition(Canvas, Additions.New, new HCRectangle(Left - (Int32) (14*Scale) - 2, Top, (Int32) (14*Scale), (Int32) (14*Scale)));
 				}
 			}
 

@@ -236,7 +236,7 @@ namespace LordaNo.Help
 					Height *= DecRatio;
 				}
 
-				Boolean RTL = HippoSettings.LanguageRTL;
+				Boolean RTL = DrarevexSettings.LanguageRTL;
 				if (RTL) {
 					Canvas.DrawImage(Icon, Left + Width - (Int32)OutWidth, Top, (Int32) OutWidth, (Int32) Height);
 				} else {

@@ -167,7 +167,7 @@ namespace LordaNo.Help
 				Width = (Int32) (Scale*300);
 			}
 
-			if (HippoSettings.LanguageRTL) {
+			if (DrarevexSettings.LanguageRTL) {
 				Left = OldLeft - Width;
 			}
 

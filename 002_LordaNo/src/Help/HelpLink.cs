@@ -119,7 +119,7 @@ namespace LordaNo.Help
             int X = Left;
             int Y = Top;
             // In right-to-left layouts text starts from the right edge of the area.
-            if (HippoSettings.LanguageRTL) X = Left + Width;
+            if (DrarevexSettings.LanguageRTL) X = Left + Width;
 
             HCBrush B = PeldeLia.Utilities.IconColors.DarkBlueBrush;
             if (Pressed || Over) B = HCBrush.White;
@@ -129,7 +129,7 @@ namespace LordaNo.Help
                 {
                     int Size = (int)(16.0 * Scale);
                     Canvas.FillPath(B,
-                        PeldeLia.Utilities.ArtSymbols.Get(PeldeLia.Utilities.Symbols.Browser,
+                        PeldeLia.Utilities.ArtSymbols.Get(PeldeLia.Utilities.Symbols.Link,
                             new HCRectangle(Left, Top, Size, Size)));
                     // The text begins a quarter icon width past the icon: at Scale 1 the icon is
                     // 16 pixels and X moves by 20.

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using PeldeLia;
 using PeldeLia.Xml;
 using PeldeLia.Languages;
-using PeldeLia.Media;
 using PeldeLia.Utilities;
 
 namespace LordaNo.Help
@@ -93,7 +92,7 @@ namespace LordaNo.Help
             // The bar is never wider than 900 pixels at Scale 1.
             if (Width > (int)(Scale * 900.0f))
                 Width = (int)(Scale * 900.0f);
-            if (HippoSettings.LanguageRTL)
+            if (DrarevexSettings.LanguageRTL)
                 Left = AreaRight - Width;
             HelpRender.RenderMenuBar(Canvas, MyItems, Left, ref Top, Width, Scale);
         }

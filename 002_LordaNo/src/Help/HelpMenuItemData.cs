@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using PeldeLia;
 using PeldeLia.Xml;
 using PeldeLia.Languages;
-using PeldeLia.Media;
 using PeldeLia.Utilities;
 
 namespace LordaNo.Help

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using PeldeLia;
-using PeldeLia.Types;
 using PeldeLia.Xml;
 
 namespace LordaNo.Help
@@ -150,7 +149,7 @@ namespace LordaNo.Help
                 return;
             }
 
-            HCFont F = Utilities.Art.GetFont(16 * Scale);
+            HCFont F = PeldeLia.Utilities.Art.GetFont(16 * Scale);
             int PH = 0;
             int PWidth = 0;
             if (MyPage.PreviousPage != null)
@@ -172,7 +171,7 @@ namespace LordaNo.Help
 
         public void Render(HCGraphics Canvas, int Left, int Top, int Width, float Scale, bool Over, bool Pressed, bool Print, List<string> Search)
         {
-            HCFont F = Utilities.Art.GetFont(16 * Scale);
+            HCFont F = PeldeLia.Utilities.Art.GetFont(16 * Scale);
             int TextLeft = Left;
             int TextTop = Top;
             // In right-to-left layouts the previous-page text starts from the right edge.
@@ -184,7 +183,7 @@ namespace LordaNo.Help
             HCBrush Brush = null;
             if (MyPage.PreviousPage != null)
             {
-                Brush = Utilities.IconColors.DarkBlueBrush;
+                Brush = PeldeLia.Utilities.IconColors.DarkBlueBrush;
                 // Only the half selected by OverRight turns white when hovered or pressed.
                 if (Pressed || Over)
                 {
@@ -198,7 +197,7 @@ namespace LordaNo.Help
 
             if (MyPage.NextPage != null)
             {
-                Brush = Utilities.IconColors.DarkBlueBrush;
+                Brush = PeldeLia.Utilities.IconColors.DarkBlueBrush;
                 if (Pressed || Over)
                 {
                     if (OverRight)

@@ -4,8 +4,6 @@ using PeldeLia;
 using PeldeLia.Xml;
 
 using PeldeLia.Utilities;
-using PeldeLia.Drawing;
-using PeldeLia.Media;
 
 namespace LordaNo.Help
 {

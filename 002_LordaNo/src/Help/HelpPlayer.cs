@@ -125,7 +125,7 @@ namespace LordaNo.Help
             }
             // In right-to-left languages, the narrowed panel is aligned to the right edge of the
             // original area, not the left.
-            if (HippoSettings.LanguageRTL)
+            if (DrarevexSettings.LanguageRTL)
             {
                 Left = num - Width;
             }

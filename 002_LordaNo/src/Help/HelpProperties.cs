@@ -122,7 +122,7 @@ namespace LordaNo.Help
             {
                 Width = (int) (Scale * 300f);
             }
-            if (HippoSettings.LanguageRTL)
+            if (DrarevexSettings.LanguageRTL)
             {
                 Left = num - Width;
             }

@@ -149,7 +149,7 @@ namespace LordaNo.Help
                 Width = (int)(300 * Scale);
             }
 
-            if (HippoSettings.LanguageRTL)
+            if (DrarevexSettings.LanguageRTL)
             {
                 Left = Right - Width;
             }

@@ -306,7 +306,7 @@ namespace LordaNo.Help
 
             // In right-to-left layout the pen starts at the right edge and returns there after the
             // title. The red dot marks a suggestion.
-            if (HippoSettings.LanguageRTL)
+            if (DrarevexSettings.LanguageRTL)
             {
                 X = Left + Width;
                 if (!string.IsNullOrEmpty(Title))

@@ -225,7 +225,7 @@ namespace LordaNo.Help
                     }
                     // In right-to-left layout the icon sits at the right edge and the measured
                     // text ends 10 units to its left.
-                    if (HippoSettings.LanguageRTL)
+                    if (DrarevexSettings.LanguageRTL)
                     {
                         Canvas.DrawImage(I, Left + Width - ((int)ImageWidth), Top, (int)ImageWidth, (int)ImageHeight);
 

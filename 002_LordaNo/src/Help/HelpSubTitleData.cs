@@ -101,7 +101,7 @@ namespace LordaNo.Help
             }
             // The translation entry is shown only for languages other than English, or on a debug
             // PC.
-            MyMenu[1].Visible = HippoSettings.Language != LanguageNames.English || Tools.IsDebugPC;
+            MyMenu[1].Visible = DrarevexSettings.Language != LanguageNames.USEnglish || Tools.IsDebugPC;
             Parent.Controls.HostControl.ShowPopup(MyMenu, Parent, P);
             return false;
         }
@@ -229,7 +229,7 @@ namespace LordaNo.Help
             int LineHeight = Y + (int)FontTitle.Size;
             int LineWidth = X;
 
-            bool RTL = HippoSettings.LanguageRTL;
+            bool RTL = DrarevexSettings.LanguageRTL;
             if (RTL)
             {
                 if (string.IsNullOrEmpty(Icon))

@@ -132,7 +132,7 @@ namespace LordaNo.Help
 			// aligned to it, e.g. Left 0, Width 500, Scale 1 gives Width 300 and Left 200.
 			int temp = Left + Width;
 			if (Width > (int)(Scale * 300)) Width = (int)(Scale * 300);
-			if (HippoSettings.LanguageRTL) Left = temp - Width;
+			if (DrarevexSettings.LanguageRTL) Left = temp - Width;
 
 			// Order matters: each call draws at Top and advances it by its own height, so the
 			// parts stack title bar, library, buttons.

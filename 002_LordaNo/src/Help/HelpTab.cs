@@ -42,8 +42,8 @@ namespace LordaNo.Help
 			AddHistory(MyDocumentViewer.Page);
 			
 			MyPanelDocumentViewer.Text = MyDocumentViewer.Page.Text;
-			MyPanelDocumentViewer.AddButton("Previous", "~Previous", Symbols.ArrowLeft);
-			MyPanelDocumentViewer.AddButton("Next", "~Next", Symbols.ArrowRight);
+			MyPanelDocumentViewer.AddButton("Previous", "~Previous", Symbols.Left);
+			MyPanelDocumentViewer.AddButton("Next", "~Next", Symbols.Right);
 			MyPanelDocumentViewer.AddRepeatButton("ZoomPlus", "~ZoomPlusHelp", ImageManager.Get("ZoomPlus"));
 			ZoomLabel = MyPanelDocumentViewer.AddLabel(50);
 			ZoomLabel.Text = new LangText(MyDocumentViewer.Zoom + "%");
@@ -65,7 +65,7 @@ namespace LordaNo.Help
 			MyPanelDocumentViewer.Control = MyScrollDocument;
 			MyScrollDocument.Control = MyDocumentViewer;
 			MyScrollDocument.Bars = ScrollControlBars.Both;
-			HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
 		}
 
 
@@ -190,7 +190,7 @@ namespace LordaNo.Help
 
 		public override int Search(string Query)
 		{
-			Tools.Track(Tools.PlatformCode + "SearchHelp2," + Query + "," + HippoSettings.Language);
+			Tools.Track(Tools.PlatformCode + "SearchHelp2," + Query + "," + DrarevexSettings.Language);
 			// MySearchWords is passed to the data search and the same list is handed to the viewer
 			// for highlighting.
 			MySearchResults = MyData.Search(Query, MySearchWords);

@@ -156,7 +156,7 @@ namespace LordaNo.Help
 			int temp = Left + Width;
 			if (Width > (int)(Scale * 768)) Width = (int)(Scale * 768);
 			Scale = Width / 768f;
-			if (HippoSettings.LanguageRTL) Left = temp - Width;
+			if (DrarevexSettings.LanguageRTL) Left = temp - Width;
 			HelpRender.RenderTestPage(Canvas, this, MyItems, Left, ref Top, Width, Scale);
 		}
 		#endregion IHelpPageItem Members

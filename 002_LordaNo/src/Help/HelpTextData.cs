@@ -79,7 +79,7 @@ namespace LordaNo.Help
 				MyMenu.AddItem(new HCMenuItem("~Translation", "Translation", PeldeLia.Utilities.ImageManager.Get("Earth"), new VObjectString(OnMenuPress), new ShortcutKey()));
 			}
 			// Translation is offered only for non-English languages or on a debug machine.
-			MyMenu[1].Visible = (HippoSettings.Language != LanguageNames.en) || Tools.IsDebugPC;
+			MyMenu[1].Visible = (DrarevexSettings.Language != LanguageNames.USEnglish) || Tools.IsDebugPC;
 
 			Parent.Controls.HostControl.ShowPopup(MyMenu, Parent, P);
 			return false;
@@ -187,7 +187,7 @@ namespace LordaNo.Help
 			int x = Left;
 			int y = Top;
 			// Right-to-left text starts from the right edge of the slot.
-			if (HippoSettings.LanguageRTL) x = Left + Width;
+			if (DrarevexSettings.LanguageRTL) x = Left + Width;
 		
 			HelpArt.DrawText(Canvas, (string)Text, f, ArtColors.InputTextBrush, Left, Left + Width, ref x, ref y, Print, Search);
 		}

@@ -190,7 +190,7 @@ namespace LordaNo.Help
 			// to it.
 			int temp = Left + Width;
 			if (Width > (int)(Scale * 600)) Width = (int)(Scale * 600);
-			if (HippoSettings.LanguageRTL) Left = temp - Width;
+			if (DrarevexSettings.LanguageRTL) Left = temp - Width;
 
 			// With a script the bar is labelled as a scene and an extra script row follows.
 			// Otherwise it is labelled as a timeline.

@@ -107,7 +107,7 @@ namespace LordaNo.Help
 			int Right = Left;
 			Right += Width;
 			if (Width > (int)(Scale * 400f)) Width = (int)(Scale * 400);
-			if (HippoSettings.LanguageRTL) Left = Right - Width;
+			if (DrarevexSettings.LanguageRTL) Left = Right - Width;
 
 			HelpRender.RenderTitlebar(Canvas, "Play", "~Timeline", true, Left, ref Top, Width, Scale);
 

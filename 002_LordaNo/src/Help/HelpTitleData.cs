@@ -90,7 +90,7 @@ namespace LordaNo.Help
 
 			// Index 1 is the Translation item added second above. It shows for non-English
 			// languages, or on a debug machine.
-			MyMenu[1].Visible = HippoSettings.Language != LanguageNames.English || Tools.IsDebugPC;
+			MyMenu[1].Visible = DrarevexSettings.Language != LanguageNames.USEnglish || Tools.IsDebugPC;
 			Parent.Controls.HostControl.ShowPopup(MyMenu, Parent, P);
 			// Returning false here, even after showing the menu, matches what the other items
 			// return from Click.
@@ -171,7 +171,7 @@ namespace LordaNo.Help
 			int X = 0, Y = 0;
 			HelpArt.MeasureText(Canvas, (string)Text, FBig, 0, Width, ref X, ref Y);
 			int TextWidth = X;
-			bool RTL = HippoSettings.LanguageRTL;
+			bool RTL = DrarevexSettings.LanguageRTL;
 
 			if (RTL)
 			{

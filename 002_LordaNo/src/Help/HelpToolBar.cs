@@ -87,7 +87,7 @@ namespace LordaNo.Help
 			// Drawing allows up to 900 scaled pixels, while measuring clamps at 300. Right is
 			// taken before clamping so right-to-left layouts align to the right edge.
 			if (Width > (int)(Scale * 900f)) Width = (int)(Scale * 900);
-			if (HippoSettings.LanguageRTL) Left = Right - Width;
+			if (DrarevexSettings.LanguageRTL) Left = Right - Width;
 			HelpRender.RenderToolBar(Canvas, MyItems, Left, ref Top, Width, Scale);
 		}
 	}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Utilities;
-using PeldeLia.Tools;
 using PeldeLia.Xml;
 
 namespace LordaNo.Help
@@ -345,7 +344,7 @@ namespace LordaNo.Help
 
 		private static HCImage GetYouTubeImage(string VideoId)
 		{
-			return ImageCache.GetImage("http://img.youtube.com/vi/" + VideoId + "/0.jpg", CacheTypes.SaveRobust);
+			return ImageCache.GetImage("http://img.youtube.com/vi/" + VideoId + "/0.jpg", CacheTypes.Forever);
 		}
 	}
 }

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PeldeLia;
-using PeldeLia.Collections;
-using PeldeLia.Imaging;
-using PeldeLia.Objects;
 using LordaNo.VectorDrawing;
 using PeldeLia.Xml;
 

@@ -1,8 +1,5 @@
 using System;
 using PeldeLia;
-using PeldeLia.Collections;
-using PeldeLia.Imaging;
-using PeldeLia.Objects;
 using PeldeLia.Xml;
 
 namespace LordaNo.SVG

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PeldeLia;
-using PeldeLia.Collections;
-using PeldeLia.Imaging;
-using PeldeLia.Objects;
-using PeldeLia.Providers;
 using PeldeLia.Xml;
 
 namespace LordaNo.SVG

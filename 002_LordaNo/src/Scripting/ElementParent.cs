@@ -83,7 +83,7 @@ namespace LordaNo.Scripting
 					{
 						Parent.SetValue(Index,Val);
 					}
-					else if(Val.className!="Function"&&Parent.getSubValue(Name,RB).className==Val.className)
+					else if(Val.className!="Function"&&Parent.getSubValue(Name,RB)!=RB.engine.global.undefined&&Parent.getSubValue(Name,RB).className==Val.className)
 					{
 						Parent.getSubValue(Name,RB).SetValue(Val.GetValue());
 					}

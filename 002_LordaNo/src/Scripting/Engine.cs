@@ -734,7 +734,7 @@ namespace LordaNo.Scripting
 					// its label does not exist and is reported as an error.
 					if ((this.RootRunBlock.Flow.Label != null) && (this.RootRunBlock.Flow.Label.Length > 0))
 					{
-						if (this.RootRunBlock.Flow.FlowType != Flow.FlowTypes.None)
+						if (this.RootRunBlock.Flow.FlowType != FlowTypes.None)
 						{
 							Objects.Errors.ErrorObject Err = new Objects.Errors.ErrorObject(new PeldeLia.Languages.LangText("~ErrorLabelNotFound,"+this.RootRunBlock.Flow.Label),this);
 							throw new Objects.Errors.ErrorException(Err);

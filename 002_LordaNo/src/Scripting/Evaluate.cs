@@ -433,6 +433,123 @@ namespace LordaNo.Scripting
             return Left;
         }
         /// <summary>
+        /// Reads a chain of names, members, calls and indexes from the nest. With Start null,
+        /// element i is a name such as "a.b.c": its first part is looked up in the with object,
+        /// when that has it, or else in the run block, and each further part is read as a member.
+        /// Otherwise Start is the value just read and i the element after it. Then a dot and name
+        /// reads a member, a bracket calls the value with the object it was read from as this, and
+        /// an array block reads an index or, for a non-number, a member. Parent is left naming the
+        /// last variable, member or slot read, so assignment, ++ and delete can write to it. On
+        /// return i is the last element used.
+        /// </summary>
+        private static ScriptObject FollowChain(ScriptObject Start, Nest E, ref int i, ref ElementParent Parent, RunBlock RB)
+        {
+            Engine engine = E.engine;
+            ScriptObject Current = Start;
+            ScriptObject This = engine.global.Null;
+            if (Current == null)
+            {
+                string[] Names = ((ScriptElement)E.Element(i)).Value.Split('.');
+                if (RB.With != null && RB.With.hasProperty(Names[0]))
+                {
+                    This = RB.With;
+                    Parent = new ElementParent(RB.With, Names[0]);
+                    Current = PropertyValue(RB.With.getSubValue(Names[0], RB), RB.With);
+                }
+                else
+                {
+                    Parent = new ElementParent(null, Names[0]);
+                    Current = PropertyValue(RB[Names[0]], null);
+                }
+                Current.initialise(RB);
+                for (int n = 1; n < Names.Length; n++)
+                {
+                    This = Current;
+                    Current = GetMember(Current, Names[n], ref Parent, RB);
+                }
+                i++;
+            }
+            else
+            {
+                Parent = new ElementParent();
+            }
+            while (i < E.Count)
+            {
+                object O = E.Element(i);
+                if (O is BracketBlock)
+                {
+                    if (!(Current is FunctionObject))
+                    {
+                        throw new ErrorException(new ErrorObject(new LangText("~ErrorBadFunction"), E.HelpfulName, E.LineNumber, engine));
+                    }
+                    FunctionObject FO = (FunctionObject)Current;
+                    FO.CurrentRunBlock = RB;
+                    Current = FO.apply(This, BracketToObjects((BracketBlock)O, RB));
+                    Current.initialise(RB);
+                    This = engine.global.Null;
+                    Parent = new ElementParent();
+                }
+                else if (O is ArrayBlock)
+                {
+                    ScriptObject Index = Expression((Nest)O, RB);
+                    This = Current;
+                    if (Index is NumberObject && Current.isEnumerable)
+                    {
+                        Parent = new ElementParent(Current, GetInt(Index));
+                        Current = Current.GetValue(GetInt(Index));
+                    }
+                    else
+                    {
+                        Current = GetMember(Current, GetString(Index), ref Parent, RB);
+                    }
+                }
+                else if (O is ScriptElement && (((ScriptElement)O).ElementType == ElementTypes.Dot || ((ScriptElement)O).ElementType == ElementTypes.Number && ((ScriptElement)O).Value == ".")
+                    && i + 1 < E.Count && E.Element(i + 1) is ScriptElement && ((ScriptElement)E.Element(i + 1)).ElementType == ElementTypes.Unknown)
+                {
+                    i++;
+                    string[] Names = RemoveDot(((ScriptElement)E.Element(i)).Value).Split('.');
+                    for (int n = 0; n < Names.Length; n++)
+                    {
+                        This = Current;
+                        Current = GetMember(Current, Names[n], ref Parent, RB);
+                    }
+                }
+                else
+                {
+                    break;
+                }
+                i++;
+            }
+            i--;
+            return Current;
+        }
+        /// <summary>
+        /// Reads a named member of Owner, sets Parent to it, and gives a property its value.
+        /// </summary>
+        private static ScriptObject GetMember(ScriptObject Owner, string Name, ref ElementParent Parent, RunBlock RB)
+        {
+            Parent = new ElementParent(Owner, Name);
+            ScriptObject Value = PropertyValue(Owner.getSubValue(Name, RB), Owner);
+            Value.initialise(RB);
+            return Value;
+        }
+        /// <summary>
+        /// A property or link property read as a value gives what it holds; anything else is
+        /// returned as it is.
+        /// </summary>
+        private static ScriptObject PropertyValue(ScriptObject Value, ScriptObject Owner)
+        {
+            if (Value is PropertyObject)
+            {
+                return ((PropertyObject)Value).getPropertyValue(Owner);
+            }
+            if (Value is LinkPropertyObject)
+            {
+                return ((LinkPropertyObject)Value).getPropertyValue();
+            }
+            return Value;
+        }
+        /// <summary>
         /// This removes a dot from the beginning of a string. It is used for getting object properties. <example> window.{Value} </example>
         /// </summary>
         /// <param name="Value">The string</param>
@@ -556,8 +673,8 @@ namespace LordaNo.Scripting
                     if (FO.IsBlockFunction)
                     {
                         ScriptObject SO = new ScriptObjectObject(((Prototype)FO.prototype).Name, E.engine);
-                        FO.apply(SO, BracketToObjects(E.NewObjectVariableList, RB));
                         SO.defined = true;
+                        FO.apply(SO, BracketToObjects(E.NewObjectVariableList, RB));
                         return SO;
                     }
                     else
@@ -965,7 +1082,7 @@ namespace LordaNo.Scripting
                     {
                         case FlowTypes.Break:
                             Ending = true;
-                            if (NewRunBlock.Flow.Label.Length > 0 &&
+                            if (NewRunBlock.Flow.Label != null && NewRunBlock.Flow.Label.Length > 0 &&
                                 NewRunBlock.Flow.Label != B.Label)
                             { }
                             else
@@ -974,7 +1091,7 @@ namespace LordaNo.Scripting
                             }
                             break;
                         case FlowTypes.Continue:
-                            if (NewRunBlock.Flow.Label.Length > 0 &&
+                            if (NewRunBlock.Flow.Label != null && NewRunBlock.Flow.Label.Length > 0 &&
                                 NewRunBlock.Flow.Label != B.Label)
                             {
                                 Ending = true;
@@ -1075,7 +1192,7 @@ namespace LordaNo.Scripting
                                 {
                                     case FlowTypes.Break:
                                         Stop = true;
-                                        if (NewRunBlock.Flow.Label.Length > 0 &&
+                                        if (NewRunBlock.Flow.Label != null && NewRunBlock.Flow.Label.Length > 0 &&
                                             NewRunBlock.Flow.Label != B.Label)
                                         { }
                                         else
@@ -1084,7 +1201,7 @@ namespace LordaNo.Scripting
                                         }
                                         break;
                                     case FlowTypes.Continue:
-                                        if (NewRunBlock.Flow.Label.Length > 0 &&
+                                        if (NewRunBlock.Flow.Label != null && NewRunBlock.Flow.Label.Length > 0 &&
                                             NewRunBlock.Flow.Label != B.Label)
                                         {
                                             Stop = true;
@@ -1140,10 +1257,9 @@ namespace LordaNo.Scripting
                             {
                                 case FlowTypes.Break:
                                     Stop = true;
-                                    // A null label counts as foreign here, so it stops the loop
-                                    // and keeps the flow. The while and do loops treat a null
-                                    // label as unlabelled instead.
-                                    if (NewRunBlock.Flow.Label == null ||
+                                    // A null label counts as unlabelled, as in the while and do
+                                    // loops.
+                                    if (NewRunBlock.Flow.Label != null &&
                                         (NewRunBlock.Flow.Label.Length > 0 &&
                                         NewRunBlock.Flow.Label != B.Label))
                                     {
@@ -1155,7 +1271,7 @@ namespace LordaNo.Scripting
                                     break;
 
                                 case FlowTypes.Continue:
-                                    if (NewRunBlock.Flow.Label == null ||
+                                    if (NewRunBlock.Flow.Label != null &&
                                         (NewRunBlock.Flow.Label.Length > 0 &&
                                         NewRunBlock.Flow.Label != B.Label))
                                     {

@@ -1,5 +1,6 @@
 using System;
 using PeldeLia;
+using RotateFlipType = System.Drawing.RotateFlipType;
 #if MAC
 using MonoMac.AppKit;
 #endif

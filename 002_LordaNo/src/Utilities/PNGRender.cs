@@ -85,7 +85,7 @@ namespace LordaNo.Utilities
             if ((NewSize.Width < 1) || (NewSize.Height < 1))
             {
                 Temp = new HCImage(1, 1);
-                Temp.Save(ImageFolder + Item.Type.ToString() + "_" + GetPngFilename(ItemName), HCImageFormats.PNG);
+                Temp.Save(ImageFolder + Item.Type.ToString() + "_" + GetPngFilename(ItemName), HCImageFormats.Png);
                 Temp.Dispose();
             }
             else
@@ -253,7 +253,7 @@ namespace LordaNo.Utilities
                 }
                 else
                 {
-                    Temp.Save(ImageFolder + "Text_" + GetPngFilename(ItemName), HCImageFormats.PNG);
+                    Temp.Save(ImageFolder + "Text_" + GetPngFilename(ItemName), HCImageFormats.Png);
                 }
                 Temp.Dispose();
             }
@@ -301,7 +301,7 @@ namespace LordaNo.Utilities
                 }
                 else
                 {
-                    Temp.Save(ImageFolder + "Video_" + GetPngFilename(ItemName + PlayText), HCImageFormats.PNG);
+                    Temp.Save(ImageFolder + "Video_" + GetPngFilename(ItemName + PlayText), HCImageFormats.Png);
                 }
                 Temp.Dispose();
             }
@@ -875,17 +875,17 @@ namespace LordaNo.Utilities
                     // The embedded list order is normal, pressed, then over only when mouse-over
                     // is used; it matches the non-zero branch below, which also adds the pressed
                     // image before the over image.
-                    Output.Add(Temp.SavePNGToBase64());
-                    Output.Add(Temp.SavePNGToBase64());
+                    Output.Add(Temp.SavePNGToBase64(32));
+                    Output.Add(Temp.SavePNGToBase64(32));
                     if (NewButton.UseMouseOver)
-                        Output.Add(Temp.SavePNGToBase64());
+                        Output.Add(Temp.SavePNGToBase64(32));
                 }
                 else
                 {
-                    Temp.Save(ImageFolder + "Button_" + GetPngFilename(ItemName), HCImageFormats.PNG);
-                    Temp.Save(ImageFolder + "ButtonPress_" + GetPngFilename(ItemName), HCImageFormats.PNG);
+                    Temp.Save(ImageFolder + "Button_" + GetPngFilename(ItemName), HCImageFormats.Png);
+                    Temp.Save(ImageFolder + "ButtonPress_" + GetPngFilename(ItemName), HCImageFormats.Png);
                     if (NewButton.UseMouseOver)
-                        Temp.Save(ImageFolder + "ButtonOver_" + GetPngFilename(ItemName), HCImageFormats.PNG);
+                        Temp.Save(ImageFolder + "ButtonOver_" + GetPngFilename(ItemName), HCImageFormats.Png);
                 }
                 Temp.Dispose();
             }
@@ -1222,7 +1222,7 @@ namespace LordaNo.Utilities
             int ShadowHeight2 = (int)(FaceBox.Width * 0.1);
             int ShadowHeight = (int)(FaceBox.Height * 0.1);
 
-            if ((NewButton.Shape == ButtonShapes.None) || (NewButton.Shape == ButtonShapes.RoundBox))
+            if ((NewButton.Shape == ButtonShapes.Box) || (NewButton.Shape == ButtonShapes.RoundBox))
             {
                 HighlightBox = new HCRectangle(FaceBox.Left + ShadowWidth2, FaceBox.Top + ShadowWidth2, FaceBox.Width - ShadowWidth2 - ShadowWidth2, FaceBox.Height / 2 - ShadowWidth2 - ShadowWidth2);
             }
@@ -1298,7 +1298,7 @@ namespace LordaNo.Utilities
             if ((NewSize.Width < 1) || (NewSize.Height < 1))
             {
                 Temp = new HCImage(1, 1);
-                Temp.Save(ImageFolder + Item.Type.ToString() + "_" + GetPngFilename(ItemName), HCImageFormats.PNG);
+                Temp.Save(ImageFolder + Item.Type.ToString() + "_" + GetPngFilename(ItemName), HCImageFormats.Png);
                 Temp.Dispose();
             }
             else
@@ -1365,7 +1365,7 @@ namespace LordaNo.Utilities
                     for (int Count2 = 0; Count2 < Shape.Count; Count2++)
                     {
                         Line = Shape[Count2];
-                        if (Line.Adjust == VectorDrawing.DrawingLine.AdjustTypes.None)
+                        if (Line.Adjust == 0)
                         {
 
                             A = new HCPointD(WidthBy2 + (float)(ScaleWidth * (Line.A.X - Shp.Left)), WidthBy2 + (float)(ScaleHeight * (Line.A.Y - Shp.Top)));
@@ -1467,7 +1467,7 @@ namespace LordaNo.Utilities
                         Canvas.DrawRectangle(ArtColors.InputEdgePen, Size);
 
                     if (Checked)
-                        Canvas.FillPath(ArtColors.InputTextBrush, ArtSymbols.Get(Symbols.tick, new HCRectangleD(Size.Left + 3, Size.Top + 4, Size.Width - 6, Size.Height - 6)));
+                        Canvas.FillPath(ArtColors.InputTextBrush, ArtSymbols.Get(Symbols.Tick, new HCRectangleD(Size.Left + 3, Size.Top + 4, Size.Width - 6, Size.Height - 6)));
                 }
                 return;
             }
@@ -1735,25 +1735,25 @@ namespace LordaNo.Utilities
 
                             HCRectangle Size = new HCRectangle(Box.Left + Padding + BWidth, Box.Top + Padding + BWidth, Box.Width - Padding - Padding - BWidth - BWidth, Box.Height - Padding - Padding - BWidth - BWidth);
 
-                            if ((Item.CheckboxType == CheckboxTypes.Symbol) || (Item.CheckboxType == CheckboxTypes.TickAndCross))
+                            if ((Item.CheckboxType == CheckboxTypes.Tick) || (Item.CheckboxType == CheckboxTypes.TickAndCross))
                             {
                                 // The tick box is moved down 4% and made 3% taller so the symbol
                                 // looks centred.
                                 Size = new HCRectangle(Size.Left + (int)(Size.Width * 0.0), Size.Top + (int)(Size.Height * 0.04), (int)(Size.Width * 0.95), (int)(Size.Height * 1.03));
                                 if (!Shrink && Item.Shadows)
                                 {
-                                    Canvas.FillPath(ArtColors.ShadowBrush, ArtSymbols.Get(Symbols.tick, new HCRectangleD(Size.Left + (int)(Item.ShadowWidth * ZoomX), Size.Top + (int)(Item.ShadowHeight * ZoomY), Size.Width, Size.Height)));
+                                    Canvas.FillPath(ArtColors.ShadowBrush, ArtSymbols.Get(Symbols.Tick, new HCRectangleD(Size.Left + (int)(Item.ShadowWidth * ZoomX), Size.Top + (int)(Item.ShadowHeight * ZoomY), Size.Width, Size.Height)));
                                 }
-                                Canvas.FillPath(FaceBrush, ArtSymbols.Get(Symbols.tick, Size));
+                                Canvas.FillPath(FaceBrush, ArtSymbols.Get(Symbols.Tick, Size));
                             }
                             else if (Item.CheckboxType == CheckboxTypes.Cross)
                             {
                                 Size = new HCRectangle(Size.Left + (int)(Size.Width * 0.04), Size.Top + (int)(Size.Height * 0.04), (int)(Size.Width * 0.92), (int)(Size.Height * 0.92));
                                 if (!Shrink && Item.Shadows)
                                 {
-                                    Canvas.FillPath(ArtColors.ShadowBrush, ArtSymbols.Get(Symbols.cross, new HCRectangleD(Size.Left + (int)(Item.ShadowWidth * ZoomX), Size.Top + (int)(Item.ShadowHeight * ZoomY), Size.Width, Size.Height)));
+                                    Canvas.FillPath(ArtColors.ShadowBrush, ArtSymbols.Get(Symbols.Close, new HCRectangleD(Size.Left + (int)(Item.ShadowWidth * ZoomX), Size.Top + (int)(Item.ShadowHeight * ZoomY), Size.Width, Size.Height)));
                                 }
-                                Canvas.FillPath(FaceBrush, ArtSymbols.Get(Symbols.cross, Size));
+                                Canvas.FillPath(FaceBrush, ArtSymbols.Get(Symbols.Close, Size));
                             }
                             else if (Item.CheckboxType == CheckboxTypes.Square)
                             {
@@ -1811,9 +1811,9 @@ namespace LordaNo.Utilities
                                 Size = new HCRectangle(Size.Left + (int)(Size.Width * 0.04), Size.Top + (int)(Size.Height * 0.04), (int)(Size.Width * 0.92), (int)(Size.Height * 0.92));
                                 if (!Shrink && Item.Shadows)
                                 {
-                                    Canvas.FillPath(ArtColors.ShadowBrush, ArtSymbols.Get(Symbols.cross, new HCRectangleD(Size.Left + (int)(Item.ShadowWidth * ZoomX), Size.Top + (int)(Item.ShadowHeight * ZoomY), Size.Width, Size.Height)));
+                                    Canvas.FillPath(ArtColors.ShadowBrush, ArtSymbols.Get(Symbols.Close, new HCRectangleD(Size.Left + (int)(Item.ShadowWidth * ZoomX), Size.Top + (int)(Item.ShadowHeight * ZoomY), Size.Width, Size.Height)));
                                 }
-                                Canvas.FillPath(FaceBrush, ArtSymbols.Get(Symbols.cross, Size));
+                                Canvas.FillPath(FaceBrush, ArtSymbols.Get(Symbols.Close, Size));
 
                                 Canvas.RestoreState();
                                 FaceBrush.Dispose();
@@ -1896,39 +1896,39 @@ namespace LordaNo.Utilities
                 Temp = new HCImage(1, 1);
                 if (Embed)
                 {
-                    Output.Add(Temp.SavePNGToBase64());
+                    Output.Add(Temp.SavePNGToBase64(32));
                     if (NewCheckbox.UseFocus)
-                        Output.Add(Temp.SavePNGToBase64());
+                        Output.Add(Temp.SavePNGToBase64(32));
                     else
                         Output.Add(null);
                     if (NewCheckbox.UseMouseOver)
-                        Output.Add(Temp.SavePNGToBase64());
+                        Output.Add(Temp.SavePNGToBase64(32));
                     else
                         Output.Add(null);
 
-                    Output.Add(Temp.SavePNGToBase64());
+                    Output.Add(Temp.SavePNGToBase64(32));
                     if (NewCheckbox.UseFocus)
-                        Output.Add(Temp.SavePNGToBase64());
+                        Output.Add(Temp.SavePNGToBase64(32));
                     else
                         Output.Add(null);
                     if (NewCheckbox.UseMouseOver)
-                        Output.Add(Temp.SavePNGToBase64());
+                        Output.Add(Temp.SavePNGToBase64(32));
                     else
                         Output.Add(null);
                 }
                 else
                 {
-                    Temp.Save(ImageFolder + "Checkbox_" + GetPngFilename(ItemName), HCImageFormats.PNG);
+                    Temp.Save(ImageFolder + "Checkbox_" + GetPngFilename(ItemName), HCImageFormats.Png);
                     if (NewCheckbox.UseFocus)
-                        Temp.Save(ImageFolder + "CheckboxFocus_" + GetPngFilename(ItemName), HCImageFormats.PNG);
+                        Temp.Save(ImageFolder + "CheckboxFocus_" + GetPngFilename(ItemName), HCImageFormats.Png);
                     if (NewCheckbox.UseMouseOver)
-                        Temp.Save(ImageFolder + "CheckboxOver_" + GetPngFilename(ItemName), HCImageFormats.PNG);
+                        Temp.Save(ImageFolder + "CheckboxOver_" + GetPngFilename(ItemName), HCImageFormats.Png);
 
-                    Temp.Save(ImageFolder + "CheckboxChecked_" + GetPngFilename(ItemName), HCImageFormats.PNG);
+                    Temp.Save(ImageFolder + "CheckboxChecked_" + GetPngFilename(ItemName), HCImageFormats.Png);
                     if (NewCheckbox.UseFocus)
-                        Temp.Save(ImageFolder + "CheckboxFocusChecked_" + GetPngFilename(ItemName), HCImageFormats.PNG);
+                        Temp.Save(ImageFolder + "CheckboxFocusChecked_" + GetPngFilename(ItemName), HCImageFormats.Png);
                     if (NewCheckbox.UseMouseOver)
-                        Temp.Save(ImageFolder + "CheckboxOverChecked_" + GetPngFilename(ItemName), HCImageFormats.PNG);
+                        Temp.Save(ImageFolder + "CheckboxOverChecked_" + GetPngFilename(ItemName), HCImageFormats.Png);
                 }
                 Temp.Dispose();
             }

@@ -5,7 +5,6 @@ using LordaNo.Animation;
 using LordaNo.SVG;
 using PeldeLia;
 using PeldeLia.Languages;
-using PeldeLia.Mac;
 using PeldeLia.Utilities;
 using PeldeLia.Xml;
 
@@ -303,7 +302,7 @@ namespace LordaNo.VectorDrawing {
                 }
             }
             for (int i = 0; i < Count; i++) {
-                if (MyLayers[i].Count > 0 && MyLayers[i].BorderType != BorderTypes.Transparent) {
+                if (MyLayers[i].Count > 0 && MyLayers[i].BorderType != BorderTypes.None) {
                     CurrentBorderWidth = MyLayers[i].BorderWidth;
                     if (CurrentBorderWidth > MaxBorderWidth) {
                         MaxBorderWidth = CurrentBorderWidth;

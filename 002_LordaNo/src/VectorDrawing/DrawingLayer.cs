@@ -185,7 +185,7 @@ namespace LordaNo.VectorDrawing
                 // property back to true does not restore the old border type.
                 if (value == false)
                 {
-                    MyBorderType = BorderTypes.Lines;
+                    MyBorderType = BorderTypes.Solid;
                 }
             }
         }

@@ -573,5 +573,28 @@ namespace LordaNo.VectorDrawing
 			}	
 			return false;
 		}
+
+		/// <summary>
+		/// Tell if the segment A-B crosses the line this strip encloses.
+		/// </summary>
+		/// <param name="A">Start of the segment</param>
+		/// <param name="B">End of the segment</param>
+		/// <param name="InterP">Set to the crossing point when there is one</param>
+		/// <returns>True if the two segments cross.</returns>
+		public bool IntersectsLine(HCPoint A, HCPoint B, ref HCPointD InterP)
+		{
+			double rX = MyPointB.X - MyPointA.X, rY = MyPointB.Y - MyPointA.Y;
+			double sX = B.X - A.X, sY = B.Y - A.Y;
+			double Denom = rX * sY - rY * sX;
+			// Parallel segments never count as crossing.
+			if (Denom == 0)
+				return false;
+			double t = ((A.X - MyPointA.X) * sY - (A.Y - MyPointA.Y) * sX) / Denom;
+			double u = ((A.X - MyPointA.X) * rY - (A.Y - MyPointA.Y) * rX) / Denom;
+			if (t < 0 || t > 1 || u < 0 || u > 1)
+				return false;
+			InterP = new HCPointD(MyPointA.X + t * rX, MyPointA.Y + t * rY);
+			return true;
+		}
 	}
 }

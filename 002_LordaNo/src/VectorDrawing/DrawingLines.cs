@@ -60,7 +60,7 @@ namespace LordaNo.VectorDrawing
 		/// Tell if the shape is closed or not.
 		/// </summary>
 		/// <returns>Always false since they are two independent lines</returns>
-		public bool IsClosed
+		public virtual bool IsClosed
 		{
 			get
 			{
@@ -71,7 +71,7 @@ namespace LordaNo.VectorDrawing
 		/// <summary>
 		/// Pretty useless function.  Prints out a line to the terminal window.  Debug only.
 		/// </summary>
-		public void Close()
+		public virtual void Close()
 		{
 			Tools.WriteLine("Close " + MyLines.Count);
 		}
@@ -146,7 +146,7 @@ namespace LordaNo.VectorDrawing
 		/// Make an exact duplicate of the drawingline.  Used in copying shapes.
 		/// </summary>
 		/// <returns>The duplicate new IDrawingShape</returns>
-		public IDrawingShape Duplicate()
+		public virtual IDrawingShape Duplicate()
 		{
 			DrawingLines NewS;
 			NewS = new DrawingLines();
@@ -557,7 +557,7 @@ namespace LordaNo.VectorDrawing
 		/// <param name="IncludeFills">This parameter is ignored - not used in hand made shapes, but is in regular ones</param>
 		/// <param name="Grab">The grab point that X,Y is in.</param>
 		/// <returns></returns>
-		public int Contains(int X, int Y, bool IncludeFills, out LineGrabs Grab)
+		public virtual int Contains(int X, int Y, bool IncludeFills, out LineGrabs Grab)
 		{
 			Grab = LineGrabs.None;
 			// The first line that matches wins. End-point grabs are checked before the line body,
@@ -588,7 +588,7 @@ namespace LordaNo.VectorDrawing
 		/// Represents a shape as an xml string
 		/// </summary>
 		/// <returns>The part of the Xml string that represents these DrawingLines. (No header, must be a subnode)</returns>
-		public string ToXml()
+		public virtual string ToXml()
 		{
 			HCStringBuilder SB=new  HCStringBuilder();
 			// Each line writes its own indented Line element inside this Lines element, which the

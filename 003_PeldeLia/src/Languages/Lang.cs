@@ -448,9 +448,9 @@ namespace PeldeLia.Languages
             {
                 if (MyCurrentWords == null)
                 {
-                    if (MyLanguages.ContainsKey(HippoSettings.Language))
+                    if (MyLanguages.ContainsKey(DrarevexSettings.Language))
                     {
-                        MyCurrentWords = MyLanguages[HippoSettings.Language];
+                        MyCurrentWords = MyLanguages[DrarevexSettings.Language];
                     }
                     else if (MyLanguages.ContainsKey(LanguageNames.USEnglish))
                     {
@@ -467,9 +467,9 @@ namespace PeldeLia.Languages
 
         public static void Refresh()
         {
-            if (MyLanguages.ContainsKey(HippoSettings.Language))
+            if (MyLanguages.ContainsKey(DrarevexSettings.Language))
             {
-                MyCurrentWords = MyLanguages[HippoSettings.Language];
+                MyCurrentWords = MyLanguages[DrarevexSettings.Language];
             }
             else if (MyLanguages.ContainsKey(LanguageNames.USEnglish))
             {

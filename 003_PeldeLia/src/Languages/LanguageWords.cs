@@ -201,11 +201,11 @@ namespace PeldeLia.Languages
 				Console.WriteLine("Send " + MyName);
 				try
 				{
-					string FN = SoftwareSettings.AppDirectory + "Languages" + Tools.Version.Major + Path.DirectorySeparatorChar + HippoSettings.Language.ToString() + ".xml";
+					string FN = SoftwareSettings.AppDirectory + "Languages" + Tools.Version.Major + Path.DirectorySeparatorChar + DrarevexSettings.Language.ToString() + ".xml";
 					Console.WriteLine("send " + FN);
 					if (File.Exists(FN))
 					{
-						Tools.Feedback(null, "Auto Send!\r\nWeb Language " + HippoSettings.Language.ToString() + "\r\nMachine " + Environment.MachineName + "\r\n" + SoftwareSettings.FullSoftwareName + " " + Tools.Version, HCIO.Load(FN));
+						Tools.Feedback(null, "Auto Send!\r\nWeb Language " + DrarevexSettings.Language.ToString() + "\r\nMachine " + Environment.MachineName + "\r\n" + SoftwareSettings.FullSoftwareName + " " + Tools.Version, HCIO.Load(FN));
 					}
 				}
 				catch (Exception E)

@@ -12,7 +12,7 @@ namespace PeldeLia.Menus
 			Cursor = HCCursor.Hand;
 			// The subscription to a static event keeps this button alive as long as the settings
 			// are.
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 		}
 
 		public override bool OnDoubleClick(){return true;}

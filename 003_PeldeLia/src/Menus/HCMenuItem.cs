@@ -18,7 +18,7 @@ namespace PeldeLia.Menus{
 			Id = NewId;
 			MyImage = NewImage;
 			OnClick += E;
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 		}
 
 		public HCMenuItem(string NewText, string NewId, HCImage NewImage, VObjectString E,
@@ -29,7 +29,7 @@ namespace PeldeLia.Menus{
 			MyImage = NewImage;
 			Shortcut = NewShortcut;
 			OnClick += E;
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 		}
 
 		public HCMenuItem(string NewText, string NewId, HCImage NewImage, VObjectString E,
@@ -41,7 +41,7 @@ namespace PeldeLia.Menus{
 			// Picks the Mac shortcut on the Mac and the other shortcut everywhere else.
 			if(Tools.IsRunningOnMac){Shortcut = NewMacShortcut;}else{Shortcut = NewShortcut;}
 			OnClick += E;
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 		}
 
 		void HippoSettings_OnLanguageChanged()

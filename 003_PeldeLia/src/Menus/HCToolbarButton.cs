@@ -17,7 +17,7 @@ namespace PeldeLia.Menus
 			Cursor = HCCursor.Hand;
 			// Language and icon style events run for the button's whole life; the text and tooltip
 			// title follow them.
-			HippoSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged += new VEmpty(HippoSettings_OnLanguageChanged);
 			ArtColors.OnToolbarIconsChanged += new VEmpty(ArtColors_OnToolbarIconsChanged);
 		}
 

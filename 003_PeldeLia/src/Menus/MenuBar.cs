@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using PeldeLia.Utilities;
 using PeldeLia.Languages;
+using Keys = System.Windows.Forms.Keys;
 
 namespace PeldeLia.Menus
 {
@@ -21,7 +22,7 @@ namespace PeldeLia.Menus
 		public MenuBar(HCForm NewParent)
 		{
 			MyParent = NewParent;
-			HippoSettings.OnLanguageChanged+=new VEmpty(HippoSettings_OnLanguageChanged);
+			DrarevexSettings.OnLanguageChanged+=new VEmpty(HippoSettings_OnLanguageChanged);
 			Art.OnInterfaceSizeChanged+=new VEmpty(Art_OnInterfaceSizeChanged);
 			MyMenu.AddItem(new HCMenuItem("~IconsBigText", "IconsBigText", null, OnIconMenuPress));
 			MyMenu.AddItem(new HCMenuItem("~IconsBigNoText", "IconsBigNoText", null, OnIconMenuPress));

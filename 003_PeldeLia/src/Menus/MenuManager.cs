@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PeldeLia.Utilities;
+using Keys = System.Windows.Forms.Keys;
 
 namespace PeldeLia.Menus{
 	/// <summary>
@@ -30,7 +31,7 @@ namespace PeldeLia.Menus{
 			MyMenuBar.OnSearch += MyToolbar_OnSearch;
 			MyMenuBar.OnShowSearch += MyToolbar_OnShowSearch;
 			Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
-			HippoSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 		}
 		
 		public event IntObjectString OnSearch;
@@ -40,7 +41,7 @@ namespace PeldeLia.Menus{
 		public event VEmpty OnHeightChanged;
 
 		private void HippoSettings_OnLanguageChanged(){
-			if(HippoSettings.Language == Language.Number.ENGLISH){
+			if(DrarevexSettings.Language == LanguageNames.USEnglish){
 				Show("LanguageEditor", false);
 			} else {
 				Show("LanguageEditor", true);
@@ -428,9 +429,9 @@ namespace PeldeLia.Menus{
 				case "BuyFull":
 					// BuyFull
 					if(Tools.IsBeta){
-						Tools.OpenWebBrowser(new Uri("http://www.vendor.example?S=" + SoftwareSettings.SoftwareName + "&P=" + SoftwareSettings.SoftwareName + "Price" + Tools.Version.Major + "&Language=" + HippoSettings.Language));
+						Tools.OpenWebBrowser(new Uri("http://www.vendor.example?S=" + SoftwareSettings.SoftwareName + "&P=" + SoftwareSettings.SoftwareName + "Price" + Tools.Version.Major + "&Language=" + DrarevexSettings.Language));
 					} else {
-						Tools.OpenWebBrowser(new Uri("http://www.vendor.example?S=" + SoftwareSettings.SoftwareName + "&P=" + SoftwareSettings.SoftwareName + "Price" + "&Language=" + HippoSettings.Language));
+						Tools.OpenWebBrowser(new Uri("http://www.vendor.example?S=" + SoftwareSettings.SoftwareName + "&P=" + SoftwareSettings.SoftwareName + "Price" + "&Language=" + DrarevexSettings.Language));
 					}
 					return;
 				case "Mail":
@@ -462,7 +463,7 @@ namespace PeldeLia.Menus{
 			Add("~About", "About", "", ImageManager.Get("Info"), "~TopHelp", new ShortcutKey(), false);
 			// The LanguageEditor item is hidden for English unless on a debug PC. Later language
 			// changes toggle it through HippoSettings_OnLanguageChanged, which has no debug check.
-			if(HippoSettings.Language == Language.Number.ENGLISH && Tools.IsDebugPC == false){
+			if(DrarevexSettings.Language == LanguageNames.USEnglish && Tools.IsDebugPC == false){
 				Show("LanguageEditor", false);
 			}
 		}

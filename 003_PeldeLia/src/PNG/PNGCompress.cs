@@ -6,6 +6,7 @@ using System.Linq;
 
 using PeldeLia.Languages;
 using MonoMac.AppKit;
+using ICSharpCode.SharpZipLib.Zip.Compression;
 
 namespace PeldeLia.PNG
 {

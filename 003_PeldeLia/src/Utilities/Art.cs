@@ -197,7 +197,7 @@ namespace PeldeLia.Utilities {
 				// it does run, it persists the value, recomputes every cached size, then raises
 				// OnInterfaceSizeChanged, all inside one StartRender/EndRender pair.
 				if (Keyboard.F5 && MyInterfaceSize != value) {
-					HippoSettings.StartRender();
+					DrarevexSettings.StartRender();
 					SoftwareSettings.SetInteger("InterfaceSize", value);
 					MyInterfaceSize = value;
 					// The cached sizes must be refreshed before the event fires, because handlers
@@ -206,7 +206,7 @@ namespace PeldeLia.Utilities {
 					if (OnInterfaceSizeChanged != null) {
 						OnInterfaceSizeChanged();
 					}
-					HippoSettings.EndRender();
+					DrarevexSettings.EndRender();
 				}
 			}
 		}

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using PeldeLia.Menus;
+using Keys = System.Windows.Forms.Keys;
 
 namespace PeldeLia.Utilities
 {

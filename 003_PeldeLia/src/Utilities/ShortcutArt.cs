@@ -1,5 +1,6 @@
 using System;
 using PeldeLia.Menus;
+using Keys = System.Windows.Forms.Keys;
 
 namespace PeldeLia.Utilities
 {

@@ -354,6 +354,14 @@ namespace PeldeLia.Xml
                             {
                                 Comment.Append(C);
                             }
+                            else if (P == XMLPosition.InTagName)
+                            {
+                                Element.Append(C);
+                            }
+                            else if (P == XMLPosition.InName)
+                            {
+                                Name.Append(C);
+                            }
                             break;
 
                         case ']':

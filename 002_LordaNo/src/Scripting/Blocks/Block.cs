@@ -96,7 +96,7 @@ namespace LordaNo.Scripting.Blocks
 		{
 			switch (NewSE.ElementType)
 			{
-				case ElementTypes.MultiLineComment:
+				case ElementTypes.Unknown:
 				case ElementTypes.OpenBracket:
 				case ElementTypes.Delete:
 					return AddBlock(new UnknownBlock(this, HelpfulName, NewSE.LineNumber)).AddElement(NewSE, ErrorText);

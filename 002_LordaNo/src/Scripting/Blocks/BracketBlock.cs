@@ -121,7 +121,7 @@ namespace LordaNo.Scripting.Blocks
 							{
 								// Parameter lists must alternate name, comma, name. Any other
 								// token throws, so "(a b)" and "(a,,b)" both fail.
-								if (NewSE.ElementType == ElementTypes.Variable)
+								if (NewSE.ElementType == ElementTypes.Unknown)
 								{
 									Position = 1;
 									base.AddElement(NewSE, ErrorText);
@@ -232,7 +232,7 @@ namespace LordaNo.Scripting.Blocks
 										}
 										else
 										{
-											if (NewSE.ElementType == ElementTypes.Variable ||
+											if (NewSE.ElementType == ElementTypes.Unknown ||
 												NewSE.ElementType == ElementTypes.OpenBracket)
 											{
 												// A leading variable or bracket may start a for-in
@@ -320,7 +320,7 @@ namespace LordaNo.Scripting.Blocks
 								case 4:
 									{
 										{
-											if (NewSE.ElementType == ElementTypes.Variable ||
+											if (NewSE.ElementType == ElementTypes.Unknown ||
 												NewSE.ElementType == ElementTypes.OpenBracket)
 											{
 												BaseExpression = new UnknownBlock(this, HelpfulName, NewSE.LineNumber);

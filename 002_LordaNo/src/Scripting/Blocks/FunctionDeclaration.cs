@@ -55,7 +55,7 @@ namespace LordaNo.Scripting.Blocks
 			switch (Position)
 			{
 				case 0:
-					if (NewSE.ElementType == ElementTypes.Variable)
+					if (NewSE.ElementType == ElementTypes.Unknown)
 					{
 						FunctionName = NewSE.Value;
 						Position++;

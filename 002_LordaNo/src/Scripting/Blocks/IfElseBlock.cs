@@ -6,7 +6,6 @@ using LordaNo.Scripting;
 using LordaNo.Scripting.Blocks;
 using LordaNo.Scripting.Objects;
 using LordaNo.Scripting.Objects.Errors;
-using LordaNo.Scripting.Objects.PrimitiveObjects;
 
 namespace LordaNo.Scripting.Blocks
 {

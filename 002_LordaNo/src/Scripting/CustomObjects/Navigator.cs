@@ -1,3 +1,4 @@
+using Core = PeldeLia;
 using System;
 using LordaNo.Scripting.Objects;
 

@@ -5,9 +5,7 @@ using PeldeLia.Xml;
 using LordaNo;
 using LordaNo.Animation;
 using LordaNo.Scripting.Blocks;
-using LordaNo.Scripting.ExpressionItems;
 using LordaNo.Scripting.Objects;
-using LordaNo.Scripting.Serializer;
 
 namespace LordaNo.Scripting.CustomObjects
 {

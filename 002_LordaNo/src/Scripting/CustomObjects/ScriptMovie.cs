@@ -441,7 +441,7 @@ namespace LordaNo.Scripting.CustomObjects
 				ILibraryItem XMLValue = MyMovie.Library[Name];
 				// Only library XML items whose LinkFile is not None can be opened. Anything else,
 				// including an unknown name, records ErrorXMLNotFound and starts no thread.
-				if ((XMLValue != null) && (XMLValue.Type == LibraryItemTypes.XMLFile) && (((XMLFile)XMLValue).LinkFile != LinkClicks.None))
+				if ((XMLValue != null) && (XMLValue.Type == LibraryItemTypes.XMLFile) && (((XMLFile)XMLValue).LinkFile != LinkOnlyFileTypes.None))
 					HCSafeThread.Start(new VObject(TOpenXML), new object[2] { Name, Function });
 				else
 					AddError(Lang.Get("ErrorXMLNotFound", Name));
@@ -2182,7 +2182,7 @@ namespace LordaNo.Scripting.CustomObjects
 				ImageViewer NewViewer = (ImageViewer)GetScriptObject(ScriptId);
 				ImageViewerState NewValue = NewViewer.GetIdDetails(ScriptId);
 				NewValue.CurrentPlaying = true;
-				if (NewValue.CurrentState == ImageViewerStates.Wait)
+				if (NewValue.CurrentState == ImageViewState.Waiting)
 					NewValue.CurrentStateTime = NewViewer.WaitLength;
 			}
 		}

@@ -1,3 +1,5 @@
+using Core = PeldeLia;
+using LordaNo.Scripting.Objects;
 using System.Collections.Generic;
 
 namespace LordaNo.Scripting.CustomObjects

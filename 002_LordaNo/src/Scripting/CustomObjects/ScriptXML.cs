@@ -1,3 +1,4 @@
+using Core = PeldeLia;
 using System;
 using LordaNo.Scripting.Objects;
 using PeldeLia;
@@ -65,9 +66,9 @@ namespace LordaNo.Scripting.CustomObjects
             {
                 try
                 {
-                    // The download may overwrite status by reference, so the next check sees its
-                    // result.
-                    Text = Core.Tools.DownloadText(NewUrl, "GET", null, ref MyStatus);
+                    // The download sets status through its out parameter, so the next check sees
+                    // its result.
+                    Text = Core.Tools.DownloadText(NewUrl, "GET", null, out MyStatus);
                 }
                 catch (Exception ex)
                 {

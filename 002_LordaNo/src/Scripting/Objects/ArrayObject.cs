@@ -282,7 +282,7 @@ namespace LordaNo.Scripting.Objects
                     Sorted = false;
                     for (int i = 0; i < this.Items.Count - 1; i++)
                     {
-                        Value = function.apply(this, (ScriptObject)Items[i], (ScriptObject)Items[i + 1]);
+                        Value = function.call(this, (ScriptObject)Items[i], (ScriptObject)Items[i + 1]);
                         if (Value.className == "Number" && Evaluate.GetInt(Value) > 0)
                         {
                             Value = (ScriptObject)Items[i];

@@ -606,9 +606,7 @@ namespace LordaNo.Scripting.Objects {
             // params array.
             for (i = start; i < TargetLength - 1; i++)
             {
-                // With start 1 this compares the slot index, not the script argument index,
-                // against argArray.Length.
-                if (i < argArray.Length)
+                if (i - start < argArray.Length)
                 {
                     args[i] = argArray[i - start];
                 }

@@ -1,6 +1,5 @@
 using System;
 using LordaNo.Scripting.Objects.Errors;
-using LordaNo.VisualClasses;
 using PeldeLia;
 using PeldeLia.Languages;
 

@@ -1,5 +1,5 @@
+using Core = PeldeLia;
 using System;
-using LordaNo.Scripting.Commands;
 
 namespace LordaNo.Scripting.Objects {
   /// <summary>

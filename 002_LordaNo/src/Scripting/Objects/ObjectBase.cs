@@ -1,9 +1,9 @@
+using Core = PeldeLia;
 using System;
 using System.Collections;
 using PeldeLia.Languages;
 using LordaNo.Scripting;
 using LordaNo.Scripting.Objects.Errors;
-using LordaNo.Scripting.Commands;
 
 namespace LordaNo.Scripting.Objects {
 

@@ -1,3 +1,4 @@
+using Core = PeldeLia;
 using System;
 using System.Reflection;
 
@@ -57,7 +58,7 @@ namespace LordaNo.Scripting.Objects {
         if (thisArg == null) {
           // With no receiver, Global's Type object is passed as the target, which reflection
           // accepts only when the setter is static.
-          P.SetValue(typeof(Container.Global), NewValue, null);
+          P.SetValue(typeof(Global), NewValue, null);
         } else {
           P.SetValue(thisArg, NewValue, null);
         }

@@ -19,5 +19,12 @@ namespace LordaNo.Scripting.Objects
 		{
 			RB[Name]=NewValue;
 		}
+		/// <summary>
+		/// Takes no prototype, since its members are the variables in scope and no type is
+		/// registered under its class name.
+		/// </summary>
+		public override void initialise(RunBlock RB)
+		{
+		}
 	}
 }

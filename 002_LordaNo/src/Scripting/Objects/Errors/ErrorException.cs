@@ -1,3 +1,4 @@
+using Core = PeldeLia;
 using System;
 
 namespace LordaNo.Scripting.Objects.Errors

@@ -1,3 +1,4 @@
+using Core = PeldeLia;
 using System.Text;
 
 namespace LordaNo.Scripting.Objects.Errors

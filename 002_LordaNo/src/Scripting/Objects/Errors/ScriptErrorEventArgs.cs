@@ -1,3 +1,4 @@
+using Core = PeldeLia;
 using System;
 using System.Collections.Generic;
 using PeldeLia.Languages;
