@@ -73,9 +73,9 @@ namespace DalraNia.Exporters
             // movi list header.
             int datSize = (frameBufferSize + 8) * frameCount + 12;
 
-            // 304 is the fixed count of header bytes between the RIFF size field and the movi
+            // 204 is the fixed count of header bytes between the RIFF size field and the movi
             // list.
-            int riffChunkSize = 304 + datSize + idxSize;
+            int riffChunkSize = 204 + datSize + idxSize;
 
             ccOut("RIFF");
             dWordOut(riffChunkSize);
@@ -190,9 +190,6 @@ namespace DalraNia.Exporters
                                     setPixel(x, y, d[1], d[2], d[3]);
                                     d += 4;
                                 }
-                                // On the Mac each row carries 32 extra bytes after its pixels,
-                                // which are skipped here.
-                                if (Tools.IsRunningOnMac) { d += 32; }
                             }
                             NewImage.ReleasePointerToData();
                         }

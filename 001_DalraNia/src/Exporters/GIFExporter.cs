@@ -61,7 +61,7 @@ namespace DalraNia.Exporters
                 // This block makes the GIF loop; it is written once, after the file's opening
                 // header bytes.
                 byte[] ExtensionBytes = new byte[19]; //Netscape loop frames
-                byte[] FrameBytes = new byte[] { 33, 249, 4, 9, 10, 3, 255, 0 };
+                byte[] FrameBytes = new byte[] { 33, 249, 4, 9, 10, 0, 255, 0 };
                 byte[] ImageBytes;
 
                 //Netscape loop frames
@@ -91,7 +91,7 @@ namespace DalraNia.Exporters
                 FrameBytes[2] = 0x04;
                 FrameBytes[3] = 9;
                 FrameBytes[4] = 10;
-                FrameBytes[5] = 0x03;
+                FrameBytes[5] = 0x00;
                 FrameBytes[6] = 0xFF;
                 FrameBytes[7] = 0;
 

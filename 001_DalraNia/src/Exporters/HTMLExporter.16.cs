@@ -467,8 +467,9 @@ namespace DalraNia.Exporters
 		
 		/// <summary>
 		/// Returns the two trailing arguments, a font size and a border width, for non-group items.
-		/// A negative font size is written for text scale types other than Fill and None. When
-		/// ItemId is given, the size is read from the script variable ItemId+"FontSize" instead.
+		/// A negative font size is written for text scale types other than TextScaleMovie and
+		/// TextScaleNone. When ItemId is given, the size is read from the script variable
+		/// ItemId+"FontSize" instead.
 		/// </summary>
 		private static string FontBorderParams(ILibraryItem Item, String ItemId)
 		{
@@ -481,7 +482,7 @@ namespace DalraNia.Exporters
 				Text Txt = (Text)Item;
 				if (Txt.ConvertToImage)
 					builder.Append(",0,0");
-				else if (Txt.TextScale == TextScaleTypes.TextScaleFrame)
+				else if (Txt.TextScale == TextScaleTypes.TextScaleMovie)
 					builder.Append("," + ToDoubleString(Txt.Font.FontSize) + ",0");
 				else if (Txt.TextScale == TextScaleTypes.TextScaleNone)
 					builder.Append(",0,0");
@@ -493,14 +494,14 @@ namespace DalraNia.Exporters
 				TextBox TB = (TextBox)Item;
 				if (!String.IsNullOrEmpty(ItemId))
 				{
-					if (TB.TextScale == TextScaleTypes.TextScaleFrame)
+					if (TB.TextScale == TextScaleTypes.TextScaleMovie)
 						builder.Append("," + ItemId + "FontSize,0");
 					else if (TB.TextScale == TextScaleTypes.TextScaleNone)
 						builder.Append(",0,0");
 					else
 						builder.Append(",-" + ItemId + "FontSize,0");
 				}
-				else if (TB.TextScale == TextScaleTypes.TextScaleFrame)
+				else if (TB.TextScale == TextScaleTypes.TextScaleMovie)
 					builder.Append("," + ToDoubleString(TB.Font.FontSize) + ",0");
 				else if (TB.TextScale == TextScaleTypes.TextScaleNone)
 					builder.Append(",0,0");

@@ -92,9 +92,9 @@ namespace DalraNia.Exporters
                         }
                         var Item = MyMovie.Library[ImageIterator.Current.Key];
 
-                        // Plain image or shape entries whose library item is neither a movie nor a
-                        // GIF load as button faces under the Button_ prefix.
-                        if ((ImageIterator.Current.Value.ItemType == LibraryItemTypes.Image || ImageIterator.Current.Value.ItemType == LibraryItemTypes.Button) && Item.Type != LibraryItemTypes.Video && Item.Type != LibraryItemTypes.GIF)
+                        // Button and toggle entries load their faces under the Button_ prefix,
+                        // the name PNGRender.Button saves them with.
+                        if ((ImageIterator.Current.Value.ItemType == LibraryItemTypes.Button || ImageIterator.Current.Value.ItemType == LibraryItemTypes.ToggleButton) && Item.Type != LibraryItemTypes.Video && Item.Type != LibraryItemTypes.GIF)
                         {
                             // Repeated buttons are left out and add nothing to Total, so no
                             // completion callback is expected for them.
@@ -107,9 +107,9 @@ namespace DalraNia.Exporters
                         else
                         {
                             Output.Append(string.Empty + GetVariableName("Total") + "++;" + E);
-                            if (InSVG || ImageIterator.Current.Value.ItemType == LibraryItemTypes.ToggleButton)
+                            if (InSVG || ImageIterator.Current.Value.ItemType == LibraryItemTypes.Text)
                             {
-                                // Under the SVG guard, and for button shapes, the file name
+                                // Under the SVG guard, and for text drawn as images, the file name
                                 // carries the item type as its prefix.
                                 Output.Append("B+=\"" + GetFunctionName("LoadImage") + "(MF+\\\"" + ImageIterator.Current.Value.ItemType + "_" + GetImageFilename(ImageIterator.Current.Key, ImageIterator.Current.Value.ImageExport) + "\\\",true,false);" + ER + "\";" + E);
                             }
@@ -143,7 +143,7 @@ namespace DalraNia.Exporters
                     if (ImageIterator.Current.Value.Preload)
                     {
                         var Item = MyMovie.Library[ImageIterator.Current.Key];
-                        if ((ImageIterator.Current.Value.ItemType == LibraryItemTypes.Image || ImageIterator.Current.Value.ItemType == LibraryItemTypes.Button) && Item.Type != LibraryItemTypes.Video && Item.Type != LibraryItemTypes.GIF)
+                        if ((ImageIterator.Current.Value.ItemType == LibraryItemTypes.Button || ImageIterator.Current.Value.ItemType == LibraryItemTypes.ToggleButton) && Item.Type != LibraryItemTypes.Video && Item.Type != LibraryItemTypes.GIF)
                         {
                             if (!RepeatButtons.ContainsKey(ImageIterator.Current.Key))
                             {

@@ -1,0 +1,132 @@
+using System;
+using PeldeLia;
+using PeldeLia.Menus;
+using PeldeLia.Utilities;
+using Xunit;
+using Keys = System.Windows.Forms.Keys;
+
+namespace Tests.Base
+{
+    public class KeyTests
+    {
+        // Delivers one key as HCBaseForm/HCForm do: held keys in KeyboardInfo, ProcessCmdKey first, else KeyDown and KeyPress.
+        static void Press(HCTextBox Box, char Char, Keys Key, params Keys[] Held)
+        {
+            foreach (var K in Held) KeyboardInfo.AddKey(K);
+            KeyboardInfo.AddKey(Key);
+            try
+            {
+                var E = new HCKeyEvent(Char, KeyboardInfo.GetKeys());
+                if (!Box.ProcessCmdKey(E.Key))
+                {
+                    Box.OnKeyDown(E);
+                    Box.OnKeyPress(E);
+                }
+                Box.OnKeyUp(E);
+            }
+            finally
+            {
+                KeyboardInfo.ClearKeys();
+            }
+        }
+
+        static void Type(HCTextBox Box, string Text)
+        {
+            foreach (char C in Text) Press(Box, C, Keys.A + (char.ToUpper(C) - 'A'));
+        }
+
+        // Job: typing, backspace, a Shift selection replaced by a key, then Command+Z / Command+Y.
+        [Fact]
+        public void TextBox_TypeSelectUndo()
+        {
+            var Box = new HCTextBox();
+            Type(Box, "abc");
+            Press(Box, '\u007f', Keys.Back);
+            Assert.Equal("ab", Box.Text);
+            Press(Box, '\uf702', Keys.Left, Keys.ShiftKey);
+            Assert.Equal("b", Box.SelectedText);
+            Type(Box, "X");
+            Assert.Equal("aX", Box.Text);
+            Press(Box, 'z', Keys.Z, Keys.LWin);
+            Assert.Equal("ab", Box.Text);
+            Press(Box, 'y', Keys.Y, Keys.LWin);
+            Assert.Equal("aX", Box.Text);
+        }
+
+        // Editing rules: Enter and backspace in multiline, MaxLength, key filters, read-only, select all.
+        [Fact]
+        public void TextBox_EditingRules()
+        {
+            var Box = new HCTextBox { Multiline = true };
+            Type(Box, "ab");
+            Press(Box, '\r', Keys.Return);
+            Type(Box, "c");
+            Assert.Equal("ab\r\nc", Box.Text);
+            Press(Box, '\uf702', Keys.Left);
+            Press(Box, '\u007f', Keys.Back);
+            Assert.Equal("abc", Box.Text);
+
+            var Single = new HCTextBox { MaxLength = 3 };
+            int Entered = 0;
+            Single.OnEnterPressed += S => Entered++;
+            Type(Single, "abcd");
+            Press(Single, '\r', Keys.Return);
+            Assert.Equal("abc", Single.Text);
+            Assert.Equal(1, Entered);
+            Press(Single, 'a', Keys.A, Keys.LWin);
+            Type(Single, "z");
+            Assert.Equal("z", Single.Text);
+
+            var Number = new HCTextBox { KeyboardType = KeyboardTypes.Number };
+            Type(Number, "a");
+            Press(Number, '5', Keys.D5);
+            Assert.Equal("5", Number.Text);
+
+            var Locked = new HCTextBox { Text = "keep", ReadOnly = true };
+            Type(Locked, "x");
+            Press(Locked, '\u007f', Keys.Back);
+            Assert.Equal("keep", Locked.Text);
+        }
+
+        // Job: Command+C in one box and Command+V in another go through HCClipboard; Command+X cuts.
+        [Fact]
+        public void TextBox_CutCopyPaste()
+        {
+            var From = new HCTextBox { Text = "hello" };
+            var To = new HCTextBox();
+            Press(From, 'a', Keys.A, Keys.LWin);
+            Press(From, 'c', Keys.C, Keys.LWin);
+            Assert.Equal("hello", HCClipboard.GetText());
+            Press(To, 'v', Keys.V, Keys.LWin);
+            Press(To, 'v', Keys.V, Keys.LWin);
+            Assert.Equal("hellohello", To.Text);
+            Press(From, 'x', Keys.X, Keys.LWin);
+            Assert.Equal("", From.Text);
+            Assert.True(HCClipboard.ContainsText());
+        }
+
+        // ShortcutKey rules: parsing, order-free equality, modifier aliases, removal and the Is* helpers.
+        [Fact]
+        public void ShortcutKey_Rules()
+        {
+            var Save = new ShortcutKey(" control + Shift+s");
+            Assert.Equal(new ShortcutKey(Keys.S, Keys.ShiftKey, Keys.LWin), Save);
+            Assert.Equal(Save.GetHashCode(), new ShortcutKey(Keys.Shift, Keys.Control, Keys.S).GetHashCode());
+            Assert.True(ShortcutKey.ControlC == new ShortcutKey(Keys.ControlKey, Keys.C));
+            Assert.True(ShortcutKey.ControlC != new ShortcutKey(Keys.Control, Keys.Shift, Keys.C));
+            Assert.True(ShortcutKey.ControlC != ShortcutKey.ControlV);
+            Assert.True(Save.Contains(Keys.ControlKey) && Save.Contains("shift") && !Save.Contains(Keys.Alt));
+            var Bare = Save.Duplicate();
+            Bare.RemoveModifiers();
+            Assert.Equal(Keys.S, Bare.GetFirstKey());
+            Assert.Equal(3, Save.Key.Length);
+            Save.Remove(Keys.Shift);
+            Assert.Equal("Control+S", Save.ToString());
+            Assert.True(new ShortcutKey(Keys.Back).IsDelete && new ShortcutKey(Keys.ShiftKey, Keys.Tab).IsShiftTab);
+            Assert.False(new ShortcutKey(Keys.Shift, Keys.Tab).IsTab);
+            Assert.True(new ShortcutKey().IsEmpty && new ShortcutKey() == new ShortcutKey(new Keys[0]));
+            Assert.Equal(Keys.None, new ShortcutKey().GetFirstKey());
+            Assert.Throws<ArgumentException>(() => new ShortcutKey("Control+Nope"));
+        }
+    }
+}
