@@ -35,8 +35,8 @@ namespace DalraNia.Exporters
 		{
 			HCStringBuilder Out = new HCStringBuilder();
 
-			// The bar shows for a Pro loader only when it is enabled and at least 5 by 5 pixels; a
-			// Progress loader always shows it. LoaderToCSS repeats this test, and the two must
+			// The bar shows for a Custom loader only when it is enabled and at least 5 by 5 pixels; a
+			// Basic loader always shows it. LoaderToCSS repeats this test, and the two must
 			// agree.
 			bool Bar = MyLoader.ShowLoaderBar && MyLoader.LoaderType == LoaderTypes.Custom && (MyLoader.LoaderBarSize.X >= 5 && MyLoader.LoaderBarSize.Y >= 5) ? true : (MyLoader.LoaderType == LoaderTypes.Basic ? true : false);
 			bool Percentage = MyLoader.ShowLoaderPercentage && MyLoader.LoaderType == LoaderTypes.Custom;
@@ -261,7 +261,7 @@ namespace DalraNia.Exporters
 				HCColor BarColor = MyLoader.LoaderBarColor;
 				HCColor BarBack = MyLoader.LoaderBarBackColor;
 
-				// A Progress loader ignores its own colours and derives them from the page
+				// A Basic loader ignores its own colours and derives them from the page
 				// background. A background averaging below 128 counts as dark, and its bar is
 				// drawn lighter; for example (40,40,40) averages 40, so the border is adjusted by
 				// +60 and the bar by +30.
@@ -297,7 +297,7 @@ namespace DalraNia.Exporters
 
 				Out.Append(".LoaderBorder{width:" + W + "px;height:" + H + "px;background-color:" + Tools.FromColor(BarBack) + ";");
 
-				// Non-Pro loaders always get a 2 px border; a Pro loader gets one only when its
+				// Non-Custom loaders always get a 2 px border; a Custom loader gets one only when its
 				// border width is above zero.
 				if(MyLoader.LoaderType != LoaderTypes.Custom || MyLoader.LoaderBarBorderWidth > 0)
 				{

@@ -50,7 +50,7 @@ namespace DalraNia.Exporters
                 {
                     if (MyScene[L].HasVisibleSprites())
                     {
-                        // When ChangeName is Change, each layer with visible sprites is wrapped in
+                        // When ChangeName is Timeline, each layer with visible sprites is wrapped in
                         // its own span, which is closed after that layer's sprites.
                         if (MyMovie.ChangeName == ISceneNames.Timeline)
                         {

@@ -745,7 +745,7 @@ namespace DalraNia.Exporters
 									Functions.Append("B+=\""+("InnerB.style.height=InnerHeight+"+GetVariableName("PX")+";")+ER+"\";"+E);
 									break;
 								case ImageViewTransition.FlipHorizontal:
-									// Reveal shrinks A toward the center during the first half and
+									// FlipHorizontal shrinks A toward the center during the first half and
 									// grows B from the center during the second half. At Tran 0.25
 									// with InnerWidth 200, A is 100 wide at left padding+50.
 									Functions.Append("B+=\""+("if(Tran<.5){")+ER+"\";"+E);

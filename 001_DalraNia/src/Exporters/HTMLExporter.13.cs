@@ -30,8 +30,8 @@ namespace DalraNia.Exporters {
 				FullscreenStyles = "html:fullscreen{background-color:" + BackgroundColor + ";}html:-moz-full-screen{background-color:" + BackgroundColor + ";}html:-webkit-full-screen{background-color:" + BackgroundColor + ";}";
 			}
 			
-			// NoScaleY hides only horizontal overflow so the page can scroll vertically; NoScaleX
-			// does the reverse, and every other scale mode hides both.
+			// VerticalDocument hides only horizontal overflow so the page can scroll vertically;
+			// HorizontalDocument does the reverse, and every other scale mode hides both.
 			if (MyMovie.Scale == MovieScale.VerticalDocument) {
 				StyleHTML.Append("body{margin:0;overflow-x:hidden;background-color:" + BackgroundColor + ";}" + FullscreenStyles + ER + "\";" + E);
 			}

@@ -655,7 +655,7 @@ namespace DalraNia.Exporters
 							else if(T.Type == LibraryItemTypes.Button || T.Type == LibraryItemTypes.ToggleButton)
 							{
 								Button CurrentButton = (Button)T;
-								// Only CSS-filled buttons get colour and border rules. Image
+								// Only HTML-filled buttons get colour and border rules. Image
 								// buttons fall to the branch below, which sets only the cursor.
 								if(CurrentButton.FillType == ButtonFillTypes.HTML)
 								{

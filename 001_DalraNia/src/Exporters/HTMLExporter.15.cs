@@ -219,7 +219,7 @@ namespace DalraNia.Exporters
 									// Sounds and animated GIFs get no placement code here. Sounds
 									// are handled in the IntTime switch below.
 									if ((item.Type != LibraryItemTypes.Sound) && (item.Type != LibraryItemTypes.SoundLink) && (item.Type != LibraryItemTypes.Ogg)) {
-										// Vector items get a Y zoom multiplier of 0, so every Y
+										// Line items get a Y zoom multiplier of 0, so every Y
 										// zoom value emitted for them is 0. Other items scale zoom
 										// by 100.
 										if (item.Type == LibraryItemTypes.Line) {

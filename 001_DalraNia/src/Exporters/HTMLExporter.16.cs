@@ -416,7 +416,7 @@ namespace DalraNia.Exporters
 					break;
 				case RotationDirection.Shortest:
 					
-					// A is the sweep going up from StartAngle and B the sweep going down; Closest
+					// A is the sweep going up from StartAngle and B the sweep going down; Shortest
 					// takes whichever is shorter. Example: from 10 to 350, A is 340 and B is 20,
 					// so Dir is false and the sweep becomes -20.
 					if (EndAngle > StartAngle)
@@ -434,7 +434,7 @@ namespace DalraNia.Exporters
 					
 					break;
 				case RotationDirection.Longest:
-					// ForceAnticlockwise uses the same A and B as Closest but with each comparison
+					// Longest uses the same A and B as Shortest but with each comparison
 					// reversed, so it picks the longer sweep.
 					if (EndAngle > StartAngle)
 					{

@@ -232,7 +232,7 @@ namespace DalraNia.Exporters
                                         HasCursorNone = true;
                                     }
 
-                                    // SVG buttons need no bitmap. MouseOver buttons export their
+                                    // HTML buttons need no bitmap. Image buttons export their
                                     // separate state images instead of a single image named after
                                     // the item.
                                     if (b.FillType != ButtonFillTypes.HTML)

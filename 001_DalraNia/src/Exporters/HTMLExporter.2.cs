@@ -158,7 +158,7 @@ namespace DalraNia.Exporters
 				case MovieScale.VerticalDocument:
 				case MovieScale.HorizontalDocument:
 					// One scale taken from the width is applied to both axes, matching OnResize,
-					// which derives the page height from the width for ExactFit.
+					// which derives the page height from the width for VerticalDocument.
 					MyData.Append("B+=\"var Scale=("+GetVariableName("PageWidth")+"/"+MyMovie.Width+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X=Mouse.X/Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=Mouse.Y/Scale;"+ER+"\";"+E);
@@ -236,7 +236,7 @@ namespace DalraNia.Exporters
 					MyData.Append("B+=\"Mouse.X/=Scale;"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.Y=(Mouse.Y-("+GetVariableName("PageHeight")+"-(Scale*"+MyMovie.Height+"))/2)/Scale;"+ER+"\";"+E);
 					break;
-				// NoBorder variants use min of the two ratios, where ShowAll variants use max.
+				// Fit variants use min of the two ratios, where Fill variants use max.
 				case MovieScale.FitTopLeft:
 					MyData.Append("B+=\"var Scale=Math.min("+GetVariableName("PageWidth")+"/"+MyMovie.Width+","+GetVariableName("PageHeight")+"/"+MyMovie.Height+");"+ER+"\";"+E);
 					MyData.Append("B+=\"Mouse.X/=Scale;"+ER+"\";"+E);
@@ -394,7 +394,7 @@ namespace DalraNia.Exporters
 										GetVariableName("LastHeight") + "=" + GetVariableName("PageHeight") + ";}"+ER+"\"" +
 										";"+E);
 					break;
-				// The reverse of ExactFit: the height is measured and the width derived. Example:
+				// The reverse of VerticalDocument: the height is measured and the width derived. Example:
 				// movie 800x600, page height 600 gives PageWidth 600*1.3333=800.
 				case MovieScale.HorizontalDocument:
 					MyData.Append("B+=\"function "+GetFunctionName("OnResize")+"() {"+GetVariableName("PageHeight")+

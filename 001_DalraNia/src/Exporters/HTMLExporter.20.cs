@@ -135,7 +135,7 @@ namespace DalraNia.Exporters
                     HtmlBuilder.Append("B+=\"X=(" + GetVariableName("PageWidth") + "-(" + MyMovie.Width + "*" + GetVariableName("PScale") + "))/2+(X*" + GetVariableName("PScale") + ");Y=(" + GetVariableName("PageHeight") + "-(" + MyMovie.Height + "*" + GetVariableName("PScale") + "))/2+(Y*" + GetVariableName("PScale") + ");" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                // The ShowAll modes share one pattern. PScale is the smaller ratio. When clipping,
+                // The Fit modes share one pattern. PScale is the smaller ratio. When clipping,
                 // the scene element is placed by ShowScene and sprites are only scaled. Otherwise
                 // the offset for that alignment is added to the scaled coordinates here.
                 case MovieScale.FitTopLeft:
@@ -234,7 +234,7 @@ namespace DalraNia.Exporters
                     }
                     HtmlBuilder.Append("B+=\"FontSize*=" + GetVariableName("PScale") + ";BorderWidth*=" + GetVariableName("PScale") + ";Width*=" + GetVariableName("PScale") + ";Height*=" + GetVariableName("PScale") + ";" + ER + "\";" + E);
                     break;
-                // The ShowAll Center modes do not scale. They only shift sprites by all or half of
+                // The unscaled anchor modes do not scale. They only shift sprites by all or half of
                 // the spare page space, and only when not clipping. When clipping, ShowScene
                 // places the scene element instead.
                 case MovieScale.Top:
@@ -543,7 +543,7 @@ namespace DalraNia.Exporters
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                // The other ShowAll modes follow the same pattern. When clipping, the container is
+                // The other Fit modes follow the same pattern. When clipping, the container is
                 // the movie scaled by the smaller ratio, placed at that mode's corner or edge.
                 // Otherwise it covers the page.
                 case MovieScale.FitTopLeft:
@@ -619,7 +619,7 @@ namespace DalraNia.Exporters
                     HtmlBuilder.Append("B+=\"Div.style.cssText=\\\"left:0px;top:0px;width:\\\"+" + GetVariableName("PageWidth") + "+\\\"px;height:\\\"+" + GetVariableName("PageHeight") + "+\\\"px;display:block;overflow:hidden;\\\";" + ER + "\";" + E);
                     HtmlBuilder.Append("B+=\"}" + ER + "\";" + E);
                     break;
-                // The unscaled ShowAll Center modes place a container the size of the movie,
+                // The unscaled anchor modes place a container the size of the movie,
                 // offset by all or half of the spare page space, which matches the sprite offsets
                 // used when not clipping.
                 case MovieScale.Top:

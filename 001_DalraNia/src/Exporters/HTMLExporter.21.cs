@@ -111,9 +111,9 @@ namespace DalraNia.Exporters
 			int W = MyMovie.Width;
 			int H = MyMovie.Height;
 
-			// The frame size follows the movie's aspect setting. With Ratio4v3 and W = 640, H
-			// becomes 480; with Ratio3v4 and H = 480, W becomes 640. Any other scale keeps the
-			// stored width and height.
+			// The frame size follows the movie's aspect setting. With VerticalDocument and
+			// W = 640, H becomes 480; with HorizontalDocument and H = 480, W becomes 640. Any other
+			// scale keeps the stored width and height.
 			switch(MyMovie.Scale)
 			{
 				case MovieScale.VerticalDocument: H = (int)(W * 0.75); break;

@@ -127,8 +127,8 @@ namespace DalraNia.Exporters
                             {
 
                                 case LibraryItemTypes.Button:
-                                // SMButton items are cast to Button, so the shared handler code
-                                // relies on SMButton being a Button.
+                                // ToggleButton items are cast to Button, so the shared handler code
+                                // relies on ToggleButton being a Button.
                                 case LibraryItemTypes.ToggleButton:
                                     {
                                         Button B = ((Button)MyLibraryItem);
@@ -253,7 +253,7 @@ namespace DalraNia.Exporters
                                     }
                                     break;
                                 case LibraryItemTypes.InputText:
-                                // TextArea and InputPassword are cast to InputText and share its
+                                // InputMultilineText and InputPassword are cast to InputText and share its
                                 // handler set.
                                 case LibraryItemTypes.InputMultilineText:
                                 case LibraryItemTypes.InputPassword:

@@ -25,7 +25,7 @@ namespace DalraNia.Exporters
 				case MovieScale.None:
 					return new String[] { "0", "0", GetVariableName("PageWidth"), GetVariableName("PageHeight") };
 				case MovieScale.Fit:
-					// The Height* modes take the smaller of the two page-to-movie ratios, so the
+					// The Fit modes take the smaller of the two page-to-movie ratios, so the
 					// whole movie fits inside the page. For a 1000x600 page and an 800x400 movie,
 					// Ratio = min(1.25, 1.5) = 1.25, x = (1000-1000)/-2 = 0, y = (600-500)/-2 =
 					// -50, width = 1000/1.25 = 800 and height = 600/1.25 = 480.
@@ -58,7 +58,7 @@ namespace DalraNia.Exporters
 					Ratio = "Math.min(" + GetVariableName("PageWidth") + "/" + MyMovie.Width + "," + GetVariableName("PageHeight") + "/" + MyMovie.Height + ")";
 					return new String[] { "((" + GetVariableName("PageWidth") + "-(" + Ratio + "*" + MyMovie.Width + "))/-1)", "((" + GetVariableName("PageHeight") + "-(" + Ratio + "*" + MyMovie.Height + "))/-2)", GetVariableName("PageWidth") + "/" + Ratio, GetVariableName("PageHeight") + "/" + Ratio };
 				case MovieScale.Fill:
-					// The Width* modes take the larger ratio instead, so the movie covers the
+					// The Fill modes take the larger ratio instead, so the movie covers the
 					// whole page and the overflow is cropped. With the same 1000x600 page and
 					// 800x400 movie, Ratio = max(1.25, 1.5) = 1.5, x = (1000-1200)/-2 = 100 and
 					// width = 1000/1.5 ≈ 667.

@@ -28,9 +28,9 @@ namespace DalraNia.Exporters
 					HCImage MyImage = (HCImage)MyItem.Value;
 					if (MyImage != null)//3
 					{
-						// The three FillStretch modes skip this reset. cssText replaces every
+						// The three Tile modes skip this reset. cssText replaces every
 						// inline style, so it clears left, top, width and height left over from
-						// the previous resize. The stretch modes instead set display alone and
+						// the previous resize. The tile modes instead set display alone and
 						// keep their other styles.
 						if (MyMovie.BackgroundImageScale != BackImageScale.TileHorizontal &&
 							MyMovie.BackgroundImageScale != BackImageScale.TileVertical &&
@@ -106,9 +106,9 @@ namespace DalraNia.Exporters
 							case BackImageScale.Left:
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.top=((" + GetVariableName("PageHeight") + "-" + MyImage.Height + ")/2)+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								break;
-							// FitInProportionX, FitProportionalX and the ...LeftTop and
-							// ...LeftBottom variants set no left value. After the display reset
-							// above, left falls back to whatever the stylesheet gives.
+							// The ...TopLeft, ...BottomLeft and ...Left variants set no left value.
+							// After the display reset above, left falls back to whatever the
+							// stylesheet gives.
 							case BackImageScale.FitTopLeft:
 								Sb.Append("B+=\"var BIZoom=Math.min(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
@@ -122,10 +122,8 @@ namespace DalraNia.Exporters
 								break;
 							case BackImageScale.FitTopRight:
 								Sb.Append("B+=\"var BIZoom=Math.min(" + GetVariableName("PageWidth") + "/" + MyImage.Width + ", " + GetVariableName("PageHeight") + "/" + MyImage.Height + ");" + ER + "\";" + E);
-								// In this mode and the other ...CenterTop, ...CenterCenter and
-								// ...CenterBottom modes, left is the full remaining width, not
-								// half of it. Keep them as they are unless every X variant is
-								// changed together.
+								// In this mode and the other ...Right modes, left is the full
+								// remaining width, not half of it.
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.left=((" + GetVariableName("PageWidth") + "-(BIZoom*" + MyImage.Width + ")))+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.width=(BIZoom*" + MyImage.Width + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 								Sb.Append("B+=\"" + GetVariableName("BackgroundImage") + ".style.height=(BIZoom*" + MyImage.Height + ")+" + GetVariableName("PX") + ";" + ER + "\";" + E);

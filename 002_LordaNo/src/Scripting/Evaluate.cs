@@ -992,15 +992,7 @@ namespace LordaNo.Scripting
                                         }
                                         break;
                                     case FlowTypes.Continue:
-                                        if (string.IsNullOrEmpty(RB.Flow.Label) ||
-                                            RB.Flow.Label == B.Label)
-                                        {
-                                            RB.Flow = new ProgramFlow();
-                                        }
-                                        else
-                                        {
-                                            Ending = true;
-                                        }
+                                        Ending = true;
                                         break;
                                     case FlowTypes.Return:
                                         Ending = true;
@@ -1023,15 +1015,7 @@ namespace LordaNo.Scripting
                                         }
                                         break;
                                     case FlowTypes.Continue:
-                                        if (string.IsNullOrEmpty(RB.Flow.Label) ||
-                                            RB.Flow.Label == B.Label)
-                                        {
-                                            RB.Flow = new ProgramFlow();
-                                        }
-                                        else
-                                        {
-                                            Ending = true;
-                                        }
+                                        Ending = true;
                                         break;
                                     case FlowTypes.Return:
                                         Ending = true;

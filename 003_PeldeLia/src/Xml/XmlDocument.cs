@@ -176,13 +176,13 @@ namespace PeldeLia.Xml
                             if (P == XMLPosition.InName && Name.Length > 0)
                             {
                                 AddAttribute(Name.ToString(), null, ref CurrentNode); Name.Length = 0;
-                                P = XMLPosition.InName;
+                                P = XMLPosition.Between;
                             }
                             else if (P == XMLPosition.InValue)
                             {
                                 AddAttribute(Name.ToString(), Value.ToString(), ref CurrentNode); Name.Length = 0;
                                 Value.Length = 0;
-                                P = XMLPosition.InName;
+                                P = XMLPosition.Between;
                             }
                             else if (P == XMLPosition.InTagName && Element.Length > 0)
                             {

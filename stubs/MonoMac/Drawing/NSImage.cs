@@ -167,6 +167,8 @@ namespace MonoMac.AppKit
 					Parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)Math.Round(Math.Max(0, Math.Min(1, Factor.FloatValue)) * 100));
 					Bitmap.Save(Stream, Array.Find(ImageCodecInfo.GetImageEncoders(), C => C.FormatID == ImageFormat.Jpeg.Guid), Parameters);
 				}
+				else if (Format == ImageFormat.Gif)
+					SaveGif(Stream);
 				else
 					Bitmap.Save(Stream, Format);
 			}
@@ -175,6 +177,39 @@ namespace MonoMac.AppKit
 				return null;
 			}
 			return new NSData(Stream.ToArray());
+		}
+
+		// A GIF as Cocoa writes one: GIF89a, 8 bits a pixel on one fixed 256-colour global table (a 6x6x6 colour
+		// cube, 39 greys, index 255 for pixels under half opaque), each pixel the nearest colour; no extension blocks.
+		unsafe void SaveGif(MemoryStream S)
+		{
+			var Source = Bitmap;
+			int W = Source.Width, H = Source.Height;
+			using (var Indexed = new Bitmap(W, H, PixelFormat.Format8bppIndexed))
+			{
+				var Palette = Indexed.Palette;
+				for (int i = 0; i < 256; i++)
+					Palette.Entries[i] = i < 216 ? Color.FromArgb(i / 36 * 51, i / 6 % 6 * 51, i % 6 * 51) : Color.FromArgb(i < 255 ? 255 : 0, (i - 215) * 255 / 40, (i - 215) * 255 / 40, (i - 215) * 255 / 40);
+				Indexed.Palette = Palette;
+				var From = Source.LockBits(new Rectangle(0, 0, W, H), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+				var To = Indexed.LockBits(new Rectangle(0, 0, W, H), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+				for (int y = 0; y < H; y++)
+				{
+					byte* Bgra = (byte*)From.Scan0 + y * From.Stride, Index = (byte*)To.Scan0 + y * To.Stride;
+					for (int x = 0; x < W; x++, Bgra += 4)
+					{
+						int R = Bgra[2], G = Bgra[1], B = Bgra[0], Cr = (R + 25) / 51 * 51, Cg = (G + 25) / 51 * 51, Cb = (B + 25) / 51 * 51;
+						int Grey = Math.Min(Math.Max(((R + G + B) * 40 + 382) / 765, 1), 39), V = Grey * 255 / 40;
+						bool UseGrey = (R - V) * (R - V) + (G - V) * (G - V) + (B - V) * (B - V) < (R - Cr) * (R - Cr) + (G - Cg) * (G - Cg) + (B - Cb) * (B - Cb);
+						Index[x] = (byte)(Bgra[3] < 128 ? 255 : UseGrey ? 215 + Grey : Cr / 51 * 36 + Cg / 51 * 6 + Cb / 51);
+					}
+				}
+				Source.UnlockBits(From);
+				Indexed.UnlockBits(To);
+				Indexed.Save(S, ImageFormat.Gif);
+			}
+			S.Position = 4;
+			S.WriteByte((byte)'9');
 		}
 
 		internal NSBitmapImageRep Duplicate()

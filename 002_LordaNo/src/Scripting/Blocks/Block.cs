@@ -99,6 +99,8 @@ namespace LordaNo.Scripting.Blocks
 				case ElementTypes.Unknown:
 				case ElementTypes.OpenBracket:
 				case ElementTypes.Delete:
+				case ElementTypes.Increment:
+				case ElementTypes.Decrement:
 					return AddBlock(new UnknownBlock(this, HelpfulName, NewSE.LineNumber)).AddElement(NewSE, ErrorText);
 				// A closing brace with no parent is reported and parsing stays in this block;
 				// otherwise the parent decides where parsing continues.

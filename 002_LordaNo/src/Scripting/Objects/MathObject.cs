@@ -220,9 +220,9 @@ namespace LordaNo.Scripting.Objects {
         if (x.GetValue() is int) {
           // The int result goes back as a double, so round(3) yields 3.0 as a double while
           // floor(3) keeps the int.
-          return new NumberObject(Math.Round(Convert.ToDouble(x.GetValue())), this.engine);
+          return new NumberObject(Math.Floor(Convert.ToDouble(x.GetValue()) + 0.5), this.engine);
         } else {
-          return new NumberObject(Math.Round((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Floor((double)x.GetValue() + 0.5), this.engine);
         }
       }
       return this.engine.global.undefined;

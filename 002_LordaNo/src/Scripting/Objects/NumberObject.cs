@@ -96,9 +96,9 @@ namespace LordaNo.Scripting.Objects {
         } else if (double.IsNaN(N)) {
           val = "NaN";
         } else {
-          // "N12" gives twelve fraction digits with group separators from the current culture, so
-          // 1234.5 becomes "1,234.500000000000". The trailing-zero trim then leaves "1,234.5".
-          val = string.Format("{0:N12}", N);
+          // "F12" gives twelve fraction digits without group separators, so 1234.5 becomes
+          // "1234.500000000000". The trailing-zero trim then leaves "1234.5".
+          val = N.ToString("F12", System.Globalization.CultureInfo.InvariantCulture);
           // The trim runs only when a '0' appears somewhere, and strips a bare trailing separator
           // so 2.0 prints as "2".
           if (val.IndexOf('0') > -1) {

@@ -591,8 +591,8 @@ namespace LordaNo.Scripting.Objects
 				}
 				else
 				{
-					// Equality with a non-string value also reports true.
-					return new BooleanObject(true,engine);
+					// Equality with a non-string value reports false.
+					return new BooleanObject(false,engine);
 				}
 			}
 			else

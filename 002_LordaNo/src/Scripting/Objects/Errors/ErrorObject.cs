@@ -41,9 +41,8 @@ namespace LordaNo.Scripting.Objects.Errors
         [Declared(DeclaredTypes.Constructor)]
         public static ScriptObject Error(RunBlock RB, ScriptObject NewValue)
         {
-            // The argument must already hold a LangText or the cast throws; line number 0 means no
-            // location is shown.
-            return new ErrorObject((Core.Languages.LangText)NewValue.GetValue(), null, 0, NewValue.engine);
+            // Line number 0 means no location is shown.
+            return new ErrorObject(NewValue.GetValue(), null, 0, NewValue.engine);
         }
 
         public int LineNumber
@@ -73,9 +72,8 @@ namespace LordaNo.Scripting.Objects.Errors
         {
             get
             {
-                // Casts to string, so a message still held as LangText makes this throw until a
-                // setter stores a string.
-                return new StringObject((string)(GetValue()), engine);
+                // The message is held as a LangText or, once set by a script, a string.
+                return new StringObject(string.Empty + GetValue(), engine);
             }
             set
             {

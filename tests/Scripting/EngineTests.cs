@@ -1,0 +1,202 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
+using LordaNo.Scripting;
+using LordaNo.Scripting.Objects;
+using LordaNo.Scripting.Objects.Errors;
+using Xunit;
+
+namespace Tests.Scripting
+{
+    /// <summary>Drives the script engine as MoviePlayer does: Initialise, AddScript, AddFunction,
+    /// AddGlobal/AddObject, the dialog events, then Run, RunFunction and Stop.</summary>
+    public class EngineTests
+    {
+        readonly List<string> Out = new List<string>();
+        readonly List<ScriptErrorEventArgs> Errors = new List<ScriptErrorEventArgs>();
+
+        Engine Make()
+        {
+            var E = new Engine(null);
+            E.Initialise();
+            E.ScriptError += (S, A) => { Errors.Add(A); Out.Add("error"); };
+            E.ScriptAlert += M => Out.Add(M);
+            E.ScriptConfirm += M => { Out.Add("confirm " + M); return true; };
+            E.ScriptPrompt += (M, D) => { Out.Add("prompt " + M + " " + D); return "Ann"; };
+            return E;
+        }
+
+        string Run(string Script)
+        {
+            var E = Make();
+            Assert.True(E.AddScript(Script, "Test"));
+            E.Run(false);
+            return string.Join("|", Out);
+        }
+
+        [Fact]
+        public void VariablesAndAssignments() => Assert.Equal("3|undefined|2|3|13,4|xy", Run(
+            "var a = 1, b = 2; var c; alert(a + b); alert(typeof c); a += 3; a -= 1; a *= 2; a /= 3; alert(a);" +
+            "a++; a--; a++; alert(a); var d = a++ + 10; alert(d + ',' + a); var s = 'x'; s += \"y\"; alert(s);"));
+
+        [Fact]
+        public void ArithmeticStringAndBitOperators() => Assert.Equal("5|14|3.5|1|-6|9|n=7|7x|a1|1|7|6|8|-4|-6", Run(
+            "alert(7 - 2); alert(7 * 2); alert(7 / 2); alert(7 % 2); alert(-7 + 1); alert((1 + 2) * 3); alert('n=' + 7);" +
+            "alert(7 + 'x'); alert('a' + 'b'.length); alert(5 & 3); alert(5 | 3); alert(5 ^ 3); alert(1 << 3); alert(-16 >> 2); alert(~5);"));
+
+        [Fact]
+        public void ComparisonAndLogic() => Assert.Equal("false|true|true|false|true|true|true|true|true", Run(
+            "alert(1 == 1 && 2 < 1); alert(!(1 > 2) || false); alert(3 >= 3); alert(2 <= 1); alert(1 != 2);" +
+            "alert(null == null); alert('a' == 'a'); alert('a' != 'b'); alert(1 == '1');"));
+
+        [Fact]
+        public void IfElse() => Assert.Equal("big|yes|5", Run(
+            "var a = 5; if (a > 3) { alert('big'); } else { alert('small'); } if (a < 3) alert('no'); else alert('yes');" +
+            "if (a == 4) alert(4); else if (a == 5) alert(5); else alert(0);"));
+
+        [Fact]
+        public void LoopsBreakContinueAndLabels() => Assert.Equal("5|3|8|15|2,0", Run(
+            "var t = 0; for (var i = 0; i < 5; i++) { if (i == 1) continue; if (i == 4) break; t += i; } alert(t);" +
+            "var w = 0; while (w < 3) w++; alert(w); var d = 0; do { d += 2; } while (d < 7); alert(d);" +
+            "var s = 0; for (var v in new Array(4, 5, 6)) s += v; alert(s); var x; var y;" +
+            "outer: for (x = 0; x < 3; x++) { for (y = 0; y < 3; y++) { if (y == 1) continue outer; if (x == 2) break outer; } } alert(x + ',' + y);"));
+
+        [Fact]
+        public void Switch() => Assert.Equal("onetwoother|B", Run(
+            "function s(v) { switch (v) { case 1: return 'one'; case 2: return 'two'; default: return 'other'; } } alert(s(1) + s(2) + s(3));" +
+            "switch ('b') { case 'a': alert('A'); break; case 'b': alert('B'); break; default: alert('D'); }"));
+
+        [Fact]
+        public void FunctionsReturnAndRecursion() => Assert.Equal("5|120|3|5|undefined|3|Function", Run(
+            "function add(x, y) { return x + y; } function fact(n) { if (n <= 1) return 1; return n * fact(n - 1); }" +
+            "function outer() { function inner() { return 2; } return 1 + inner(); } function args() { return arguments[0] + arguments[1]; }" +
+            "function none() { var q = 1; } function twice(f, x) { return f(f(x)); } function inc(x) { return x + 1; }" +
+            "alert(add(2, 3)); alert(fact(5)); alert(outer()); alert(args(2, 3)); alert(typeof none()); alert(twice(inc, 1)); alert(typeof add);"));
+
+        [Fact]
+        public void NewObjectsAndPrototype() => Assert.Equal("3|12|6|Point|bob3|undefined", Run(
+            "function Point(x, y) { this.x = x; this.y = y; } function sum() { return this.x + this.y; } Point.prototype.sum = sum;" +
+            "var p = new Point(1, 2); alert(p.sum()); p.x = 10; alert(p.sum()); alert(new Point(3, 3).sum()); alert(typeof p);" +
+            "var o = new Object(); o.name = 'bob'; o['age'] = 3; alert(o.name + o.age); delete o.name; alert(typeof o.name);"));
+
+        [Fact]
+        public void ArraysAndArrayMethods() => Assert.Equal("3|5-6-7|1,2,3|3|2,1|1|6,7|1|7,6,5|3", Run(
+            "var a = new Array(); a[0] = 5; a[1] = 6; a.push(7); alert(a.length); alert(a.join('-')); var b = new Array(3, 1, 2);" +
+            "b.sort(); alert(b.join()); alert(b.pop()); b.reverse(); alert(b.join()); a.unshift(1); alert(a.shift());" +
+            "alert(a.slice(1, 3).join()); alert(a.indexOf(6)); function down(x, y) { return y - x; } a.sort(down); alert(a.join());" +
+            "alert(new Array(3).length);"));
+
+        [Fact]
+        public void TryCatchFinallyThrow()
+        {
+            Assert.Equal("caught oops|Error|fin|6|after|error", Run(
+                "try { throw 'oops'; } catch (e) { alert('caught ' + e); } try { var x = nosuch; } catch (err) { alert(err.name); }" +
+                " finally { alert('fin'); } function f() { throw 5; } try { f(); } catch (e2) { alert(e2 + 1); } alert('after');" +
+                "throw 'boom'; alert('never');"));
+            Assert.Equal("The value \"boom\" was thrown and not caught.", Errors[0].Message);
+        }
+
+        [Fact]
+        public void With() => Assert.Equal("5|6", Run("var o = new Object(); o.a = 5; with (o) { alert(a); a = 6; } alert(o.a);"));
+
+        [Fact]
+        public void MathStringNumberBoolean() => Assert.Equal("7|2|4|2|3|4|8|true|11|e|4|7|Hello|HELLO WORLD|2|Hello You|A|72|abc|6|3.14|255|1.5|false|false", Run(
+            "alert(Math.max(3, 7)); alert(Math.min(4, 2)); alert(Math.abs(-4)); alert(Math.floor(2.7)); alert(Math.ceil(2.1));" +
+            "alert(Math.sqrt(16)); alert(Math.pow(2, 3)); var r = Math.random(); alert(r >= 0 && r < 1);" +
+            "var s = 'Hello World'; alert(s.length); alert(s.charAt(1)); alert(s.indexOf('o')); alert(s.lastIndexOf('o'));" +
+            "alert(s.substring(0, 5)); alert(s.toUpperCase()); alert(s.split(' ').length); alert(s.replace('World', 'You'));" +
+            "alert(String.fromCharCode(65)); alert(s.charCodeAt(0)); alert(new String('ab') + 'c');" +
+            "alert(new Number(5) + 1); var m = 3.14159; alert(m.toFixed(2)); alert(parseInt('ff', 16)); alert(parseFloat('1.5'));" +
+            "alert(isNaN(5)); alert(new Boolean(false) && true);"));
+
+        [Fact]
+        public void DateAndRegExp() => Assert.Equal("2021|5|10|4|8:30|5|true|true|false|2|bb|aXc|3|20|1", Run(
+            "var d = new Date(2021, 5, 10, 8, 30, 0, 0); alert(d.getFullYear()); alert(d.getMonth()); alert(d.getDate()); alert(d.getDay());" +
+            "alert(d.getHours() + ':' + d.getMinutes()); d.setDate(11); alert(d.getDay()); alert(d.getTime() > new Date(2021, 5, 10).getTime());" +
+            "var r = new RegExp('b+', 'g'); alert(r.test('abbc')); alert(r.test('xyz')); var m = 'abbcb'.match(r); alert(m.length); alert(m[0]);" +
+            "alert('abbc'.replace(new RegExp('b+'), 'X')); alert('a1b22'.split(new RegExp('[0-9]+')).length);" +
+            "alert(new RegExp('(\\\\d+)-(\\\\d+)').exec('10-20')[2]); alert('xAy'.search(new RegExp('A')));"));
+
+        [Fact]
+        public void AlertConfirmPromptRaiseTheirEventsAndReturnTheAnswers() => Assert.Equal(
+            "hi|confirm sure?|true|prompt name def|Ann", Run("alert('hi'); var c = confirm('sure?'); alert(c); var p = prompt('name', 'def'); alert(p);"));
+
+        [Fact]
+        public void SyntaxErrorIsReportedThroughTheErrorEvent()
+        {
+            // The message names its line through Lang, which picks the language from the culture;
+            // under the invariant culture of a bare test machine that lookup reports a missing language.
+            var Culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                var E = Make();
+                Assert.True(E.AddScript("var a = 1;\r\nvar b = ;\r\nalert(a);", "General"));
+                E.Run(false);
+            }
+            finally { CultureInfo.CurrentCulture = Culture; }
+            Assert.Equal("error", string.Join("|", Out));
+            Assert.Equal("Error", Errors[0].Name);
+            Assert.Contains("General", Errors[0].Message);
+        }
+
+        public class Host
+        {
+            public int Ticks;
+            [Declared(Foreign = true)] public void Tick() { Ticks++; }
+            [Declared(Foreign = true)] public int Twice(int N) { return N * 2; }
+        }
+
+        public class Item { public string Name = "box"; public int Size { get; set; } = 3; }
+
+        [Fact]
+        public void HostGlobalsObjectsAndFunctionsAsThePlayerUsesThem()
+        {
+            var E = Make();
+            var H = new Host();
+            var I = new Item();
+            E.AddScript("var count = 1; function bump(n) { count += n; return count; }", "~General");
+            var Frame = E.AddFunction("var TimeChange=arguments[0];\r\nTick(); alert(item.Name + Twice(item.Size)); item.Size = 4; return bump(TimeChange);", "Frame 1", 1);
+            E.AddGlobal(H);
+            E.AddObject(I, "item");
+            E.Run(false);
+            Assert.Equal(3, E.RunFunction(Frame, null, new NumberObject(2, E)).GetValue());
+            Assert.Equal(7, E.RunFunction(Frame, null, new NumberObject(4, E)).GetValue());
+            Assert.Equal("box6|box8", string.Join("|", Out));
+            Assert.Equal(2, H.Ticks);
+            Assert.Equal(4, I.Size);
+            Assert.Null(E.AddFunction("", "Empty", 1));
+            var Bad = E.AddFunction("throw 'x';", "Bad", 1);
+            Assert.Equal(false, E.RunFunction(Bad, null).GetValue());
+            Assert.Single(Errors);
+        }
+
+        [Fact]
+        public void StopEndsABackgroundRun()
+        {
+            var E = Make();
+            var H = new Host();
+            E.AddGlobal(H);
+            E.AddScript("while (true) { Tick(); }", "Loop");
+            E.Run(true);
+            for (int i = 0; i < 200 && H.Ticks == 0; i++) Thread.Sleep(10);
+            E.Stop();
+            Thread.Sleep(100);
+            int After = H.Ticks;
+            Thread.Sleep(200);
+            Assert.True(After > 0);
+            Assert.Equal(After, H.Ticks);
+            E.Clear();
+            Assert.False(E.AddScript("alert(1);", "Cleared"));
+        }
+
+        [Theory]
+        [InlineData("try { throw new Error('bad'); } catch (e) { alert(e.message); }", "bad")]
+        [InlineData("try { var x = nosuch; } catch (e) { alert(e.message.length > 0); }", "true")]
+        [InlineData("alert('a' == null); alert('a' == 5);", "false|false")]
+        [InlineData("alert(Math.round(2.5)); alert(Math.pow(2, 10)); alert(1234.5);", "3|1024|1234.5")]
+        [InlineData("for (var i = 0; i < 3; i++) { switch (i) { case 1: continue; } alert(i); }", "0|2")]
+        [InlineData("var a = 1; ++a; ++a; --a; alert(a);", "2")]
+        public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
+    }
+}
