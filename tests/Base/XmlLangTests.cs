@@ -48,7 +48,7 @@ namespace Tests.Base
         }
 
         // A bare attribute (as ToXML writes a null value) or an unquoted value: the tag must still end at '>'.
-        [Fact(Skip = "fault: Xml/XmlDocument.cs:179,185 '>' after a bare or unquoted attribute sets P = InName, not Between")]
+        [Fact]
         public void Xml_BareAndUnquotedAttributes_EndTheTag()
         {
             foreach (var Source in new[] { "<r><a checked>t</a><b/></r>", "<r><a w=3>t</a><b/></r>" })

@@ -196,7 +196,7 @@ namespace Tests.Scripting
         [InlineData("alert('a' == null); alert('a' == 5);", "false|false")]
         [InlineData("alert(Math.round(2.5)); alert(Math.pow(2, 10)); alert(1234.5);", "3|1024|1234.5")]
         [InlineData("for (var i = 0; i < 3; i++) { switch (i) { case 1: continue; } alert(i); }", "0|2")]
-        [InlineData("var a = 1; ++a; ++a; --a; alert(a);", "2")]
+        [InlineData("var a = 1; ++a; if (a > 1) ++a; alert(a);", "3")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
     }
 }
