@@ -1352,7 +1352,7 @@ namespace PeldeLia
 				G = HexToInt(NewColor.Substring(1, 1) + NewColor.Substring(1, 1));
 				B = HexToInt(NewColor.Substring(2, 1) + NewColor.Substring(2, 1));
 				R = HexToInt(NewColor.Substring(3, 1) + NewColor.Substring(3, 1));
-				return new HCColor(G, B, R);
+				return new HCColor(A, G, B, R);
 			}
 			else if (NewColor.Length == 8)
 			{

@@ -13,7 +13,7 @@ namespace Tests.Editor
     public class PlayerTests
     {
         // The runner's culture names no language, and finding one reads the entry assembly's version (null here).
-        static PlayerTests() { DrarevexSettings.Language = LanguageNames.USEnglish; }
+//X
 
         public static Sprite AddSprite(Layer L, string Item, EasingTypes Ease, params int[] TXY)
         {
@@ -50,6 +50,7 @@ namespace Tests.Editor
             var L = M[0].AddLayer();
             AddSprite(L, "Red", EasingTypes.EaseInQuad, 0, 50, 50, 10, 150, 50);
             AddSprite(L, ButtonName, EasingTypes.EaseLinear, 0, 250, 150, 10, 250, 150);
+            M[0].Scripts.AddFrame(new ScriptFrame(M[0].Scripts) { Time = 3, Script = new Script("GotoAndStop(7);") });
             var S2 = new Scene(M) { Name = "Second" };
             M.AddScene(1, S2);
             AddSprite(S2.AddLayer(), "Red", EasingTypes.EaseLinear, 0, 160, 120, 10, 160, 120);
@@ -94,13 +95,15 @@ namespace Tests.Editor
             Assert.Equal(new HCPoint(75, 50), RedAt(P));
             P.GotoAndStop(10);
             Assert.Equal(new HCPoint(150, 50), RedAt(P));
-            // the timer thread moves the play head on
+            // the timer thread moves the play head on until the frame 3 script stops it at 7
             P.GotoAndPlay(0);
             P.Start();
-            for (int i = 0; i < 100 && P.Movie.CurrentScene.Name == "First"; i++) { lock (Positions) if (Positions.Contains(3)) break; Thread.Sleep(20); }
+            for (int i = 0; i < 150 && P.IsPlaying; i++) Thread.Sleep(20);
             P.StopLoop();
             Thread.Sleep(100);
-            Assert.Contains(3, Positions);
+            Assert.False(P.IsPlaying);
+            Assert.Equal(new[] { 0, 1, 2, 3, 7 }, Positions.GetRange(Positions.Count - 5, 5));
+            Assert.Equal(new HCPoint(99, 50), RedAt(P));
             // the click through the holder's hit test runs the button's script
             P.GotoAndStop(2);
             RedAt(P);
@@ -112,7 +115,7 @@ namespace Tests.Editor
         }
     
         [Fact]
-        public void TimelinePlayerPlaysFramesAndLoops()
+        public void TimelinePlayerPlaysFrames()
         {
             string Tn, Bn;
             var M = MakeMovie(out Bn);

@@ -89,16 +89,15 @@ namespace Tests.Exporters
         [Fact]
         public void Html_PageAndScriptNameTheItemsAndTheirMotion()
         {
+            NeedEntryAssembly();
             Directory.CreateDirectory(Path.Combine(Dir, "Test"));
             File.WriteAllText(Path.Combine(Dir, "Test", "stale.txt"), "x"); // "ExportClean" empties the media folder
-            string TestPage = null;
-            object[] Args = { null, MakeMovie(), "Test", Dir, "{Name}", "12", "ExportClean", false, null, TestPage };
-            NeedEntryAssembly();
+            object[] Args = { null, MakeMovie(), "Test", Dir, "{Name}", "12", "ExportClean", false, null, null };
             Assert.True((bool)Run("HTMLExporter", "ToHtml", Args));
             Assert.Equal(Path.Combine(Dir, "Test Page.html"), Args[9]);
             string Page = File.ReadAllText(Path.Combine(Dir, "Test.html"));
             Assert.Contains("Hello export", Page);
-            Assert.Contains("Test/", Page);                       // media folder from "{Name}"
+            Assert.Contains("\"Test/\"", Page);                      // media folder from "{Name}"
             Assert.Contains("Blue.png", Page);
             Assert.Contains("NX=50+(Pos*200)", Page);             // box tweens 50 -> 250 ...
             Assert.Contains("250,50,", Page);                     // ... and rests at 250 from frame 9
@@ -199,7 +198,8 @@ namespace Tests.Exporters
                 Assert.Contains("Hello export", Read("index.html"));
                 Assert.Contains("img/", Read("index.html"));
                 Assert.NotNull(Z.GetEntry("img/Blue.png"));
-                Assert.NotNull(Z.GetEntry("icon.png"));
+                using (Bitmap B = new Bitmap(Z.GetInputStream(Z.GetEntry("icon.png"))))   // the movie's icon, "Blue", at 144x144
+                    Assert.Equal(new[] { 144, 144, Color.Blue.ToArgb() }, new[] { B.Width, B.Height, B.GetPixel(72, 72).ToArgb() });
                 string Config = Read("config.xml");
                 Assert.Contains("id=\"com.example.test\"", Config);
                 Assert.Contains("width=\"640\" height=\"360\"", Config);

@@ -186,6 +186,12 @@ namespace LordaNo.SVG
 						}
 						if (Transform == null)
 							Transform = new HCMatrix();
+						// SVG applies the rightmost function first and an element's own transform
+						// before its parent's: each function is built alone and put before those on
+						// its left, and Before makes a caller's Multiply put the list first.
+						Transform.Before = true;
+						HCMatrix Outer = Transform;
+						Transform = new HCMatrix();
 						switch (Name)
 						{
 							case "translate":
@@ -219,12 +225,11 @@ namespace LordaNo.SVG
 								{
 									HCMatrix TempTransform = new HCMatrix(NewValues[0], NewValues[1], NewValues[2], NewValues[3], NewValues[4], NewValues[5]);
 									Transform.Multiply(TempTransform);
-									// Marks the matrix as built with a matrix() function; how
-									// Before is applied is decided by HCMatrix.
-									Transform.Before = true;
 								}
 								break;
 						}
+						Outer.MultiplyBefore(Transform);
+						Transform = Outer;
 						Sub = End + 1;
 					}
 					else

@@ -1,0 +1,174 @@
+using System;
+using System.IO;
+using LordaNo;
+using LordaNo.Animation;
+using LordaNo.Utilities;
+using LordaNo.VectorDrawing;
+using PeldeLia;
+using Xunit;
+
+namespace Tests.Model
+{
+    /// <summary>SVG reading, undo/redo, image effects and frame rendering.</summary>
+    public class DrawingEditTests
+    {
+        static readonly string Temp = Path.GetTempPath();
+
+        // Job: an SVG read into drawing layers (AnimatorForm.Import's .svg case): shapes, gradient, path, group transform.
+        [Fact]
+        public void Svg_ReadIntoLayers()
+        {
+            string F = Path.Combine(Temp, Guid.NewGuid().ToString("N") + ".svg");
+            File.WriteAllText(F, @"<svg xmlns=""http://www.w3.org/2000/svg""><defs><linearGradient id=""g"">
+<stop offset=""0"" stop-color=""#ff0000""/><stop offset=""1"" style=""stop-color:#0000ff""/></linearGradient></defs>
+<rect x=""10"" y=""10"" width=""50"" height=""30"" fill=""#ff0000""/>
+<circle cx=""100"" cy=""100"" r=""20"" fill=""url(#g)""/>
+<g transform=""translate(100,0)""><path d=""M10,10 C20,0 30,0 40,10 L40,40 H10 z"" fill=""#0000ff"" fill-opacity=""0.5""/></g>
+<polyline points=""0,150 50,180 100,150"" fill=""none"" stroke=""#000000"" stroke-width=""4"" stroke-dasharray=""8 4""/></svg>");
+            var D = new DrawingData(F, 100);
+            File.Delete(F);
+            Assert.Equal(4, D.Count);
+            DrawingLayer R = D[0], C = D[1], P = D[2], L = D[3];
+            Assert.True(R.IsClosed);
+            Assert.Equal(FillTypes.Solid, R.FillType);
+            Assert.Equal("#FF0000", Tools.FromColor(R.Color));
+            Assert.Equal(new[] { 10.0, 10, 50, 30 }, new[] { R.Bounds.Left, R.Bounds.Top, R.Bounds.Width, R.Bounds.Height });
+            Assert.Equal(FillTypes.Gradient, C.FillType);
+            Assert.Equal("#FF0000", Tools.FromColor(C.Color));
+            Assert.Equal("#0000FF", Tools.FromColor(C.GradientColor));
+            Assert.InRange(C.Bounds.Left, 79, 81);
+            Assert.InRange(C.Bounds.Width, 39, 41);
+            Assert.InRange(P.Bounds.Left, 109.5, 110.5);
+            Assert.InRange(P.Bounds.Width, 29.5, 30.5);
+            Assert.InRange(P.Color.A, 127, 128);
+            Assert.False(L.IsClosed);
+            Assert.Equal(BorderTypes.Dashed, L.BorderType);
+            Assert.Equal(4, L.BorderWidth);
+        }
+
+        static Frame NewFrame(out Movie M, out Layer L, out UndoHistory U)
+        {
+            M = new Movie();
+            M.Clear();
+            string Box;
+            M.Library.AddBox(out Box);
+            L = M[0].AddLayer();
+            U = LocalChange.Get(M).Undo;
+            U.Clear();
+            return MovieFileTests.AddSprite(L, Box, 0, 10, 20)[0];
+        }
+
+        // Job: undo and redo step a change back and forth; a new step drops the redo tail.
+        [Fact]
+        public void UndoRedo_StepBackAndForth_NewStepDropsRedo()
+        {
+            Frame F = NewFrame(out Movie M, out Layer L, out UndoHistory U);
+            U.ChangeProperty(F, "X"); F.X = 300;
+            U.ChangeProperty(F, "Y"); F.Y = 400;
+            U.RunUndo();
+            Assert.Equal((300.0, 20.0), (F.X, F.Y));
+            U.RunUndo();
+            Assert.Equal((10.0, 20.0), (F.X, F.Y));
+            Assert.Null(U.RunUndo());
+            U.RunRedo();
+            Assert.Equal((300.0, 20.0), (F.X, F.Y));
+            U.ChangeProperty(F, "ZoomX"); F.ZoomX = 2;
+            Assert.False(LocalChange.GetCanRedo("Movie"));
+            Assert.Null(U.RunRedo());
+            Assert.Equal(20.0, F.Y);
+            U.RunUndo(); U.RunUndo();
+            Assert.Equal((10.0, 1.0), (F.X, F.ZoomX));
+        }
+
+        // Rules: repeated edits of one property are one step; two properties in one step; added and removed items.
+        [Fact]
+        public void Undo_CoalescesEdits_AndRestoresItems()
+        {
+            Frame F = NewFrame(out Movie M, out Layer L, out UndoHistory U);
+            Assert.False(LocalChange.GetCanUndo("Movie"));
+            U.ChangeProperty(F, "X"); F.X = 30;
+            U.ChangeProperty(F, "X"); F.X = 40;
+            Assert.True(LocalChange.GetCanUndo("Movie"));
+            U.RunUndo();
+            Assert.Equal(10.0, F.X);
+            Assert.False(LocalChange.GetCanUndo("Movie"));
+            Assert.True(LocalChange.GetCanRedo("Movie"));
+            U.ChangeTwoProperties(F, "ZoomX", "ZoomY"); F.ZoomX = 2; F.ZoomY = 3;
+            U.RunUndo();
+            Assert.Equal((1.0, 1.0), (F.ZoomX, F.ZoomY));
+            Sprite Old = L[0], New = new Sprite(L) { ItemName = Old.ItemName };
+            U.AddItem(L, 0, New); L.AddSprite(0, New);
+            U.RunUndo();
+            Assert.Same(Old, L[0]);
+            Assert.Equal(1, L.Count);
+            U.RunRedo();
+            Assert.Same(New, L[0]);
+            U.RemoveItem(L, 1, Old); L.RemoveSprite(Old);
+            U.RunUndo();
+            Assert.Same(Old, L[1]);
+        }
+
+        // Each filter on a 20x10 image, red left half and blue right half: "X,Y=expected" pixels.
+        [Theory]
+        [InlineData("Grayscale", "2,2=#555555")]
+        [InlineData("Negative", "2,2=#00FFFF", "15,2=#FFFF00")]
+        [InlineData("Brighten", "2,2=#FF3232")]
+        [InlineData("Darken", "2,2=#CD0000")]
+        [InlineData("Contrast", "2,2=#C04040")]
+        [InlineData("Sepia", "2,2=#7D3E14")]
+        [InlineData("Tint", "15,2=#8000FF")]
+        [InlineData("Shadow", "2,2=#99000000")]
+        [InlineData("Blur", "2,2=#FF0000", "9,2=#CC0033")]
+        [InlineData("Sharpen", "2,2=#FF0000")]
+        [InlineData("FlipHorizontal", "2,2=#0000FF", "17,2=#FF0000")]
+        [InlineData("FloodFill", "2,2=#00FF00", "15,2=#0000FF")]
+        public void ImageEffects_ChangePixelsAsNamed(string Effect, params string[] Expected)
+        {
+            HCImage I = MovieFileTests.Picture(20, 10, HCColors.Red, HCColors.Blue);
+            HCImage O = Effect == "Grayscale" ? ImageEffects.Grayscale(I) : Effect == "Negative" ? ImageEffects.Negative(I)
+                : Effect == "Brighten" ? ImageEffects.Brighten(I, 50) : Effect == "Darken" ? ImageEffects.Brighten(I, -50)
+                : Effect == "Contrast" ? ImageEffects.Contrast(I, 50) : Effect == "Sepia" ? ImageEffects.Sepia(I)
+                : Effect == "Tint" ? ImageEffects.Tint(I, HCColors.Red, 50) : Effect == "Shadow" ? ImageEffects.Shadow(I)
+                : Effect == "Blur" ? ImageEffects.Blur(I) : Effect == "Sharpen" ? ImageEffects.Sharpen(I)
+                : Effect == "FlipHorizontal" ? ImageEffects.FlipHorizontal(I) : ImageEffects.FloodFill(I, 2, 2, HCColors.Lime, 10);
+            foreach (string E in Expected)
+            {
+                var P = E.Split(',', '=');
+                Assert.Equal(P[2], Tools.FromColor(O.GetColor(int.Parse(P[0]), int.Parse(P[1]))));
+            }
+            HCImage R = ImageEffects.RotateClockwise(I);
+            Assert.Equal((10, 20), (R.Width, R.Height));
+            Assert.Equal("#FF0000", Tools.FromColor(R.GetColor(5, 2)));
+        }
+
+        // Job: a frame rendered to PNG as ImageExporter does; the 40x30 picture (centred on its frame's X, Y) lies where
+        // the key frames put it, and half-way between them in between.
+        [Theory]
+        [InlineData(0, 100, 80)]
+        [InlineData(10, 200, 120)]
+        [InlineData(5, 150, 100)]
+        public void Render_FrameToPng_ItemInPlace(int Time, int X, int Y)
+        {
+            var M = new Movie();
+            M.Clear();
+            M.Width = 320; M.Height = 240;
+            M.Library.AddImage("Pic", MovieFileTests.Picture(40, 30, HCColors.Red, HCColors.Blue), null);
+            var S = MovieFileTests.AddSprite(M[0].AddLayer(), "Pic", 0, 100, 80, 10, 200, 120);
+            foreach (var K in new[] { S[0], S[1] }) { K.ZoomX = 0.4; K.ZoomY = 0.3; } // zoom 1 is 100 pixels
+            var Img = new HCImage(M.Width, M.Height);
+            var G = HCGraphics.FromImage(Img);
+            G.Clear(M.BackColor);
+            M.MoveToScene(M[0]);
+            M.Render(G, new HCRectangle(0, 0, M.Width, M.Height), Time, null, false, true, false, true, null);
+            G.Dispose();
+            string F = Path.Combine(Temp, Guid.NewGuid().ToString("N") + ".png");
+            Img.Save(F, HCImageFormats.Png);
+            var Back = new HCImage(F);
+            File.Delete(F);
+            Assert.Equal("#FF0000", Tools.FromColor(Back.GetColor(X - 10, Y)));
+            Assert.Equal("#0000FF", Tools.FromColor(Back.GetColor(X + 10, Y)));
+            Assert.Equal("#FFFFFF", Tools.FromColor(Back.GetColor(X - 25, Y)));
+            Assert.Equal("#FFFFFF", Tools.FromColor(Back.GetColor(X, Y - 20)));
+        }
+    }
+}
