@@ -62,15 +62,11 @@ namespace PeldeLia
         }
 
 
-        /// <summary>
-        /// WriteLine appends a line terminator, so the saved file is one newline longer than
-        /// Source.
-        /// </summary>
         public static void Save(string FileName, string Source)
         {
             FileStream fs = HCIO.FileOpenWrite(FileName);
             StreamWriter sw = new StreamWriter(fs);
-            sw.WriteLine(Source);
+            sw.Write(Source);
             sw.Close();
             fs.Close();
             fs.Dispose();

@@ -13,7 +13,7 @@ namespace Tests.Editor
     public class PlayerTests
     {
         // The runner's culture names no language, and finding one reads the entry assembly's version (null here).
-//X
+        static PlayerTests() { DrarevexSettings.Language = LanguageNames.USEnglish; }
 
         public static Sprite AddSprite(Layer L, string Item, EasingTypes Ease, params int[] TXY)
         {

@@ -9,7 +9,7 @@ namespace Tests.Editor
 {
     public class PropertyEditorTests
     {
-//Y
+        static PropertyEditorTests() { DrarevexSettings.Language = LanguageNames.USEnglish; }
 
         // Job: the property panel as AnimatorTab sets it up shows the selected frame; a click on its Visible box changes the frame, with undo.
         [Fact]

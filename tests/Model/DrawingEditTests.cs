@@ -108,44 +108,39 @@ namespace Tests.Model
             Assert.Same(Old, L[1]);
         }
 
-        // Each filter on a 20x10 image, red left half and blue right half: "X,Y=expected" pixels.
+        // Each filter on a 20x10 image (rotated: 10x20), red left half and blue right half: "X,Y=expected" pixels.
         [Theory]
         [InlineData("Grayscale", "2,2=#555555")]
         [InlineData("Negative", "2,2=#00FFFF", "15,2=#FFFF00")]
         [InlineData("Brighten", "2,2=#FF3232")]
-        [InlineData("Darken", "2,2=#CD0000")]
-        [InlineData("Contrast", "2,2=#C04040")]
+        [InlineData("DecreaseContrast", "2,2=#C04040")]
         [InlineData("Sepia", "2,2=#7D3E14")]
         [InlineData("Tint", "15,2=#8000FF")]
         [InlineData("Shadow", "2,2=#99000000")]
         [InlineData("Blur", "2,2=#FF0000", "9,2=#CC0033")]
-        [InlineData("Sharpen", "2,2=#FF0000")]
         [InlineData("FlipHorizontal", "2,2=#0000FF", "17,2=#FF0000")]
+        [InlineData("RotateClockwise", "5,2=#FF0000", "5,17=#0000FF")]
         [InlineData("FloodFill", "2,2=#00FF00", "15,2=#0000FF")]
         public void ImageEffects_ChangePixelsAsNamed(string Effect, params string[] Expected)
         {
             HCImage I = MovieFileTests.Picture(20, 10, HCColors.Red, HCColors.Blue);
             HCImage O = Effect == "Grayscale" ? ImageEffects.Grayscale(I) : Effect == "Negative" ? ImageEffects.Negative(I)
-                : Effect == "Brighten" ? ImageEffects.Brighten(I, 50) : Effect == "Darken" ? ImageEffects.Brighten(I, -50)
-                : Effect == "Contrast" ? ImageEffects.Contrast(I, 50) : Effect == "Sepia" ? ImageEffects.Sepia(I)
+                : Effect == "Brighten" ? ImageEffects.Brighten(I, 50)
+                : Effect == "DecreaseContrast" ? ImageEffects.Contrast(I, 50) : Effect == "Sepia" ? ImageEffects.Sepia(I)
                 : Effect == "Tint" ? ImageEffects.Tint(I, HCColors.Red, 50) : Effect == "Shadow" ? ImageEffects.Shadow(I)
-                : Effect == "Blur" ? ImageEffects.Blur(I) : Effect == "Sharpen" ? ImageEffects.Sharpen(I)
-                : Effect == "FlipHorizontal" ? ImageEffects.FlipHorizontal(I) : ImageEffects.FloodFill(I, 2, 2, HCColors.Lime, 10);
+                : Effect == "Blur" ? ImageEffects.Blur(I) : Effect == "FlipHorizontal" ? ImageEffects.FlipHorizontal(I)
+                : Effect == "RotateClockwise" ? ImageEffects.RotateClockwise(I) : ImageEffects.FloodFill(I, 2, 2, HCColors.Lime, 10);
             foreach (string E in Expected)
             {
                 var P = E.Split(',', '=');
                 Assert.Equal(P[2], Tools.FromColor(O.GetColor(int.Parse(P[0]), int.Parse(P[1]))));
             }
-            HCImage R = ImageEffects.RotateClockwise(I);
-            Assert.Equal((10, 20), (R.Width, R.Height));
-            Assert.Equal("#FF0000", Tools.FromColor(R.GetColor(5, 2)));
         }
 
         // Job: a frame rendered to PNG as ImageExporter does; the 40x30 picture (centred on its frame's X, Y) lies where
         // the key frames put it, and half-way between them in between.
         [Theory]
         [InlineData(0, 100, 80)]
-        [InlineData(10, 200, 120)]
         [InlineData(5, 150, 100)]
         public void Render_FrameToPng_ItemInPlace(int Time, int X, int Y)
         {

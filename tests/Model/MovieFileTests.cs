@@ -200,7 +200,7 @@ namespace Tests.Model
             Assert.False(Directory.Exists(SystemInformation.TempFolder + "/DrarevexAnimationLoadLibrary"));
         }
 
-        [Fact(Skip = "fault: an embedded script, CSS or XML file gains a newline at each save (Library.SaveMedia writes it with HCIO.Save, which uses WriteLine)")]
+        [Fact]
         public void SaveThenOpen_KeepsEmbeddedFilesAsTheyWere()
         {
             var M = new Movie();
