@@ -198,5 +198,13 @@ namespace Tests.Scripting
         [InlineData("for (var i = 0; i < 3; i++) { switch (i) { case 1: continue; } alert(i); }", "0|2")]
         [InlineData("var a = 1; ++a; if (a > 1) ++a; alert(a);", "3")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
+
+        [Theory]
+        [InlineData("var b = 2; alert(10 + 2 * 3); alert(10 + 100 / 100); alert(1 - b * 3); alert(2 * 3 + 4 * 5); alert(20 - 2 - 3);", "16|11|-5|26|15")]
+        [InlineData("var a = 3; var x = -1; alert(\"a\" + 2 * 3); alert(2 - -a); alert(a * -2 + 1); alert(-a + 10 % 4); alert(x);", "a6|5|-5|-1|-1")]
+        [InlineData("var o = new Object(); o.b = 4; function f(v) { return v * 2; } var r = new Array(1, 2); alert(o.b + f(3) * 2 - 1); alert(r[1] * 3 + r.length);", "15|8")]
+        [InlineData("var i = 1; var j = i++ + 2 * i; var s = 1; s += 2 * 3; s -= 1 + 1; alert(j + ',' + i + ',' + s); alert(1 + 2 * 3 == 7 && 10 - 4 / 2 > 7);", "5,2,5|true")]
+        [InlineData("function f(x, y) { return x + ',' + y; } alert(f(1 + 2 * 3, 4)); var t = 0; for (var i = 10 - 2 * 3; i < 7 - 1 * 1; i++) t += i; alert(t);", "7,4|9")]
+        public void Precedence(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
     }
 }

@@ -267,6 +267,7 @@ namespace DalraNia.Controls
 											MyControlItems.Add(MySprite, MyInputTextViewer);
 											break;
 										case LibraryItemTypes.InputCheckbox:
+										case LibraryItemTypes.InputOption:
 											InputCheckbox MyInputCheckbox=(InputCheckbox)MyLibraryItem;
 											// The scene index is passed so the viewer can tell
 											// which scene the checkbox or radio button belongs to.

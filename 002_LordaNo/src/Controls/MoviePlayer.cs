@@ -1417,6 +1417,8 @@ namespace LordaNo.Controls
                 // The player works on its own duplicate, so sprite state, toggles and scripts
                 // changed while playing do not alter the Movie object passed in.
                 MyMovie = value.Duplicate();
+                // Start plays from the editor's time, which is kept per movie object.
+                LocalChange.Get(MyMovie).Time = LocalChange.Get(value).Time;
                 Cursor = Library.GetHCCursor(MyMovie.Cursor);
 
                 if (OnPositionChanged != null)

@@ -115,9 +115,13 @@ namespace LordaNo.Scripting.Blocks
 			return Elements[Index];
 		}
 
-		private static bool IsCompare(ElementTypes ET, bool SubCompare)
+		private static bool IsCompare(ElementTypes ET, int Level)
 		{
-			if (SubCompare)
+			if (Level == 2)
+			{
+				return (ET == ElementTypes.Plus || ET == ElementTypes.Minus);
+			}
+			if (Level == 1)
 			{
 				return (ET == ElementTypes.CompareEquals || ET == ElementTypes.CompareLessThan || ET == ElementTypes.CompareLessThanEquals || ET == ElementTypes.CompareMoreThan || ET == ElementTypes.CompareMoreThanEquals || ET == ElementTypes.CompareNotEquals);
 			}
@@ -125,29 +129,57 @@ namespace LordaNo.Scripting.Blocks
 		}
 
 		/// <summary>
-		/// The logical and bitwise operators are split first, then the relational ones, so
-		/// relational comparisons bind tighter inside each resulting group.
+		/// A binary + or - follows an operand: a name, value, bracket, block or postfix ++/--. At
+		/// the start of the group or after any other operator it is unary and splits nothing.
+		/// </summary>
+		private bool IsSplit(int Index, int Level)
+		{
+			if (!(Elements[Index] is ScriptElement) || !IsCompare(((ScriptElement)Elements[Index]).ElementType, Level))
+			{
+				return false;
+			}
+			if (Level < 2)
+			{
+				return true;
+			}
+			if (Index == 0)
+			{
+				return false;
+			}
+			if (!(Elements[Index - 1] is ScriptElement))
+			{
+				return true;
+			}
+			ScriptElement Before = (ScriptElement)Elements[Index - 1];
+			return Before.ElementType == ElementTypes.Unknown || Before.ElementType == ElementTypes.Number || Before.ElementType == ElementTypes.String || Before.ElementType == ElementTypes.Boolean || Before.ElementType == ElementTypes.Undefined || Before.ElementType == ElementTypes.Increment || Before.ElementType == ElementTypes.Decrement;
+		}
+
+		/// <summary>
+		/// The elements are split into child blocks by operator level: first on the logical and
+		/// bitwise operators (&amp;&amp;, ||, &amp;, |), then each group on the relational ones, then
+		/// each of those on binary + and -. So each level binds tighter than the one before, and
+		/// * / % and the rest stay together in the innermost groups, which are evaluated left to
+		/// right.
 		/// </summary>
 		public virtual void FixBrackets()
 		{
-			FixBrackets(false);
-			FixBrackets(true);
+			FixBrackets(0);
 		}
 
-		private void FixBrackets(bool SubCompare)
+		private void FixBrackets(int Level)
 		{
 			object O;
 			ScriptElement SE;
 			bool HasCompare = false;
 			bool HasNonCompare = false;
-			// Children are fixed before this level is regrouped.
+			// Children are fixed once, before the first level is regrouped.
 			for (int i = 0; i < Elements.Count; i++)
 			{
 				O = Elements[i];
 				if (O is ScriptElement)
 				{
 					SE = (ScriptElement)O;
-					if (IsCompare(SE.ElementType, SubCompare))
+					if (IsSplit(i, Level))
 					{
 						HasCompare = true;
 					}
@@ -156,7 +188,7 @@ namespace LordaNo.Scripting.Blocks
 						HasNonCompare = true;
 					}
 				}
-				else if (O is Nest)
+				else if (O is Nest && Level == 0)
 				{
 					((Nest)O).FixBrackets();
 				}
@@ -178,7 +210,7 @@ namespace LordaNo.Scripting.Blocks
 						if (O is ScriptElement)
 						{
 							SE = (ScriptElement)O;
-							if (IsCompare(SE.ElementType, SubCompare))
+							if (IsSplit(j, Level))
 							{
 								NewArrayList.Add(SE);
 								TBB = new BlockBase(this, engine, HelpfulName, LineNumber);
@@ -197,7 +229,17 @@ namespace LordaNo.Scripting.Blocks
 						}
 					}
 					Elements = NewArrayList;
+					// Each new group, at the even places, is split on the next levels.
+					for (int k = 0; k < Elements.Count && Level < 2; k += 2)
+					{
+						((BlockBase)Elements[k]).FixBrackets(Level + 1);
+					}
+					return;
 				}
+			}
+			if (Level < 2)
+			{
+				FixBrackets(Level + 1);
 			}
 		}
 		public Engine engine

@@ -26,12 +26,12 @@ namespace LordaNo.Scripting.Blocks
 			: base(NewParent, NewParent.engine, NewHelpfulName, NewLineNumber)
 		{ }
 
+		/// <summary>
+		/// Every argument or part of a for header is fixed, not only the last one read.
+		/// </summary>
 		public override void FixBrackets()
 		{
-			if (BaseExpression != null)
-			{
-				BaseExpression.FixBrackets();
-			}
+			base.FixBrackets();
 		}
 
 		private bool Current
