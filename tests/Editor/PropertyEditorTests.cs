@@ -15,8 +15,7 @@ namespace Tests.Editor
         [Fact]
         public void ClickOnBooleanEditsSelectedFrameWithUndo()
         {
-            string Bn;
-            var M = PlayerTests.MakeMovie(out Bn);
+            var M = PlayerTests.MakeMovie();
             var F = M[0][0][0][0];
             var Scroll = new ScrollControl { Bars = ScrollControlBars.Both };
             var Ed = new PropertyEditor();
@@ -25,15 +24,20 @@ namespace Tests.Editor
             var Undo = LocalChange.Get(M).Undo;
             Ed.SetUndoHistory(Undo);
             Ed.SetObject(F, "Frame");
-            PropertyBoolean Box = null;
+            PropertyBoolean Box = null, Tween = null;
             for (int i = 0; i < Ed.Controls.Count; i++)
+            {
                 if (Ed.Controls[i] is PropertyBoolean B && B.Name.Value == "~Visible") Box = B;
+                if (Ed.Controls[i] is PropertyBoolean T && T.Name.Value == "~Transition") Tween = T;
+            }
             Assert.NotNull(Box);
-            Assert.True(Box.Value);
+            Assert.True(Box.Value && Tween.Visible);
             var At = new HCPoint(Ed.Left + Box.Left + 115 + Box.Height / 2, Ed.Top + Box.Top + Box.Height / 2);
             Scroll.HitTest(HitTests.MouseDown, new HCMouseEvent(At.X, At.Y, MouseButtons.Left, 0));
             Scroll.HitTest(HitTests.MouseUp, new HCMouseEvent(At.X, At.Y, MouseButtons.Left, 0));
             Assert.False(F.Visible);
+            // inputs that require Visible (Editable Requires) are hidden with it
+            Assert.False(Tween.Visible);
             Undo.RunUndo();
             Assert.True(F.Visible);
             Assert.True(Box.Value);

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.IO;
+using PeldeLia.Xml;
+using Xunit;
+
+namespace Tests.Editor
+{
+    /// <summary>
+    /// HelpTab/HelpData read the help from Assembly.GetEntryAssembly() and have no public entry point taking a
+    /// stream or assembly (everything under HelpTab is internal), so under the test runner only the shipped help
+    /// itself can be checked: that DalraNia carries it under the name AnimatorForm asks for and that it reads as HelpData reads it.
+    /// </summary>
+    public class HelpTests
+    {
+        // Job: Help tab - the help AnimatorForm opens ("Hippo." + SoftwareName + ".Help.xml") is in DalraNia and holds pages.
+        [Fact]
+        public void ShippedHelpIsEmbeddedAndReadsIntoPages()
+        {
+            var Asm = typeof(DalraNia.Controls.TimelineMoviePlayer).Assembly;
+            string Xml;
+            using (var S = Asm.GetManifestResourceStream("Hippo." + "Animator" + ".Help.xml"))
+            {
+                Assert.NotNull(S);
+                Xml = new StreamReader(S).ReadToEnd();
+            }
+            var Doc = new XmlDocument();
+            Doc.LoadXml(Xml);
+            var Names = new HashSet<string>();
+            void Walk(XmlNode N)
+            {
+                for (var C = N.FirstChild; C != null; C = C.NextSibling)
+                {
+                    if (C.Name == "Folder") Walk(C);
+                    else if (C.Name == "Page")
+                    {
+                        Assert.True(Names.Add(C["name"].Value), "page names are unique: " + C["name"].Value);
+                        Assert.Equal("Title", C.FirstChild.Name);
+                    }
+                }
+            }
+            Walk(Doc.DocumentElement);
+            Assert.True(Names.Count >= 2);
+        }
+    }
+}
