@@ -1,0 +1,140 @@
+using System.Linq;
+using DalraNia.Controls;
+using DalraNia.Forms;
+using LordaNo;
+using LordaNo.Animation;
+using LordaNo.Controls;
+using LordaNo.CustomValues;
+using LordaNo.VectorDrawing;
+using PeldeLia;
+using PeldeLia.Utilities;
+using Xunit;
+
+namespace Tests.Editing
+{
+    /// <summary>Editing jobs through the controls the editor's tabs build and wire (the tabs are controls, not forms).</summary>
+    public class EditingTests
+    {
+        static EditingTests() { DrarevexSettings.Language = LanguageNames.USEnglish; }
+
+        /// <summary>The control of type T that the tab placed in its panels.</summary>
+        static T Find<T>(HCControl C) where T : HCControl
+        {
+            if (C is T) return (T)C;
+            for (int i = 0; i < C.Controls.Count; i++) { var F = Find<T>(C.Controls[i]); if (F != null) return F; }
+            if (C is EditPanel && ((EditPanel)C).Control != null) return Find<T>(((EditPanel)C).Control);
+            if (C is ScrollControl && ((ScrollControl)C).Control != null) return Find<T>(((ScrollControl)C).Control);
+            return null;
+        }
+
+        static HCImage Solid(int W, int H, HCColor C)
+        {
+            var I = new HCImage(W, H);
+            var G = HCGraphics.FromImage(I);
+            G.FillRectangle(new HCBrush(C), new HCRectangle(0, 0, W, H));
+            G.Dispose();
+            return I;
+        }
+
+        static void Mouse(HCControl C, int X, int Y, params HitTests[] Ts)
+        {
+            foreach (var T in Ts) C.HitTest(T, new HCMouseEvent(X, Y, MouseButtons.Left, 0));
+        }
+
+        /// <summary>An animator tab on its movie, with a red image sprite (one keyframe at 0, at 100,80) on the first layer.</summary>
+        static AnimatorTab Tab(out Frame F)
+        {
+            var Tab = new AnimatorTab();
+            var M = Tab.Movie;
+            M.Library.AddImage("Red", Solid(20, 20, HCColors.Red), null);
+            var L = M.CurrentScene.LayerCount > 0 ? M.CurrentScene[0] : M.CurrentScene.AddLayer();
+            var S = new Sprite(L) { ItemName = "Red" };
+            F = new Frame(S) { Time = 0, X = 100, Y = 80, Visible = true };
+            S.AddFrame(F);
+            L.AddSprite(S);
+            return Tab;
+        }
+
+        // Job: movie tab - the arrow key (menu id MoveRight/MoveDown sent to the focused stage) moves the selected item, and the tab's Undo puts it back.
+        [Fact]
+        public void ArrowKeysMoveSelectedItemAndUndoPutsItBack()
+        {
+            Frame F;
+            var T = Tab(out F);
+            var E = Find<MovieEditor>(T);
+            LocalChange.Get(T.Movie).SelectedFrame = F;
+            Assert.True(E.RunShortcut("MoveRight"));
+            Assert.True(E.RunShortcut("MoveDown"));
+            Assert.Equal(101, F.X);
+            Assert.Equal(81, F.Y);
+            T.OnToolBarSelect(null, "Undo");
+            T.OnToolBarSelect(null, "Undo");
+            Assert.Equal(100, F.X);
+            Assert.Equal(80, F.Y);
+        }
+
+        // Job: timeline - a double click on an empty slot of a sprite's row adds a keyframe there, copying the one before it.
+        [Fact]
+        public void DoubleClickOnSpriteRowAddsKeyframe()
+        {
+            Frame F;
+            var T = Tab(out F);
+            var TL = Find<TimeLine>(T);
+            TL.Bounds = new HCRectangle(0, 0, 600, 200);
+            TL.Refresh();
+            int X = 20 + 5 * TL.FrameWidth, Y = Art.TimelineItemHeight + Art.TimelineSmallItemHeight + Art.TimelineItemHeight / 2;
+            Mouse(TL, X, Y, HitTests.MouseMove, HitTests.MouseDown, HitTests.MouseUp);
+            TL.OnDoubleClick();
+            var S = F.Parent;
+            Assert.Equal(2, S.Count);
+            Assert.Equal(5, S[1].Time);
+            Assert.Equal(100, S[1].X);
+        }
+
+        // Job: drawing tab - dragging the DrawBox tool on an empty drawing adds a drawing layer holding the box.
+        [Fact]
+        public void DrawingABoxAddsADrawingLayer()
+        {
+            var M = new Movie();
+            M.Clear();
+            M.Width = 320; M.Height = 240;
+            var D = M.Library.AddDrawing(new DrawingData(), "D");
+            var T = new DrawingTab();
+            T.SetDrawing(D, M);
+            var V = Find<DrawShapeViewer>(T);
+            V.Tool = DrawTools.DrawBox;
+            int B = 400, Z = V.Zoom; // drawing 0,0 sits at half the viewer's 800 px border
+            Mouse(V, B + 10 * Z / 100, B + 10 * Z / 100, HitTests.MouseMove, HitTests.MouseDown);
+            Mouse(V, B + 60 * Z / 100, B + 40 * Z / 100, HitTests.MouseMove, HitTests.MouseUp);
+            Assert.Equal(1, D.DrawingData.Count);
+            Assert.Equal(1, D.DrawingData[0].Count);
+            Assert.InRange(D.DrawingData[0].Bounds.Width, 49, 51);
+        }
+
+        // Job: image tab - the flood fill tool chosen on the tab's toolbar fills the clicked area; the tab's Undo restores it.
+        [Fact]
+        public void FloodFillChangesPixelsAndUndoRestoresThem()
+        {
+            var M = new Movie();
+            M.Clear();
+            var I = M.Library.AddImage("Red", Solid(40, 30, HCColors.Red), null);
+            var T = new ImageTab();
+            T.SetImage(M, I);
+            var E = Find<ImageEditor>(T);
+            var Old = E.ToolProperties.CurrentTool;
+            try
+            {
+                T.OnToolBarSelect(null, "FloodFill");
+                Assert.Equal(ImageTools.FloodFill, E.ToolProperties.CurrentTool);
+                int Z = E.Zoom;
+                Mouse(E, 10 * Z / 100, 10 * Z / 100, HitTests.MouseMove, HitTests.MouseDown, HitTests.MouseUp);
+                var C = E.ToolProperties.Color;
+                Assert.Equal(new[] { C.R, C.G, C.B }, new[] { I.Bitmap.GetColor(30, 20).R, I.Bitmap.GetColor(30, 20).G, I.Bitmap.GetColor(30, 20).B });
+                T.OnToolBarSelect(null, "Undo");
+                Assert.Equal(255, I.Bitmap.GetColor(30, 20).R);
+                Assert.Equal(0, I.Bitmap.GetColor(30, 20).G);
+            }
+            finally { E.ToolProperties.CurrentTool = Old; }
+        }
+    }
+}
