@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using PeldeLia;
 using Xunit;
@@ -57,7 +58,9 @@ namespace Tests.Base
             SoftwareSettings.SetColor("BaseTColor", Color);
             SoftwareSettings.SetDouble("BaseTDouble", 1.5);
             SoftwareSettings.Save();
-            var Keys = new[] { "BaseTText", "BaseTColor", "BaseTDouble", "Usage", "Recent1", "Recent2" };
+            // Load adds each saved key, and a key still held in memory (other tests set some) stops it.
+            var Keys = System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(SoftwareSettings.AppDirectory + "Settings.xml"), "(?m)^\t<([^>/]+)>")
+                .Cast<System.Text.RegularExpressions.Match>().Select(M => M.Groups[1].Value).Concat(new[] { "Recent1", "Recent2" }).ToArray();
             foreach (var Key in Keys) SoftwareSettings.SetString(Key, null);
             SoftwareSettings.Load("BaseTest", "AN");
             Assert.Equal(Tricky, SoftwareSettings.GetString("BaseTText"));
