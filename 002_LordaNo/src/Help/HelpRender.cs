@@ -355,35 +355,31 @@ namespace LordaNo.Help
 
 		public static void RenderPlayer(HCGraphics Canvas, HelpPlayer Player, List<HelpObject> Items, int Left, ref int Top, int Width, float Scale)
 		{
-			int h = S(Scale, 400 - TitlebarHeight);
-			HCRectangle R = Stage(Canvas, Player.Color, Left, Top, Width, h);
-			RenderObjects(Canvas, Items, Player.ImageFolder, R, Scale);
-			if (Player.Menu != null)
-			{
-				int t = R.Top;
-				RenderMenu(Canvas, Player.Menu, R.Left, ref t, Scale);
-			}
-			Top += h;
+			RenderStage(Canvas, Player.Color, Player.ImageFolder, Player.Menu, Items, Left, ref Top, Width, S(Scale, 400 - TitlebarHeight), Scale);
 		}
 
 		public static void RenderTimelinePlayer(HCGraphics Canvas, HelpTimelinePlayer Player, List<HelpObject> Items, int Left, ref int Top, int Width, float Scale)
 		{
-			int h = S(Scale, 325 - TitlebarHeight);
-			HCRectangle R = Stage(Canvas, Player.Color, Left, Top, Width, h);
-			RenderObjects(Canvas, Items, Player.ImageFolder, R, Scale);
-			if (Player.Menu != null)
-			{
-				int t = R.Top;
-				RenderMenu(Canvas, Player.Menu, R.Left, ref t, Scale);
-			}
-			Top += h;
+			RenderStage(Canvas, Player.Color, Player.ImageFolder, Player.Menu, Items, Left, ref Top, Width, S(Scale, 325 - TitlebarHeight), Scale);
 		}
 
 		public static void RenderTestPage(HCGraphics Canvas, HelpTestPage Page, List<HelpObject> Items, int Left, ref int Top, int Width, float Scale)
 		{
-			int h = S(Scale, 592);
-			HCRectangle R = Stage(Canvas, Page.Color, Left, Top, Width, h);
-			RenderObjects(Canvas, Items, Page.ImageFolder, R, Scale);
+			RenderStage(Canvas, Page.Color, Page.ImageFolder, null, Items, Left, ref Top, Width, S(Scale, 592), Scale);
+		}
+
+		/// <summary>
+		/// A stage of height h with its objects at the page's scale, then an open menu if any.
+		/// </summary>
+		private static void RenderStage(HCGraphics Canvas, HCColor Color, string ImageFolder, HelpMenuData Menu, List<HelpObject> Items, int Left, ref int Top, int Width, int h, float Scale)
+		{
+			HCRectangle R = Stage(Canvas, Color, Left, Top, Width, h);
+			RenderObjects(Canvas, Items, ImageFolder, R, Scale);
+			if (Menu != null)
+			{
+				int t = R.Top;
+				RenderMenu(Canvas, Menu, R.Left, ref t, Scale);
+			}
 			Top += h;
 		}
 
