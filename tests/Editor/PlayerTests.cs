@@ -93,7 +93,7 @@ namespace Tests.Editor
             P.GotoAndPlay(0);
             P.Start();
             for (int i = 0; i < 150 && P.IsPlaying; i++) Thread.Sleep(20);
-            for (int s = 0; s < 25; s++) { P.StopLoop(); Thread.Sleep(20); } // a loop thread that starts late clears the first stop
+            Stop(P.StopLoop);
             Thread.Sleep(100);
             Assert.False(P.IsPlaying);
             Assert.Equal(7, Positions[Positions.Count - 1]);
@@ -114,6 +114,12 @@ namespace Tests.Editor
         }
 
         /// <summary>The player in its holder, and the control bar, wired as the Player form wires them.</summary>
+        // A loop thread that starts after the first stop clears it, so the stop is repeated for a while.
+        static void Stop(Action StopLoop)
+        {
+            for (int s = 0; s < 25; s++) { StopLoop(); Thread.Sleep(20); }
+        }
+
         static MoviePlayer Make(Movie M, int W, int H, List<int> Positions, MovieControl Bar = null)
         {
             var Holder = new MoviePlayerHolder();
@@ -172,7 +178,7 @@ namespace Tests.Editor
             P.GotoAndPlay(5);
             bool Second = false;
             for (int i = 0; i < 200 && (P.IsPlaying || !Second); i++) { RedAt(P); Second |= P.Movie.CurrentScene.Name == "Second"; Thread.Sleep(20); }
-            for (int s = 0; s < 25; s++) { P.StopLoop(); Thread.Sleep(20); } // a loop thread that starts late clears the first stop
+            Stop(P.StopLoop);
             Thread.Sleep(100);
             Assert.True(Second);
             Assert.False(P.IsPlaying);
@@ -193,7 +199,7 @@ namespace Tests.Editor
             var P = Make(M, 320, 240, Positions);
             P.Start();
             Thread.Sleep(100);
-            for (int s = 0; s < 25; s++) { P.StopLoop(); Thread.Sleep(20); } // a loop thread that starts late clears the first stop
+            Stop(P.StopLoop);
             Assert.Equal("Second", P.Movie.CurrentScene.Name);
             Assert.Equal(6, Positions[1]);
             P.ClearControlItems();
@@ -319,7 +325,7 @@ namespace Tests.Editor
             P.Start();
             for (int i = 0; i < 200; i++) { lock (Positions) if (Positions.Exists(F => F >= 3)) break; Thread.Sleep(20); }
             Assert.True(P.IsPlaying);
-            for (int s = 0; s < 25; s++) { P.StopLoop(); Thread.Sleep(20); } // a loop thread that starts late clears the first stop
+            Stop(P.StopLoop);
             Thread.Sleep(100);
             Assert.Contains(Positions, F => F >= 3);
             P.ClearControlItems();
