@@ -398,9 +398,22 @@ namespace MonoMac.CoreGraphics
 			FillPath();
 		}
 
+		// As in Cocoa, the clip's box lies within the context: it is found in device space, where
+		// GDI+ bounds it by the surface, and taken back through the CTM.
 		public RectangleF GetClipBoundingBox()
 		{
-			return G.ClipBounds;
+			var M = G.Transform;
+			G.ResetTransform();
+			var D = G.VisibleClipBounds;
+			G.Transform = M;
+			var Corners = new[] { D.Location, new PointF(D.Right, D.Top), new PointF(D.Left, D.Bottom), new PointF(D.Right, D.Bottom) };
+			M.Invert();
+			M.TransformPoints(Corners);
+			float X0 = Math.Min(Math.Min(Corners[0].X, Corners[1].X), Math.Min(Corners[2].X, Corners[3].X));
+			float Y0 = Math.Min(Math.Min(Corners[0].Y, Corners[1].Y), Math.Min(Corners[2].Y, Corners[3].Y));
+			float X1 = Math.Max(Math.Max(Corners[0].X, Corners[1].X), Math.Max(Corners[2].X, Corners[3].X));
+			float Y1 = Math.Max(Math.Max(Corners[0].Y, Corners[1].Y), Math.Max(Corners[2].Y, Corners[3].Y));
+			return RectangleF.FromLTRB(X0, Y0, X1, Y1);
 		}
 
 		#endregion
@@ -434,8 +447,14 @@ namespace MonoMac.CoreGraphics
 		// Fills the clip with the gradient between start and end; before/after them only when the options say so.
 		public void DrawLinearGradient(CGGradient gradient, PointF startPoint, PointF endPoint, CGGradientDrawingOptions options)
 		{
-			float Dx = endPoint.X - startPoint.X, Dy = endPoint.Y - startPoint.Y, Len2 = Dx * Dx + Dy * Dy;
-			var Box = G.ClipBounds;
+			float Dx = endPoint.X - startPoint.X, Dy = endPoint.Y - startPoint.Y;
+			// GDI+ refuses a gradient whose axis is a hair off horizontal or vertical; such an axis is straightened.
+			if (Math.Abs(Dx) < 1e-3f * Math.Abs(Dy))
+				Dx = 0;
+			if (Math.Abs(Dy) < 1e-3f * Math.Abs(Dx))
+				Dy = 0;
+			float Len2 = Dx * Dx + Dy * Dy;
+			var Box = GetClipBoundingBox();
 			if (Len2 <= 0 || Box.Width <= 0 || Box.Height <= 0)
 				return;
 			float T0 = float.MaxValue, T1 = float.MinValue, Side = 0, Len = (float)Math.Sqrt(Len2);
