@@ -331,8 +331,11 @@ namespace MonoMac.CoreGraphics
 			Path.AddArc(x, y, radius, startAngle, endAngle, clockwise);
 		}
 
+		// An empty path adds nothing, as in Quartz (libgdiplus would fault on it).
 		public void AddPath(CGPath path)
 		{
+			if (path.Path.PointCount == 0)
+				return;
 			var Shape = (GraphicsPath)path.Path.Clone();
 			Shape.Transform(G.Transform);
 			Current.Path.AddPath(Shape, false);
