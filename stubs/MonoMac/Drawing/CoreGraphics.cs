@@ -382,7 +382,31 @@ namespace MonoMac.CoreGraphics
 
 		public void EOFillPath() { Consume(FillMode.Alternate, (g, p) => g.FillPath(new SolidBrush(S.Fill), p)); }
 
-		public void Clip() { Consume(FillMode.Winding, (g, p) => g.SetClip(p, CombineMode.Intersect)); }
+		// An upright rectangle clips as a rectangle: libgdiplus keeps such a clip cheap, while a path clip is
+		// rebuilt as a bitmap at every later change of transform or state, which made each paint take seconds.
+		public void Clip()
+		{
+			Consume(FillMode.Winding, (g, p) =>
+			{
+				var Pts = p.PathPoints;
+				float X0 = float.MaxValue, Y0 = float.MaxValue, X1 = float.MinValue, Y1 = float.MinValue;
+				foreach (var Q in Pts)
+				{
+					X0 = Math.Min(X0, Q.X); Y0 = Math.Min(Y0, Q.Y);
+					X1 = Math.Max(X1, Q.X); Y1 = Math.Max(Y1, Q.Y);
+				}
+				bool Box = Pts.Length == 4;
+				for (int i = 0; Box && i < 4; i++)
+				{
+					PointF A = Pts[i], B = Pts[(i + 1) % 4];
+					Box = (A.X == X0 || A.X == X1) && (A.Y == Y0 || A.Y == Y1) && (A.X == B.X || A.Y == B.Y);
+				}
+				if (Box)
+					g.SetClip(RectangleF.FromLTRB(X0, Y0, X1, Y1), CombineMode.Intersect);
+				else
+					g.SetClip(p, CombineMode.Intersect);
+			});
+		}
 
 		public void EOClip() { Consume(FillMode.Alternate, (g, p) => g.SetClip(p, CombineMode.Intersect)); }
 
