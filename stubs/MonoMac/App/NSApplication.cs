@@ -96,6 +96,7 @@ namespace MonoMac.AppKit
 					Disabled.Add(W.HostForm);
 				}
 			}
+			ReleaseCapture();
 			IntPtr Session = new IntPtr(++LastSession);
 			Sessions[Session] = Disabled;
 			window.OrderFront(this);
@@ -109,6 +110,13 @@ namespace MonoMac.AppKit
 			Application.DoEvents();
 			Thread.Sleep(5);
 			return Terminated ? -1000 : -1002;
+		}
+
+		// A modal window takes the mouse at once, as in Cocoa: WinForms holds the capture of a window whose
+		// click is still being handled, and all clicks would go to that window while the modal one runs.
+		void ReleaseCapture()
+		{
+			foreach (NSWindow W in Windows) if (W.HostForm.Capture) W.HostForm.Capture = false;
 		}
 
 		public void EndModalSession(IntPtr session)
