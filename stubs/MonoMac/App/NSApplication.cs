@@ -112,6 +112,16 @@ namespace MonoMac.AppKit
 			return Terminated ? -1000 : -1002;
 		}
 
+		/// <summary>Runs a WinForms dialog as a Cocoa modal panel: the key window resigns, and is key again after it.</summary>
+		internal T RunDialog<T>(Func<T> Show)
+		{
+			NSWindow Key = KeyWindow;
+			if (Key != null) Key.ResignKey();
+			ReleaseCapture();
+			try { return Show(); }
+			finally { if (Key != null && Key.IsVisible) Key.MakeKeyWindow(); }
+		}
+
 		// A modal window takes the mouse at once, as in Cocoa: WinForms holds the capture of a window whose
 		// click is still being handled, and all clicks would go to that window while the modal one runs.
 		void ReleaseCapture()

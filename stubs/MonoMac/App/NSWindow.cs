@@ -137,10 +137,13 @@ namespace MonoMac.AppKit
 			HostForm.BringToFront();
 		}
 
+		/// <summary>The key window takes the keyboard: X11 without a window manager gives no focus on activation.</summary>
 		public virtual void MakeKeyWindow()
 		{
 			BecomeKey();
-			if (HostForm.Visible) HostForm.Activate();
+			if (!HostForm.Visible) return;
+			HostForm.Activate();
+			HostForm.Focus();
 		}
 
 		/// <summary>Hides the window; a key window gives the key to the window that held it before.</summary>

@@ -41,7 +41,7 @@ namespace MonoMac.AppKit
 				Dialog.Filter = Filter();
 				if (DirectoryUrl != null) Dialog.InitialDirectory = DirectoryUrl.Path;
 				if (!string.IsNullOrEmpty(NameFieldStringValue)) Dialog.FileName = NameFieldStringValue;
-				if (Dialog.ShowDialog() != DialogResult.OK) return 0;
+				if (NSApplication.SharedApplication.RunDialog(Dialog.ShowDialog) != DialogResult.OK) return 0;
 				Chosen = Array.ConvertAll(Dialog.FileNames, F => new NSUrl(F, false));
 				NameFieldStringValue = Path.GetFileName(Dialog.FileName);
 				DirectoryUrl = new NSUrl(Path.GetDirectoryName(Dialog.FileName), true);
@@ -83,7 +83,7 @@ namespace MonoMac.AppKit
 				{
 					Dialog.ShowNewFolderButton = CanCreateDirectories;
 					if (DirectoryUrl != null) Dialog.SelectedPath = DirectoryUrl.Path;
-					if (Dialog.ShowDialog() != DialogResult.OK) return 0;
+					if (NSApplication.SharedApplication.RunDialog(Dialog.ShowDialog) != DialogResult.OK) return 0;
 					Chosen = new NSUrl[] { new NSUrl(Dialog.SelectedPath, true) };
 					return 1;
 				}
@@ -101,7 +101,7 @@ namespace MonoMac.AppKit
 		/// <summary>Returns NSAlertFirstButtonReturn (1000).</summary>
 		public int RunModal()
 		{
-			MessageBox.Show(MessageText ?? string.Empty);
+			NSApplication.SharedApplication.RunDialog(() => MessageBox.Show(MessageText ?? string.Empty));
 			return 1000;
 		}
 	}
