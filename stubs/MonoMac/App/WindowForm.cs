@@ -63,8 +63,10 @@ namespace MonoMac.AppKit
 			return M;
 		}
 
+		// A window a modal session has disabled takes no events, as in Cocoa (Mono still hands it clicks).
 		void Mouse(MouseEventArgs e, NSEventType Left, NSEventType Right)
 		{
+			if (!Enabled) return;
 			NSEventType Type = e.Button == MouseButtons.Right ? Right : Left;
 			NSEvent Event = new NSEvent(Type, Window, new PointF(e.X, Window.ContentView.Frame.Height - e.Y), Flags(ModifierKeys));
 			Event.ClickCount = Clicks;
@@ -115,6 +117,7 @@ namespace MonoMac.AppKit
 
 		void SendKey(NSEventType Type, Keys Key, NSEventModifierMask Modifiers, string Chars)
 		{
+			if (!Enabled) return;
 			NSEvent Event = new NSEvent(Type, Window, PointF.Empty, Modifiers);
 			Event.KeyCode = NSEvent.MacKeyCode(Key);
 			Event.Characters = Event.CharactersIgnoringModifiers = Chars;
