@@ -28,7 +28,6 @@ namespace MonoMac.AppKit
 		internal readonly WindowForm HostForm;
 		readonly NSView MyContentView;
 		NSWindowStyle MyStyle;
-		NSWindow MyParentWindow;
 		RectangleF MyUserFrame, MyZoomedFrame;
 		NSView MouseDownView;
 		bool OrderingOut;
@@ -115,15 +114,9 @@ namespace MonoMac.AppKit
 		public bool InLiveResize { get { return LiveResize; } }
 		public bool IsKeyWindow { get { return NSApplication.SharedApplication.KeyWindow == this; } }
 
-		public NSWindow ParentWindow
-		{
-			get { return MyParentWindow; }
-			set
-			{
-				MyParentWindow = value;
-				HostForm.Owner = value != null ? value.HostForm : null;
-			}
-		}
+		// Not made the Form's Owner: Mono's X11 moves a Form whose Owner changes into a hidden window, where
+		// it never shows again (a reused dialog shown for another window ran an invisible modal loop).
+		public NSWindow ParentWindow { get; set; }
 
 		public virtual void MakeKeyAndOrderFront(NSObject sender)
 		{
