@@ -233,6 +233,8 @@ namespace MonoMac.AppKit
 		{
 		}
 
+		// A file or data that holds no image gives no NSImage: the init returns nil, which the binding reports
+		// by throwing, as its callers expect.
 		public NSImage(string fileName)
 		{
 			try
@@ -240,8 +242,9 @@ namespace MonoMac.AppKit
 				using (var S = File.OpenRead(fileName))
 					Decode(S);
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				throw NoImage("initWithContentsOfFile:", e);
 			}
 		}
 
@@ -251,9 +254,15 @@ namespace MonoMac.AppKit
 			{
 				Decode(data.AsStream());
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				throw NoImage("initWithData:", e);
 			}
+		}
+
+		static Exception NoImage(string Init, Exception Cause)
+		{
+			return new Exception("Could not initialize an instance of the type 'MonoMac.AppKit.NSImage': the native '" + Init + "' method returned nil.", Cause);
 		}
 
 		// The first frame, as a 32-bit ARGB bitmap of the same pixel size.
