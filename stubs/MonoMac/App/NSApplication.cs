@@ -62,10 +62,14 @@ namespace MonoMac.AppKit
 			if (Delegate != null) Delegate.FinishedLaunching(this);
 		}
 
-		/// <summary>The message loop, until Terminate.</summary>
+		/// <summary>
+		/// The message loop, until Terminate. Cocoa's terminate then ends the process instead of returning,
+		/// so no thread still running keeps it alive.
+		/// </summary>
 		public void Run()
 		{
 			if (!Terminated) Application.Run();
+			if (Terminated) Environment.Exit(0);
 		}
 
 		/// <summary>Closes the windows and ends Run.</summary>

@@ -50,11 +50,17 @@ namespace MonoMac.Foundation
 			if (MyAction != null) MyAction();
 		}
 
+		/// <summary>
+		/// Stops the timer. From another thread (a finalizer, say) the stop is queued, not waited for, as
+		/// Cocoa's invalidate does not block; once the UI thread is gone there is no timer left to stop.
+		/// </summary>
 		public void Invalidate()
 		{
 			Timer T = MyTimer;
 			MyTimer = null;
-			if (T != null) InvokeOnMainThread(delegate { T.Stop(); T.Dispose(); });
+			if (T == null) return;
+			if (IsUiThread) { T.Stop(); T.Dispose(); }
+			else if (UiThread.IsAlive && UiControl.IsHandleCreated) BeginInvokeOnMainThread(delegate { T.Stop(); T.Dispose(); });
 		}
 
 		protected override void Dispose(bool disposing)
