@@ -83,6 +83,7 @@ namespace DalraNia
 			ShapeList = new string[] { "Box", "RoundBox", "Line", "Circle", "Triangle", "RightTriangle", "Star", "Segment", "Donut", "DonutSegment", "Arrow", "Plus", "Diamond", "RegularShape", "RegularBorder", "Stamp", "Tear" };
 			ObjectList = new string[] { "Timeline", "Button", "ToggleButton", "HotSpot", "Link", "TextBox", "InputText", "InputMultilineText", "InputPassword", "InputSelect", "InputCheckbox", "InputOption", "InputHidden", "GIF", "ImageSequence", "ImageViewer", "ImageGrid", "Sound", "SoundLink", "Ogg", "Cursor", "YouTube", "Vimeo", "Video", "Page", "HTML" };
 
+			ToolBar.SetFavs("Animator", null);
 			#region File
 			ToolBar.Add(CommonMenus.New, "~TopFile");
 			ToolBar.Add(CommonMenus.Open, "~TopFile");
