@@ -32,7 +32,7 @@ namespace LordaNo.Forms
 
         private static ColorForm MyForm;
 
-        private string MyTabSelected = SoftwareSettings.GetString("ColorTabSelected", "Basic");
+        private string MyTabSelected = SoftwareSettings.GetString("ColorTabSelected", "BasicColors");
         private PropertyInteger MyRed = new PropertyInteger();
         private PropertyInteger MyGreen = new PropertyInteger();
         private PropertyInteger MyBlue = new PropertyInteger();
@@ -454,6 +454,12 @@ namespace LordaNo.Forms
         public override void OnDialogOldColor()
         {
             Color = MyOldColor;
+        }
+
+        public override void OnDialogButton(string Id)
+        {
+            DialogResult = Id == "OK" ? DialogResult.OK : DialogResult.Cancel;
+            Close();
         }
 
         private void P_Click(object Value)
