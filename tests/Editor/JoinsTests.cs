@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Text;
+using LordaNo.Animation;
+using LordaNo.Utilities;
 using PeldeLia;
 using PeldeLia.Menus;
 using Xunit;
@@ -38,5 +41,25 @@ namespace Tests.Editor
             Assert.Equal("AddB", SoftwareSettings.GetString("TBFav_JoinsT"));
             SoftwareSettings.SetString("TBFav_JoinsT", null);
         });
+
+        // Job: a .wav import is turned into MP3 by Lame (the lame stand-in beside the program), and the
+        // library's sound decodes back through it for its waveform.
+        [Fact]
+        public void Sound_WavImportThroughLame_DecodesBack()
+        {
+            string Wav = Path.Combine(Path.GetTempPath(), "JoinsT.wav"), Mp3 = Path.ChangeExtension(Wav, ".mp3");
+            int N = 22050;
+            using (var W = new BinaryWriter(File.Create(Wav)))
+            {
+                W.Write(Encoding.ASCII.GetBytes("RIFF")); W.Write(36 + N * 2); W.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                W.Write(16); W.Write((short)1); W.Write((short)1); W.Write(N); W.Write(N * 2); W.Write((short)2); W.Write((short)16);
+                W.Write(Encoding.ASCII.GetBytes("data")); W.Write(N * 2);
+                for (int i = 0; i < N; i++) W.Write((short)(8000 * Math.Sin(i / 8.0)));
+            }
+            Lame.WavToMp3(Wav, Mp3);
+            var Sound = new Movie().Library.AddSound("Beep", HCIO.LoadBytes(Mp3), Wav);
+            Assert.True(Sound.GetImageData().Count > 1);
+            File.Delete(Wav); File.Delete(Mp3);
+        }
     }
 }
