@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using LordaNo.Animation;
 using LordaNo.Utilities;
 using PeldeLia;
+using PeldeLia.Languages;
 using PeldeLia.Menus;
 using Xunit;
 
@@ -60,6 +62,22 @@ namespace Tests.Editor
             var Sound = new Movie().Library.AddSound("Beep", HCIO.LoadBytes(Mp3), Wav);
             Assert.True(Sound.GetImageData().Count > 1);
             File.Delete(Wav); File.Delete(Mp3);
+        }
+
+        // Job: the Properties panel names each [Editable] property, its help, its enum choices and the
+        // object's type through Lang ("~" + name); each such key has a US English word.
+        [Fact]
+        public void Lang_EveryEditableKey_HasUSEnglishWord()
+        {
+            using (var R = new StreamReader(typeof(DalraNia.MainClass).Assembly.GetManifestResourceStream("DalraNia.Languages.USEnglish.xml")))
+                Lang.Add(R.ReadToEnd());
+            var Missing = new[] { typeof(Movie), typeof(DalraNia.MainClass) }.SelectMany(A => A.Assembly.GetTypes())
+                .SelectMany(T => T.GetProperties().Where(P => P.IsDefined(typeof(LordaNo.CustomValues.EditableAttribute), true))
+                    .SelectMany(P => new[] { T.Name, P.Name, P.GetCustomAttributes(typeof(LordaNo.CustomValues.EditableAttribute), true)
+                        .Cast<LordaNo.CustomValues.EditableAttribute>().First().Help?.TrimStart('~') }
+                        .Concat(P.PropertyType.IsEnum ? Enum.GetNames(P.PropertyType) : new string[0])))
+                .Where(K => K != null && Lang.GetWords(K, LanguageNames.USEnglish) == "").Distinct();
+            Assert.Empty(Missing);
         }
     }
 }
