@@ -37,7 +37,7 @@ namespace DalraNia.Exporters
 				// The test page is only written after a successful export. NewTestPage points at
 				// it, inside the same folder as the exported page.
 				NewTestPage = Folder + "Test Page.html";
-				HTMLExporter.TestPage(MyMovie, Folder, HTMLExporter.GetSafeName(Name, false), ImageFolderName, HTMLExporter.SoundsUsed.Count > 0 || HTMLExporter.HasVideo, App);
+				HTMLExporter.TestPage(MyMovie, Folder, HTMLExporter.GetSafeName(Name, false), ImageFolderName.Replace("{Name}", HTMLExporter.GetSafeName(Name, false)), HTMLExporter.SoundsUsed.Count > 0 || HTMLExporter.HasVideo, App);
 			}
 			return exported;
 		}
