@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using LordaNo.Animation;
+using LordaNo.Utilities;
+using PeldeLia;
+using PeldeLia.Languages;
+using PeldeLia.Menus;
+using Xunit;
+
+namespace Tests.Editor
+{
+    public class JoinsTests
+    {
+        // Runs the body with the settings folder in a fresh temp folder, then restores it.
+        static void InTempHome(Action Body)
+        {
+            string Old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            string Dir = Path.Combine(Path.GetTempPath(), "JoinsT" + Guid.NewGuid());
+            Directory.CreateDirectory(Dir);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Dir);
+            try { Body(); }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Old);
+                Directory.Delete(Dir, true);
+            }
+        }
+
+        // Job: a click on a drop group's second button (AnimatorForm's Circle, Star, filters) runs it and saves it first among the favourites under the toolbar's key.
+        [Fact]
+        public void Toolbar_DropGroupClick_SavesFavourite() => InTempHome(() =>
+        {
+            var Bar = new HCToolbar { Width = 3000 };
+            Bar.SetFavs("JoinsT", null);
+            foreach (var Id in new[] { "AddA", "AddB" }) Bar.AddButton("~" + Id, Id, null, null).Optional = "Shapes";
+            string Run = null;
+            Bar.ButtonClick += B => Run = B.Id;
+            Bar.Refresh();
+            Bar["AddB"].OnMouseUp(new HCMouseEvent(1, 1, MouseButtons.Left, 0));
+            Assert.Equal("AddB", Run);
+            Assert.Equal("AddB", SoftwareSettings.GetString("TBFav_JoinsT"));
+            SoftwareSettings.SetString("TBFav_JoinsT", null);
+        });
+
+        // Job: a .wav import is turned into MP3 by Lame (the lame stand-in beside the program), and the
+        // library's sound decodes back through it for its waveform.
+        [Fact]
+        public void Sound_WavImportThroughLame_DecodesBack()
+        {
+            string Wav = Path.Combine(Path.GetTempPath(), "JoinsT.wav"), Mp3 = Path.ChangeExtension(Wav, ".mp3");
+            int N = 22050;
+            using (var W = new BinaryWriter(File.Create(Wav)))
+            {
+                W.Write(Encoding.ASCII.GetBytes("RIFF")); W.Write(36 + N * 2); W.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                W.Write(16); W.Write((short)1); W.Write((short)1); W.Write(N); W.Write(N * 2); W.Write((short)2); W.Write((short)16);
+                W.Write(Encoding.ASCII.GetBytes("data")); W.Write(N * 2);
+                for (int i = 0; i < N; i++) W.Write((short)(8000 * Math.Sin(i / 8.0)));
+            }
+            Lame.WavToMp3(Wav, Mp3);
+            var Sound = new Movie().Library.AddSound("Beep", HCIO.LoadBytes(Mp3), Wav);
+            Assert.True(Sound.GetImageData().Count > 1);
+            File.Delete(Wav); File.Delete(Mp3);
+        }
+
+        // Job: the Properties panel names each [Editable] property, its help, its enum choices and the
+        // object's type through Lang ("~" + name); each such key has a US English word.
+        [Fact]
+        public void Lang_EveryEditableKey_HasUSEnglishWord()
+        {
+            using (var R = new StreamReader(typeof(DalraNia.MainClass).Assembly.GetManifestResourceStream("DalraNia.Languages.USEnglish.xml")))
+                Lang.Add(R.ReadToEnd());
+            var Missing = new[] { typeof(Movie), typeof(DalraNia.MainClass) }.SelectMany(A => A.Assembly.GetTypes())
+                .SelectMany(T => T.GetProperties().Where(P => P.IsDefined(typeof(LordaNo.CustomValues.EditableAttribute), true))
+                    .SelectMany(P => new[] { T.Name, P.Name, P.GetCustomAttributes(typeof(LordaNo.CustomValues.EditableAttribute), true)
+                        .Cast<LordaNo.CustomValues.EditableAttribute>().First().Help?.TrimStart('~') }
+                        .Concat(P.PropertyType.IsEnum ? Enum.GetNames(P.PropertyType) : new string[0])))
+                .Where(K => K != null && Lang.GetWords(K, LanguageNames.USEnglish) == "").Distinct();
+            Assert.Empty(Missing);
+        }
+    }
+}
