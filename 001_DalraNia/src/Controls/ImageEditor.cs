@@ -188,8 +188,9 @@ namespace DalraNia.Controls
                     NewCanvas.ClipPath(P, GraphicsClipTypes.Intersect);
                 }
                 // The source rectangle Box2 is copied to the destination's origin; outside a clip
-                // path the new bitmap stays empty.
-                NewCanvas.DrawImageWithClip(MyImage.Bitmap, new HCRectangle(0, 0, Box2.Width, Box2.Height), Box2);
+                // path the new bitmap stays empty. The source is measured from the image's bottom
+                // left, as NSImage measures it.
+                NewCanvas.DrawImageWithClip(MyImage.Bitmap, new HCRectangle(0, 0, Box2.Width, Box2.Height), new HCRectangle(Box2.Left, MyImage.Bitmap.Height - Box2.Bottom, Box2.Width, Box2.Height));
                 NewCanvas.Dispose();
                 AddHistory(NewBitmap, MyImage.Bitmap, "Crop");
                 MyImage.Bitmap = NewBitmap;
