@@ -344,7 +344,7 @@ namespace DalraNia
 			ToolBar.Show("PrintAll", IsHelp);
 
 			ToolBar.Show("Align", IsAnimator || IsTimeline);
-			ToolBar.Show("Rotate", IsAnimator || IsTimeline);
+			ToolBar.Show("Rotate", IsAnimator || IsTimeline || IsImage);
 			ToolBar.Show("Resize", IsAnimator || IsTimeline);
 			ToolBar.Show("Move", IsAnimator || IsTimeline);
 			ToolBar.Show("Duplicate", IsAnimator || IsTimeline);
@@ -478,6 +478,7 @@ namespace DalraNia
 				ImageDrawBoxButton.HoldValue = Tool == ImageTools.DrawBox;
 				ImageEraseButton.HoldValue = Tool == ImageTools.Erase;
 				FloodFillButton.HoldValue = Tool == ImageTools.FloodFill;
+				ToolBar.Enable("Rotate", true);
 			}
 			if (IsDrawing)
 			{
