@@ -1,9 +1,7 @@
 using DalraNia.Controls;
 using DalraNia.Forms;
-using LordaNo;
 using LordaNo.Animation;
 using LordaNo.Controls;
-using LordaNo.CustomValues;
 using PeldeLia;
 using PeldeLia.Utilities;
 using Xunit;
@@ -29,9 +27,10 @@ namespace Tests.Editing
             foreach (var T in Ts) C.HitTest(T, new HCMouseEvent(X, Y, MouseButtons.Left, 0));
         }
 
-        // Job: image tab - the Crop tool dragged over the top left of a 40x30 image (red above, blue below) keeps that part.
+        // Job: image tab - the Crop tool dragged over the top left of a 40x30 image (red above, blue below) keeps that
+        // part; Edit > Rotate > Rotate Clockwise (id RotateClockwise, handed on to the tab) turns it.
         [Fact]
-        public void CropKeepsTheChosenPart()
+        public void CropKeepsTheChosenPartAndRotateTurnsIt()
         {
             var M = new Movie();
             M.Clear();
@@ -54,8 +53,40 @@ namespace Tests.Editing
                 Mouse(E, X + 20 * Z / 100, Y + 10 * Z / 100, HitTests.MouseMove, HitTests.MouseUp);
                 Assert.Equal(new[] { 20, 10 }, new[] { I.Bitmap.Width, I.Bitmap.Height });
                 Assert.Equal("#FF0000", Tools.FromColor(I.Bitmap.GetColor(10, 8)));
+                T.OnToolBarSelect(null, "RotateClockwise");
+                Assert.Equal(new[] { 10, 20 }, new[] { I.Bitmap.Width, I.Bitmap.Height });
             }
             finally { E.ToolProperties.CurrentTool = Old; }
+        }
+
+        // Job: drawing tab - the toolbar's Drawing adds a drawing, its DrawCircle tool draws a circle, the layer's colour
+        // turns it red, and the movie renders it on the stage.
+        [Fact]
+        public void DrawnCircleShowsOnTheStage()
+        {
+            var A = new AnimatorTab();
+            var M = A.Movie;
+            M.Width = 320; M.Height = 240;
+            A.OnToolBarSelect(null, "Drawing");
+            var D = (Drawing)M.Library["Drawing1"];
+            var T = new DrawingTab();
+            T.SetDrawing(D, M);
+            var V = Find<DrawShapeViewer>(T);
+            T.OnToolBarSelect(null, "DrawCircle");
+            int B = 400, Z = V.Zoom; // drawing 0,0 sits at half the viewer's 800 px border
+            Mouse(V, B + 10 * Z / 100, B + 10 * Z / 100, HitTests.MouseMove, HitTests.MouseDown);
+            Mouse(V, B + 70 * Z / 100, B + 50 * Z / 100, HitTests.MouseMove, HitTests.MouseUp);
+            D.DrawingData[0].Color = HCColors.Red;
+            var L = M.CurrentScene.AddLayer();
+            var S = new Sprite(L) { ItemName = "Drawing1" };
+            S.AddFrame(new Frame(S) { X = 100, Y = 80, Visible = true, ZoomX = D.DefaultSize.Width / 100.0, ZoomY = D.DefaultSize.Height / 100.0 });
+            L.AddSprite(S);
+            var Img = new HCImage(320, 240);
+            var G = HCGraphics.FromImage(Img);
+            M.Render(G, new HCRectangle(0, 0, 320, 240), 0, null, false, true, false, true, null);
+            G.Dispose();
+            Assert.Equal("#FF0000", Tools.FromColor(Img.GetColor(100, 80)));
+            Assert.Equal(0, Img.GetColor(100, 105).A); // below the 40 px high circle nothing is drawn
         }
     }
 }
