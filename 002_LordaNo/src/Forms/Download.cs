@@ -106,6 +106,14 @@ namespace LordaNo.Forms
             base.OnShown(e);
         }
         /// <summary>
+        /// Cancel closes the form, which stops the download.
+        /// </summary>
+        public override void OnDialogButton(string Id)
+        {
+            DialogResult = DialogResult.Cancel;
+            Close();
+        }
+        /// <summary>
         /// Fires when the form is closing.
         /// </summary>
         public override void OnBaseClosing(HCCancelEvent e)

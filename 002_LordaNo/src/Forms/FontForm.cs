@@ -121,6 +121,12 @@ namespace LordaNo.Forms
 			}
 		}
 
+		public override void OnDialogButton(string Id)
+		{
+			DialogResult = Id == "OK" ? DialogResult.OK : DialogResult.Cancel;
+			Close();
+		}
+
       void MyWebFont_OnChanged(object Value)
       {
          Invalidate();
