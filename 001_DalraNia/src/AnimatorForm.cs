@@ -1867,10 +1867,11 @@ namespace DalraNia
 					SoftwareSettings.SetString("LastFile", SFD.FileName);
 					SoftwareSettings.AddRecent(SFD.FileName);
 					SoftwareSettings.Save();
-					ToolBar.UpdateRecent();
 					UpdateTitle();
 					MyAnimatorTab.Focus();
 					Save(false);
+					// The list skips files not on disk, so it is rebuilt once the file is written.
+					ToolBar.UpdateRecent();
 					Invalidate();
 					return true;
 				}
