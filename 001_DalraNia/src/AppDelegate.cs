@@ -53,6 +53,7 @@ namespace DalraNia
                 SystemInformation.Sandbox = "Animator";
                 DrarevexSettings.Load();
                 SoftwareSettings.Load("Animator", "AN");
+                ArtColors.Load();
                 SoftwareSettings.Logo = new HCImage(typeof(MainClass), "DalraNia4.png");
                 Art.OnDrawDialogBack += Forms.DrawDialog.Render;
                 Art.OnMeasureDialogMenu += Forms.DrawDialog.MenuBounds;
