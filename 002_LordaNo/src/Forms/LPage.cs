@@ -1,13 +1,13 @@
 namespace LordaNo.Forms
 {
 	/// <summary>
-	/// The page the licence form shows.
+	/// The page the licence form shows. A new form starts on the first, Warning.
 	/// </summary>
 	internal enum LPage
 	{
+		Warning,
 		Interface,
 		TChoice,
-		Warning,
 		UpLK,
 		LK,
 		T,
