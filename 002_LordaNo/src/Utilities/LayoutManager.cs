@@ -250,7 +250,9 @@ namespace LordaNo.Utilities
 							{
 								if(LowestValue > Y)
 								{
-									if(HorizontalOffsets[Count - 1] + NewWidth + Art.Gap + NewWidth < OriginalWidth)
+									// The offsets start at X, so X is taken off to open the same columns as
+									// GetFormHeight, which measures from 0.
+									if(HorizontalOffsets[Count - 1] - X + NewWidth + Art.Gap + NewWidth < OriginalWidth)
 									{
 										VerticalOffsets.Add(Y);
 										HorizontalOffsets.Add(HorizontalOffsets[Count - 1] + NewWidth + Art.Gap);
