@@ -76,6 +76,23 @@ namespace Tests.Editor
             }
         });
 
+        // Job: a Properties dropdown - the movie's Scale moved on from Fit (arrow key on the dropdown) applies Stretch to the movie.
+        [Fact]
+        public void ScaleDropdownAppliesItsValue()
+        {
+            var M = PlayerTests.MakeMovie();
+            var Ed = new PropertyEditor();
+            new ScrollControl { Control = Ed, Bounds = new HCRectangle(0, 0, 300, 2000) };
+            Ed.SetUndoHistory(LordaNo.LocalChange.Get(M).Undo);
+            Ed.SetObject(M, "Movie");
+            PropertyChoice Scale = null;
+            for (int i = 0; i < Ed.Controls.Count; i++)
+                if (Ed.Controls[i] is PropertyChoice C && C.Name.Value == "~Scale") Scale = C;
+            Assert.Equal(LordaNo.Animation.MovieScale.Fit, M.Scale);
+            Assert.True(Scale.RunShortcut("MoveDown"));
+            Assert.Equal(LordaNo.Animation.MovieScale.Stretch, M.Scale);
+        }
+
         // Job: Scenes - the current scene deleted in the scene list, then the list applied as AnimatorForm applies it on OK.
         [Fact]
         public void DeletingTheCurrentSceneLeavesTheOther()
