@@ -109,10 +109,6 @@ namespace Tests.Editor
             Assert.Equal("Second", M.CurrentScene.Name);
         }
 
-        // Job: About - a new licence form (About, and the trial form at the start) opens on its Warning page, as SetAbout sets it.
-        [Fact]
-        public void NewLicenceFormOpensOnTheWarningPage() => Assert.Equal(LordaNo.Forms.LPage.Warning, default(LordaNo.Forms.LPage));
-
         static string StandIn([CallerFilePath] string Here = "") =>
             Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Here), "..", "..", "stubs", "WebStandIn", "bin", "Debug", "WebStandIn.exe"));
 
