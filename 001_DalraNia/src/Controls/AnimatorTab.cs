@@ -1788,12 +1788,12 @@ namespace DalraNia.Controls {
                 // Moving forward or backward needs a selected frame. Without one the key is not
                 // handled.
                 if (LocalChange.Get(MyMovie.Movie).SelectedFrame != null) {
-                    MyScrollTimeLine.TimeLine.MoveSprite("Move Forward");
+                    MyScrollTimeLine.TimeLine.MoveSprite("MoveForward");
                     return true;
                 }
             } else if (keyData == ShortcutKey.ControlMinus) {
                 if (LocalChange.Get(MyMovie.Movie).SelectedFrame != null) {
-                    MyScrollTimeLine.TimeLine.MoveSprite("Move Backward");
+                    MyScrollTimeLine.TimeLine.MoveSprite("MoveBackward");
                     return true;
                 }
             }

@@ -683,14 +683,14 @@ namespace DalraNia.Forms
                 case var k when k == ShortcutKey.ControlPlus:
                     if (LocalChange.Get(MyMovie.Movie).SelectedFrame != null)
                     {
-                        MyScrollTimeLine.TimeLine.MoveSprite("Move Forward");
+                        MyScrollTimeLine.TimeLine.MoveSprite("MoveForward");
                         return true;
                     }
                     break;
                  case var k when k == ShortcutKey.ControlMinus:
                     if (LocalChange.Get(MyMovie.Movie).SelectedFrame != null)
                     {
-                        MyScrollTimeLine.TimeLine.MoveSprite("Move Backward");
+                        MyScrollTimeLine.TimeLine.MoveSprite("MoveBackward");
                         return true;
                     }
                     break;
