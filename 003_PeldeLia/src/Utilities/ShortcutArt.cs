@@ -333,12 +333,12 @@ namespace PeldeLia.Utilities
                         }
                     case Keys.Left:
                         {
-                            DrawSymbol(Canvas, Symbols.Next, HB, Foregound);
+                            DrawSymbol(Canvas, Symbols.Previous, HB, Foregound);
                             break;
                         }
                     case Keys.Right:
                         {
-                            DrawSymbol(Canvas, Symbols.Previous, HB, Foregound);
+                            DrawSymbol(Canvas, Symbols.Next, HB, Foregound);
                             break;
                         }
                     case Keys.OemPeriod:
