@@ -20,13 +20,14 @@ namespace Tests.Editing
     {
         static StageMenuTests() { DrarevexSettings.Language = LanguageNames.USEnglish; }
 
-        static MovieEditor Stage(AnimatorTab T)
+        /// <summary>The first control of type T under Root (the tabs nest theirs in panels and scroll controls) that passes Ok.</summary>
+        static T Find<T>(HCControl Root, System.Func<T, bool> Ok = null) where T : HCControl
         {
-            var P = new System.Collections.Generic.Stack<HCControl>(new[] { (HCControl)T });
+            var P = new System.Collections.Generic.Stack<HCControl>(new[] { Root });
             while (P.Count > 0)
             {
                 var C = P.Pop();
-                if (C is MovieEditor) return (MovieEditor)C;
+                if (C is T && (Ok == null || Ok((T)C))) return (T)C;
                 for (int i = 0; i < C.Controls.Count; i++) P.Push(C.Controls[i]);
                 if (C is EditPanel && ((EditPanel)C).Control != null) P.Push(((EditPanel)C).Control);
                 if (C is ScrollControl && ((ScrollControl)C).Control != null) P.Push(((ScrollControl)C).Control);
@@ -34,12 +35,15 @@ namespace Tests.Editing
             return null;
         }
 
+        static MovieEditor Stage(AnimatorTab T) { return Find<MovieEditor>(T); }
+
         /// <summary>A movie tab whose first layer holds three image sprites of growing size, left to right.</summary>
         static AnimatorTab Tab(out Frame[] Fs)
         {
             var T = new AnimatorTab();
+            T.NewMovie();
             T.Movie.Library.AddImage("Red", new HCImage(20, 20), null);
-            var L = T.Movie.CurrentScene.LayerCount > 0 ? T.Movie.CurrentScene[0] : T.Movie.CurrentScene.AddLayer();
+            var L = T.Movie.CurrentScene[0];
             Fs = new Frame[3];
             for (int i = 0; i < 3; i++)
             {
@@ -82,6 +86,23 @@ namespace Tests.Editing
             Assert.Null(LocalChange.Get(T.Movie).SelectedFrame);
             T.OnToolBarSelect(null, "Undo");
             Assert.Same(Fs[2], Fs[2].Parent[0]);
+        }
+
+        // Job: Edit > Rename on the focused library item opens its name box; the typed name renames the item and the
+        // sprites using it; Undo brings the old name back.
+        [Fact]
+        public void RenameLibraryItemIsUndone()
+        {
+            Frame[] Fs;
+            var T = Tab(out Fs);
+            GlobalChange.ChangeItem("Library");
+            var N = Find<NestItem>(Find<LibraryViewer>(T), I => I.Object == T.Movie.Library["Red"]);
+            Assert.True(N.RunShortcut("Rename"));
+            Find<HCTextBox>(N).Text = "Square";
+            N.EndRename();
+            Assert.Equal("Square", Fs[0].Parent.ItemName);
+            T.OnToolBarSelect(null, "Undo");
+            Assert.Equal("Red", Fs[0].Parent.ItemName);
         }
 
         // Job: Edit > Select All selects every item shown at the current time; Select None clears the selection.
