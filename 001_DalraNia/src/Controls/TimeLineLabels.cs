@@ -572,7 +572,7 @@ namespace DalraNia.Controls
         }
         public void MoveSprite(string Direction)
         {
-            Layer active = LocalChange.Get(MyMovie).SelectedLayer;
+            Layer active = LocalChange.Get(MyMovie).SelectedFrame.Parent?.Parent;
             for (int i = 0; i < MyLayers.Count; i++)
             {
                 if (MyLayers[i].Layer == active)

@@ -529,7 +529,7 @@ namespace DalraNia.Controls
 		{
 			HCForm frm = this.Controls.HostControl;
 			frm.Rendering = false;
-			Layer l = LocalChange.Get(this.MyMovie).SelectedLayer;
+			Layer l = this.Sprite.Parent;
 			switch (Direction)
 			{
 				case "MoveForward":
