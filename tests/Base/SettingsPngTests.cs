@@ -4,30 +4,12 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using PeldeLia;
 using Xunit;
+using static Tests.TestHelpers;
 
 namespace Tests.Base
 {
     public class SettingsPngTests
     {
-        // Runs the body with the per-user settings folder pointed at a fresh temp folder, then restores it.
-        static void InTempHome(Action Body)
-        {
-            string Old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            string Dir = Path.Combine(Path.GetTempPath(), "BaseTHome" + Guid.NewGuid());
-            Directory.CreateDirectory(Dir);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Dir);
-            try
-            {
-                Assert.StartsWith(Dir, SystemInformation.AppFolder);
-                Body();
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Old);
-                Directory.Delete(Dir, true);
-            }
-        }
-
         const string Tricky = "a<b & \"c\" 'd'\r\n\tline2";
 
         // Job: DrarevexSettings saved to Settings.xml and loaded again as the program starts up.

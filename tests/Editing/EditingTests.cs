@@ -9,6 +9,7 @@ using LordaNo.VectorDrawing;
 using PeldeLia;
 using PeldeLia.Utilities;
 using Xunit;
+using static Tests.TestHelpers;
 
 namespace Tests.Editing
 {
@@ -17,16 +18,6 @@ namespace Tests.Editing
     {
         static EditingTests() { DrarevexSettings.Language = LanguageNames.USEnglish; }
 
-        /// <summary>The control of type T that the tab placed in its panels.</summary>
-        static T Find<T>(HCControl C) where T : HCControl
-        {
-            if (C is T) return (T)C;
-            for (int i = 0; i < C.Controls.Count; i++) { var F = Find<T>(C.Controls[i]); if (F != null) return F; }
-            if (C is EditPanel && ((EditPanel)C).Control != null) return Find<T>(((EditPanel)C).Control);
-            if (C is ScrollControl && ((ScrollControl)C).Control != null) return Find<T>(((ScrollControl)C).Control);
-            return null;
-        }
-
         static HCImage Solid(int W, int H, HCColor C)
         {
             var I = new HCImage(W, H);
@@ -34,11 +25,6 @@ namespace Tests.Editing
             G.FillRectangle(new HCBrush(C), new HCRectangle(0, 0, W, H));
             G.Dispose();
             return I;
-        }
-
-        static void Mouse(HCControl C, int X, int Y, params HitTests[] Ts)
-        {
-            foreach (var T in Ts) C.HitTest(T, new HCMouseEvent(X, Y, MouseButtons.Left, 0));
         }
 
         /// <summary>An animator tab on its movie, with a red image sprite (one keyframe at 0, at 100,80) on the first layer.</summary>

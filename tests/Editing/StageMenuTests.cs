@@ -8,6 +8,7 @@ using PeldeLia;
 using PeldeLia.Menus;
 using PeldeLia.Utilities;
 using Xunit;
+using static Tests.TestHelpers;
 using Keys = System.Windows.Forms.Keys;
 
 namespace Tests.Editing
@@ -19,21 +20,6 @@ namespace Tests.Editing
     public class StageMenuTests
     {
         static StageMenuTests() { DrarevexSettings.Language = LanguageNames.USEnglish; }
-
-        /// <summary>The first control of type T under Root (the tabs nest theirs in panels and scroll controls) that passes Ok.</summary>
-        static T Find<T>(HCControl Root, System.Func<T, bool> Ok = null) where T : HCControl
-        {
-            var P = new System.Collections.Generic.Stack<HCControl>(new[] { Root });
-            while (P.Count > 0)
-            {
-                var C = P.Pop();
-                if (C is T && (Ok == null || Ok((T)C))) return (T)C;
-                for (int i = 0; i < C.Controls.Count; i++) P.Push(C.Controls[i]);
-                if (C is EditPanel && ((EditPanel)C).Control != null) P.Push(((EditPanel)C).Control);
-                if (C is ScrollControl && ((ScrollControl)C).Control != null) P.Push(((ScrollControl)C).Control);
-            }
-            return null;
-        }
 
         static MovieEditor Stage(AnimatorTab T) { return Find<MovieEditor>(T); }
 

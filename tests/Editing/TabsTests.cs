@@ -5,6 +5,7 @@ using LordaNo.Controls;
 using PeldeLia;
 using PeldeLia.Utilities;
 using Xunit;
+using static Tests.TestHelpers;
 
 namespace Tests.Editing
 {
@@ -12,20 +13,6 @@ namespace Tests.Editing
     public class TabsTests
     {
         static TabsTests() { DrarevexSettings.Language = LanguageNames.USEnglish; }
-
-        static T Find<T>(HCControl C) where T : HCControl
-        {
-            if (C is T) return (T)C;
-            for (int i = 0; i < C.Controls.Count; i++) { var F = Find<T>(C.Controls[i]); if (F != null) return F; }
-            if (C is EditPanel && ((EditPanel)C).Control != null) return Find<T>(((EditPanel)C).Control);
-            if (C is ScrollControl && ((ScrollControl)C).Control != null) return Find<T>(((ScrollControl)C).Control);
-            return null;
-        }
-
-        static void Mouse(HCControl C, int X, int Y, params HitTests[] Ts)
-        {
-            foreach (var T in Ts) C.HitTest(T, new HCMouseEvent(X, Y, MouseButtons.Left, 0));
-        }
 
         // Job: image tab - the Crop tool dragged over the top left of a 40x30 image (red above, blue below) keeps that
         // part; Edit > Rotate > Rotate Clockwise (id RotateClockwise, handed on to the tab) turns it.

@@ -8,26 +8,12 @@ using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Menus;
 using Xunit;
+using static Tests.TestHelpers;
 
 namespace Tests.Editor
 {
     public class JoinsTests
     {
-        // Runs the body with the settings folder in a fresh temp folder, then restores it.
-        static void InTempHome(Action Body)
-        {
-            string Old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            string Dir = Path.Combine(Path.GetTempPath(), "JoinsT" + Guid.NewGuid());
-            Directory.CreateDirectory(Dir);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Dir);
-            try { Body(); }
-            finally
-            {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Old);
-                Directory.Delete(Dir, true);
-            }
-        }
-
         // Job: a click on a drop group's second button (AnimatorForm's Circle, Star, filters) runs it and saves it first among the favourites under the toolbar's key.
         [Fact]
         public void Toolbar_DropGroupClick_SavesFavourite() => InTempHome(() =>

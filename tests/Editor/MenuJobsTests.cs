@@ -12,6 +12,7 @@ using PeldeLia;
 using PeldeLia.Menus;
 using PeldeLia.Utilities;
 using Xunit;
+using static Tests.TestHelpers;
 using Keys = System.Windows.Forms.Keys;
 
 namespace Tests.Editor
@@ -20,21 +21,6 @@ namespace Tests.Editor
     public class MenuJobsTests
     {
         static MenuJobsTests() { DrarevexSettings.Language = LanguageNames.USEnglish; }
-
-        // Runs the body with the settings folder (where Preferences saves) in a fresh temp folder.
-        static void InTempHome(Action Body)
-        {
-            string Old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            string Dir = Path.Combine(Path.GetTempPath(), "MenuTHome" + Guid.NewGuid());
-            Directory.CreateDirectory(Dir);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Dir);
-            try { Body(); }
-            finally
-            {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Old);
-                Directory.Delete(Dir, true);
-            }
-        }
 
         // Job: Preferences - in a window as wide as the main one every row takes its click: Override Proxy turns on.
         [Fact]
