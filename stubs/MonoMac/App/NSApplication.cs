@@ -63,13 +63,16 @@ namespace MonoMac.AppKit
 		}
 
 		/// <summary>
-		/// The message loop, until Terminate. Cocoa's terminate then ends the process instead of returning,
-		/// so no thread still running keeps it alive.
+		/// The message loop, until Terminate. It returns to its caller, and the process ends once the
+		/// UI thread is done, as after Cocoa's terminate, so no thread still running keeps it alive.
 		/// </summary>
 		public void Run()
 		{
 			if (!Terminated) Application.Run();
-			if (Terminated) Environment.Exit(0);
+			if (!Terminated) return;
+			Thread Ender = new Thread(() => { UiThread.Join(); Environment.Exit(0); });
+			Ender.IsBackground = true;
+			Ender.Start();
 		}
 
 		/// <summary>Closes the windows and ends Run.</summary>
