@@ -1803,6 +1803,7 @@ namespace DalraNia.Controls {
         public void LoadLibrary(string FileName) {
             Rendering = false;
             MyMovie.LoadLibrary(FileName);
+            LocalChange.Saved = false;
             // Passing null first makes the panel rebuild for the reloaded movie, for the same
             // reason as in NewMovie.
             SetPropertyObject(null, null);
