@@ -352,6 +352,27 @@ namespace DalraNia.Controls
             {
             }
         }
+        private void DrawLine()
+        {
+            try
+            {
+                float Ratio = Zoom / 100.0f;
+                HCImage NewBitmap = new HCImage(MyImage.Bitmap.Width, MyImage.Bitmap.Height);
+                HCGraphics NewCanvas = HCGraphics.FromImage(NewBitmap);
+                NewCanvas.VerySmooth();
+                NewCanvas.DrawImage(MyImage.Bitmap, 0, 0, MyImage.Bitmap.Width, MyImage.Bitmap.Height);
+                HCPath NewPath = new HCPath();
+                NewPath.AddLine(StartGrab.X / Ratio, StartGrab.Y / Ratio, EndGrab.X / Ratio, EndGrab.Y / Ratio);
+                PaintPath(NewCanvas, NewPath);
+                NewCanvas.Dispose();
+                AddHistory(NewBitmap, MyImage.Bitmap, MyToolProperties.ToolStringCode);
+                MyImage.Bitmap = NewBitmap;
+                Refresh();
+            }
+            catch
+            {
+            }
+        }
         private void DrawCircle()
         {
             try
@@ -839,6 +860,11 @@ namespace DalraNia.Controls
             if (Grabbed)
             {
                 Grabbed = false;
+                // A line keeps its press and release points, so it is drawn before the corners are sorted.
+                if (ToolProperties.CurrentTool == ImageTools.DrawLine && (StartGrab.X != EndGrab.X || StartGrab.Y != EndGrab.Y))
+                {
+                    DrawLine();
+                }
                 int temp;
                 // Corners are sorted so box, ellipse and crop rectangles never get negative sizes.
                 if (StartGrab.X > EndGrab.X)
@@ -1106,6 +1132,11 @@ namespace DalraNia.Controls
                         Path.AddLine(EndGrab.X, EndGrab.Y, StartGrab.X, EndGrab.Y);
                         Path.CloseAllFigures();
                         PaintEdit(e.Graphics, Path);
+                        break;
+                    case ImageTools.DrawLine:
+                        HCPath LinePath = new HCPath();
+                        LinePath.AddLine(StartGrab.X, StartGrab.Y, EndGrab.X, EndGrab.Y);
+                        PaintEdit(e.Graphics, LinePath);
                         break;
                     case ImageTools.DrawCircle:
                         HCPath Path2 = new HCPath();
