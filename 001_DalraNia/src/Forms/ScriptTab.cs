@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using PeldeLia;
 using PeldeLia.Languages;
+using PeldeLia.Menus;
 using PeldeLia.Utilities;
 using LordaNo.Controls;
 using LordaNo.CustomValues;
@@ -191,7 +192,9 @@ namespace DalraNia.Forms
 					MyValue.Uncomment();
 					break;
 				default:
-					if (NewId != null && !NewId.StartsWith("ScriptOptions"))
+					// Only an item of a Script Options submenu is inserted; other commands are no text.
+					HCMenuItem Item = Value1 as HCMenuItem;
+					if (Item != null && Item.Parent != null && Item.Parent.Id.StartsWith("ScriptOptions"))
 					{
 						MyValue.Focus();
 						MyValue.AddText(NewId.StartsWith("~") ? GetCall(NewId.Substring(1)) : NewId);

@@ -117,7 +117,7 @@ namespace PeldeLia.Menus{
 		}
 
 		private void MyMenuBar_OnSelect(object Value1, string Value2){
-			DoSelect(this, Value2);
+			DoSelect(Value1, Value2);
 		}
 		
 		private void MyToolbar_SizeChanged(object sender){
