@@ -2,6 +2,7 @@ using DalraNia.Controls;
 using DalraNia.Forms;
 using LordaNo.Animation;
 using LordaNo.Controls;
+using LordaNo.CustomValues;
 using PeldeLia;
 using PeldeLia.Utilities;
 using Xunit;
@@ -44,6 +45,48 @@ namespace Tests.Editing
                 Assert.Equal(new[] { 10, 20 }, new[] { I.Bitmap.Width, I.Bitmap.Height });
             }
             finally { E.ToolProperties.CurrentTool = Old; }
+        }
+
+        // Job: image tab - the Line tool (toolbar id ImageDrawLine) dragged right to left draws from the press to the
+        // release in the tool's border colour, not along the sorted box's other diagonal; Undo takes it away.
+        [Fact]
+        public void LineRunsFromPressToReleaseAndIsUndone()
+        {
+            var M = new Movie();
+            M.Clear();
+            var Img = new HCImage(40, 30);
+            var G = HCGraphics.FromImage(Img);
+            G.FillRectangle(new HCBrush(HCColors.White), new HCRectangle(0, 0, 40, 30));
+            G.Dispose();
+            var I = M.Library.AddImage("Pic", Img, null);
+            var T = new ImageTab();
+            T.SetImage(M, I);
+            var E = Find<ImageEditor>(T);
+            var P = E.ToolProperties;
+            var Old = new object[] { P.CurrentTool, P.BorderColor, P.BorderWidth };
+            try
+            {
+                T.OnToolBarSelect(null, "ImageDrawLine");
+                P.BorderColor = HCColors.Red;
+                P.BorderWidth = 3;
+                int Z = E.Zoom;
+                // Each hit is placed from the editor's current place: pressing focuses it, which scrolls it.
+                Mouse(E, E.Left + 35 * Z / 100, E.Top + 5 * Z / 100, HitTests.MouseMove);
+                Mouse(E, E.Left + 35 * Z / 100, E.Top + 5 * Z / 100, HitTests.MouseDown);
+                Mouse(E, E.Left + 5 * Z / 100, E.Top + 25 * Z / 100, HitTests.MouseMove);
+                Mouse(E, E.Left + 5 * Z / 100, E.Top + 25 * Z / 100, HitTests.MouseUp);
+                Assert.Equal("#FF0000", Tools.FromColor(I.Bitmap.GetColor(20, 15)));
+                Assert.Equal("#FF0000", Tools.FromColor(I.Bitmap.GetColor(8, 23)));
+                Assert.Equal("#FFFFFF", Tools.FromColor(I.Bitmap.GetColor(8, 7)));
+                T.OnToolBarSelect(null, "Undo");
+                Assert.Equal("#FFFFFF", Tools.FromColor(I.Bitmap.GetColor(20, 15)));
+            }
+            finally
+            {
+                P.CurrentTool = (ImageTools)Old[0];
+                P.BorderColor = (HCColor)Old[1];
+                P.BorderWidth = (int)Old[2];
+            }
         }
 
         // Job: drawing tab - the toolbar's Drawing adds a drawing, its DrawCircle tool draws a circle, the layer's colour

@@ -8,6 +8,7 @@ using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Menus;
 using Xunit;
+using Keys = System.Windows.Forms.Keys;
 using static Tests.TestHelpers;
 
 namespace Tests.Editor
@@ -29,6 +30,28 @@ namespace Tests.Editor
             Assert.Equal("AddB", SoftwareSettings.GetString("TBFav_JoinsT"));
             SoftwareSettings.SetString("TBFav_JoinsT", null);
         });
+
+        public class ScriptOwner { public string OnLoad { get; set; } }
+
+        // Job: in a Script tab, an item of a Script Options submenu (run by its shortcut through the menu bar, whose item
+        // AnimatorForm hands on to the tab) is typed into the script; a command such as Select All, run while a menu has
+        // the keys, is not. (MenuManager needs a form, which a test can't open behind the licence check.)
+        [Fact]
+        public void ScriptTab_TypesScriptOptionsButNoCommandIds()
+        {
+            var Menus = new MenuBar(null);
+            Menus.Add("Math", "ScriptOptionsMath", null, "~ScriptOptions", default(ShortcutKey), default(ShortcutKey), false);
+            var Pi = new ShortcutKey(Keys.Control, Keys.Shift, Keys.P);
+            var All = new ShortcutKey(Keys.Control, Keys.A);
+            Menus.Add("Math.PI", "Math.PI", null, ".ScriptOptionsMath", Pi, Pi, false);
+            Menus.Add("~SelectAll", "SelectAll", null, "~TopEdit", All, All, false);
+            var Tab = new DalraNia.Forms.ScriptTab();
+            Tab.SetEvent(new ScriptOwner(), "Owner", "OnLoad");
+            Menus.OnSelect += Tab.OnToolBarSelect;
+            Assert.True(Menus.RunShortcut(All));
+            Assert.True(Menus.RunShortcut(Pi));
+            Assert.Equal("Math.PI", Find<HCTextBox>(Tab).Text);
+        }
 
         // Job: a .wav import is turned into MP3 by Lame (the lame stand-in beside the program), and the
         // library's sound decodes back through it for its waveform.

@@ -200,6 +200,18 @@ namespace Tests.Model
             Assert.False(Directory.Exists(SystemInformation.TempFolder + "/DrarevexAnimationLoadLibrary"));
         }
 
+        // Job: File > Import Library in the editor (AnimatorTab.LoadLibrary) marks the movie unsaved, so Quit, New and Open ask first.
+        [Fact]
+        public void ImportLibraryInTheEditor_MarksTheMovieUnsaved()
+        {
+            string Other = Save(Build(), "other.hani");
+            var Tab = new DalraNia.Controls.AnimatorTab();
+            LordaNo.LocalChange.Saved = true;
+            Tab.LoadLibrary(Other);
+            Assert.IsType<Drawing>(Tab.Movie.Library["Logo"]);
+            Assert.False(LordaNo.LocalChange.Saved);
+        }
+
         [Fact]
         public void SaveThenOpen_KeepsEmbeddedFilesAsTheyWere()
         {
