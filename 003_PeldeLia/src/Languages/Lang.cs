@@ -439,8 +439,8 @@ namespace PeldeLia.Languages
         private static Dictionary<LanguageNames, LanguageWords> MyLanguages = new Dictionary<LanguageNames, LanguageWords>();
 
         /// <summary>
-        /// Chosen lazily and cached: the configured language, then US English, then an empty list,
-        /// so this never returns null. A later settings change needs Refresh.
+        /// Chosen lazily and cached: the configured language, then a copy of US English under its
+        /// name, then an empty list, so this never returns null. A later settings change needs Refresh.
         /// </summary>
         private static LanguageWords CurrentWords
         {
@@ -454,7 +454,7 @@ namespace PeldeLia.Languages
                     }
                     else if (MyLanguages.ContainsKey(LanguageNames.USEnglish))
                     {
-                        MyCurrentWords = MyLanguages[LanguageNames.USEnglish];
+                        MyCurrentWords = CopyOfUSEnglish();
                     }
                     else
                     {
@@ -465,6 +465,24 @@ namespace PeldeLia.Languages
             }
         }
 
+        /// <summary>
+        /// A chosen language that didn't ship starts as the US English words under its own name, so
+        /// the Language Editor's edits stay that language's: SaveTempAndSend writes it out, and Load
+        /// reads it from disk at the next start.
+        /// </summary>
+        private static LanguageWords CopyOfUSEnglish()
+        {
+            var English = MyLanguages[LanguageNames.USEnglish];
+            var Words = new Dictionary<string, string>();
+            foreach (var Key in English.GetValues())
+            {
+                Words.Add(Key, English.Get(Key));
+            }
+            var Copy = new LanguageWords(DrarevexSettings.Language, Words);
+            MyLanguages.Add(Copy.Name, Copy);
+            return Copy;
+        }
+
         public static void Refresh()
         {
             if (MyLanguages.ContainsKey(DrarevexSettings.Language))
@@ -473,7 +491,7 @@ namespace PeldeLia.Languages
             }
             else if (MyLanguages.ContainsKey(LanguageNames.USEnglish))
             {
-                MyCurrentWords = MyLanguages[LanguageNames.USEnglish];
+                MyCurrentWords = CopyOfUSEnglish();
             }
             else
             {
