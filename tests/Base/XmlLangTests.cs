@@ -100,6 +100,26 @@ namespace Tests.Base
             Assert.Equal("One x ~BaseTNone\r\nTwo", Lang.Get("BaseTLines"));
         }
 
+        // Job: with a language chosen that didn't ship (Maltese), an edit in the Language Editor (Lang.SetWords) is that
+        // language's: Lang.SaveTempAndSend, run as the program ends, writes it where Lang.Load reads it at the next start.
+        [Fact]
+        public void LanguageEditorEdit_OfALanguageThatDidNotShip_IsSavedAsThatLanguage() => TestHelpers.InTempHome(() =>
+        {
+            Lang.Add(Words);
+            var Old = DrarevexSettings.Language;
+            DrarevexSettings.Language = LanguageNames.Maltese;
+            try
+            {
+                Assert.Equal("Tom", Lang.Get("BaseTName"));
+                Lang.SetWords("BaseTName", "Gorg");
+                Lang.SaveTempAndSend();
+                string Saved = HCIO.Load(SoftwareSettings.AppDirectory + "Languages" + Tools.Version.Major + Path.DirectorySeparatorChar + "Maltese.xml");
+                Assert.Contains("<Word name=\"BaseTName\">Gorg</Word>", Saved);
+                Assert.Equal("Tom", Lang.GetWords("BaseTName", LanguageNames.USEnglish));
+            }
+            finally { DrarevexSettings.Language = Old; }
+        });
+
         // Job: a language saved by LanguageWords.Save reads back through Lang.Add with its text intact.
         [Fact]
         public void LanguageWords_SaveThenAdd_KeepsText()
