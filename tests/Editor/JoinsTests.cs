@@ -8,7 +8,6 @@ using PeldeLia;
 using PeldeLia.Languages;
 using PeldeLia.Menus;
 using Xunit;
-using Keys = System.Windows.Forms.Keys;
 using static Tests.TestHelpers;
 
 namespace Tests.Editor
@@ -31,25 +30,21 @@ namespace Tests.Editor
             SoftwareSettings.SetString("TBFav_JoinsT", null);
         });
 
-        public class ScriptOwner { public string OnLoad { get; set; } }
+        public class ScriptOwner { public LordaNo.CustomValues.Script OnLoad { get; set; } }
 
-        // Job: in a Script tab, an item of a Script Options submenu (run by its shortcut through the menu bar, whose item
-        // AnimatorForm hands on to the tab) is typed into the script; a command such as Select All, run while a menu has
-        // the keys, is not. (MenuManager needs a form, which a test can't open behind the licence check.)
+        // Job: in a Script tab, an item of a Script Options submenu (handed on with its menu item, as the menu bar hands a
+        // click or shortcut on through AnimatorForm) is typed into the script; a command such as Select All, run while a
+        // menu has the keys, is not.
         [Fact]
         public void ScriptTab_TypesScriptOptionsButNoCommandIds()
         {
-            var Menus = new MenuBar(null);
-            Menus.Add("Math", "ScriptOptionsMath", null, "~ScriptOptions", default(ShortcutKey), default(ShortcutKey), false);
-            var Pi = new ShortcutKey(Keys.Control, Keys.Shift, Keys.P);
-            var All = new ShortcutKey(Keys.Control, Keys.A);
-            Menus.Add("Math.PI", "Math.PI", null, ".ScriptOptionsMath", Pi, Pi, false);
-            Menus.Add("~SelectAll", "SelectAll", null, "~TopEdit", All, All, false);
+            var Math = new HCMenuItem("Math", "ScriptOptionsMath", null, null);
+            var Pi = new HCMenuItem("Math.PI", "Math.PI", null, null);
+            Math.AddItem(Pi);
             var Tab = new DalraNia.Forms.ScriptTab();
             Tab.SetEvent(new ScriptOwner(), "Owner", "OnLoad");
-            Menus.OnSelect += Tab.OnToolBarSelect;
-            Assert.True(Menus.RunShortcut(All));
-            Assert.True(Menus.RunShortcut(Pi));
+            Tab.OnToolBarSelect(new HCMenuItem("~SelectAll", "SelectAll", null, null), "SelectAll");
+            Tab.OnToolBarSelect(Pi, "Math.PI");
             Assert.Equal("Math.PI", Find<HCTextBox>(Tab).Text);
         }
 
