@@ -15,21 +15,29 @@ namespace Tests.Editing
     {
         static TabsTests() { DrarevexSettings.Language = LanguageNames.USEnglish; }
 
-        // Job: image tab - the Crop tool dragged over the top left of a 40x30 image (red above, blue below) keeps that
-        // part; Edit > Rotate > Rotate Clockwise (id RotateClockwise, handed on to the tab) turns it.
-        [Fact]
-        public void CropKeepsTheChosenPartAndRotateTurnsIt()
+        /// <summary>An image tab on a movie's 40x30 library image, Top colour above and Bottom below.</summary>
+        static ImageTab ImageTabOn(HCColor Top, HCColor Bottom, out BitmapItem I)
         {
             var M = new Movie();
             M.Clear();
             var Img = new HCImage(40, 30);
             var G = HCGraphics.FromImage(Img);
-            G.FillRectangle(new HCBrush(HCColors.Red), new HCRectangle(0, 0, 40, 15));
-            G.FillRectangle(new HCBrush(HCColors.Blue), new HCRectangle(0, 15, 40, 15));
+            G.FillRectangle(new HCBrush(Top), new HCRectangle(0, 0, 40, 15));
+            G.FillRectangle(new HCBrush(Bottom), new HCRectangle(0, 15, 40, 15));
             G.Dispose();
-            var I = M.Library.AddImage("Pic", Img, null);
+            I = M.Library.AddImage("Pic", Img, null);
             var T = new ImageTab();
             T.SetImage(M, I);
+            return T;
+        }
+
+        // Job: image tab - the Crop tool dragged over the top left of a 40x30 image (red above, blue below) keeps that
+        // part; Edit > Rotate > Rotate Clockwise (id RotateClockwise, handed on to the tab) turns it.
+        [Fact]
+        public void CropKeepsTheChosenPartAndRotateTurnsIt()
+        {
+            BitmapItem I;
+            var T = ImageTabOn(HCColors.Red, HCColors.Blue, out I);
             var E = Find<ImageEditor>(T);
             var Old = E.ToolProperties.CurrentTool;
             try
@@ -52,15 +60,8 @@ namespace Tests.Editing
         [Fact]
         public void LineRunsFromPressToReleaseAndIsUndone()
         {
-            var M = new Movie();
-            M.Clear();
-            var Img = new HCImage(40, 30);
-            var G = HCGraphics.FromImage(Img);
-            G.FillRectangle(new HCBrush(HCColors.White), new HCRectangle(0, 0, 40, 30));
-            G.Dispose();
-            var I = M.Library.AddImage("Pic", Img, null);
-            var T = new ImageTab();
-            T.SetImage(M, I);
+            BitmapItem I;
+            var T = ImageTabOn(HCColors.White, HCColors.White, out I);
             var E = Find<ImageEditor>(T);
             var P = E.ToolProperties;
             var Old = new object[] { P.CurrentTool, P.BorderColor, P.BorderWidth };
