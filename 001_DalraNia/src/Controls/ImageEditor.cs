@@ -330,62 +330,41 @@ namespace DalraNia.Controls
         }
         private void DrawBox()
         {
-            try
-            {
-                float Ratio = Zoom / 100.0f;
-                HCImage NewBitmap = new HCImage(MyImage.Bitmap.Width, MyImage.Bitmap.Height);
-                HCGraphics NewCanvas = HCGraphics.FromImage(NewBitmap);
-                NewCanvas.VerySmooth();
-                NewCanvas.DrawImage(MyImage.Bitmap, 0, 0, MyImage.Bitmap.Width, MyImage.Bitmap.Height);
-                HCPath NewPath = new HCPath();
-                // Two segments, top edge then bottom edge; PaintPath joins them into a rectangle
-                // only when the Close option is set.
-                NewPath.AddLine(StartGrab.X / Ratio, StartGrab.Y / Ratio, EndGrab.X / Ratio, StartGrab.Y / Ratio);
-                NewPath.AddLine(EndGrab.X / Ratio, EndGrab.Y / Ratio, StartGrab.X / Ratio, EndGrab.Y / Ratio);
-                PaintPath(NewCanvas, NewPath);
-                NewCanvas.Dispose();
-                AddHistory(NewBitmap, MyImage.Bitmap, MyToolProperties.ToolStringCode);
-                MyImage.Bitmap = NewBitmap;
-                Refresh();
-            }
-            catch
-            {
-            }
+            float Ratio = Zoom / 100.0f;
+            HCPath NewPath = new HCPath();
+            // Two segments, top edge then bottom edge; PaintPath joins them into a rectangle
+            // only when the Close option is set.
+            NewPath.AddLine(StartGrab.X / Ratio, StartGrab.Y / Ratio, EndGrab.X / Ratio, StartGrab.Y / Ratio);
+            NewPath.AddLine(EndGrab.X / Ratio, EndGrab.Y / Ratio, StartGrab.X / Ratio, EndGrab.Y / Ratio);
+            DrawShape(NewPath);
         }
         private void DrawLine()
         {
-            try
-            {
-                float Ratio = Zoom / 100.0f;
-                HCImage NewBitmap = new HCImage(MyImage.Bitmap.Width, MyImage.Bitmap.Height);
-                HCGraphics NewCanvas = HCGraphics.FromImage(NewBitmap);
-                NewCanvas.VerySmooth();
-                NewCanvas.DrawImage(MyImage.Bitmap, 0, 0, MyImage.Bitmap.Width, MyImage.Bitmap.Height);
-                HCPath NewPath = new HCPath();
-                NewPath.AddLine(StartGrab.X / Ratio, StartGrab.Y / Ratio, EndGrab.X / Ratio, EndGrab.Y / Ratio);
-                PaintPath(NewCanvas, NewPath);
-                NewCanvas.Dispose();
-                AddHistory(NewBitmap, MyImage.Bitmap, MyToolProperties.ToolStringCode);
-                MyImage.Bitmap = NewBitmap;
-                Refresh();
-            }
-            catch
-            {
-            }
+            float Ratio = Zoom / 100.0f;
+            HCPath NewPath = new HCPath();
+            NewPath.AddLine(StartGrab.X / Ratio, StartGrab.Y / Ratio, EndGrab.X / Ratio, EndGrab.Y / Ratio);
+            DrawShape(NewPath);
         }
         private void DrawCircle()
         {
+            float Ratio = Zoom / 100.0f;
+            HCPath NewPath = new HCPath();
+            // A width and height taken from the grab points; callers sort the corners first,
+            // so both are positive.
+            NewPath.AddEllipse(StartGrab.X / Ratio, StartGrab.Y / Ratio, (EndGrab.X - StartGrab.X) / Ratio, (EndGrab.Y - StartGrab.Y) / Ratio);
+            DrawShape(NewPath);
+        }
+        /// <summary>
+        /// Paints a shape's path, in bitmap coordinates, onto a copy of the image as one history step.
+        /// </summary>
+        private void DrawShape(HCPath NewPath)
+        {
             try
             {
-                float Ratio = Zoom / 100.0f;
                 HCImage NewBitmap = new HCImage(MyImage.Bitmap.Width, MyImage.Bitmap.Height);
                 HCGraphics NewCanvas = HCGraphics.FromImage(NewBitmap);
                 NewCanvas.VerySmooth();
                 NewCanvas.DrawImage(MyImage.Bitmap, 0, 0, MyImage.Bitmap.Width, MyImage.Bitmap.Height);
-                HCPath NewPath = new HCPath();
-                // A width and height taken from the grab points; callers sort the corners first,
-                // so both are positive.
-                NewPath.AddEllipse(StartGrab.X / Ratio, StartGrab.Y / Ratio, (EndGrab.X - StartGrab.X) / Ratio, (EndGrab.Y - StartGrab.Y) / Ratio);
                 PaintPath(NewCanvas, NewPath);
                 NewCanvas.Dispose();
                 AddHistory(NewBitmap, MyImage.Bitmap, MyToolProperties.ToolStringCode);
