@@ -448,18 +448,7 @@ namespace PeldeLia.Languages
             {
                 if (MyCurrentWords == null)
                 {
-                    if (MyLanguages.ContainsKey(DrarevexSettings.Language))
-                    {
-                        MyCurrentWords = MyLanguages[DrarevexSettings.Language];
-                    }
-                    else if (MyLanguages.ContainsKey(LanguageNames.USEnglish))
-                    {
-                        MyCurrentWords = CopyOfUSEnglish();
-                    }
-                    else
-                    {
-                        MyCurrentWords = new LanguageWords();
-                    }
+                    Refresh();
                 }
                 return MyCurrentWords;
             }
