@@ -456,9 +456,8 @@ namespace DalraNia.Controls
                     // already exist.
                     L.Name = Lang.Get("Shape") + "1";
 
-                    // Undo records the layer at index 0 while Add appends it. These agree only
-                    // when the drawing had no layers before.
-                    UndoHistory.AddItem(MyDrawing.DrawingData, 0, L);
+                    // Undo records the layer at the last index, where Add appended it.
+                    UndoHistory.AddItem(MyDrawing.DrawingData, MyDrawing.DrawingData.Count - 1, L);
                     if (MyOnRefreshLayers != null)
                         MyOnRefreshLayers.Invoke(L);
 
