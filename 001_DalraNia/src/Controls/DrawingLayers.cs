@@ -330,8 +330,8 @@ namespace DalraNia.Controls
 			if (D is DrawingLayer)
 			{
 				DrawingLayer DL = (DrawingLayer)D;
-				// Index1 stays 0 if the dragged layer is not in this drawing.
-				int Index1 = 0;
+				// Index1 stays -1 if the dragged layer is not in this drawing.
+				int Index1 = -1;
 				int i;
 				for (i = 0; i < MyDrawing.DrawingData.Count; i++)
 				{
@@ -343,7 +343,7 @@ namespace DalraNia.Controls
 				}
 				// Index2 is the drop target's DrawingData index.
 				int Index2 = MyDrawing.DrawingData.Count - 1 - FindIndexFromText(((NestItem)sender).Text.Value);
-				if (Index1 != Index2)
+				if (Index1 >= 0 && Index1 != Index2)
 				{
 					// Shifts targets below the source so that Index2 - 1 is the insertion point:
 					// dragging from 1 onto 3 inserts at 2 after removal, and from 3 onto 1 inserts
