@@ -1012,7 +1012,7 @@ namespace DalraNia.Controls
             int Offset = (int)(2.0f * Ratio);
             // The grid spacing scales with zoom and every tenth line is drawn darker. The loops
             // need a grid spacing of at least one screen pixel to advance.
-            int GridSize = (int)(MyMovie.GridSize * Ratio);
+            int GridSize = Math.Max(1, (int)(MyMovie.GridSize * Ratio));
             HCPen P1 = new HCPen(MyMovie.GridColor);
             HCPen P2 = new HCPen(Art.Adjust(MyMovie.GridColor, -80));
             for (int x = 0; x <= Width; x += GridSize)
