@@ -191,10 +191,12 @@ namespace DalraNia.Controls
             get { return MyLibrary; }
             set
             {
-                // Changing the library doesn't rebuild the rows; they refresh at the next Reload.
+                // Changing the library rebuilds the rows from the current list.
                 if (MyLibrary != value)
                 {
                     MyLibrary = value;
+                    Reload();
+                    Refresh();
                 }
             }
         }
