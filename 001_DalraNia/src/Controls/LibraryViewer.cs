@@ -185,14 +185,13 @@ namespace DalraNia.Controls {
             LibraryFolder Folder;
             switch (NewId) {
                 case "Delete":
-                    Result = DialogResult.Yes;
-                    // Empty folders are removed without asking. MessageForm is compared against
-                    // DialogResult.Yes even though the buttons are OKCancel.
+                    Result = DialogResult.OK;
+                    // Empty folders are removed without asking.
                     if (CurrentNestItem.Count > 0) {
                         Result = MessageForm.Show(this, Lang.Get("LibraryDeleteWarning", CurrentId), Lang.Get("Delete"), "Delete", MessageBoxButtons.OKCancel);
                     }
-                    if (Result == DialogResult.Yes) {
-                        if (OnDelete != null) OnDelete(CurrentItem);
+                    if (Result == DialogResult.OK) {
+                        if (OnDelete != null) OnDelete(CurrentNestItem.Object);
                         MyLibrary.RemoveFolder(CurrentId);
                         Refresh();
                         GlobalChange.ChangeValue(MyLibrary, "Remove");
@@ -649,9 +648,9 @@ namespace DalraNia.Controls {
 	                }
 	                else
 	                {
-	                    result2 = DialogResult.Yes;
+	                    result2 = DialogResult.OK;
 	                }
-	                if (result2 == DialogResult.Yes) {
+	                if (result2 == DialogResult.OK) {
 	                    MyForm.Rendering = false;
 	                    // Listeners are notified before removal, so they can still look up the
 	                    // item by its id.
@@ -925,14 +924,14 @@ namespace DalraNia.Controls {
                         return true;
                     }
                 case "Delete":
-                    DialogResult Result = DialogResult.Yes;
+                    DialogResult Result = DialogResult.OK;
                     if (Item.Icon == "Folder")
                     {
                         if (Item.Count > 0)
                         {
                             Result = MessageForm.Show(this, Lang.Get("LibraryDeleteWarning", Item.Id), Lang.Get("Delete"), "Delete", MessageBoxButtons.OKCancel);
                         }
-                        if (Result == DialogResult.Yes)
+                        if (Result == DialogResult.OK)
                         {
                             if (OnDelete != null) OnDelete(Item.Object);
                             MyLibrary.RemoveFolder(Item.Id);
@@ -949,9 +948,9 @@ namespace DalraNia.Controls {
                         }
                         else
                         {
-                            Result = DialogResult.Yes;
+                            Result = DialogResult.OK;
                         }
-                        if (Result == DialogResult.Yes)
+                        if (Result == DialogResult.OK)
                         {
                             if (OnDelete != null) OnDelete(Item.Object);
                             MyLibrary.Remove(Item.Id);
