@@ -687,7 +687,7 @@ namespace DalraNia.Controls
 				Frame select = null;
             for (int i = 0; i < NewSprite.Count; i++)
 				{
-					if (select == null || (NewSprite[i].Time < LocalChange.Get(MyMovie).Time))
+					if (select == null || (NewSprite[i].Time <= LocalChange.Get(MyMovie).Time))
 					{
 						select = NewSprite[i];
 					}
