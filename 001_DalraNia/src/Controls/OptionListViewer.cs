@@ -97,6 +97,7 @@ namespace DalraNia.Controls
                     if (CurrentIndex > -1)
                     {
                         OptionList.Remove(CurrentIndex);
+                        GlobalChange.ChangeValue(OptionList, "Delete");
 
                         this.Reload();
                         this.Refresh();
