@@ -75,11 +75,11 @@ namespace DalraNia.Controls
             if (string.IsNullOrEmpty(NewName) == true) { return ((string)Item.Text); }
 
             BadChar = false;
-            // Rejects a name equal to any existing scene name, including the renamed scene's own
-            // current name.
+            // Rejects a name equal to any scene's shown (temporary) name, including the renamed
+            // scene's own current name.
             for (int n = 0; n < MySceneList.Count; n++)
             {
-                if (MySceneList[n].Name == NewName)
+                if (MySceneList.GetTempName(MySceneList[n]) == NewName)
                 {
                     BadChar = true;
                     break;
