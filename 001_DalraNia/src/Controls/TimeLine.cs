@@ -73,6 +73,7 @@ namespace DalraNia.Controls
 				if (MyFrameWidth != value)
 				{
 					MyFrameWidth = value;
+					SetWidth();
 					OnResize();
 					Invalidate();
 					DrarevexSettings.SetInteger("TimelineZoom", value);
@@ -483,7 +484,7 @@ namespace DalraNia.Controls
 								// Applying them to the new time keeps the spacing of a multi-frame
 								// selection while dragging. A frame not in the map snaps straight
 								// to the pointer time.
-								if (MyFrameTimeOffsets.ContainsKey(MyFrames[i]))
+								if (MyFrameTimeOffsets != null && MyFrameTimeOffsets.ContainsKey(MyFrames[i]))
 								{
 									diffsince = MyFrameTimeOffsets[MyFrames[i]];
 								}
@@ -1181,10 +1182,10 @@ namespace DalraNia.Controls
 							break;
 						}
 					}
-					// Time shifts are hidden when a neighbour is within 1/12 of the frame's time.
-					// The increase limit compares Time with TimeLineMaxFrame / 12.
-					MySpriteMenu[3].Visible = MyFrame.Time < CommonSettings.TimeLineMaxFrame / 12 && (F2 == null || F2.Time > MyFrame.Time + 0.08333333333333333);
-					MySpriteMenu[4].Visible = MyFrame.Time > 0.001 && (F1 == null || F1.Time < MyFrame.Time - 0.08333333333333333);
+					// Time shifts are hidden when a neighbour is one frame away. The increase
+					// limit compares Time with TimeLineMaxFrame.
+					MySpriteMenu[3].Visible = MyFrame.Time < CommonSettings.TimeLineMaxFrame && (F2 == null || F2.Time > MyFrame.Time + 1);
+					MySpriteMenu[4].Visible = MyFrame.Time > 0.001 && (F1 == null || F1.Time < MyFrame.Time - 1);
 					MySpriteMenu[5].Visible = true;
 					MySpriteMenu[6].Visible = true;
 					MySpriteMenu[6].Checked = MyFrame.Transition;
@@ -1236,8 +1237,8 @@ namespace DalraNia.Controls
 						break;
 					}
 				}
-				MyScriptMenu[3].Visible = MyFrame.Time < CommonSettings.TimeLineMaxFrame / 12 && (F2 == null || F2.Time > MyFrame.Time + 0.08333333333333333);
-				MyScriptMenu[4].Visible = MyFrame.Time > 0.001 && (F1 == null || F1.Time < MyFrame.Time - 0.08333333333333333);
+				MyScriptMenu[3].Visible = MyFrame.Time < CommonSettings.TimeLineMaxFrame && (F2 == null || F2.Time > MyFrame.Time + 1);
+				MyScriptMenu[4].Visible = MyFrame.Time > 0.001 && (F1 == null || F1.Time < MyFrame.Time - 1);
             }
             else
             {
