@@ -96,13 +96,12 @@ namespace DalraNia.Controls
 
                     // Auto-scroll only triggers within 20 px outside either edge, at half the
                     // overshoot. For example, a drag 10 px past the right edge scrolls by 5.
-                    if (e.X < ScrollBounds.Left && e.X > ScrollBounds.Left - 20)
+                    if (scrollHandlers != null && e.X < ScrollBounds.Left && e.X > ScrollBounds.Left - 20)
                     {
-                        // This calls scrollHandlers without a null check; only
-                        // scrollToTimeHandlers was checked above.
+                        // scrollHandlers is only called when something is subscribed to OnScroll.
                         scrollHandlers(-(ScrollBounds.Left - e.X) / 2);
                     }
-                    if (e.X > ScrollBounds.Right && e.X < ScrollBounds.Right + 20)
+                    if (scrollHandlers != null && e.X > ScrollBounds.Right && e.X < ScrollBounds.Right + 20)
                     {
                         scrollHandlers((e.X - ScrollBounds.Right) / 2);
                     }
@@ -634,9 +633,9 @@ namespace DalraNia.Controls
                     if (nextFrame != null && nextFrame.Time == frame.Time + 1) return;
                 }
 
-                // Only the primary selected frame's time is recorded for undo, even though every
-                // selected frame with UseTimeline is moved.
-                LocalChange.Get(MyMovie).Undo.ChangeProperty(LocalChange.Get(MyMovie).SelectedFrame, "Time");
+                // The times of all selected frames are recorded as one undo step before they
+                // are moved.
+                LocalChange.Get(MyMovie).Undo.ChangeProperty(frames, "Time");
                 ITimelineFrame frameHandle = LocalChange.Get(MyMovie).SelectedFrame;
                 for (int i = 0; i < frames.Length; i++)
                 {
@@ -699,7 +698,7 @@ namespace DalraNia.Controls
                     if (nextFrame != null && nextFrame.Time == frame.Time - 1) return;
                 }
 
-                LocalChange.Get(MyMovie).Undo.ChangeProperty(LocalChange.Get(MyMovie).SelectedFrame, "Time");
+                LocalChange.Get(MyMovie).Undo.ChangeProperty(frames, "Time");
                 ITimelineFrame frameHandle = LocalChange.Get(MyMovie).SelectedFrame;
                 for (int i = 0; i < frames.Length; i++)
                 {
