@@ -798,6 +798,8 @@ namespace DalraNia.Controls
         {
             // The first click selects and focuses the row. A right click on a row that is already
             // focused only stores the grab point for a later drag.
+            if (e != null)
+                GrabPoint = new HCPoint(e.X, e.Y);
             if (!Focused)
             {
                 LocalChange.Get(MyMovie).SelectedLayer = Layer;
