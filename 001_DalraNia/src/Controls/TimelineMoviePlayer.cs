@@ -928,6 +928,11 @@ namespace DalraNia.Controls
 		#region Events
 		public override void OnRender(HCEvent e)
 		{
+			if (MyMovie == null)
+			{
+				base.OnRender(e);
+				return;
+			}
 			#region Step
 			if (!ExitLoop && Playing)
 			{
