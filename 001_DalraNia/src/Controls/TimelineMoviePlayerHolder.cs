@@ -43,6 +43,10 @@ namespace DalraNia.Controls
         /// </summary>
         private void MyScroll_OnValueChanged(object Value)
         {
+            if (MyControl == null)
+            {
+                return;
+            }
             switch (MyScale)
             {
                 case MovieScale.VerticalDocument:
@@ -74,8 +78,12 @@ namespace DalraNia.Controls
                 MyControl = value;
                 if (MyControl != null)
                 {
+                    MyControl.Left = 0;
+                    MyControl.Top = 0;
                     Controls.Add(MyControl);
                 }
+                MyScroll.Value = 0;
+                OnResize();
             }
         }
 
