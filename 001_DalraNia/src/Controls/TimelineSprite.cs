@@ -272,7 +272,7 @@ namespace DalraNia.Controls
 			Sprite s = this.Sprite;
 			Layer p = s.Parent;
 			Layer f = this.MyMovie.CurrentScene[i];
-			LocalChange.Get(this.MyMovie).Undo.MoveFolderItem(p, f, i, 0, s);
+			LocalChange.Get(this.MyMovie).Undo.MoveFolderItem(p, f, this.Index, 0, s);
 			p.RemoveSprite(s);
 			s.ParentItem = f;
 			f.AddSprite(0, s);
@@ -493,11 +493,10 @@ namespace DalraNia.Controls
 					}
 				}
 
-				// Entries 8 and 9 move the selected frame by one unit of 1/12 (0.0833). They are
-				// shown only if that leaves a gap to the next or previous frame and stays inside
-				// the range. With TimeLineMaxFrame 120 the frame time must be below 10.
-				this.MySpriteMenu[8].Visible = (!locked && wasFolder && frm.Time < CommonSettings.TimeLineMaxFrame / 12 && (next == null || next.Time > frm.Time + 0.08333333333333333));
-				this.MySpriteMenu[9].Visible = (!locked && wasFolder && frm.Time > 0.001 && (previous == null || previous.Time < frm.Time - 0.08333333333333333));
+				// Entries 8 and 9 move the selected frame by one frame. They are shown only if
+				// that leaves a gap to the next or previous frame and stays below TimeLineMaxFrame.
+				this.MySpriteMenu[8].Visible = (!locked && wasFolder && frm.Time < CommonSettings.TimeLineMaxFrame && (next == null || next.Time > frm.Time + 1));
+				this.MySpriteMenu[9].Visible = (!locked && wasFolder && frm.Time > 0.001 && (previous == null || previous.Time < frm.Time - 1));
 			}
 			else
 			{
