@@ -1,6 +1,7 @@
 using PeldeLia;
 using PeldeLia.Languages;
 using LordaNo.Animation;
+using System.Collections.Generic;
 using System.IO;
 
 namespace DalraNia.Exporters
@@ -122,9 +123,6 @@ namespace DalraNia.Exporters
                             //Draw this scene
                             MyMovie.Render(TempGraphics, new HCRectangle(0, 0, ExportWidth, ExportHeight), (float)(Time), null,false, false, false, true, null);
 
-                            // Fixed rate of 1 to match the time step of one unit per frame.
-                            Animate(MyMovie, CurrentFrame, 1d);
-
                             TempGraphics.Dispose();
 
                             //Save as a 256 color GIF
@@ -148,8 +146,8 @@ namespace DalraNia.Exporters
                             // encoder's own end marker, so the frames can be joined in one file.
                             BW.Write(ImageBytes, 781, ImageBytes.Length - 782);
 
-                            // The end marker is written only when EndFrame is reached; if the
-                            // movie is shorter than EndFrame the file never gets one.
+                            // The end marker is written here when EndFrame is reached; if the
+                            // movie is shorter than EndFrame it is written after the last frame.
                             if (CurrentFrame == EndFrame) BW.Write((byte)0x3B); //End GIF Marker
 
                             // Empties the stream so the next frame's bytes do not follow this
@@ -158,9 +156,15 @@ namespace DalraNia.Exporters
                             TempImage.Dispose();
                         }
 
+                        // Animated items step once per movie frame, inside the range or not, at a
+                        // fixed rate of 1 to match the time step of one unit per frame.
+                        Animate(MyMovie, CurrentFrame, 1d);
                         CurrentFrame++;
                     }
                 }
+
+                //End GIF Marker when the movie ended before EndFrame
+                if (CurrentFrame > StartFrame && CurrentFrame <= EndFrame) BW.Write((byte)0x3B);
 
                 FS.Flush();
                 FS.Close();
@@ -194,6 +198,7 @@ namespace DalraNia.Exporters
         {
             if (MyMovie.CurrentScene != null)
             {
+                HashSet<ILibraryItem> Done = new HashSet<ILibraryItem>();
                 for (int l = 0; l < MyMovie.CurrentScene.LayerCount; l++)
                 {
                     for (int n = 0; n < MyMovie.CurrentScene[l].Count; n++)
@@ -202,7 +207,7 @@ namespace DalraNia.Exporters
                         if (sp.Count > 0)
                         {
                             ILibraryItem li = MyMovie.Library[sp.ItemName];
-                            if (li is IAnimatedObject) ((IAnimatedObject)li).Update(Rate, 1);
+                            if (li is IAnimatedObject && Done.Add(li)) ((IAnimatedObject)li).Update(Rate, 1);
                         }
                     }
                 }
