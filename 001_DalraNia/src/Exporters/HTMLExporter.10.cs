@@ -29,9 +29,9 @@ namespace DalraNia.Exporters {
             }
             B.Append(" onresize=\\\"" + GetFunctionName("OnResize") + "();\\\"" + " onorientationchange=\\\"" + GetFunctionName("OnResize") + "();\\\"" + " ondragstart=\\\"return false;\\\" style=\\\"cursor:" + Library.GetCSSCursor(MyMovie.Cursor, MyMovie.CustomCursor) + ";\\\"");
             // A release handler is used only when UseRelease is set and OnRelease has text;
-            // otherwise OnClick, if any, fires on mouse up.
+            // otherwise OnClick, if any, fires on mouse up unless UseRelease puts it on mouse down.
             if (string.IsNullOrEmpty(MyMovie.OnRelease) || !MyMovie.UseRelease) {
-                if (!string.IsNullOrEmpty(MyMovie.OnClick)) {
+                if (!string.IsNullOrEmpty(MyMovie.OnClick) && !MyMovie.UseRelease) {
                     // MouseUp, MouseDown and MouseMove are script variables concatenated into the
                     // string, so the event attribute names are chosen at page run time rather than
                     // here.
