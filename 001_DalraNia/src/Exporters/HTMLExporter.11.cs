@@ -996,7 +996,7 @@ namespace DalraNia.Exporters
                                                     }
                                                     else
                                                     {
-                                                        IeH = IeH + " \"+MouseUp+\"=\\\"C" + H + "L" + L + "S" + S + "Checked=!C" + H + "L" + L + "S" + S + "Checked;var Hidden=" + GetFunctionName("GetElement") + "('C" + H + "L" + L + "S" + S + "Hidden');if(C" + H + "L" + L + "S" + S + "Checked){Hidden.value=Hidden.alt;this.src=" + Tools.AttEncode(CheckedPressSrc) + ";}else{this.src=" + Tools.AttEncode(UncheckedOverSrc) + ";}" + GetButtonFunction(MySprite.ItemName + "_OnChange", Value.OnChange, true) + "\\\"";
+                                                        IeH = IeH + " \"+MouseUp+\"=\\\"C" + H + "L" + L + "S" + S + "Checked=!C" + H + "L" + L + "S" + S + "Checked;var Hidden=" + GetFunctionName("GetElement") + "('C" + H + "L" + L + "S" + S + "Hidden');if(C" + H + "L" + L + "S" + S + "Checked){Hidden.value=Hidden.alt;this.src=" + Tools.AttEncode(CheckedPressSrc) + ";}else{Hidden.value='';this.src=" + Tools.AttEncode(UncheckedOverSrc) + ";}" + GetButtonFunction(MySprite.ItemName + "_OnChange", Value.OnChange, true) + "\\\"";
                                                     }
 
                                                 }
@@ -1007,7 +1007,7 @@ namespace DalraNia.Exporters
                                                 }
                                                 else
                                                 {
-                                                    IeH = IeH + " \"+MouseUp+\"=\\\"C" + H + "L" + L + "S" + S + "Checked=!C" + H + "L" + L + "S" + S + "Checked;var Hidden=" + GetFunctionName("GetElement") + "('C" + H + "L" + L + "S" + S + "Hidden');if(C" + H + "L" + L + "S" + S + "Checked){Hidden.value=Hidden.alt;this.src=" + Tools.AttEncode(CheckedSrc) + ";}else{this.src=" + Tools.AttEncode(UncheckedSrc) + ";}" + GetButtonFunction(MySprite.ItemName + "_OnChange", Value.OnChange, true) + "\\\"";
+                                                    IeH = IeH + " \"+MouseUp+\"=\\\"C" + H + "L" + L + "S" + S + "Checked=!C" + H + "L" + L + "S" + S + "Checked;var Hidden=" + GetFunctionName("GetElement") + "('C" + H + "L" + L + "S" + S + "Hidden');if(C" + H + "L" + L + "S" + S + "Checked){Hidden.value=Hidden.alt;this.src=" + Tools.AttEncode(CheckedSrc) + ";}else{Hidden.value='';this.src=" + Tools.AttEncode(UncheckedSrc) + ";}" + GetButtonFunction(MySprite.ItemName + "_OnChange", Value.OnChange, true) + "\\\"";
                                                 }
                                             }
 
