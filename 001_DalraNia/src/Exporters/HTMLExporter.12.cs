@@ -230,8 +230,8 @@ namespace DalraNia.Exporters
 						for(Int32 LayerIndex=MyScene.LayerCount-1;LayerIndex>=0;LayerIndex--){
 							for(Int32 ItemIndex=MyScene[LayerIndex].Count-1;ItemIndex>=0;ItemIndex--){
 								MySprite=MyScene[LayerIndex][ItemIndex];
-								if(MySprite.Count>0){
-									// This lookup has no Contains guard, unlike the scene walks
+								if(MySprite.Count>0&&!String.IsNullOrEmpty(MySprite.ItemName)&&MySceneHolder.Library.Contains(MySprite.ItemName)){
+									// This lookup has the same Contains guard as the scene walks
 									// above.
 									ILibraryItem SoundOrMovie=MySceneHolder.Library[MySprite.ItemName];
 									if(SoundOrMovie.Type==LibraryItemTypes.Sound||SoundOrMovie.Type==LibraryItemTypes.SoundLink){
