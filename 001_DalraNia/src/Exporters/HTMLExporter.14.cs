@@ -79,7 +79,7 @@ namespace DalraNia.Exporters
 							// The nested call gets this item's own id as ParentId, so ids stay
 							// unique across nesting levels.
 							if(T.Type == LibraryItemTypes.Timeline)
-							B.Append(GetStyles(((Timeline)T).TimelineData, "C" + C + "L" + L + "S" + X, StylesAdded, RepeatStyle, ref ObjectList, ImageFolderName, E, ER));
+							B.Append(GetStyles(((Timeline)T).TimelineData, ParentId + "C" + C + "L" + L + "S" + X, StylesAdded, RepeatStyle, ref ObjectList, ImageFolderName, E, ER));
 							else if(T.Type == LibraryItemTypes.Text)
 							{
 								Text CreatedText = (Text)T;
@@ -793,10 +793,9 @@ namespace DalraNia.Exporters
 										while(E1.MoveNext())
 										{
 											// Non-CSS buttons share the same map as CSS buttons
-											// and match only on Cursor, so one may reuse a CSS
-											// button's base class that also carries colours.
+											// but match only other non-CSS buttons, on Cursor.
 											// CustomCursor is not compared.
-											if(!StyleFound && E1.Current.Value.Cursor == CurrentButton.Cursor)
+											if(!StyleFound && E1.Current.Value.FillType != ButtonFillTypes.HTML && E1.Current.Value.Cursor == CurrentButton.Cursor)
 											{
 												RepeatStyle.Add(S.ItemName + "Style", E1.Current.Key);
 												StyleFound = true;
