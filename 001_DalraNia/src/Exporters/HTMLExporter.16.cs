@@ -117,7 +117,7 @@ namespace DalraNia.Exporters
 													if (FrameVar.EasingType != 0 && (Int32)FrameVar.EasingStrength == 100)
 														builder.Append("Pos=" + GetFunctionName(FrameVar.EasingType.ToString()) + "(Pos);");
 													else if (FrameVar.EasingType != 0 && (Int32)FrameVar.EasingStrength > 0)
-														builder.Append("Pos=(" + (1.0 - 0.01*(Int32)FrameVar.EasingStrength) + "*Pos)+(" + (0.01*(Int32)FrameVar.EasingStrength) + "*" + GetFunctionName(FrameVar.EasingType.ToString()) + "(Pos));");
+														builder.Append("Pos=(" + ToDoubleString(1.0 - 0.01*(Int32)FrameVar.EasingStrength) + "*Pos)+(" + ToDoubleString(0.01*(Int32)FrameVar.EasingStrength) + "*" + GetFunctionName(FrameVar.EasingType.ToString()) + "(Pos));");
 												}
 											}
 											else
@@ -196,10 +196,10 @@ namespace DalraNia.Exporters
 													// A RotateDivision of 360 means the item is never
 													// rotated. A value of 90 snaps the angle through
 													// ToNinety.
-													if (Item.RotateDivision == 360)
+													if (Item.RotateDivision == 360 || (Item.Type == LibraryItemTypes.TextBox && ((TextBox)Item).Scroll))
 														builder.Append(",0");
 													else if (Item.RotateDivision == 90)
-														builder.Append("," + GetFunctionName("ToNinety") + "(Angle+" + FrameVar.Angle + ")");
+														builder.Append("," + GetFunctionName("ToNinety") + "(Angle+" + ToDoubleString(FrameVar.Angle) + ")");
 													else
 														builder.Append(",Angle+" + ToDoubleString((double)FrameVar.Angle));
 
@@ -210,8 +210,8 @@ namespace DalraNia.Exporters
 													// values.
 													if (HasSkew && Item.Type != LibraryItemTypes.Timeline)
 													{
-														builder.Append("," + FrameVar.SkewX);
-														builder.Append("," + FrameVar.SkewY);
+														builder.Append("," + ToDoubleString((Double)FrameVar.SkewX));
+														builder.Append("," + ToDoubleString((Double)FrameVar.SkewY));
 													}
 													
 													if (HasPivot)
@@ -266,7 +266,7 @@ namespace DalraNia.Exporters
 													
 													// A scrolling text box always gets an angle of 0,
 													// whatever angle its keys hold.
-													if (Item.Type == LibraryItemTypes.TextBox && ((TextBox)Item).Scroll)
+													if ((Item.Type == LibraryItemTypes.TextBox && ((TextBox)Item).Scroll) || Item.RotateDivision == 360)
 														builder.Append(",0");
 													else if (Item.RotateDivision == 0)
 													{
@@ -293,29 +293,29 @@ namespace DalraNia.Exporters
 														if (FrameVar.Rotations == 0)
 														{
 															if (StartAngle == EndAngle)
-																builder.Append("," + GetFunctionName("ToNinety") + "(Angle+" + FrameVar.Angle + ")");
+																builder.Append("," + GetFunctionName("ToNinety") + "(Angle+" + ToDoubleString(FrameVar.Angle) + ")");
 															else
-																builder.Append("," + GetFunctionName("ToNinety") + "(Angle+" + FrameVar.Angle + "+(Pos*" + ToDoubleString(EndAngle - (Double)FrameVar.Angle) + "))");
+																builder.Append("," + GetFunctionName("ToNinety") + "(Angle+" + ToDoubleString(FrameVar.Angle) + "+(Pos*" + ToDoubleString(EndAngle - (Double)FrameVar.Angle) + "))");
 														}
-														else if (FrameVar.RotateDir == RotationDirection.Clockwise)
-															builder.Append("," + GetFunctionName("ToNinety") + "(Angle+" + FrameVar.Angle + "+(Pos*" + ToDoubleString(EndAngle + FrameVar.Rotations*360 - (Double)FrameVar.Angle) + "))");
+														else if (dir)
+															builder.Append("," + GetFunctionName("ToNinety") + "(Angle+" + ToDoubleString(FrameVar.Angle) + "+(Pos*" + ToDoubleString(EndAngle + FrameVar.Rotations*360 - (Double)FrameVar.Angle) + "))");
 														else
-															builder.Append("," + GetFunctionName("ToNinety") + "(Angle+" + FrameVar.Angle + "+(Pos*" + ToDoubleString(EndAngle - FrameVar.Rotations*360 - (Double)FrameVar.Angle) + "))");
+															builder.Append("," + GetFunctionName("ToNinety") + "(Angle+" + ToDoubleString(FrameVar.Angle) + "+(Pos*" + ToDoubleString(EndAngle - FrameVar.Rotations*360 - (Double)FrameVar.Angle) + "))");
 													}
 													
 													
 													if (HasSkew && Item.Type != LibraryItemTypes.Timeline)
 													{
 														if (NextFrame.SkewX == FrameVar.SkewX)
-															builder.Append("," + FrameVar.SkewX);
+															builder.Append("," + ToDoubleString((Double)FrameVar.SkewX));
 														else
-															builder.Append("," + FrameVar.SkewX + "+(Pos*" + ((Double)NextFrame.SkewX - (Double)FrameVar.SkewX) + ")");
+															builder.Append("," + ToDoubleString((Double)FrameVar.SkewX) + "+(Pos*" + ToDoubleString((Double)NextFrame.SkewX - (Double)FrameVar.SkewX) + ")");
 														
 														
 														if (NextFrame.SkewY == FrameVar.SkewY)
-															builder.Append("," + FrameVar.SkewY);
+															builder.Append("," + ToDoubleString((Double)FrameVar.SkewY));
 														else
-															builder.Append("," + FrameVar.SkewY + "+(Pos*" + ((Double)NextFrame.SkewY - (Double)FrameVar.SkewY) + ")");
+															builder.Append("," + ToDoubleString((Double)FrameVar.SkewY) + "+(Pos*" + ToDoubleString((Double)NextFrame.SkewY - (Double)FrameVar.SkewY) + ")");
 													}
 													
 													if (HasPivot)
