@@ -98,10 +98,24 @@ namespace DalraNia.Exporters
                                     // Embedding follows the bitmap's own flag. GIFs are never
                                     // passed an embed value.
                                     AddImageEI(SceneHolder, sprite, sprite.ItemName, ImageDetails, false, ((BitmapItem)item).Preload, ((BitmapItem)item).Embed);
+                                    BitmapItem bmpItem = (BitmapItem)item;
+                                    if (bmpItem.Cursor == MovieCursors.CursorCustom && !string.IsNullOrEmpty(bmpItem.CustomCursor)) {
+                                        details = AddImageEI(SceneHolder, null, bmpItem.CustomCursor, ImageDetails, false, false);
+                                    }
+                                    else if (bmpItem.Cursor == MovieCursors.CursorNone) {
+                                        HasCursorNone = true;
+                                    }
                                 }
                                 else if (item.Type == LibraryItemTypes.GIF)
                                 {
                                     AddImageEI(SceneHolder, sprite, sprite.ItemName, ImageDetails, false, ((GIFItem)item).Preload);
+                                    GIFItem gifItem = (GIFItem)item;
+                                    if (gifItem.Cursor == MovieCursors.CursorCustom && !string.IsNullOrEmpty(gifItem.CustomCursor)) {
+                                        details = AddImageEI(SceneHolder, null, gifItem.CustomCursor, ImageDetails, false, false);
+                                    }
+                                    else if (gifItem.Cursor == MovieCursors.CursorNone) {
+                                        HasCursorNone = true;
+                                    }
                                 }
                                 else if (item.Type == LibraryItemTypes.ImageViewer)
                                 {
