@@ -288,7 +288,7 @@ namespace DalraNia.Exporters {
 											SB.Append(@"B+=""" + K + @".src=\""" + VideoURL + @"\"";" + ER + @""";" + E);
 											// The title copies the source from the element of the
 											// same indices, giving it a readable label.
-											SB.Append(@"B+=""" + K + @".title=C" + i + "L" + j + "S" + a + @".src;" + ER + @""";" + E);
+											SB.Append(@"B+=""" + K + @".title=" + K + @".src;" + ER + @""";" + E);
 										}
 										break;
 									}
@@ -311,7 +311,7 @@ namespace DalraNia.Exporters {
 											if (V.AutoPlay) VideoURL = VideoURL + "&autoplay=1";
 
 											SB.Append(@"B+=""" + K + @".src=\""" + VideoURL + @"\"";" + ER + @""";" + E);
-											SB.Append(@"B+=""" + K + @".title=C" + i + "L" + j + "S" + a + @".src;" + ER + @""";" + E);
+											SB.Append(@"B+=""" + K + @".title=" + K + @".src;" + ER + @""";" + E);
 										}
 										break;
 									}
@@ -321,7 +321,7 @@ namespace DalraNia.Exporters {
 										if (!P.Preload) {
 											if (!string.IsNullOrEmpty(P.Url)) {
 												SB.Append(@"B+=""" + K + @".src=\""" + P.Url + @"\"";" + ER + @""";" + E);
-												SB.Append(@"B+=""" + K + @".title=C" + i + "L" + j + "S" + a + @".src;" + ER + @""";" + E);
+												SB.Append(@"B+=""" + K + @".title=" + K + @".src;" + ER + @""";" + E);
 											}
 										}
 										break;
