@@ -58,7 +58,7 @@ namespace DalraNia.Exporters
 				}
 				// Each name is wrapped in escaped quotes, so it reaches the final script as a
 				// string literal.
-				MyData.Append("\\\"" + MyMovie[i].Name.Replace("\"","\\\"\\\"") + "\\\"");
+				MyData.Append("\\\"" + MyMovie[i].Name.Replace("\"","\\\\\\\"") + "\\\"");
 			}
 			MyData.Append(");"+ER+"\";"+E);
 			//add objects array
@@ -291,7 +291,7 @@ namespace DalraNia.Exporters
 			// Prefers the global window.event where it exists, otherwise the passed argument.
 			MyData.Append("B+=\""+"function "+GetFunctionName("GetEvent")+"(e){if(window.event){return window.event;}else{return e;}}"+ER+"\";"+E);
 			//convert angle to nearest 90 degree angle
-			MyData.Append("B+=\"function "+GetFunctionName("ToNinety")+"(Angle){return 90*Math.round((Angle-45)/90);}"+ER+"\";"+E);
+			MyData.Append("B+=\"function "+GetFunctionName("ToNinety")+"(Angle){return 90*Math.round(Angle/90);}"+ER+"\";"+E);
 
 			if(HasStates)
 			{
