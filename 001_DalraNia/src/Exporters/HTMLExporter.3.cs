@@ -118,8 +118,8 @@ namespace DalraNia.Exporters
                         // to it, so the test only skips names that some other caller put into the
                         // dictionary before passing it in. Repeated sprites of the same library
                         // item can therefore emit the same function name more than once.
-                        if (!FunctionAdded.ContainsKey(S.ItemName) && S.Count > 0 &&
-                            !string.IsNullOrEmpty(S.ItemName) && MyMovie.Library.Contains(S.ItemName))
+                        if (!string.IsNullOrEmpty(S.ItemName) && !FunctionAdded.ContainsKey(S.ItemName) && S.Count > 0 &&
+                            MyMovie.Library.Contains(S.ItemName))
                         {
                             ILibraryItem MyLibraryItem = MyMovie.Library[S.ItemName];
 
