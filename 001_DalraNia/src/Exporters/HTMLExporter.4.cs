@@ -728,10 +728,10 @@ namespace DalraNia.Exporters
 							if (HasTimeline)
 							{
 								// A timeline's child elements have ids that start with the owner's
-								// id. The first 6 characters of each copied child id are swapped
+								// id. The old owner's id at the start of each copied child id is swapped
 								// for the new owner's id, so each child stays reachable as
 								// window[id].
-								SB.Append("if(NewState.Type==" + ((int)LibraryItemTypes.Timeline) + "){var D=window[Id+\\\"Details\\\"];var NewD=" + GetFunctionName("CreateT") + "(D.ISpeed,D.IPlaying,D.ILoop,D.ILastTime);window[NewDetails.id+\\\"Details\\\"]=NewD;var M=Details.firstChild,N=NewDetails.firstChild;while(M!=null){if(M.id){N.id=NewDetails.id+N.id.substring(6,N.id.length);window[N.id]=N;}M=M.nextSibling;N=N.nextSibling;}}");
+								SB.Append("if(NewState.Type==" + ((int)LibraryItemTypes.Timeline) + "){var D=window[Id+\\\"Details\\\"];var NewD=" + GetFunctionName("CreateT") + "(D.ISpeed,D.IPlaying,D.ILoop,D.ILastTime);window[NewDetails.id+\\\"Details\\\"]=NewD;var M=Details.firstChild,N=NewDetails.firstChild;while(M!=null){if(M.id){N.id=NewDetails.id+N.id.substring(Id.length,N.id.length);window[N.id]=N;}M=M.nextSibling;N=N.nextSibling;}}");
 							}
 							if (HasImageGrid)
 							{
