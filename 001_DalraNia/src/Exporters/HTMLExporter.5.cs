@@ -382,6 +382,8 @@ namespace DalraNia.Exporters
 								Body.Append((char)92 + Char.ConvertFromUtf32(34)); // \" 
 								States = AddScriptStates.None;
 							}
+							else
+								Body.Append((char)92 + Char.ConvertFromUtf32(34)); // \" 
 							break;
 						case (char)39: // '
 							space = false;
@@ -395,6 +397,8 @@ namespace DalraNia.Exporters
 								Body.Append("'");
 								States = AddScriptStates.None;
 							}
+							else
+								Body.Append("'");
 							break;
 						case (char)10:
 						case (char)13:
