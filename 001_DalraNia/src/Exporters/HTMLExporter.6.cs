@@ -169,9 +169,9 @@ namespace DalraNia.Exporters
 				Results.Append("B+=\"function " + GetFunctionName("LoadSound") + "(Sound,HasOgg,Url,OggUrl,Wait){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Url==null){var P=window.location.pathname;var S=P.lastIndexOf('/');P=P.substr( 0, S+1 );Details.Element=new Media('file://'+P+MF+'Sound_'+Sound+'.mp3'," + GetFunctionName("OnPluginSuccess") + "," + GetFunctionName("OnPluginError") + ",Details.Status);}else{Details.Element=new Media(Url," + GetFunctionName("OnPluginSuccess") + "," + GetFunctionName("OnPluginError") + ",Details.Status);}" + GetVariableName("LoaderIndex") + "++;}" + ER + "\";" + E);
 				Results.Append("B+=\"function SoundPlay(Sound,Loop){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);Details.Loop=Loop;Details.Pause=0;Details.Start=new Date();Details.Element.seekTo(0);Details.Element.play();}" + ER + "\";" + E);
 				Results.Append("B+=\"function SoundStop(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);Details.Element.pause();Details.Loop=false;Details.Pause=0;}" + ER + "\";" + E);
-				// The elapsed-time wrap here reads Details.Buffer.duration in the same way as the
-				// Web Audio branch.
-				Results.Append("B+=\"function SoundPause(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);Details.Element.pause();var End=new Date();Details.Pause=(End.getTime()-Details.Start.getTime())/1000;while(Details.Pause>Details.Buffer.duration&&Details.Buffer.duration>0){Details.Pause-=Details.Buffer.duration;}}" + ER + "\";" + E);
+				// The elapsed-time wrap here reads the media duration in the same way as the
+				// Web Audio branch reads the buffer duration.
+				Results.Append("B+=\"function SoundPause(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);Details.Element.pause();var End=new Date();Details.Pause=(End.getTime()-Details.Start.getTime())/1000;var D=Details.Element.getDuration();while(Details.Pause>D&&D>0){Details.Pause-=D;}}" + ER + "\";" + E);
 				Results.Append("B+=\"function SoundResume(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);var Loop=false;Details.Element.play();Details.Start=new Date();Details.Start.setSeconds(Details.Start.getSeconds()-Details.Pause);Details.Pause=0;}" + ER + "\";" + E);
 			}
 			else
@@ -192,14 +192,14 @@ namespace DalraNia.Exporters
 				// A Web Audio buffer source can be started only once, so every play stops any
 				// current source and builds a new one from the decoded buffer.
 				Results.Append("B+=\"function SoundPlay(Sound,Loop){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Details.Source!=null){Details.Source.stop(0);};Details.Source=" + GetVariableName("AudioContext") + ".createBufferSource();Details.Source.buffer=Details.Buffer;Details.Source.connect(Details.Gain);Details.Gain.connect(" + GetVariableName("AudioContext") + ".destination);Details.Source.loop=Loop;Details.Source.start(0);Details.Pause=0;Details.Start=new Date();}" + ER + "\";" + E);
-				Results.Append("B+=\"function SoundStop(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Details.Source!=null){Details.Source.stop(0);Details.Source=null;}Details.Pause=0;}" + ER + "\";" + E);
+				Results.Append("B+=\"function SoundStop(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Details.Source!=null){Details.Source.stop(0);Details.Source=null;}Details.Loop=false;Details.Pause=0;}" + ER + "\";" + E);
 				// Elapsed play time is wrapped by the buffer length so a looping sound resumes
 				// inside the track. For example, 9.5 s elapsed on a 4 s buffer gives 1.5 s. The
 				// duration > 0 test stops the loop from spinning forever on an empty buffer.
-				Results.Append("B+=\"function SoundPause(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Details.Source!=null){Details.Source.stop(0);Details.Source=null;}var End=new Date();Details.Pause=(End.getTime()-Details.Start.getTime())/1000;while(Details.Pause>Details.Buffer.duration&&Details.Buffer.duration>0){Details.Pause-=Details.Buffer.duration;}}" + ER + "\";" + E);
+				Results.Append("B+=\"function SoundPause(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Details.Source!=null){Details.Loop=Details.Source.loop;Details.Source.stop(0);Details.Source=null;}var End=new Date();Details.Pause=(End.getTime()-Details.Start.getTime())/1000;while(Details.Pause>Details.Buffer.duration&&Details.Buffer.duration>0){Details.Pause-=Details.Buffer.duration;}}" + ER + "\";" + E);
 				// Resume starts at the stored offset, then moves Start back by that offset so a
 				// later pause measures from the start of the track rather than from the resume.
-				Results.Append("B+=\"function SoundResume(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);var Loop=false;if(Details.Source!=null){Loop=Details.Source.loop;Details.Source.stop(0);};Details.Source=" + GetVariableName("AudioContext") + ".createBufferSource();Details.Source.buffer=Details.Buffer;Details.Source.connect(Details.Gain);Details.Gain.connect(" + GetVariableName("AudioContext") + ".destination);Details.Source.loop=Loop;Details.Source.start(0,Details.Pause);Details.Start=new Date();Details.Start.setSeconds(Details.Start.getSeconds()-Details.Pause);Details.Pause=0;}" + ER + "\";" + E);
+				Results.Append("B+=\"function SoundResume(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);var Loop=Details.Loop==true;if(Details.Source!=null){Loop=Details.Source.loop;Details.Source.stop(0);};Details.Source=" + GetVariableName("AudioContext") + ".createBufferSource();Details.Source.buffer=Details.Buffer;Details.Source.connect(Details.Gain);Details.Gain.connect(" + GetVariableName("AudioContext") + ".destination);Details.Source.loop=Loop;Details.Source.start(0,Details.Pause);Details.Start=new Date();Details.Start.setSeconds(Details.Start.getSeconds()-Details.Pause);Details.Pause=0;}" + ER + "\";" + E);
 				Results.Append("}else if(HasAudio){" + E);
 
 				// When errors are hidden, ErrorShow stays null and concatenates as an empty
