@@ -407,7 +407,7 @@ namespace DalraNia.Exporters
                             // variable for themselves.
                             if (Itm.Type == LibraryItemTypes.Timeline)
                             {
-                                B.Append(GetElements(((Timeline)Itm).TimelineData, "C" + i + "L" + j + "S" + k));
+                                B.Append(GetElements(((Timeline)Itm).TimelineData, ParentId + "C" + i + "L" + j + "S" + k));
                             }
                             else if (Itm.Type != LibraryItemTypes.Video && Itm.Type != LibraryItemTypes.TextBox)
                                 B.Append(ParentId + "C" + i + "L" + j + "S" + k + "=" + GetFunctionName("GetElement") + "(\\\"" + ParentId + "C" + i + "L" + j + "S" + k + "\\\");");
