@@ -398,9 +398,10 @@ namespace DalraNia.Exporters
 		}
 		private static string ToDoubleString(double Value)
 		{
-			// This removes ".00" wherever it occurs in the formatted text. A value like 3.00 gives
-			// "3", but 3.50 keeps its decimals.
-			return Tools.ToMoney(Value).Replace(".00", string.Empty);
+			// Formatted with a point whatever the culture, since the text is script. This removes
+			// ".00" wherever it occurs in the formatted text. A value like 3.00 gives "3", but 3.50
+			// keeps its decimals.
+			return Value.ToString("F2", System.Globalization.CultureInfo.InvariantCulture).Replace(".00", string.Empty);
 		}
 		/// <summary>
 		/// Only letters, digits and underscores are kept. For variables, a name that then starts
@@ -427,9 +428,9 @@ namespace DalraNia.Exporters
 		}
 		private static int ToNinety(double Angle)
 		{
-			// The cast truncates toward zero after shifting by 45. So 100 gives 0, 180 gives 90,
-			// 225 gives 180, and -30 gives 0.
-			return ((int)((Angle - 45.0) / 90.0)) * 90;//return round 90 degree
+			// Shifting by 45 and flooring rounds to the nearest 90. So 100 gives 90, 180 gives 180,
+			// 225 gives 270, and -30 gives 0.
+			return ((int)Math.Floor((Angle + 45.0) / 90.0)) * 90;//return round 90 degree
 		}
 		#endregion
 	}
