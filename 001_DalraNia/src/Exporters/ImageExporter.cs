@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using LordaNo.Animation;
 using PeldeLia;
@@ -80,15 +81,15 @@ namespace DalraNia.Exporters
                      if (!MyMovie.TransparentBackground) SaveGraphics.Clear(MyMovie.BackColor);
                      SaveGraphics.VerySmooth();
                      MyMovie.Render(SaveGraphics,new HCRectangle(0,0,OutWidth,OutHeight),i,null,false,true,false,true,null);
-                     // Steps animated library items one frame after each render; frames outside
-                     // the range are not rendered and do not advance them.
-                     Animate(MyMovie,q,1);
+                     // Animated library items are stepped one frame after each frame, whether or
+                     // not that frame is inside the range and rendered.
                      SaveGraphics.Dispose();
                      // The file name is Name followed by the global frame number with no padding,
                      // e.g. "Walk12.png".
                      SaveImage.Save(Test + Name + q.ToString() + ".png",HCImageFormats.Png);
                      SaveImage.Dispose();                  
                   }
+                  Animate(MyMovie,q,1);
                   q++;
                }
             }
@@ -113,6 +114,7 @@ namespace DalraNia.Exporters
       private static void Animate(ISceneHolder MyMovie,double Frame,double Rate)
       {
          if (MyMovie.CurrentScene == null) return;
+         HashSet<ILibraryItem> Done = new HashSet<ILibraryItem>();
          for (int i = 0;i < MyMovie.CurrentScene.LayerCount;i++)
          {
             for (int q = 0;q < MyMovie.CurrentScene[i].Count;q++)
@@ -121,7 +123,7 @@ namespace DalraNia.Exporters
                if (S.Count > 0)
                {
                   ILibraryItem Item = MyMovie.Library[S.ItemName];
-                  if (Item is IAnimatedObject)
+                  if ((Item is IAnimatedObject) && Done.Add(Item))
                   {
                      ((IAnimatedObject)Item).Update(Rate,1);
                   }
