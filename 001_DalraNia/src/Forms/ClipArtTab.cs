@@ -180,9 +180,9 @@ namespace DalraNia.Forms
                   N.Click += new VObject(N_Click);
                   MyList.Add(N);
                }
-               // Clearing the search means the same query typed again will start over instead of
-               // being ignored.
-               MyCurrentSearch = null;
+               // When no retry button is offered, clearing the search means the same query typed
+               // again will start over instead of being ignored.
+               if (MyList.Count == 0) MyCurrentSearch = null;
                MyList.Error = Lang.Get("GoogleRateExceeded");
                MyList.Refresh();
                Invalidate();
