@@ -107,11 +107,17 @@ namespace DalraNia.Forms
       }
 
       /// <summary>
-      /// Any dialog button, Cancel included, sets OK and saves the current values, so callers
-      /// cannot tell the buttons apart by result.
+      /// Cancel closes with a Cancel result and saves nothing; any other dialog button sets OK
+      /// and saves the current values.
       /// </summary>
       public override void  OnDialogButton(string Id)
       {
+         if (Id == DialogButtonTypes.Cancel.ToString())
+         {
+            DialogResult = DialogResult.Cancel;
+            Close();
+            return;
+         }
          DialogResult = DialogResult.OK;
 
          SoftwareSettings.SetInteger("ConvertToImageWidth",MyWidth.Value);
