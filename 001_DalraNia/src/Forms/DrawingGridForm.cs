@@ -86,8 +86,7 @@ namespace DalraNia.Forms
 			}
 			else
 			{
-				// The setter only refreshes the inputs. MyData keeps the drawing passed to the
-				// constructor, so edits still go to that first drawing.
+				// The setter points the form at the new drawing and refreshes the inputs.
 				MyForm.Data = NewData;
 			}
 			return MyForm;
@@ -103,6 +102,7 @@ namespace DalraNia.Forms
 		{
 			set
 			{
+				MyData = value;
 				MyShowGrid.Value = value.ShowGrid;
 				MySnapToGrid.Value = value.SnapToGrid;
 				MyGridSize.Value = value.GridSize;
