@@ -49,6 +49,11 @@ namespace DalraNia.Forms
             LoadMax(true);
             DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
+            Disposed += (sender, e) =>
+            {
+                DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+                Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+            };
         }
 
         /// <summary>
@@ -82,9 +87,9 @@ namespace DalraNia.Forms
         public void SetMovie(ISceneHolder NewMovie, string NewFilterName, int Default, int Min, int Max)
         {
             MyFilterName = NewFilterName;
-            MyWidth.Value = new LordaNo.CustomValues.Easing(SoftwareSettings.GetInteger("Filter" + NewFilterName + "Easing", Default));
             MyWidth.Min = Min;
             MyWidth.Max = Max;
+            MyWidth.Value = new LordaNo.CustomValues.Easing(SoftwareSettings.GetInteger("Filter" + NewFilterName + "Easing", Default));
         }
 
         void HippoSettings_OnLanguageChanged()
