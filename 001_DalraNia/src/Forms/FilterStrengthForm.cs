@@ -48,6 +48,11 @@ namespace DalraNia.Forms
             LoadMax(true);
             DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
+            Disposed += (s, e) =>
+            {
+                DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+                Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+            };
         }
 
         /// <summary>
@@ -79,15 +84,15 @@ namespace DalraNia.Forms
         }
 
         /// <summary>
-        /// Reloads the controls for another filter; the value is assigned before the new Min and
+        /// Reloads the controls for another filter; the value is assigned after the new Min and
         /// Max.
         /// </summary>
         public void SetMovie(ISceneHolder NewMovie, string NewFilterName, int Default, int Min, int Max)
         {
             MyFilterName = NewFilterName;
-            MyWidth.Value = new LordaNo.CustomValues.Percent(SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default));
             MyWidth.Min = Min;
             MyWidth.Max = Max;
+            MyWidth.Value = new LordaNo.CustomValues.Percent(SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default));
         }
 
         void HippoSettings_OnLanguageChanged()
