@@ -118,6 +118,13 @@ namespace DalraNia.Forms
         /// </summary>
         public override void OnDialogButton(string Id)
         {
+            if (Id == DialogButtonTypes.Cancel.ToString())
+            {
+                DialogResult = DialogResult.Cancel;
+                MyValues.Clear();
+                Close();
+                return;
+            }
             DialogResult = DialogResult.OK;
             MyValues.Clear();
             List<NestItem> Chosen = MyChooser.GetChosen();
