@@ -78,10 +78,16 @@ namespace DalraNia.Forms
 			} // get
 		} // NewQuality
 		/// <summary>
-		/// Every button ends up here, so the value is saved and OK is returned even for Cancel.
+		/// Every button ends up here; Cancel closes without saving, any other button saves and returns OK.
 		/// </summary>
 		public override void OnDialogButton(string Id)
 		{
+			if (Id == DialogButtonTypes.Cancel.ToString())
+			{
+				DialogResult = DialogResult.Cancel;
+				Close();
+				return;
+			} // if
 			DialogResult = DialogResult.OK;
 			SoftwareSettings.SetInteger("DrawingQuality", (int)MyWidth.Value);
 			SoftwareSettings.Save();
