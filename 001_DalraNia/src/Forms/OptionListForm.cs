@@ -51,9 +51,8 @@ namespace DalraNia.Forms
             SetList(NewLibrary, NewOptionList);
             if (NewOptionList.Count > 0)
             {
-                // The editor starts on the first item of the caller's list, not on the duplicate
-                // shown in the chooser.
-                MyPropertyEditor.SetObject(NewOptionList[0], null);
+                // The editor starts on the first item of the duplicate shown in the chooser.
+                MyPropertyEditor.SetObject(MyChooser.OptionList[0], null);
             }
             else
             {
@@ -98,7 +97,7 @@ namespace DalraNia.Forms
             MyChooser.OptionList = NewOptionList.Duplicate();
             if (NewOptionList.Count > 0)
             {
-                MyPropertyEditor.SetObject(NewOptionList[0], null);
+                MyPropertyEditor.SetObject(MyChooser.OptionList[0], null);
             }
             else
             {
