@@ -1334,9 +1334,9 @@ namespace DalraNia.Forms
 						if (MyParentMovie.Library.Contains(FileName))
 						{
 							DialogResult Result = MessageForm.Show(this, Lang.Get("ErrorFileExists", FileName), Lang.Get("Import"), "Import", MessageBoxButtons.OKCancel);
-							// A name clash asks for confirmation. Any answer other than Yes skips
+							// A name clash asks for confirmation. Any answer other than OK skips
 							// only this file, and the rest of the batch continues.
-							if (Result != DialogResult.Yes)
+							if (Result != DialogResult.OK)
 							{
 								Allow = false;
 							}
@@ -1400,7 +1400,7 @@ namespace DalraNia.Forms
 						if (MyParentMovie.Library.Contains(FileName))
 						{
 							DialogResult Result = MessageForm.Show(this, Lang.Get("ErrorFileExists", FileName), Lang.Get("Import"), "Import", MessageBoxButtons.OKCancel);
-							if (Result != DialogResult.Yes)
+							if (Result != DialogResult.OK)
 							{
 								Allow = false;
 							}
@@ -1461,7 +1461,7 @@ namespace DalraNia.Forms
 						if (MyParentMovie.Library.Contains(FileName))
 						{
 							DialogResult Result = MessageForm.Show(this, Lang.Get("ErrorFileExists", FileName), Lang.Get("Import"), "Import", MessageBoxButtons.OKCancel);
-							if (Result != DialogResult.Yes)
+							if (Result != DialogResult.OK)
 							{
 								Allow = false;
 							}
