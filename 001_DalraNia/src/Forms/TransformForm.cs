@@ -16,13 +16,15 @@ namespace DalraNia.Forms {
   LayoutManager LM = new LayoutManager();
   object[] InitialWidth;
   object[] InitialHeight;
+  ITimelineFrame[] InitialFrames;
   static TransformForm MyForm;
   public TransformForm(ISceneHolder NewMovie) : base(false, false) {
    MyMovie = NewMovie;
    Icon = ImageManager.GetIconFromImage("ResizeMovie");
-   // The start zooms are kept in the order of the selected frames. The handlers index them by the
-   // same order, so the selection must not change size while the dialog is open.
+   // The start zooms are kept in the order of the selected frames. The handlers work on the frames
+   // captured here, so later selection changes do not affect the dialog.
    ITimelineFrame[] MyFrames = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+   InitialFrames = MyFrames;
    InitialWidth = new object[MyFrames.Length];
    InitialHeight = new object[MyFrames.Length];
    for (int i = 0; i < MyFrames.Length; i++) {
@@ -81,6 +83,7 @@ namespace DalraNia.Forms {
   public void SetMovie(ISceneHolder NewMovie) {
    MyMovie = NewMovie;
    ITimelineFrame[] MyFrames = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+   InitialFrames = MyFrames;
    InitialWidth = new object[MyFrames.Length];
    InitialHeight = new object[MyFrames.Length];
    for (int i = 0; i < MyFrames.Length; i++) {
@@ -97,7 +100,7 @@ namespace DalraNia.Forms {
    // Drawing stays suspended while several frames change, so the redraw happens once, between
    // StartRender and EndRender.
    Rendering = false;
-   ITimelineFrame[] MyFrames = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+   ITimelineFrame[] MyFrames = InitialFrames;
    // The undo entry stores the captured start values for both zooms, so undo returns the frames to
    // their state when the dialog opened.
    LocalChange.Get(MyMovie).Undo.ChangeTwoProperties(MyFrames, "ZoomX", InitialWidth, "ZoomY", InitialHeight);
@@ -120,7 +123,7 @@ namespace DalraNia.Forms {
   void MyHeight_OnChanged(object Value) {
    DrarevexSettings.StartRender();
    Rendering = false;
-   ITimelineFrame[] MyFrames = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+   ITimelineFrame[] MyFrames = InitialFrames;
    LocalChange.Get(MyMovie).Undo.ChangeTwoProperties(MyFrames, "ZoomX", InitialWidth, "ZoomY", InitialHeight);
    for (int i = 0; i < MyFrames.Length; i++) {
     MyFrames[i].ZoomY = (double)InitialHeight[i] * 0.01 * MyHeight.Value;
