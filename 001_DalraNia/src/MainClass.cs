@@ -20,7 +20,7 @@ namespace DalraNia
 			NSApplication.Init();
 
 			// Set up the App Icon
-			Assembly ThisAssembly = Assembly.GetCallingAssembly();
+			Assembly ThisAssembly = Assembly.GetExecutingAssembly();
 			// The resource name must match the embedded file's namespace-qualified name; a
 			// mismatch gives a null stream and the next line fails.
 			Stream Stream = ThisAssembly.GetManifestResourceStream("DalraNia.DalraNia4.png");
