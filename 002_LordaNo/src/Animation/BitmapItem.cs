@@ -128,6 +128,7 @@ namespace LordaNo.Animation
 			this.MyExportSize = NewImage.ExportSize;
 			this.MyHCImage = ((HCImage)NewImage.Value).Duplicate();
 			this.MyFolder = NewImage.Folder;
+			this.MySource = NewImage.Source;
 			this.MyJpegQuality = NewImage.JpegQuality;
 			this.MyPreload = NewImage.Preload;
 			this.MyEmbed = NewImage.Embed;
