@@ -768,9 +768,9 @@ namespace LordaNo.Animation
 					}
 					else if(Div == 90)
 					{
-						// The cast truncates toward zero. 100 gives (55/90)=0.61, so 0. 200 gives
-						// 1.72, so 90. 30 gives -0.17, so 0.
-						return new Degrees(90 * (int)(((Num - 45) / 90)));
+						// Rounds to the nearest quarter turn. 100 gives (145/90)=1.61, so 90. 200
+						// gives 2.72, so 180. 30 gives 0.83, so 0. 350 wraps to 0.
+						return new Degrees(90 * ((int)Math.Floor((Num + 45) / 90) % 4));
 					}
 					else
 					{
