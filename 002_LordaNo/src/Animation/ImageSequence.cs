@@ -412,6 +412,13 @@ namespace LordaNo.Animation
         public void ClearUrls()
         {
             MyImageList.ClearUrls();
+            lock (this)
+            {
+                foreach (ImageViewerState D in MyDetails.Values)
+                {
+                    D.List.ClearUrls();
+                }
+            }
         }
 
         public void Update(double TimeChange, double MovieSpeed)
