@@ -378,6 +378,13 @@ namespace LordaNo.Animation
         public void ClearUrls()
         {
             MyImageList.ClearUrls();
+            lock (this)
+            {
+                foreach (ImageViewerState D in MyDetails.Values)
+                {
+                    D.List.ClearUrls();
+                }
+            }
         }
         /// <summary>
         /// Script-driven navigation only acts while the viewer is resting between images; calls
