@@ -648,9 +648,9 @@ namespace LordaNo.Animation
             Tmp.Append(" checkboxtype=\"" + MyCheckboxType.ToString() + "\"");
             if (MyBorderType != BorderTypes.None) { Tmp.Append(" bordertype=\"" + MyBorderType.ToString() + "\""); }
             if (MyBorderWidth != 1) { Tmp.Append(" borderwidth=\"" + MyBorderWidth.ToString() + "\""); }
-            // Padding is left out when it is 10, and the loader then keeps its own default. For an
-            // option item that default is 25, so an option saved with padding 10 reloads with 25.
-            if (MyPadding != 10) { Tmp.Append(" padding=\"" + MyPadding.ToString() + "\""); }            
+            // Padding is always written for an option item, whose loader default is 25. For a plain
+            // checkbox it is left out when it is 10, the loader's default.
+            if (MyOption || MyPadding != 10) { Tmp.Append(" padding=\"" + MyPadding.ToString() + "\""); }            
             if (ReadOnly) { Tmp.Append(" readonly=\"" + MyReadOnly.ToString() + "\""); }
             // Only the false case is written, because true is the default.
             if (UseNativeStyle == false) { Tmp.Append(" usenativestyle=\"" + UseNativeStyle.ToString() + "\""); }
