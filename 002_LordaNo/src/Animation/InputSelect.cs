@@ -503,8 +503,8 @@ namespace LordaNo.Animation
 		/// </summary>
 		public bool MatchesStyle(InputSelect NewInputSelect)
 		{
-			if (NewInputSelect.UseNativeStyle == UseNativeStyle)
-			{ return true; }
+			if (NewInputSelect.UseNativeStyle != UseNativeStyle)
+			{ return false; }
 
 			return
 				NewInputSelect.Font.Matches(Font) &&
@@ -518,8 +518,8 @@ namespace LordaNo.Animation
 
 		public bool MatchesOverStyle(InputSelect NewInputSelect)
 		{
-			if (NewInputSelect.UseNativeStyle == UseNativeStyle)
-			{ return true; }
+			if (NewInputSelect.UseNativeStyle != UseNativeStyle)
+			{ return false; }
 
 			return
 				NewInputSelect.Font.Matches(Font) &&
@@ -533,8 +533,8 @@ namespace LordaNo.Animation
 
 		public bool MatchesFocusStyle(InputSelect NewInputSelect)
 		{
-			if (NewInputSelect.UseNativeStyle == UseNativeStyle)
-			{ return true; }
+			if (NewInputSelect.UseNativeStyle != UseNativeStyle)
+			{ return false; }
 
 			return
 				NewInputSelect.Font.Matches(Font) &&
