@@ -927,40 +927,40 @@ namespace LordaNo.Animation
 		public bool MatchesStyle( InputText NewInputText )
 		{
 			return
-				NewInputText.UseNativeStyle == UseNativeStyle ||
-				( NewInputText.Font.Matches( Font ) &&
+				NewInputText.UseNativeStyle == UseNativeStyle &&
+				( UseNativeStyle || ( NewInputText.Font.Matches( Font ) &&
 				NewInputText.FontColor == FontColor &&
 				NewInputText.BorderColor == BorderColor &&
 				NewInputText.BackColor == BackColor &&
 				NewInputText.ScaleFontSize == ScaleFontSize &&
 				NewInputText.BorderType == BorderType &&
-				NewInputText.BorderWidth == BorderWidth );
+				NewInputText.BorderWidth == BorderWidth ) );
 		}
 
 		public bool MatchesOverStyle( InputText NewInputText )
 		{
 			return
-				NewInputText.UseNativeStyle == UseNativeStyle ||
-				( NewInputText.Font.Matches( Font ) &&
+				NewInputText.UseNativeStyle == UseNativeStyle &&
+				( UseNativeStyle || ( NewInputText.Font.Matches( Font ) &&
 				NewInputText.FontOverColor == FontOverColor &&
 				NewInputText.BorderOverColor == BorderOverColor &&
 				NewInputText.BackOverColor == BackOverColor &&
 				NewInputText.ScaleFontSize == ScaleFontSize &&
 				NewInputText.BorderType == BorderType &&
-				NewInputText.BorderWidth == BorderWidth );
+				NewInputText.BorderWidth == BorderWidth ) );
 		}
 
 		public bool MatchesFocusStyle( InputText NewInputText )
 		{
 			return
-				NewInputText.UseNativeStyle == UseNativeStyle ||
-				( NewInputText.Font.Matches( Font ) &&
+				NewInputText.UseNativeStyle == UseNativeStyle &&
+				( UseNativeStyle || ( NewInputText.Font.Matches( Font ) &&
 				NewInputText.FontFocusColor == FontFocusColor &&
 				NewInputText.BorderFocusColor == BorderFocusColor &&
 				NewInputText.BackFocusColor == BackFocusColor &&
 				NewInputText.ScaleFontSize == ScaleFontSize &&
 				NewInputText.BorderType == BorderType &&
-				NewInputText.BorderWidth == BorderWidth );
+				NewInputText.BorderWidth == BorderWidth ) );
 		}
 
 		public HCImage GetEditorImage()
