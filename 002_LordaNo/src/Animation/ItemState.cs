@@ -134,6 +134,8 @@ namespace LordaNo.Animation
 			MySkewY = NewState.SkewY;
             MyVisible = NewState.Visible;
             MyScene = NewState.Scene;
+            MyCAngle = NewState.CAngle;
+            MyCRadius = NewState.CRadius;
         }
         /// <summary>
         /// Make a new ItemState that is a duplicate of this one.
