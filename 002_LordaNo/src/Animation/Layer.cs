@@ -141,6 +141,7 @@ namespace LordaNo.Animation
                 if (C.LastTime > MyLastTime)
                     MyLastTime = C.LastTime;
             }
+            GlobalChange.OnValueChanged += new VObjectString(GlobalChange_OnValueChanged);
 		}
         /// <summary>
         /// Check if another layer matches this one completly.
