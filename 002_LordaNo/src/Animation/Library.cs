@@ -151,6 +151,7 @@ namespace LordaNo.Animation {
 								// entry is dropped without a message.
 								if (IsInFolder(NewFolder, Name + ".png") && File.Exists(NewFolder + Name + ".png") == true) {
 									try {
+										Image = null;
 										Image = new HCImage(NewFolder + Name + ".png");
 										BitmapItem BII = new BitmapItem(Image, Ch);
 										AddItem(NewOwner, Name, BII, ref Overwrite);
