@@ -338,6 +338,7 @@ namespace LordaNo.Animation
                 MyClip = true;
                 MyAllowGestures = Gestures.GestureBlockZoom;
                 MyDisableMenu = false;
+                MyTransparentBackground = false;
                 MyTrace = true;
                 MyLoop = true;
                 MySpeed = 1;
@@ -698,8 +699,9 @@ namespace LordaNo.Animation
                 // the file contained.
                 CheckSceneExists();
             }
-            catch (IOException)
+            catch (IOException ex)
             {
+                MessageForm.Show(NewParent, Lang.Get("ErrorLoadMovie", Path.GetFileName(NewFilename)) + "\r\n\r\n" + ex.Message, Lang.Get("Open"), "Open", MessageBoxButtons.OK);
             }
             catch (Exception ex)
             {
@@ -2843,11 +2845,11 @@ namespace LordaNo.Animation
                                 return true;
                             }
                         }
-                        else if (MyLibrary.Contains(Name))
+                        else if (MyLibrary.Contains(MyScenes[i][j][k].ItemName))
                         {
                             if (!HasFrames || MyScenes[i][j][k].Count > 0)
                             {
-                                ILibraryItem li = MyLibrary[Name];
+                                ILibraryItem li = MyLibrary[MyScenes[i][j][k].ItemName];
                                 if (li.Type == LibraryItemTypes.Timeline)
                                 {
                                     if (((Timeline)li).TimelineData.InUse(Name, HasFrames))
