@@ -115,6 +115,8 @@ namespace LordaNo.Animation
             for (int I = 0; I < OldScene.LayerCount; I++) { MyLayers.Add(OldScene[I].Duplicate(this, Full)); }
             for (int I = 0; I < OldScene.GuideCount; I++) { MyGuides.Add(OldScene.GetGuide(I).Duplicate()); }
             MyScripts = OldScene.Scripts.Duplicate(this);
+
+            GlobalChange.OnValueChanged += new VObjectString(GlobalChange_OnValueChanged);
         }
 
         #endregion
@@ -203,7 +205,8 @@ namespace LordaNo.Animation
             /// </summary>
             private void GlobalChange_OnValueChanged(Object Value1, string Value2)
             {
-                if (Value1 is FrameScripts ||
+                if (Value1 == this ||
+                    Value1 is FrameScripts ||
                     Value1 is ScriptFrame ||
                     Value1 is Layer)
                 {
