@@ -1722,11 +1722,17 @@ namespace LordaNo.Animation
                     NextFrame = MyFrames[MyLastFrameIndex];
                 }
 
-                if (NextFrame != null)
+                Frame StateFrame = this.StateFrame;
+                if (StateFrame != null)
+                {
+                    NextFrame = StateFrame;
+                }
+
+                if (NextFrame != null || State != null)
                 {
                     MyCurrentFrame = NextFrame;
                     Frame EndFrame = NextFrame;
-                    if (NextFrame.Transition)
+                    if (StateFrame == null && State == null && NextFrame.Transition)
                     {
                         Index = MyLastFrameIndex + 1;
                         if (Index < MyFrames.Count)
@@ -3166,14 +3172,14 @@ namespace LordaNo.Animation
                 // change it.
                 if (!Edit)
                 {
-                    NewHTMLItem.GetFillType(ScriptId);
+                    FillType = NewHTMLItem.GetFillType(ScriptId);
                     SelectedColor = NewHTMLItem.GetColor(ScriptId);
                 }
 
                 if (FillType != BasicFillTypes.None)
                 {
                     HCBrush NewBrush = null;
-                    if (NewHTMLItem.FillType == BasicFillTypes.Solid)
+                    if (FillType == BasicFillTypes.Solid)
                     {
                         NewBrush = new HCBrush(new HCColor(Tools.GetArgbPart(Opacity, 2.55), SelectedColor));
                     }
@@ -4548,15 +4554,15 @@ namespace LordaNo.Animation
             {
                 HCMatrix MyMatrix = new HCMatrix();
                 float UseAngle = (float)Angle;
-                // A divider of 360 forbids rotation and 90 snaps it. For example, 150 gives
-                // (105/90) truncated to 1, so 90. Truncation toward zero makes 100 snap to 0.
+                // A divider of 360 forbids rotation and 90 snaps it to the nearest quarter turn.
+                // For example, 150 gives (195/90) floored to 2, so 180.
                 if (AngleDiv == 360)
                 {
                     UseAngle = 0;
                 }
                 else if (AngleDiv == 90)
                 {
-                    UseAngle = 90 * (int)((UseAngle - 45) / 90);
+                    UseAngle = 90 * (int)Math.Floor((UseAngle + 45) / 90);
                 }
 
                 MyMatrix.RotateAt((float)UseAngle, new HCPointD(Box.Left + (Box.Width / 2), Box.Top + (Box.Height / 2)));
@@ -4613,7 +4619,7 @@ namespace LordaNo.Animation
             }
             else if (AngleDiv == 90)
             {
-                UseAngle = 90 * (int)((UseAngle - 45) / 90);
+                UseAngle = 90 * (int)Math.Floor((UseAngle + 45) / 90);
             }
             
             float TempX = (float)(SBounds.ZoomX * X);
@@ -4699,7 +4705,7 @@ namespace LordaNo.Animation
 
                 // The target angle includes the parent rotation, matching the start angle.
                 Angle = GetTransitionAngle(Angle, SBounds.Angle + (double)End.Angle, M.Rotations, M.RotateDir, SpanPos);
-                Opacity = Opacity + ((int)End.Opacity - (int)M.Opacity) * SpanPos;
+                Opacity = Opacity + SBounds.Opacity * ((int)End.Opacity - (int)M.Opacity) * 0.01 * SpanPos;
                 SkewX = SkewX + ((double)End.SkewX - (double)M.SkewX) * SpanPos;
                 SkewY = SkewY + ((double)End.SkewY - (double)M.SkewY) * SpanPos;
                 CAngle = CAngle + (End.CAngle - M.CAngle) * SpanPos;
