@@ -78,8 +78,8 @@ namespace LordaNo.Animation
 				if (MyVideoId != value)
 				{
 					MyVideoId = value;
-					// The change notice uses the name "Id", not the property name "VideoId".
-					GlobalChange.ChangeValue(this, "Id");
+					// The change notice uses the property name "VideoId".
+					GlobalChange.ChangeValue(this, "VideoId");
 				}
 			}
 		}
