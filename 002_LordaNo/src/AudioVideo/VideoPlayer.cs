@@ -159,7 +159,7 @@ namespace LordaNo.AudioVideo
 					if (Duration > 0 && CurrentPosition >= Duration)
 					{
 						Running = false;
-						if (MyStopping != null) MyStopping(this);
+						if (MyEnding != null) MyEnding(this);
 					}
 				}
 				catch { }
