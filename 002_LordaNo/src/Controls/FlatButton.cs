@@ -160,16 +160,17 @@ namespace LordaNo.Controls
 		// -> Mouse has been pressed up.
 		public override void OnMouseUp(HCMouseEvent e)
 		{
-			// Rendering on the host form is turned off before the click handler runs. Note that
-			// the last line turns on this control's Rendering, not the form's.
+			// Rendering on the host form is turned off before the click handler runs and turned
+			// back on at the end.
 			HCForm f = Controls.HostControl;
 			if (f != null) f.Rendering = false;
+			bool wasPressed = Pressed;
 			Pressed = false;
 			Invalidate();
-			// The click fires on every mouse up, even after a drag or when the pointer is released
-			// outside the button.
-			if (Click != null) Click(this);
-			if (f != null) Rendering = true;
+			// The click fires on mouse up only while still pressed, so not after a drag; a release
+			// outside the button still clicks.
+			if (wasPressed && Click != null) Click(this);
+			if (f != null) f.Rendering = true;
 		}
 		
 		// ** Private
