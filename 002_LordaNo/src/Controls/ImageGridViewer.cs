@@ -272,7 +272,7 @@ namespace LordaNo.Controls
                             // Vertical layouts fill a row left to right and wrap to a new row once
                             // the next image would pass the right edge. Other layouts fill columns
                             // and wrap at the bottom edge.
-                            if (X > OutsideBox.Width - AddWidth)
+                            if (X > Math.Max(0, OutsideBox.Width - (MyImageGrid.ArrangeType == GridArrangeTypes.VerticalScroll ? Tools.VScrollWidth : 0)) - AddWidth)
                             {
                                 X = 0;
                                 Y += AddHeight + AddSpace;
