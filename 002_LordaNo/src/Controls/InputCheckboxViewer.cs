@@ -283,6 +283,7 @@ namespace LordaNo.Controls
                     if (MyChecked != value)
                     {
                         MyChecked = value;
+                        Invalidate();
                         if (MyChange != null)
                         {
                             MyChange(this);
