@@ -253,6 +253,7 @@ namespace LordaNo.Controls
 			if (string.IsNullOrEmpty(NewInputText.GetContent()))
 			{
 				this.MyPlaceHolder = NewInputText.PlaceHolder;
+				this.MyTextBox.Password = NewInputText.Password && string.IsNullOrEmpty(NewInputText.PlaceHolder);
 				this.MyTextBox.Text = NewInputText.PlaceHolder;
 			}
 			else
