@@ -507,7 +507,7 @@ namespace LordaNo.Controls
                 @"Info", MessageBoxButtons.OKCancelText);
 
             // A cancelled prompt gives the script null, not the default value.
-            MyAlertResult = R == DialogResult.Yes;
+            MyAlertResult = R == DialogResult.OK;
 
             if (MyAlertResult)
             {
@@ -866,6 +866,7 @@ namespace LordaNo.Controls
                 // RemoveControl detaches this handler only for items passed to it as controls.
                 if (!string.IsNullOrEmpty(I.OnChange))
                 {
+                    I.OnIndexChanged -= new VObjectString(IV_OnIndexChanged);
                     I.OnIndexChanged += new VObjectString(IV_OnIndexChanged);
                 }
             }
@@ -1709,9 +1710,16 @@ namespace LordaNo.Controls
                         RunFrame(FrameChange);
                     }
 
-                    UpdateAnimatedObjects(FrameChange);
-
-                    RunUpdateScript(FrameChange);
+                    if (InvokeRequired)
+                    {
+                        Invoke(new VDouble(UpdateAnimatedObjects), FrameChange);
+                        Invoke(new VDouble(RunUpdateScript), FrameChange);
+                    }
+                    else
+                    {
+                        UpdateAnimatedObjects(FrameChange);
+                        RunUpdateScript(FrameChange);
+                    }
 
                 } while (!ExitLoop);
             }
@@ -1823,7 +1831,7 @@ namespace LordaNo.Controls
                 MyEngine.RunFunction(MyUpdateFunction, null,
                     new ScriptObject[] {
                         new NumberObject(FrameChange, MyEngine),
-                        new NumberObject(FrameChange * 0.08333333 * MyMovieScript.Speed, MyEngine)
+                        new NumberObject(FrameChange * 0.08333333, MyEngine)
                     });
             }
         }
@@ -2537,10 +2545,9 @@ namespace LordaNo.Controls
                 {
                     if (MyMovie.UseRelease)
                     {
-                        if (CurrentOver != null)
+                        if (CurrentOver == null || CurrentOver.Sprite == null || CurrentOver.Sprite.IsCurrentVisible)
                         {
-                            if (CurrentOver.Sprite.IsCurrentVisible && 
-                                !string.IsNullOrEmpty(MyMovie.OnRelease))
+                            if (!string.IsNullOrEmpty(MyMovie.OnRelease))
                             {
                                 RunScript(@"Movie_OnRelease", MyMovie.OnRelease, e.X, e.Y, e.Button);
                             }
