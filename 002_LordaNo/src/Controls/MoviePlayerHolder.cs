@@ -52,6 +52,7 @@ namespace LordaNo.Controls {
         if (MyControl != null) Controls.Remove(MyControl);
         MyControl = value;
         if (MyControl != null) Controls.Add(MyControl);
+        OnResize();
       }
     }
     public MovieScale Scale {
