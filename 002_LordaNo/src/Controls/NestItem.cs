@@ -395,6 +395,10 @@ namespace LordaNo.Controls
 				if (e == null || e.Button != MouseButtons.Right)
 				{
 					Pressed = true;
+					if (e != null)
+					{
+						GrabPoint = new HCPoint (e.X, e.Y);
+					}
 				}
 				else
 				{
