@@ -104,9 +104,9 @@ namespace LordaNo.Controls
 
         private void Reload()
         {
-            // The list is rebuilt only when the query changes, so Refresh with the same query
-            // keeps the existing items and only re-arranges them.
-            if (MyLastQuery == MyQuery)
+            // The list is rebuilt only when the query or the language changes, so Refresh with the
+            // same query and language keeps the existing items and only re-arranges them.
+            if (MyLastQuery == MyQuery && DrarevexSettings.Language == MyLastLanguage)
             {
                 return;
             }
