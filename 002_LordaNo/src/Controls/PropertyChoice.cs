@@ -91,7 +91,7 @@ namespace LordaNo.Controls
         {
             if (MyChoice.Length > 0)
             {
-                if (MyComboBox.CurrentSelected == 0)
+                if (MyComboBox.CurrentSelected <= 0)
                 {
                     MyComboBox.CurrentSelected = MyChoice.Length - 1;
                 }
@@ -243,6 +243,8 @@ namespace LordaNo.Controls
 
         public override void Dispose()
         {
+            DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
             MyComboBox.Dispose();
             base.Dispose();
         }
@@ -498,6 +500,11 @@ namespace LordaNo.Controls
                 }
                 MyChoice = value;
                 MyComboBox.Choice = value;
+                string current = MyValue;
+                MyValue = null;
+                SelectedIndex = -1;
+                MyComboBox.CurrentSelected = -1;
+                Value = current;
             }
         }
 
