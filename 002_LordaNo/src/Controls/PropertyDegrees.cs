@@ -85,9 +85,9 @@ namespace LordaNo.Controls
 			{
 				MyValue = (double)Value;
 				MyDial.Value = new Degrees((double)Value);
-				// The event is raised only while the text box still has focus and the value is in
-				// range, so a plain loss of focus does not report it.
-				if (OnChangedEvent != null && MyTextBox.Focused && (MyValue >= Min) && (MyValue <= Max))
+				// The event is raised when the value is in range, including a value clamped on
+				// loss of focus.
+				if (OnChangedEvent != null && (MyValue >= Min) && (MyValue <= Max))
 					OnChangedEvent(this);
 			}
 		}
@@ -119,6 +119,8 @@ namespace LordaNo.Controls
 				MyTimer.Dispose();
 				MyTimer = null;
 			}
+			DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+			Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
 			base.Dispose();
 		}
 
