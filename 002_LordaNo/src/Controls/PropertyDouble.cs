@@ -203,6 +203,8 @@ namespace LordaNo.Controls
 				MyTimer.Dispose();
 				MyTimer = null;
 			}
+			DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+			Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
 			base.Dispose();
 		}
 
@@ -210,10 +212,12 @@ namespace LordaNo.Controls
 		{
 			MyMore.ForceFocus = false;
 
-			if (Value != MyValue)
+			double PreviousValue = MyValue;
+			double ClampedValue = Value;
+			if (ClampedValue != PreviousValue)
 			{
-				MyValue = Value;
-				if (OnChangedEvent != null && MyTextBox.Focused && (MyValue >= Min) && (MyValue <= Max))
+				MyValue = ClampedValue;
+				if (OnChangedEvent != null && (MyValue >= Min) && (MyValue <= Max))
 					OnChangedEvent(this);
 			}
 		}
