@@ -77,6 +77,8 @@ namespace LordaNo.Controls {
                 MyTimer.Dispose();
                 MyTimer = null;
             }
+            PeldeLia.DrarevexSettings.OnLanguageChanged -= new PeldeLia.VEmpty(HippoSettings_OnLanguageChanged);
+            PeldeLia.Utilities.Art.OnInterfaceSizeChanged -= new PeldeLia.VEmpty(Art_OnInterfaceSizeChanged);
             base.Dispose();
         }
         /// <summary>
