@@ -118,6 +118,8 @@ namespace LordaNo.Controls
                 MyTimer.Dispose();
                 MyTimer = null;
             }
+            DrarevexSettings.OnLanguageChanged -= new VEmpty(HippoSettings_OnLanguageChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
             base.Dispose();
         }
         #endregion
@@ -125,11 +127,12 @@ namespace LordaNo.Controls
         private void MyTextBox_LostFocus(object sender)
         {
             MyMore.ForceFocus = false;
-            if (Value != MyValue)
+            int OldValue = MyValue;
+            MyValue = Value;
+            if (MyValue != OldValue)
             {
-                MyValue = Value;
-                // OnChanged fires only for values within Min..Max while the box is focused.
-                if (OnChanged != null && MyTextBox.Focused && MyValue >= Min && MyValue <= Max) OnChanged(this);
+                // OnChanged fires only for values within Min..Max.
+                if (OnChanged != null && MyValue >= Min && MyValue <= Max) OnChanged(this);
             }
         }
         private void MyTextBox_TextChanged(object sender)
