@@ -39,9 +39,9 @@ namespace LordaNo.Controls
             {
                 MyValue = (int)Value;
                 MySlider.Value = (int)Value;
-                // OnChanged fires only for values within Min..Max while the box is focused. Typed
+                // OnChanged fires only for values within Min..Max. Typed
                 // values update the slider immediately.
-                if (OnChanged != null && MyTextBox.Focused && MyValue >= Min && MyValue <= Max) OnChanged(this);
+                if (OnChanged != null && MyValue >= Min && MyValue <= Max) OnChanged(this);
             }
         }
         private void MyTextBox_TextChanged(object sender)
@@ -68,6 +68,8 @@ namespace LordaNo.Controls
                 MyTimer.Dispose();
                 MyTimer = null;
             }
+            DrarevexSettings.OnLanguageChanged -= new VEmpty(HippoSettings_OnLanguageChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
             base.Dispose();
         }
         private void OnTick(object State)
