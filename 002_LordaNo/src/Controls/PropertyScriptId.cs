@@ -55,6 +55,8 @@ namespace LordaNo.Controls
 				MyTimer.Dispose();
 				MyTimer = null;
 			}
+			DrarevexSettings.OnLanguageChanged -= new VEmpty(HippoSettings_OnLanguageChanged);
+			Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
 			base.Dispose();
 		}
 
