@@ -78,6 +78,8 @@ namespace LordaNo.Controls
 				if (MyMaximum != value)
 				{
 					MyMaximum = value;
+					if (MyValue > MyMaximum)
+						Value = MyMaximum;
 					
 					Invalidate();
 				}
@@ -169,16 +171,16 @@ namespace LordaNo.Controls
 					if (Tools.IsRunningOnMac)
 					{
 						if (Width > Height)
-							Value = Tools.RoundDouble((Maximum - Minimum) * ((e.X - 1 - BarLength / 2) / (Width - BarLength - 3f)));
+							Value = Minimum + Tools.RoundDouble((Maximum - Minimum) * ((e.X - 1 - BarLength / 2) / (Width - BarLength - 3f)));
 						else
-							Value = Tools.RoundDouble((Maximum - Minimum) * ((e.Y - 1 - BarLength / 2) / (Height - BarLength - 3f)));
+							Value = Minimum + Tools.RoundDouble((Maximum - Minimum) * ((e.Y - 1 - BarLength / 2) / (Height - BarLength - 3f)));
 					}
 					else
 					{
 						if (Width > Height)
-							Value = Tools.RoundDouble((Maximum - Minimum) * ((e.X - Height - BarLength / 2) / (Width - Height - Height - BarLength - 1f)));
+							Value = Minimum + Tools.RoundDouble((Maximum - Minimum) * ((e.X - Height - BarLength / 2) / (Width - Height - Height - BarLength - 1f)));
 						else
-							Value = Tools.RoundDouble((Maximum - Minimum) * ((e.Y - Width - BarLength / 2) / (Height - Width - Width - BarLength - 1f)));
+							Value = Minimum + Tools.RoundDouble((Maximum - Minimum) * ((e.Y - Width - BarLength / 2) / (Height - Width - Width - BarLength - 1f)));
 					}
 				}
 			}
@@ -330,7 +332,7 @@ namespace LordaNo.Controls
 				{
 					if (Width > Height)
 					{
-						var Rect = new HCRectangle(1 + Tools.RoundDouble((float)Value / (Maximum - Minimum) * (Width - BarLength - 3f)), 1, BarLength, Height - 3);
+						var Rect = new HCRectangle(1 + Tools.RoundDouble((float)(Value - Minimum) / (Maximum - Minimum) * (Width - BarLength - 3f)), 1, BarLength, Height - 3);
 						if (Rect.Contains(e.X, e.Y))
 							MyOver = 2;
 						else
@@ -338,7 +340,7 @@ namespace LordaNo.Controls
 					}
 					else
 					{
-						var Rect = new HCRectangle(1, 1 + Tools.RoundDouble((float)Value / (Maximum - Minimum) * (Height - BarLength - 3f)), Width - 3, BarLength);
+						var Rect = new HCRectangle(1, 1 + Tools.RoundDouble((float)(Value - Minimum) / (Maximum - Minimum) * (Height - BarLength - 3f)), Width - 3, BarLength);
 						if (Rect.Contains(e.X, e.Y))
 							MyOver = 2;
 						else
@@ -362,7 +364,7 @@ namespace LordaNo.Controls
 								MyOver = 3;
 							else
 							{
-								Rect = new HCRectangle(Height + 1 + Tools.RoundDouble((float)Value / (Maximum - Minimum) * (Width - Height - Height - BarLength - 1f)), 0, BarLength, Height + 2);
+								Rect = new HCRectangle(Height + 1 + Tools.RoundDouble((float)(Value - Minimum) / (Maximum - Minimum) * (Width - Height - Height - BarLength - 1f)), 0, BarLength, Height + 2);
 								if (Rect.Contains(e.X, e.Y))
 									MyOver = 2;
 								else
@@ -382,7 +384,7 @@ namespace LordaNo.Controls
 								MyOver = 3;
 							else
 							{
-								Rect = new HCRectangle(0, Width + 1 + Tools.RoundDouble((float)Value / (Maximum - Minimum) * (Height - Width - Width - BarLength - 1f)), Width + 2, BarLength);
+								Rect = new HCRectangle(0, Width + 1 + Tools.RoundDouble((float)(Value - Minimum) / (Maximum - Minimum) * (Height - Width - Width - BarLength - 1f)), Width + 2, BarLength);
 								if (Rect.Contains(e.X, e.Y))
 									MyOver = 2;
 								else
@@ -415,9 +417,9 @@ namespace LordaNo.Controls
 				{
 					HCRectangle R;
 					if (Width > Height)
-						R = new HCRectangle(1 + Tools.RoundDouble(((float)Value / (Maximum - Minimum)  * (Width - BarLength - 3f))), 1, BarLength, Height - 4);
+						R = new HCRectangle(1 + Tools.RoundDouble(((float)(Value - Minimum) / (Maximum - Minimum)  * (Width - BarLength - 3f))), 1, BarLength, Height - 4);
 					else
-						R = new HCRectangle(1, 1 + Tools.RoundDouble(((float)Value / (Maximum - Minimum)  * (Height - BarLength - 3f))), Width - 4, BarLength);
+						R = new HCRectangle(1, 1 + Tools.RoundDouble(((float)(Value - Minimum) / (Maximum - Minimum)  * (Height - BarLength - 3f))), Width - 4, BarLength);
 					
 					// The Mac thumb is a flat rounded bar, highlighted in the accent colour while
 					// hovered or dragged.
@@ -451,7 +453,7 @@ namespace LordaNo.Controls
 						Canvas.FillPath(ArtColors.GetTextBrush(MyOver == 3, MyPress == 3, false), ArtSymbols.Get(Symbols.RightDelta, new HCRectangle(R.Left + 1, R.Top + 1, R.Width - 4, R.Height - 4)));
 						
 						// Bar
-						R = new HCRectangle(Height + 1 + Tools.RoundDouble(((float)Value / (Maximum - Minimum)  * (Width - Height - Height - BarLength - 1f))) + 1, 1, BarLength - 2, Height);
+						R = new HCRectangle(Height + 1 + Tools.RoundDouble(((float)(Value - Minimum) / (Maximum - Minimum)  * (Width - Height - Height - BarLength - 1f))) + 1, 1, BarLength - 2, Height);
 						
 						if (MyOver == 2)
 							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
@@ -483,7 +485,7 @@ namespace LordaNo.Controls
 						Canvas.FillPath(ArtColors.GetTextBrush(MyOver == 3, MyPress == 3, false), ArtSymbols.Get(Symbols.DownDelta, new HCRectangle(R.Left + 1, R.Top + 1, R.Width - 4, R.Height - 4)));
 
                         // Bar
-						R = new HCRectangle(1, Width + 1 + Tools.RoundDouble(((float)Value / (Maximum - Minimum)  * (Height - Width - Width - BarLength - 1f))) + 1, Width, BarLength - 2);
+						R = new HCRectangle(1, Width + 1 + Tools.RoundDouble(((float)(Value - Minimum) / (Maximum - Minimum)  * (Height - Width - Width - BarLength - 1f))) + 1, Width, BarLength - 2);
 						
 						if (MyOver == 2)
 							Art.DrawButton(Canvas, R, PushButtonState.Pressed);
