@@ -157,18 +157,22 @@ namespace LordaNo.Controls
 					// mode, reported there.
 					Value--;
 					Invalidate();
+					if (NotifyOnRelease && OnChanged != null) { OnChanged(this); }
 					return true;
 				case "MoveRight":
 					Value++;
 					Invalidate();
+					if (NotifyOnRelease && OnChanged != null) { OnChanged(this); }
 					return true;
 				case "MoveFastLeft":
 					Value -= 5;
 					Invalidate();
+					if (NotifyOnRelease && OnChanged != null) { OnChanged(this); }
 					return true;
 				case "MoveFastRight":
 					Value += 5;
 					Invalidate();
+					if (NotifyOnRelease && OnChanged != null) { OnChanged(this); }
 					return true;
 				default:
 					return false;
@@ -225,16 +229,18 @@ namespace LordaNo.Controls
 			}
 			if (keyData.IsHome)
 			{
-				// Home and End report only through the setter, so in release mode they raise no
-				// OnChanged.
+				// Home and End report through the setter, and in release mode here, like the
+				// other keys.
 				Value = Min;
 				Invalidate();
+				if (NotifyOnRelease && OnChanged != null) { OnChanged(this); }
 				return true;
 			}
 			if (keyData.IsEnd)
 			{
 				Value = Max;
 				Invalidate();
+				if (NotifyOnRelease && OnChanged != null) { OnChanged(this); }
 				return true;
 			}
 			return false;
