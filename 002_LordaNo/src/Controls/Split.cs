@@ -51,6 +51,8 @@ namespace LordaNo.Controls
 					return;
 				}
 				Busy = true;
+				try
+				{
 				// Deltas are measured from the last sampled screen position, so each OnMove
 				// carries only the movement since the previous tick.
 				int relx = LastPoint.X - HCBaseForm.MousePosition.X;
@@ -70,9 +72,13 @@ namespace LordaNo.Controls
 					OnMove(new HCPoint(-relx, 0));
 				}
 
+				}
+				finally
+				{
 				Rendering = true;
 				LastPoint = HCBaseForm.MousePosition;
 				Busy = false;
+				}
 			}
 		}
 
