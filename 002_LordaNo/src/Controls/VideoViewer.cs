@@ -235,6 +235,8 @@ namespace LordaNo.Controls
 		public void Open (string MP4Url, bool Loop, bool AutoPlay, bool NewShowControls)
 		{
 			Close();
+			Download = null;
+			NewDownload = false;
 			MyUrl = MP4Url;
 			MyLoop = Loop;
 			MyAutoPlay = AutoPlay;
