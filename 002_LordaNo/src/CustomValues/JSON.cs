@@ -73,7 +73,7 @@ namespace LordaNo.CustomValues
 							{
 								Status.Pos++;
 								Status.Level++;
-								MySubElements.Add(new JElement(Source, Status, false));
+								MySubElements.Add(new JElement(Source, Status, cur == '['));
 								Status.Pos--;
 							}
 						}
