@@ -154,9 +154,9 @@ namespace LordaNo.CustomValues
 				BinaryReader br = new BinaryReader(inFS);
 				m_DataSize = br.ReadUInt32();
 
-				inFS.Seek(40, SeekOrigin.Begin);
-				long available = Math.Max(0L, inFS.Length - 40);
-				// The sample count is capped by the bytes actually present after offset 40. For
+				long dataStart = inFS.Position;
+				long available = Math.Max(0L, inFS.Length - dataStart);
+				// The sample count is capped by the bytes actually present after the data header. For
 				// example, a DataSize of 88200 in a long enough file gives 44100 samples.
 				m_NumSamples = (int)(Math.Min((long)m_DataSize, available) / 2);
 				m_Data = new short[m_NumSamples];
@@ -221,7 +221,7 @@ namespace LordaNo.CustomValues
 
 		public HCImage Draw()
 		{
-			if (m_Data.NumSamples > 0)
+			if (m_Data != null && m_Data.NumSamples > 0)
 			{
 				int bitrate = m_Fmt.BitsPerSample / 16;
 				int samp_per_pixel = 30;
@@ -248,8 +248,9 @@ namespace LordaNo.CustomValues
 				// Draw middle-line
 				// Dark line at middle where y is 0
 				ig.DrawLine(IconColors.BluePen, 0, image_height / 2, img_width, image_height / 2);
-				// The step is recomputed so the samples spread across the whole image width.
-				samp_per_pixel = m_Data.NumSamples / img_width;
+				// The step is recomputed so the samples spread across the whole image width; it is
+				// at least 2, so half of it still advances the loop.
+				samp_per_pixel = Math.Max(2, m_Data.NumSamples / img_width);
 
 				for (int i = 0; i < m_Data.NumSamples; i += samp_per_pixel / 2)
 				{
@@ -272,7 +273,7 @@ namespace LordaNo.CustomValues
 		public List<int> GetDrawData600(ref double Seconds)
 		{
 			List<int> Data = new List<int>();
-			if (m_Data.NumSamples > 0)
+			if (m_Data != null && m_Data.NumSamples > 0)
 			{
 				int bitrate = m_Fmt.BitsPerSample / 16;
 				int samp_per_pixel = 30;
@@ -314,8 +315,8 @@ namespace LordaNo.CustomValues
 				int image_height = 200;
 				Seconds = (double)m_Data.NumSamples / (m_Fmt.SamplesPerSec * m_Fmt.Channels * bitrate);
 				// The target is 100 points per second, for example 2.5 seconds gives 250.
-				int resolution = (int)Math.Round(Seconds * 100);
-				samp_per_pixel = m_Data.NumSamples / resolution;
+				int resolution = Math.Max(1, (int)Math.Round(Seconds * 100));
+				samp_per_pixel = Math.Max(2, m_Data.NumSamples / resolution);
 
 				for (int i = 0; i < m_Data.NumSamples; i += samp_per_pixel / 2)
 				{
