@@ -372,9 +372,9 @@ namespace LordaNo.CustomValues
                 if (MyGoogleFont != value)
                 {
                     MyGoogleFont = value;
-                    // This setter reports the change through GlobalChange instead of raising
-                    // OnChanged, so OnChanged listeners are not told about Google font edits.
+                    // This setter also reports the change through GlobalChange.
                     GlobalChange.ChangeValue(this, "GoogleFont");
+                    if (OnChanged != null) { OnChanged(this); }
                 }
             }
         }
