@@ -20,11 +20,11 @@ namespace LordaNo.CustomValues
         }
 
         /// <summary>
-        /// Throws when the wrapped string is null, as in a default-constructed value.
+        /// Returns zero when the wrapped string is null, as in a default-constructed value.
         /// </summary>
         public override int GetHashCode()
         {
-            return MyValue.GetHashCode();
+            return MyValue == null ? 0 : MyValue.GetHashCode();
         }
 
         public override bool Equals(object obj)
