@@ -201,6 +201,13 @@ namespace LordaNo.Forms
             }
             catch (Exception E)
             {
+                try
+                {
+                    if (Save != null) Save.Close();
+                    if (sr != null) sr.Close();
+                    if (Response != null) Response.Close();
+                }
+                catch { }
                 MyError = E.Message;
                 try
                 {
