@@ -152,6 +152,8 @@ namespace LordaNo.Forms
 		protected void SetHTML(object NewOwner,string NewOwnerName, string NewEvent)
 		{
 			MyOwnerName = NewOwnerName;
+			MyValue.History=new TextHistory();
+			MyEvent=null;
 			MyOwner=NewOwner;
 			SetNewEvent(NewEvent);
 		}
