@@ -118,9 +118,8 @@ namespace LordaNo.Help
             {
                 return;
             }
-            // Only MeasureText trims the whole text. DrawText splits the text untrimmed, so
-            // leading or trailing spaces produce empty words there, each still moving the cursor
-            // by the quarter-size gap.
+            // MeasureText and DrawText both trim the whole text before splitting, so leading or
+            // trailing spaces do not produce empty words that move the cursor by the gap.
             Text = Text.Trim();
             string[] words = SplitText(Text);
             int index = 0;
@@ -249,6 +248,7 @@ namespace LordaNo.Help
                 return;
             }
             bool isSymbolLanguage = IsSymbolLanguage;
+            Text = Text.Trim();
             string[] words = SplitText(Text);
             bool languageRTL = DrarevexSettings.LanguageRTL;
             bool found = false;
