@@ -180,6 +180,11 @@ namespace LordaNo.Help
                 TextLeft = Left + Width;
             }
 
+            if (MyPage == null)
+            {
+                return;
+            }
+
             HCBrush Brush = null;
             if (MyPage.PreviousPage != null)
             {
