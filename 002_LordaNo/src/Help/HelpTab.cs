@@ -363,6 +363,7 @@ namespace LordaNo.Help
 
 		private void Print()
 		{
+			if (MyDocumentViewer.Page == null) return;
 			HCPrintDocument d = new HCPrintDocument(MyParent, (string)MyDocumentViewer.Page.Text, new BoolDrawPage(Doc_PrintPage));
 			d.Print(MyParent);
 			d.Dispose();
