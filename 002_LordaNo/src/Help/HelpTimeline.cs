@@ -178,6 +178,8 @@ namespace LordaNo.Help
 					z += (int)(HelpRender.TimelineSpriteHeight * Scale);
 				}
 			}
+			// The timeline's own menu takes precedence and is drawn from origin 0.
+			if (MyMenu != null) m = HelpRender.MeasureMenu(MyMenu, Scale);
 			if (m > z) z = m;
 
 			if (Print) MyPrintHeight = 10 + z;
