@@ -21,6 +21,8 @@ namespace LordaNo.SVG
 		private HCColor MyEndColor = HCColors.Black;
 		private double MyStartOpacity = 1.0;
 		private double MyEndOpacity = 1.0;
+		private bool MyHasStops = false;
+		private bool MyHasAngle = false;
 
 		private double Rad = Math.PI / 180;
 
@@ -42,31 +44,39 @@ namespace LordaNo.SVG
 
         /// <summary>
         /// Copies colours from the referenced gradient, resolving that gradient's own link first.
-        /// The link is cleared afterwards, so a later call does nothing.
+        /// The link is cleared before that, so a later or nested call does nothing.
         /// </summary>
         public void UpdateLink(SVGStyleSheet SS)
         {
             if (!string.IsNullOrEmpty(MyLink))
             {
                 ISVGObject Object = SS.GetObject(MyLink);
+                MyLink = null;
                 if (Object != null && Object.Type == SVGObjectTypes.LinearGradient)
                 {
                     SVGLinearGradient Link = (SVGLinearGradient)Object;
                     Link.UpdateLink(SS);
-                    MyStartColor = Link.StartColor;
-                    MyEndColor = Link.EndColor;
-                    MyStartOpacity = Link.StartOpacity;
-                    MyEndOpacity = Link.EndOpacity;
-                    MyAngle = Link.Angle;
+                    if (!MyHasStops)
+                    {
+                        MyStartColor = Link.StartColor;
+                        MyEndColor = Link.EndColor;
+                        MyStartOpacity = Link.StartOpacity;
+                        MyEndOpacity = Link.EndOpacity;
+                    }
+                    if (!MyHasAngle)
+                        MyAngle = Link.Angle;
                 }
                 else if (Object != null && Object.Type == SVGObjectTypes.RadialGradient)
                 {
                     SVGRadialGradient Link = (SVGRadialGradient)Object;
                     Link.UpdateLink(SS);
-                    MyStartColor = Link.StartColor;
-                    MyEndColor = Link.EndColor;
-                    MyStartOpacity = Link.StartOpacity;
-                    MyEndOpacity = Link.EndOpacity;
+                    if (!MyHasStops)
+                    {
+                        MyStartColor = Link.StartColor;
+                        MyEndColor = Link.EndColor;
+                        MyStartOpacity = Link.StartOpacity;
+                        MyEndOpacity = Link.EndOpacity;
+                    }
                 }
 
                 // Cleared even when the id did not resolve, so the lookup is not repeated.
@@ -147,6 +157,7 @@ namespace LordaNo.SVG
 
 			if (Has)
 				MyAngle = GetAng(x2 - x1, y2 - y1);
+			MyHasAngle = Has;
 			
 			XmlNode node = Node.FirstChild;
 			List<SVGStop> Stops = new List<SVGStop>();
@@ -170,6 +181,7 @@ namespace LordaNo.SVG
 				MyEndColor = Stops[Stops.Count - 1].Color;
 				MyStartOpacity = Stops[0].Opacity;
 				MyEndOpacity = Stops[Stops.Count - 1].Opacity;
+				MyHasStops = true;
 			}
 		}
 
