@@ -24,6 +24,8 @@ namespace LordaNo.SVG
 		private double MyEndOpacity = 1.0;
 		private bool MyCXPercent = true;
 		private bool MyCYPercent = true;
+		private bool MyHasStops = false;
+		private bool MyHasCentre = false;
 
 		public SVGRadialGradient()
 		{
@@ -45,35 +47,47 @@ namespace LordaNo.SVG
 
 		/// <summary>
 		/// Copies colours and opacities from the linked gradient, and also the centre when that
-		/// gradient is radial; a linear gradient leaves the centre alone. The linked gradient is
-		/// resolved first, so chains are followed to their end.
+		/// gradient is radial; a linear gradient leaves the centre alone. Stops or a centre given
+		/// on this gradient itself are kept. The linked gradient is resolved first, so chains are
+		/// followed to their end.
 		/// </summary>
 		public void UpdateLink(SVGStyleSheet SS)
 		{
 			if (!string.IsNullOrEmpty(MyLink))
 			{
-				ISVGObject Object = SS.GetObject(MyLink);
+				string Link = MyLink;
+				MyLink = null;
+				ISVGObject Object = SS.GetObject(Link);
 				if (Object != null && Object.Type == SVGObjectTypes.RadialGradient)
 				{
 					SVGRadialGradient NewGradient = (SVGRadialGradient)Object;
 					NewGradient.UpdateLink(SS);
-					MyStartColor = NewGradient.StartColor;
-					MyEndColor = NewGradient.EndColor;
-					MyStartOpacity = NewGradient.StartOpacity;
-					MyEndOpacity = NewGradient.EndOpacity;
-					MyCX = NewGradient.CX;
-					MyCY = NewGradient.CY;
-					MyCXPercent = NewGradient.CXPercent;
-					MyCYPercent = NewGradient.CYPercent;
+					if (!MyHasStops)
+					{
+						MyStartColor = NewGradient.StartColor;
+						MyEndColor = NewGradient.EndColor;
+						MyStartOpacity = NewGradient.StartOpacity;
+						MyEndOpacity = NewGradient.EndOpacity;
+					}
+					if (!MyHasCentre)
+					{
+						MyCX = NewGradient.CX;
+						MyCY = NewGradient.CY;
+						MyCXPercent = NewGradient.CXPercent;
+						MyCYPercent = NewGradient.CYPercent;
+					}
 				}
 				else if (Object != null && Object.Type == SVGObjectTypes.LinearGradient)
 				{
 					SVGLinearGradient NewGradient = (SVGLinearGradient)Object;
 					NewGradient.UpdateLink(SS);
-					MyStartColor = NewGradient.StartColor;
-					MyEndColor = NewGradient.EndColor;
-					MyStartOpacity = NewGradient.StartOpacity;
-					MyEndOpacity = NewGradient.EndOpacity;
+					if (!MyHasStops)
+					{
+						MyStartColor = NewGradient.StartColor;
+						MyEndColor = NewGradient.EndColor;
+						MyStartOpacity = NewGradient.StartOpacity;
+						MyEndOpacity = NewGradient.EndOpacity;
+					}
 				}
 
 				// Clearing the link makes a second call do nothing and ends the recursion once
@@ -206,6 +220,7 @@ namespace LordaNo.SVG
 					MyCYPercent = false;
 				MyCY = Tools.ToDouble(Value);
 			}
+			MyHasCentre = Node["cx"] != null || Node["cy"] != null || Node["fx"] != null || Node["fy"] != null;
 			XmlNode TempNode = Node.FirstChild;
 			List<SVGStop> Stops = new List<SVGStop>();
 			while (TempNode != null)
@@ -228,6 +243,7 @@ namespace LordaNo.SVG
 				MyEndColor = Stops[Stops.Count - 1].Color;
 				MyStartOpacity = Stops[0].Opacity;
 				MyEndOpacity = Stops[Stops.Count - 1].Opacity;
+				MyHasStops = true;
 			}
 		}
 
