@@ -170,7 +170,7 @@ namespace LordaNo.SVG
 					if (End > Start)
 					{
 						string Name = Tools.StringToLower(Value.Substring(Sub, Start - Sub).Trim());
-						string[] Values = Value.Substring(Start + 1, End - Start - 1).Split(new char[] { ',', ' ' });
+						string[] Values = Value.Substring(Start + 1, End - Start - 1).Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 						float[] NewValues = new float[Values.Length];
 						// A number that fails to parse leaves its slot at 0 and the remaining
 						// functions are still applied.
