@@ -217,13 +217,15 @@ namespace LordaNo.Scripting.Blocks
 				sIndent += "\t";
 			}
 			Result = sIndent + "try{\r\n";
-			// IfTry, CatchBracket and IfCatch are used here without null checks; they are
-			// dereferenced or appended directly.
+			// IfTry is used here without a null check; it is dereferenced directly. The catch
+			// section is written only when a catch body was parsed.
 			Result = Result + IfTry.ToString(Indent);
-			Result = Result + sIndent + "catch" + CatchBracket + "{\r\n";
-			Result = Result + IfCatch.ToString(Indent);
+			if (IfCatch != null) {
+				Result = Result + sIndent + "catch" + CatchBracket + "{\r\n";
+				Result = Result + IfCatch.ToString(Indent);
+			}
 			if (IfFinally != null) {
-				Result = Result + sIndent + "}catch (Exception err) {  Tools.WriteLine(err); \r\n";
+				Result = Result + sIndent + "}finally{\r\n";
 				Result = Result + IfFinally.ToString(Indent);
 			}
 			Result = Result + sIndent + "}\r\n";
