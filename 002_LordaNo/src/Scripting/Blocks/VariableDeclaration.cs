@@ -112,14 +112,14 @@ namespace LordaNo.Scripting.Blocks
 
 		public override Nest AddBlock(Nest NewBlock)
 		{
-			// A block at position 2 first starts the value and moves to position 3, so the check
-			// after it also sends later blocks to the current expression.
+			// A block at position 2 first starts the value and moves to position 3, and later
+			// blocks go to the current expression.
 			if (Position == 2)
 			{
 				CurrentExpression = CurrentExpression.AddBlock(NewBlock);
 				++Position;
 			}
-			if (Position == 3)
+			else if (Position == 3)
 			{
 				CurrentExpression = CurrentExpression.AddBlock(NewBlock);
 			}
