@@ -363,6 +363,8 @@ namespace LordaNo.Scripting.CustomObjects
 		{
 			if (MyScriptIds.ContainsKey(ScriptId))
 				return MyScriptIds[ScriptId].Sprite;
+			else if (MyStateIds.ContainsKey(ScriptId))
+				return MyStateIds[ScriptId].Sprite;
 			else
 				return null;
 		}
@@ -2379,8 +2381,8 @@ namespace LordaNo.Scripting.CustomObjects
 		{
 			if (TestScriptId(ScriptId))
 			{
-				// GetScriptSprite returns a sprite only for script ids. Ids that exist only as
-				// state ids give null here.
+				// GetScriptSprite returns the sprite for a script id, or else the sprite of the
+				// state registered under that id.
 				Sprite Sprite = GetScriptSprite(ScriptId);
 				Sprite.Parent.PlayerMoveToBottom(Sprite);
 			}
