@@ -149,6 +149,7 @@ namespace LordaNo.Scripting
 						// Stop returns.
 						this.RunThread = null;
 						T.Abort();
+						this.MyRunning = false;
 					} 
 					catch (Exception Ex) 
 					{
@@ -193,6 +194,7 @@ namespace LordaNo.Scripting
 		{
             PeldeLia.Tools.WriteLine("Clear Engine");
             this.Stop();
+			this.MyGlobalObjects.Clear();
 			if (this.Root != null) 
 			{
 				this.Root.Dispose();
