@@ -335,6 +335,10 @@ namespace LordaNo.Scripting.Objects
             {
                 Delete = Evaluate.GetInt(deletecount);
             }
+            else
+            {
+                Delete = this.Items.Count - Start;
+            }
             // Negative starts are not counted from the end, and a start equal to the length
             // throws, so appending through splice is not possible.
             if (Delete < 0 || Start < 0 || Start + Delete > Items.Count || Start >= this.Items.Count)
