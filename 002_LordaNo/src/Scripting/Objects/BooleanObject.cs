@@ -66,7 +66,7 @@ namespace LordaNo.Scripting.Objects
                     {
                         // Adding a non-boolean concatenates as text, as in JavaScript's true +
                         // "x".
-                        return new StringObject(GetValue() + "" + A.GetValue(), engine);
+                        return new StringObject(((bool)GetValue() ? "true" : "false") + A.GetValue(), engine);
                     }
                     else
                     {
