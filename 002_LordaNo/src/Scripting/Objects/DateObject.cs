@@ -161,8 +161,8 @@ namespace LordaNo.Scripting.Objects
 		[Declared]
 		public ScriptObject getTime()
 		{
-			DateTime Local = (DateTime)GetValue();
-			DateTime Started = new DateTime(1970, 1, 1).ToUniversalTime();
+			DateTime Local = ((DateTime)GetValue()).ToUniversalTime();
+			DateTime Started = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 			// Rounded to whole milliseconds because the tick difference can carry a fraction.
 			return new NumberObject(Math.Round((Local - Started).TotalMilliseconds), engine);
 		}
@@ -286,13 +286,19 @@ namespace LordaNo.Scripting.Objects
 		{
 			// A non-number argument leaves the value at the epoch itself. A number counts
 			// milliseconds after it, and Convert.ToInt64 rounds it to a whole millisecond first.
-			Int64 Started = new DateTime(1970, 1, 1).ToUniversalTime().Ticks;
+			Int64 Started = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
 			if (time is NumberObject)
 			{
 				Started += Convert.ToInt64(time.GetValue()) * TimeSpan.TicksPerMillisecond;
 			}
-			SetValue(new DateTime(Started));
+			SetValue(new DateTime(Started, DateTimeKind.Utc).ToLocalTime());
 			return this;
+		}
+
+		[Declared]
+		public ScriptObject setMilliseconds(ScriptObject ms)
+		{
+			return setMillieconds(ms);
 		}
 
 		[Declared]
@@ -318,7 +324,7 @@ namespace LordaNo.Scripting.Objects
 		public ScriptObject setUTCMilliseconds(ScriptObject ms)
 		{
 			int Milli;
-			// UTC setters take the UTC-converted parts and store the rebuilt DateTime as is, so
+			// This setter takes the UTC-converted parts and stores the rebuilt DateTime as is, so
 			// the stored value holds those UTC parts.
 			DateTime Local = ((DateTime)GetValue()).ToUniversalTime();
 			if (ms == null)
@@ -541,7 +547,7 @@ namespace LordaNo.Scripting.Objects
 			{
 				Milli = Evaluate.GetInt(ms);
 			}
-			SetValue(new DateTime(Local.Year, Local.Month, Local.Day, Hour, Mins, Secs, Milli));
+			SetValue(new DateTime(Local.Year, Local.Month, Local.Day, Hour, Mins, Secs, Milli, DateTimeKind.Utc).ToLocalTime());
 			return this;
 		}
 
