@@ -22,7 +22,7 @@ namespace LordaNo.Scripting.Objects.Errors
         }
 
         /// <summary>
-        /// The value is expected to be a LangText or a string; any other type makes the cast throw.
+        /// The value is expected to be a LangText or a string; for ErrorObject values any other type makes the cast throw.
         /// Only ErrorObject values get the line number suffix, and only when it is above zero.
         /// </summary>
         public override string Message
@@ -52,7 +52,7 @@ namespace LordaNo.Scripting.Objects.Errors
             }
             else
             {
-                return (string)MyValue.GetValue();
+                return Convert.ToString(V);
             }
             }
         }
