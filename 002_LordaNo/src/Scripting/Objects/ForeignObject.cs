@@ -220,11 +220,17 @@ namespace LordaNo.Scripting.Objects
 		/// <param name="NewValue">The new value.</param>
 		public void SetValue(int index, ScriptObject NewValue)
 		{
-			// The ScriptObject itself is stored, not a converted .NET value, so Array.SetValue
-			// throws unless the element type accepts it.
+			// The script value is converted to a .NET value of the array's element type before
+			// it is stored.
 			if (MyValue.GetType().IsArray)
 			{
-				((Array)MyValue).SetValue(NewValue, index);
+				object Val = Evaluate.FromScriptObject(NewValue);
+				Type ElemType = MyValue.GetType().GetElementType();
+				if (Val != null && !ElemType.IsInstanceOfType(Val))
+				{
+					Val = Convert.ChangeType(Val, Nullable.GetUnderlyingType(ElemType) ?? ElemType);
+				}
+				((Array)MyValue).SetValue(Val, index);
 				return;
 			}
 			throw new ErrorException(new ErrorObject(new LangText("~ErrorBadArray"), engine));
@@ -444,7 +450,7 @@ namespace LordaNo.Scripting.Objects
 						// a FromObjectConverter, it fills itself from the value. Otherwise
 						// Convert.ChangeType converts the value, which throws for types it cannot
 						// handle.
-						if (RetVal != null && RetVal.GetType() != DefType)
+						if (RetVal != null && !DefType.IsInstanceOfType(RetVal))
 						{
 							Assembly ass = Assembly.GetAssembly(DefType);
 							object o = ass.CreateInstance(DefType.FullName);
@@ -455,7 +461,7 @@ namespace LordaNo.Scripting.Objects
 							}
 							else
 							{
-								o = Convert.ChangeType(RetVal, DefType);
+								o = Convert.ChangeType(RetVal, Nullable.GetUnderlyingType(DefType) ?? DefType);
 								((PropertyInfo)Members[0]).SetValue(TargetValue, o, null);
 							}
 						}
@@ -475,7 +481,7 @@ namespace LordaNo.Scripting.Objects
 					// or string handling.
 					object RetVal = Evaluate.FromScriptObject(NewValue);
 					Type DefType = ((FieldInfo)Members[0]).FieldType;
-					if (RetVal != null && RetVal.GetType() != DefType)
+					if (RetVal != null && !DefType.IsInstanceOfType(RetVal))
 					{
 						Assembly ass = Assembly.GetAssembly(DefType);
 						object o = ass.CreateInstance(DefType.FullName);
