@@ -204,10 +204,9 @@ namespace LordaNo.Scripting.Objects {
     public ScriptObject hasOwnProperty(ScriptObject Name) {
       if (!defined) throw new ErrorException(new ErrorObject(new LangText("~ErrorParameter," + Name), engine));
       if (MyVariables != null && MyVariables.ContainsKey(Evaluate.GetString(Name))) return new BooleanObject(true, engine);
-      // Walks the prototype chain until it hits null; global.Null itself is asked as the last
-      // step.
+      // Only the object's own variables count; the prototype chain is not consulted.
       if (MyPrototype == null) return new BooleanObject(false, engine);
-      return MyPrototype.hasOwnProperty(Name);
+      return new BooleanObject(false, engine);
     }
 
     public bool hasProperty(string Name) {
@@ -225,6 +224,8 @@ namespace LordaNo.Scripting.Objects {
 
     [Declared]
     public ScriptObject propertyIsEnumerable(ScriptObject Name) {
+      if (MyVariables != null && MyVariables.ContainsKey(Evaluate.GetString(Name))) return new BooleanObject(true, engine);
+      if (MyPrototype == null) return new BooleanObject(false, engine);
       return this.MyPrototype.propertyIsEnumerable(Name);
     }
 
