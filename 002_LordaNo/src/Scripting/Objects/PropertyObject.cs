@@ -55,7 +55,9 @@ namespace LordaNo.Scripting.Objects {
 
     public void setPropertyValue(ScriptObject thisArg, ScriptObject NewValue) {
       try {
-        if (thisArg == null) {
+        if (MyForeign && !P.GetSetMethod().IsStatic) {
+          P.SetValue(this.Owner, NewValue.GetValue(), null);
+        } else if (thisArg == null) {
           // With no receiver, Global's Type object is passed as the target, which reflection
           // accepts only when the setter is static.
           P.SetValue(typeof(Global), NewValue, null);
