@@ -54,11 +54,11 @@ namespace LordaNo.Scripting.Objects
 			public Engine engine { get { return MyEngine; } }
 
 			/// <summary>
-			/// Looks only at fixed members, so a value set by a script counts as not its own.
+			/// Looks at both script-set values and fixed members.
 			/// </summary>
 			public ScriptObject hasOwnProperty(ScriptObject Name)
 			{
-				if (MyFixedVariables.ContainsKey(Evaluate.GetString(Name)))
+				if (MyVariables.ContainsKey(Evaluate.GetString(Name)) || MyFixedVariables.ContainsKey(Evaluate.GetString(Name)))
 					return new BooleanObject(true, engine);
 				else
 					return new BooleanObject(false, engine);
