@@ -236,10 +236,10 @@ namespace LordaNo.Scripting
 										BufferValue.Append((char)9);
 										break;
 									case 'u':
-										if (ExpressionText.Length > T + 2)
+										if (ExpressionText.Length > T + 4)
 										{
-											BufferValue.Append(GetUnicode(ExpressionText[T + 1].ToString() + ExpressionText[T + 2]));
-											T += 2;
+											BufferValue.Append(GetUnicode(ExpressionText.Substring(T + 1, 4)));
+											T += 4;
 										}
 										break;
 									case 'v':
@@ -369,8 +369,8 @@ namespace LordaNo.Scripting
 		{
 			E.LineNumber = LineNumber;
 			E.HelpfulName = HelpfulName;
-			// LastElement is null until the first element is accepted in the process, so a leading
-			// line feed would throw here.
+			// LastElement is a struct; until the first element is accepted in the process it is
+			// Empty, so a leading line feed is accepted.
 			if (E.ElementType != ElementTypes.Empty && (E.ElementType != ElementTypes.LineFeed || LastElement.ElementType != ElementTypes.LineFeed))
 			{
 				if (B == null)
