@@ -149,6 +149,10 @@ namespace LordaNo.Scripting
 							return Parent[VariableName];
 						break;
 					case HasVariableTypes.Property:
+						if (Variables.ContainsKey(VariableName))
+							return (ScriptObject)Variables[VariableName];
+						if (Parent != null && Parent.HasRunVariableName(VariableName, false) == HasVariableTypes.Property)
+							return Parent[VariableName];
 						return BlockDef.GetFunction(VariableName);
 				    case HasVariableTypes.None:
 				        Tools.WriteLine("Search failed to find variable '" + VariableName + "'.");
