@@ -59,7 +59,7 @@ namespace LordaNo
 
         /// <summary>
         /// Drops any redo tail beyond CurrentPosition first, disposing its IDisposable OldValue
-        /// entries, because a new step makes those items unreachable. Example: with 3 items and
+        /// entries that are not back in a list, because a new step makes those items unreachable. Example: with 3 items and
         /// CurrentPosition 0 after two undos, items 1 and 2 are removed, the new item goes in at
         /// index 1, and CurrentPosition becomes 1.
         /// </summary>
@@ -72,7 +72,7 @@ namespace LordaNo
                 Tools.WriteLine("Remove " + UI.ToString());
                 for (int i = 0; i < UI.OldValue.Length; i++)
                 {
-                    if (UI.OldValue[i] is IDisposable)
+                    if (UI.OldValue[i] is IDisposable && UI.Type != UndoType.AddItem && UI.Type != UndoType.MoveItem && UI.Type != UndoType.MoveFolderItem)
                     {
                         ((IDisposable)UI.OldValue[i]).Dispose();
                         Tools.WriteLine("Dispose " + UI.OldValue[i]);
@@ -385,7 +385,11 @@ namespace LordaNo
             {
                 if (Owners[i] != null)
                 {
-                    Owners[i].GetType().GetProperty(Property).SetValue(Owners[i], Values[i], null);
+                    PropertyInfo PI = Owners[i].GetType().GetProperty(Property);
+                    if (PI != null)
+                    {
+                        PI.SetValue(Owners[i], Values[i], null);
+                    }
                 }
             }
         }
