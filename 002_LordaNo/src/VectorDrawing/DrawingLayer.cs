@@ -131,7 +131,7 @@ namespace LordaNo.VectorDrawing
                 return false;
             // GradientColor and angle are not compared here, unlike Match, because only solid
             // fills get this far.
-            if (NewLayer.BorderColor != this.BorderColor || NewLayer.BorderType != this.BorderType || NewLayer.BorderWidth != this.BorderWidth || NewLayer.Color != Color || NewLayer.IsClosed != IsClosed)
+            if (NewLayer.FillType != FillType || NewLayer.BorderColor != this.BorderColor || NewLayer.BorderType != this.BorderType || NewLayer.BorderWidth != this.BorderWidth || NewLayer.Color != Color || NewLayer.IsClosed != IsClosed)
                 return false;
             return true;
         }
