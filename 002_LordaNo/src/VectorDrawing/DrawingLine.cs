@@ -133,8 +133,8 @@ namespace LordaNo.VectorDrawing
 		/// <returns>Circle center</returns>
 		private HCPointD CircleCenter(HCPointD A, HCPointD B, HCPointD C)
 		{
-			// This intersects the perpendicular bisectors of AB and BC, using the slopes of the
-			// two chords.
+			// This intersects the perpendicular bisectors of AB and BC, using the direction
+			// vectors of the two chords.
 			double ma, mb, mc, md;
 			HCPointD Result = new HCPointD(0, 0);
 			ma = (B.Y - A.Y);
@@ -142,10 +142,10 @@ namespace LordaNo.VectorDrawing
 			mc = (C.Y - B.Y);
 			md = (C.X - B.X);
 			double mab, mcd;
-			mab = ma / mb;
-			mcd = mc / md;
-			Result.X = (mab * mcd * (A.Y - C.Y) + mcd * (A.X + B.X) - mab * (B.X + C.X)) / 2 / (mcd - mab);
-			Result.Y = (-1.0 * (Result.X - (A.X + B.X)/2) / mab) + (A.Y + B.Y) / 2;
+			mab = mb * (A.X + B.X) / 2 + ma * (A.Y + B.Y) / 2;
+			mcd = md * (B.X + C.X) / 2 + mc * (B.Y + C.Y) / 2;
+			Result.X = (mab * mc - ma * mcd) / (mb * mc - ma * md);
+			Result.Y = (mb * mcd - mab * md) / (mb * mc - ma * md);
 			return Result;
 		}
 		
