@@ -330,6 +330,7 @@ namespace LordaNo.VectorDrawing
 				// MyMove.
 				DiffX = value.X - MyMove.X;
 				DiffY = value.Y - MyMove.Y;
+				MyMove = value;
 				for (int i = 0; i < MyLines.Count; i++)
 				{
 					MyLines[i].A = new HCPointD(MyLines[i].A.X + DiffX, MyLines[i].A.Y + DiffY);
