@@ -403,13 +403,13 @@ namespace PeldeLia
 
 		public bool IntersectsWith(HCRectangle Rec)
 		{
-			// The right and bottom tests use >=, so a rectangle that ends exactly at this one's
-			// left or top edge still counts as intersecting.
-			return (Rec.Right>=Left && Rec.Left<Right && Rec.Bottom>=Top && Rec.Top<Bottom);
+			// The right and bottom tests use >, so a rectangle that ends exactly at this one's
+			// left or top edge does not count as intersecting.
+			return (Rec.Right>Left && Rec.Left<Right && Rec.Bottom>Top && Rec.Top<Bottom);
 		}
 		public bool IntersectsWith(HCRectangleD Rec)
 		{
-			return (Rec.Right>=Left && Rec.Left<Right && Rec.Bottom>=Top && Rec.Top<Bottom);
+			return (Rec.Right>Left && Rec.Left<Right && Rec.Bottom>Top && Rec.Top<Bottom);
 		}
 
 		public bool Contains(HCRectangle Rec)
@@ -588,11 +588,11 @@ namespace PeldeLia
 
 		public bool IntersectsWith(HCRectangle Rec)
 		{
-			return (Rec.Right>=Left && Rec.Left<Right && Rec.Bottom>=Top && Rec.Top<Bottom);
+			return (Rec.Right>Left && Rec.Left<Right && Rec.Bottom>Top && Rec.Top<Bottom);
 		}
 		public bool IntersectsWith(HCRectangleD Rec)
 		{
-			return (Rec.Right>=Left && Rec.Left<Right && Rec.Bottom>=Top && Rec.Top<Bottom);
+			return (Rec.Right>Left && Rec.Left<Right && Rec.Bottom>Top && Rec.Top<Bottom);
 		}
 
 		public bool Contains(HCPoint P)
