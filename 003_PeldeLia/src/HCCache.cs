@@ -250,9 +250,9 @@ while( ER.MoveNext() )
                     Lucky = 0;
                     for (int Q = 0; Q <= Interval - 1; Q++)
                     {
-                        // Adds the same character Interval times, since Select does not move
-                        // inside this loop. Each letter depends on one character.
-                        Lucky += Work[Select];
+                        // Adds the Interval characters starting at Select, so each letter
+                        // depends on every character in its group.
+                        Lucky += Work[Select + Q];
                     }
                     // Maps the sum to A-Z for 0 to 25 and a-z for 26 to 51.
                     Numeric = Lucky % 52 ;
