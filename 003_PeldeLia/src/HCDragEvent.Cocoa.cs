@@ -14,6 +14,7 @@ namespace PeldeLia
 		public HCDragEvent(object NewDrag, DragDropEffects NewEffect)
 		{
 			MyDrag = NewDrag;
+			MyEffect = NewEffect;
 			MyFormats = new string[1]{MyDrag.GetType().ToString()};
 		}
 		public string[] GetFormats()
