@@ -877,7 +877,7 @@ namespace PeldeLia
 			bool Hah = false;
 			// While popups are open, the wheel goes to the focused popup control if it accepts it,
 			// whatever is under the pointer.
-			if (this.MyPopups.Count > 0 && this.GetActiveControl().AllowWheel)
+			if (this.MyPopups.Count > 0 && this.GetActiveControl() != null && this.GetActiveControl().AllowWheel)
 			{
 				this.GetActiveControl().OnMouseWheel(re);
 				Hah = true;
