@@ -883,8 +883,17 @@ namespace PeldeLia
 		/// </param>
 		public void FillRectangleD(HCBrush B, HCRectangleD Box)
 		{
-			SetBrush(B);
-			MyCanvas.FillRect(new System.Drawing.RectangleF((float)Box.Left, (float)Box.Top, (float)Box.Width, (float)Box.Height));
+			if (B.Type == HCBrushTypes.Solid)
+			{
+				SetBrush(B);
+				MyCanvas.FillRect(new System.Drawing.RectangleF((float)Box.Left, (float)Box.Top, (float)Box.Width, (float)Box.Height));
+			}
+			else
+			{
+				var P = new HCPath();
+				P.AddRectangle(Box);
+				FillPath(B, P);
+			}
 		}
 
 		#endregion // Rectangles
@@ -1070,7 +1079,7 @@ namespace PeldeLia
             // truncated to whole points.
             var Image = new HCImage((int)AStr.Size.Width, (int)AStr.Size.Height);
             var Gfx = HCGraphics.FromImage(Image);
-			AStr.DrawString(new System.Drawing.PointF(0, 0));
+			AStr.DrawString(new System.Drawing.PointF(X, Y));
             Gfx.Dispose();
             Image.Dispose();
 
@@ -1378,9 +1387,10 @@ namespace PeldeLia
 					// scale 0.5 tiles every 20 units.
 					int W = (int)Math.Floor(B.Image.Width * (float)B.Scale.Width);
 					int H = (int)Math.Floor(B.Image.Height * (float)B.Scale.Height);
-					for (int X = (int)Box.Left; X < Box.Right; X += W)
-						for (int Y = (int)Box.Top; Y < Box.Bottom; Y += H)
-							DrawImage(B.Image, X, Y, W, H);
+					if (W > 0 && H > 0)
+						for (int X = (int)Box.Left; X < Box.Right; X += W)
+							for (int Y = (int)Box.Top; Y < Box.Bottom; Y += H)
+								DrawImage(B.Image, X, Y, W, H);
 						
 					MyCanvas.RestoreState();
 				}
@@ -1422,28 +1432,24 @@ namespace PeldeLia
 							new CGColor(B.Color2.R / 255f, B.Color2.G / 255f, B.Color2.B / 255f, B.Color2.A / 255f),
 						}, new float[]{ 0, 1 });
 						// DrawsBeforeStartLocation extends the first colour over the area before
-						// A. The area past Bx is left unpainted.
-						MyCanvas.DrawLinearGradient(gradient, A.ToWinPointF(), Bx.ToWinPointF(), CGGradientDrawingOptions.DrawsBeforeStartLocation);
+						// A, and DrawsAfterEndLocation extends the last colour past Bx.
+						MyCanvas.DrawLinearGradient(gradient, A.ToWinPointF(), Bx.ToWinPointF(), CGGradientDrawingOptions.DrawsBeforeStartLocation | CGGradientDrawingOptions.DrawsAfterEndLocation);
 						gradient.Dispose();
                     }
                     else
                     {
-						// Each neighbouring pair of blend stops is drawn as its own gradient over
-						// the same axis. Later pairs are painted over earlier ones.
-						for (int i = 0; i < (B.LinearBlend.Colors.Length-1); i++)
+						// All blend stops are drawn as a single gradient over the same axis.
+						CGColor[] Cs = new CGColor[B.LinearBlend.Colors.Length];
+						float[] Ps = new float[B.LinearBlend.Colors.Length];
+						for (int i = 0; i < B.LinearBlend.Colors.Length; i++)
 						{
-							double Pos1 = B.LinearBlend.Positions[i];
-							double Pos2 = B.LinearBlend.Positions[i+1];
 							HCColor C1 = B.LinearBlend.Colors[i];
-							HCColor C2 = B.LinearBlend.Colors[i+1];
-
-							gradient = new CGGradient(space, new CGColor[]{
-								new CGColor((float)C1.R / 255, (float)C1.G / 255, (float)C1.B / 255, (float)C1.A / 255),
-								new CGColor((float)C2.R / 255, (float)C2.G / 255, (float)C2.B / 255, (float)C2.A / 255),
-							}, new float[]{ (float)Pos1, (float)Pos2 });
-							MyCanvas.DrawLinearGradient(gradient, A.ToWinPointF(), Bx.ToWinPointF(), CGGradientDrawingOptions.DrawsBeforeStartLocation);
-							gradient.Dispose();
+							Cs[i] = new CGColor((float)C1.R / 255, (float)C1.G / 255, (float)C1.B / 255, (float)C1.A / 255);
+							Ps[i] = (float)B.LinearBlend.Positions[i];
 						}
+						gradient = new CGGradient(space, Cs, Ps);
+						MyCanvas.DrawLinearGradient(gradient, A.ToWinPointF(), Bx.ToWinPointF(), CGGradientDrawingOptions.DrawsBeforeStartLocation | CGGradientDrawingOptions.DrawsAfterEndLocation);
+						gradient.Dispose();
                     }
 				}
 				else
