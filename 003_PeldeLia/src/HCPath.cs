@@ -117,7 +117,6 @@ namespace PeldeLia
 		
 		public void AddToCGPath(CGPath Path,ref bool Start)
 		{
-			Path.CloseSubpath();
 			Start=true;
 		}
 	}
