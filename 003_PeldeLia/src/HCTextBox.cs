@@ -2616,7 +2616,7 @@ namespace PeldeLia
                 case KeyboardTypes.EMail:
                     {
                         if (!char.IsLetterOrDigit(NewKey) &&
-                            (NewKey != '@') &&
+                            (NewKey != '@') && (NewKey != '.') &&
                             (NewKey != '-') && (NewKey != '_'))
                         {
                             return false;
