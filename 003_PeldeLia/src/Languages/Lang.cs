@@ -77,12 +77,20 @@ namespace PeldeLia.Languages
                 return;
             }
 
-            MyLanguages.Remove(CurrentWords.Name);
-            Load(MyFolder, new LanguageNames[1] { CurrentWords.Name });
+            var Old = CurrentWords;
+            var Removed = MyLanguages.Remove(Old.Name);
+            Load(MyFolder, new LanguageNames[1] { Old.Name });
+            if (Removed && !MyLanguages.ContainsKey(Old.Name))
+            {
+                MyLanguages.Add(Old.Name, Old);
+            }
 
             // The cached object was removed above, so the cache must point at the reloaded one. If
-            // there is no embedded resource, this lookup throws KeyNotFoundException.
-            MyCurrentWords = MyLanguages[MyCurrentWords.Name];
+            // there is no embedded resource, the previous object is kept.
+            if (MyLanguages.ContainsKey(Old.Name))
+            {
+                MyCurrentWords = MyLanguages[Old.Name];
+            }
         }
 
         /// <summary>
