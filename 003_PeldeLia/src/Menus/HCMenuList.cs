@@ -193,6 +193,9 @@ namespace PeldeLia.Menus
         public void Clear()
         {
             MyItems.Clear();
+            MyCurrentSelected = -1;
+            MyOver = -1;
+            MyPress = -1;
         }
 
         public int Count { get { return MyItems.Count; } }
