@@ -234,9 +234,9 @@ namespace PeldeLia.Menus
 
             // The Drop argument is not used here; the list holds only Ids.
             MyFavs.Insert(0, Id);
-            // Needs MyOptions to be built already; before the first OnResize with a size MyOptions
-            // is null and this throws.
-            bool Changed = SortOptions();
+            // Before the first OnResize with a size MyOptions is null and nothing is sorted yet;
+            // OnResize sorts the options when it builds them.
+            bool Changed = MyOptions != null && SortOptions();
             // The setting is written only when the order of the options changed, so a click that
             // does not reorder them is not saved.
             if (Changed)
