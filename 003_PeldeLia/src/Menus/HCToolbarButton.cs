@@ -191,7 +191,7 @@ namespace PeldeLia.Menus
 		/// <summary>Taken from Control</summary>
 		public override void OnMouseDown(HCMouseEvent e)
 		{
-			if (Enabled)
+			if (Enabled && e.Button != MouseButtons.Right)
 			{
 				if (!Hold)
 				{ Pressed = true; }
@@ -256,7 +256,8 @@ namespace PeldeLia.Menus
 			{
 				if (e.Key.IsReturn)
 				{
-					Pressed = false;
+					if (Hold) { HoldValue = !HoldValue; }
+					Pressed = Hold && HoldValue;
 					if (an != null) { an(this); }
 					Invalidate();
 				}
