@@ -289,7 +289,10 @@ namespace PeldeLia.Menus
 					ButtonMenuItem.Shortcut = NewMacShortcut;
 					// Dictionary.Add throws if two items share a shortcut. The same applies to
 					// Items.Add for duplicate ids.
-					Shortcuts.Add(NewMacShortcut, NewId);
+					if(!NewMacShortcut.IsEmpty)
+					{
+						Shortcuts.Add(NewMacShortcut, NewId);
+					}
 				}
 				else
 				{
