@@ -17,9 +17,8 @@ namespace PeldeLia
 				return MyDialog.DirectoryUrl.Path;
 			}
 			set {
-				// The value must be an absolute path beginning with "/", because it is appended
-				// straight after the host.
-				MyDialog.DirectoryUrl = new NSUrl("file://localhost" + value);
+				// The value must be an absolute path beginning with "/"; an empty one gives the root.
+				MyDialog.DirectoryUrl = new NSUrl(value + "/", true);
 			}
 		}
 		
