@@ -510,6 +510,7 @@ namespace PeldeLia.PNG
                     }
                 }
                 byte* scan0 = (byte*)NewImage.CreatePointerToData();
+                NSBitmapImageRep z = (NSBitmapImageRep)NewImage.ToNative().Representations()[0];
                 for (int y = 0; y < hei; y++)
                 {
                     for (int x = 0; x < wid; x++)
@@ -556,6 +557,7 @@ namespace PeldeLia.PNG
                         }
                         scan0 += 4;
                     }
+                    scan0 += z.BytesPerRow - NewImage.Width * 4;
                 }
                 NewImage.ReleasePointerToData();
             }
