@@ -974,6 +974,7 @@ namespace PeldeLia
 			{
 				if (MyVisible != value)
 				{
+					Invalidate();
 					MyVisible = value;
 					Invalidate();
 				}
