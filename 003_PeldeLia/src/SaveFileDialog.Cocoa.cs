@@ -75,7 +75,7 @@ namespace PeldeLia
 					{
 						try
 						{
-							MyDialog.DirectoryUrl = new NSUrl("file://localhost" + value);
+							MyDialog.DirectoryUrl = new NSUrl(value, true);
 						}
 						catch
 						{
@@ -103,9 +103,13 @@ namespace PeldeLia
 								Index3 = value.Length;
 							}
 							Index2 = value.IndexOf(";", Index1);
-							// The parsing is the same as in OpenFileDialog. An extension is taken
-							// only when a ';' comes before the next "*.".
-							if ((Index2 > -1)&&(Index2 < Index3))
+							if (Index2 == -1)
+							{
+								Index2 = value.Length;
+							}
+							// An extension ends at a ';' or the end of the filter, before the next
+							// "*.", so a label such as "(*.png)" is skipped.
+							if (Index2 <= Index3)
 							{
 								AllowedFileTypes.Add(value.Substring(Index1 + 2, Index2 - Index1 - 2));
 								IndexA = Index2 + 1;
@@ -124,8 +128,11 @@ namespace PeldeLia
 					}
 					
 					MyFileTypes = Extensions;
-					// Re-sorting against the current FilterIndex assumes it is still within the
-					// new list.
+					// FilterIndex falls back to 1 when it lies beyond the new list.
+					if (MyFilterIndex > Extensions.Length)
+					{
+						MyFilterIndex = 1;
+					}
 					SortFileTypes();
 				}
 		   }
