@@ -308,12 +308,12 @@ namespace PeldeLia
 						{
 							// Same thumb position formula as OnRender and OnMouseMove; these must
 							// stay in step or the grab offset drifts.
-							int X = 1 + Tools.RoundDouble(((float)Value / (float)(Maximum - Minimum)) * (Width - BarLength - 3));
+							int X = 1 + Tools.RoundDouble(((float)(Value - Minimum) / (float)(Maximum - Minimum)) * (Width - BarLength - 3));
 							this.MyDiffX = e.X - X;
 						}
 						else
 						{
-							int Y = 1 + Tools.RoundDouble(((float)Value / (float)(Maximum - Minimum)) * (Height - BarLength - 3));
+							int Y = 1 + Tools.RoundDouble(((float)(Value - Minimum) / (float)(Maximum - Minimum)) * (Height - BarLength - 3));
 							this.MyDiffY = e.Y - Y;
 						}
 					}
@@ -321,12 +321,12 @@ namespace PeldeLia
 					{
 						if (Width > Height)
 						{
-							int X = Height + 1 + Tools.RoundDouble(((float)Value / (float)(Maximum - Minimum)) * (Width - Height - Height - BarLength - 1));
+							int X = Height + 1 + Tools.RoundDouble(((float)(Value - Minimum) / (float)(Maximum - Minimum)) * (Width - Height - Height - BarLength - 1));
 							this.MyDiffX = e.X - X;
 						}
 						else
 						{
-							int Y = Width + 1 + Tools.RoundDouble(((float)Value / (float)(Maximum - Minimum)) * (Height - Width - Width - BarLength - 1));
+							int Y = Width + 1 + Tools.RoundDouble(((float)(Value - Minimum) / (float)(Maximum - Minimum)) * (Height - Width - Width - BarLength - 1));
 							this.MyDiffY = e.Y - Y;
 						}
 					}
@@ -340,12 +340,12 @@ namespace PeldeLia
 						if (Width > Height)
 						{
 
-							Value = Tools.RoundDouble(((Maximum - Minimum)) * ((float)(e.X - 1 - BarLength / 2) / (float)(Width - BarLength - 3)));
+							Value = Minimum + Tools.RoundDouble(((Maximum - Minimum)) * ((float)(e.X - 1 - BarLength / 2) / (float)(Width - BarLength - 3)));
 						}
 						else
 						{
 
-							Value = Tools.RoundDouble(((Maximum - Minimum)) * ((float)(e.Y - 1 - BarLength / 2) / (float)(Height - BarLength - 3)));
+							Value = Minimum + Tools.RoundDouble(((Maximum - Minimum)) * ((float)(e.Y - 1 - BarLength / 2) / (float)(Height - BarLength - 3)));
 						}
 					}
 					else
@@ -353,12 +353,12 @@ namespace PeldeLia
 						if (Width > Height)
 						{
 
-							Value = Tools.RoundDouble(((Maximum - Minimum)) * ((float)(e.X - Height - BarLength / 2) / (float)(Width - Height - Height - BarLength - 1)));
+							Value = Minimum + Tools.RoundDouble(((Maximum - Minimum)) * ((float)(e.X - Height - BarLength / 2) / (float)(Width - Height - Height - BarLength - 1)));
 						}
 						else
 						{
 
-							Value = Tools.RoundDouble(((Maximum - Minimum)) * ((float)(e.Y - Width - BarLength / 2) / (float)(Height - Width - Width - BarLength - 1)));
+							Value = Minimum + Tools.RoundDouble(((Maximum - Minimum)) * ((float)(e.Y - Width - BarLength / 2) / (float)(Height - Width - Width - BarLength - 1)));
 						}
 					}
 				}
@@ -466,7 +466,7 @@ namespace PeldeLia
 									{
 										NewValue = Maximum;
 									}
-									int X = 1 + Tools.RoundDouble(((float)NewValue / (float)(Maximum - Minimum)) * (Width - BarLength - 3));
+									int X = 1 + Tools.RoundDouble(((float)(NewValue - Minimum) / (float)(Maximum - Minimum)) * (Width - BarLength - 3));
 									// The grab point is moved to where the thumb now is plus the
 									// grab offset, not to the pointer, so truncation does not
 									// accumulate as drift.
@@ -489,7 +489,7 @@ namespace PeldeLia
 									{
 										NewValue = Maximum;
 									}
-									int Y = 1 + Tools.RoundDouble(((float)NewValue / (float)(Maximum - Minimum)) * (Height - BarLength - 3));
+									int Y = 1 + Tools.RoundDouble(((float)(NewValue - Minimum) / (float)(Maximum - Minimum)) * (Height - BarLength - 3));
 									this.MyGrabPoint = new HCPoint(MyGrabPoint.X, Y + MyDiffY);
 									this.Value = NewValue;
 								}
@@ -512,7 +512,7 @@ namespace PeldeLia
 									{
 										NewValue = Maximum;
 									}
-									int X = Height + 1 + Tools.RoundDouble(((float)NewValue / (float)(Maximum - Minimum)) * (Width - Height - Height - BarLength - 1));
+									int X = Height + 1 + Tools.RoundDouble(((float)(NewValue - Minimum) / (float)(Maximum - Minimum)) * (Width - Height - Height - BarLength - 1));
 									this.MyGrabPoint = new HCPoint(X + MyDiffX, MyGrabPoint.Y);
 									this.Value = NewValue;
 								}
@@ -532,7 +532,7 @@ namespace PeldeLia
 									{
 										NewValue = Maximum;
 									}
-									int Y = Width + 1 + Tools.RoundDouble(((float)NewValue / (float)(Maximum - Minimum)) * (Height - Width - Width - BarLength-1));
+									int Y = Width + 1 + Tools.RoundDouble(((float)(NewValue - Minimum) / (float)(Maximum - Minimum)) * (Height - Width - Width - BarLength-1));
 									this.MyGrabPoint = new HCPoint(MyGrabPoint.X, Y + MyDiffY);
 									this.Value = NewValue;
 								}
@@ -548,7 +548,7 @@ namespace PeldeLia
 					{
 						if (Width > Height)
 						{
-							HCRectangle R = new HCRectangle(1 + Tools.RoundDouble(((float)Value / (float)(Maximum - Minimum)) * (Width - BarLength - 3)), 1, BarLength, Height - 3);
+							HCRectangle R = new HCRectangle(1 + Tools.RoundDouble(((float)(Value - Minimum) / (float)(Maximum - Minimum)) * (Width - BarLength - 3)), 1, BarLength, Height - 3);
 
 							if (R.Contains(e.X, e.Y))
 							{
@@ -561,7 +561,7 @@ namespace PeldeLia
 						}
 						else
 						{
-							HCRectangle R = new HCRectangle(1, 1 + Tools.RoundDouble(((float)Value / (float)(Maximum - Minimum)) * (Height - BarLength - 3)), Width - 3, BarLength);
+							HCRectangle R = new HCRectangle(1, 1 + Tools.RoundDouble(((float)(Value - Minimum) / (float)(Maximum - Minimum)) * (Height - BarLength - 3)), Width - 3, BarLength);
 							if (R.Contains(e.X, e.Y))
 							{
 								MyOver = 2;
@@ -592,7 +592,7 @@ namespace PeldeLia
 								}
 								else
 								{
-									R = new HCRectangle(Height + 1 + Tools.RoundDouble(((float)Value / (float)(Maximum - Minimum)) * (Width - Height - Height - BarLength - 1)), 0, BarLength, Height + 2);
+									R = new HCRectangle(Height + 1 + Tools.RoundDouble(((float)(Value - Minimum) / (float)(Maximum - Minimum)) * (Width - Height - Height - BarLength - 1)), 0, BarLength, Height + 2);
 									if (R.Contains(e.X, e.Y))
 									{
 										MyOver = 2;
@@ -620,7 +620,7 @@ namespace PeldeLia
 								}
 								else
 								{
-									R = new HCRectangle(0, Width + 1 + Tools.RoundDouble(((float)Value / (float)(Maximum - Minimum)) * (Height - Width - Width - BarLength - 1)), Width + 2, BarLength);
+									R = new HCRectangle(0, Width + 1 + Tools.RoundDouble(((float)(Value - Minimum) / (float)(Maximum - Minimum)) * (Height - Width - Width - BarLength - 1)), Width + 2, BarLength);
 									if (R.Contains(e.X, e.Y))
 									{
 										MyOver = 2;
@@ -665,11 +665,11 @@ namespace PeldeLia
 					HCRectangle R;
 					if (Width > Height)
 					{
-						R = new HCRectangle(1 + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * (float)(Width - BarLength - 3)), 1, BarLength, Height - 4);
+						R = new HCRectangle(1 + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (float)(Width - BarLength - 3)), 1, BarLength, Height - 4);
 					}
 					else
 					{
-						R = new HCRectangle(1, 1 + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * (float)(Height - BarLength - 3)), Width - 4, BarLength);
+						R = new HCRectangle(1, 1 + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (float)(Height - BarLength - 3)), Width - 4, BarLength);
 					}
 					if ((MyOver == 2) || (MyPress == 2))
 					{
@@ -721,7 +721,7 @@ namespace PeldeLia
 
 
 						// Drawn thumb is inset one pixel each side, so it is BarLength - 2 long.
-						HCRectangle R = new HCRectangle(Height + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * (float)(Width - Height - Height - BarLength)) + 1, 1, BarLength - 2, Height - 2);
+						HCRectangle R = new HCRectangle(Height + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (float)(Width - Height - Height - BarLength)) + 1, 1, BarLength - 2, Height - 2);
 						if (MyOver == 2)
 						{
 							Art.DrawButton(e.Graphics, R, PushButtonState.Focus);
@@ -772,7 +772,7 @@ namespace PeldeLia
 						e.Graphics.FillPath(ArtColors.GetControlTextBrush(MyOver == 3, false, MyPress == 3, false), ArtSymbols.Get(Symbols.DownDelta, new HCRectangle(R2.Left + 1, R2.Top + 1, R2.Width - 4, R2.Height - 4)));
 
 
-						HCRectangle R = new HCRectangle(1, Width + Tools.RoundDouble((float)Value / (float)(Maximum - Minimum) * (float)(Height - Width - Width - BarLength)) + 1, Width - 2, BarLength - 2);
+						HCRectangle R = new HCRectangle(1, Width + Tools.RoundDouble((float)(Value - Minimum) / (float)(Maximum - Minimum) * (float)(Height - Width - Width - BarLength)) + 1, Width - 2, BarLength - 2);
 						if (MyOver == 2)
 						{
 							Art.DrawButton(e.Graphics, R, PushButtonState.Focus);
