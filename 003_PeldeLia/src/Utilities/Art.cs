@@ -609,7 +609,8 @@ namespace PeldeLia.Utilities {
 
 		/// <summary>
 		/// First shrinks the font in 5% steps only while the text is too tall yet narrower than the
-		/// box. It then trims the text until it fits. This loop has no lower font limit.
+		/// box. It then trims the text until it fits. The shrink stops at the 1 pixel size that
+		/// GetFont clamps to.
 		/// </summary>
 		public static void DrawEllipseTextInCenter(HCGraphics Canvas, string Text, double FontSize, HCBrush B, HCRectangle Box)
 		{
@@ -618,7 +619,7 @@ namespace PeldeLia.Utilities {
 			}
 			HCFont f = Art.GetFont(FontSize);
 			HCSizeD s = Canvas.MeasureString(Text, f, Box.Width, Art.SCFormat);
-			while (s.Height > Box.Height && s.Width < Box.Width) {
+			while (FontSize > 1 && s.Height > Box.Height && s.Width < Box.Width) {
 				FontSize *= 0.95f;
 				f = Art.GetFont(FontSize);
 				s = Canvas.MeasureString(Text, f, Box.Width, Art.SCFormat);
@@ -644,7 +645,7 @@ namespace PeldeLia.Utilities {
 			}
 			HCFont f = Art.GetFont(FontSize);
 			HCSizeD s = Canvas.MeasureString(Text, f, Box.Width, Art.SCFormat);
-			while (s.Height > Box.Height && s.Width < Box.Width) {
+			while (FontSize > 1 && s.Height > Box.Height && s.Width < Box.Width) {
 				FontSize *= 0.95f;
 				f = Art.GetFont(FontSize);
 				s = Canvas.MeasureString(Text, f, Box.Width, Art.SCFormat);
@@ -1966,7 +1967,7 @@ namespace PeldeLia.Utilities {
 
 		/// <summary>
 		/// Splits on spaces and tabs, dropping empty runs. Every '\r' or '\n' becomes its own "\n"
-		/// entry, so blank lines are kept. A '\n' directly after a '\r' or '\n' is skipped, so
+		/// entry, so blank lines are kept. A '\n' directly after a '\r' is skipped, so
 		/// "\r\n" counts as one break.
 		/// </summary>
 		private static List<string> SplitWords(string Text)
@@ -1993,7 +1994,7 @@ namespace PeldeLia.Utilities {
 							r.Add("\n");
 							sb.Length = 0;
 							if (i < Text.Length - 1) {
-								if (Text[i + 1] == '\n') {
+								if (c == '\r' && Text[i + 1] == '\n') {
 									i++;
 								}
 							}
