@@ -60,11 +60,10 @@ namespace PeldeLia.Utilities
 			LoadCustomWords();
 			for (int i = 0; i < W.Length; i++)
 			{
-				// Dictionary.Add throws ArgumentException on a duplicate, so passing a built-in
-				// word such as "Math", or calling twice with the same word, fails partway and
-				// leaves the earlier words in the array added. A null array throws before any word
-				// is added.
-				MyCustomWords.Add(W[i], true);
+				// Setting by key keeps a duplicate as a single entry, so passing a built-in word
+				// such as "Math", or calling twice with the same word, is accepted. A null array
+				// throws before any word is added.
+				MyCustomWords[W[i]] = true;
 			}
 		}
 
@@ -979,6 +978,10 @@ namespace PeldeLia.Utilities
 							}
 							Line.SetType(j, MyCharType);
 						}
+						else if (MyCharType == CharTypes.DoubleQuote || MyCharType == CharTypes.SingleQuote || MyCharType == CharTypes.SimpleNote || MyCharType == CharTypes.ComplexNote)
+						{
+							Line.SetType(j, MyCharType);
+						}
 						else
 						{
 							Line.SetType(j, CharTypes.Symbol);
@@ -1195,6 +1198,10 @@ namespace PeldeLia.Utilities
 										}
 									}
 								}
+								Line.SetType(j, MyCharType);
+							}
+							else if (MyCharType == CharTypes.DoubleQuote || MyCharType == CharTypes.SingleQuote)
+							{
 								Line.SetType(j, MyCharType);
 							}
 							else
