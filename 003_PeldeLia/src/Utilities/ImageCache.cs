@@ -22,13 +22,16 @@ namespace PeldeLia.Utilities
 		/// </summary>
 		public static HCImage GetImage(string Url, CacheTypes NewType)
 		{
-			if(MyImages.ContainsKey(Url))
+			lock(MyImages)
 			{
-				return MyImages[Url].Image;
-			}
-			else
-			{
-				MyImages.Add(Url,new ImageCacheItem(null, NewType));
+				if(MyImages.ContainsKey(Url))
+				{
+					return MyImages[Url].Image;
+				}
+				else
+				{
+					MyImages.Add(Url,new ImageCacheItem(null, NewType));
+				}
 			}
 			if(MyDownloadHandler == null)
 			{
@@ -66,7 +69,18 @@ namespace PeldeLia.Utilities
 				Res.Close();
 				// The image is stored before OnImageLoaded is raised, so handlers calling GetImage
 				// will see it. The event is raised on the download thread.
-				MyImages[Url].Image = R;
+				ImageCacheItem Item;
+				lock(MyImages)
+				{
+					if(MyImages.TryGetValue(Url, out Item))
+					{
+						Item.Image = R;
+					}
+				}
+				if(Item == null && R != null)
+				{
+					R.Dispose();
+				}
 				// Copying the event into a local first prevents a race with a handler
 				// unsubscribing between the null check and the call.
 				VString handler = OnImageLoaded;
@@ -92,23 +106,26 @@ namespace PeldeLia.Utilities
 		/// </summary>
 		public static void ClearTemp()
 		{
-			Dictionary<string,ImageCacheItem>.Enumerator Keys = MyImages.GetEnumerator();
-			List<string> ToRemove = new List<string>();
-			while(Keys.MoveNext())
+			lock(MyImages)
 			{
-				if(Keys.Current.Value.Type == CacheTypes.Temp)
+				Dictionary<string,ImageCacheItem>.Enumerator Keys = MyImages.GetEnumerator();
+				List<string> ToRemove = new List<string>();
+				while(Keys.MoveNext())
 				{
-					ToRemove.Add(Keys.Current.Key);
-					if(Keys.Current.Value.Image != null)
+					if(Keys.Current.Value.Type == CacheTypes.Temp)
 					{
-						Keys.Current.Value.Image.Dispose();
-						Keys.Current.Value.Image = null;
+						ToRemove.Add(Keys.Current.Key);
+						if(Keys.Current.Value.Image != null)
+						{
+							Keys.Current.Value.Image.Dispose();
+							Keys.Current.Value.Image = null;
+						}
 					}
 				}
-			}
-			for(int x = 0; x < ToRemove.Count; x++)
-			{
-				MyImages.Remove(ToRemove[x]);
+				for(int x = 0; x < ToRemove.Count; x++)
+				{
+					MyImages.Remove(ToRemove[x]);
+				}
 			}
 		}
 	}
