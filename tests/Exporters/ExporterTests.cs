@@ -131,6 +131,35 @@ namespace Tests.Exporters
             }
         }
 
+        // Rule: an end frame past the movie's last frame still gives a complete GIF, ending in the trailer byte.
+        [Fact]
+        public void Gif_EndPastLastFrameStillEndsWithTrailer()
+        {
+            Movie M = MakeMovie();
+            Assert.True(Gif(M, Dir, 0, M.TotalFrames + 5));
+            byte[] D = File.ReadAllBytes(Path.Combine(Dir, "Test.gif"));
+            Assert.Equal(0x3B, D[D.Length - 1]);
+            using (Bitmap B = new Bitmap(Path.Combine(Dir, "Test.gif"))) Assert.Equal(10, B.GetFrameCount(FrameDimension.Time));
+        }
+
+        // Rule: numbers in the exported script use a decimal point whatever the culture.
+        [Fact]
+        public void Html_PartialEasingInTimelineWrittenWithPointsUnderCommaCulture()
+        {
+            NeedEntryAssembly();
+            Movie M = MakeMovie();
+            string TName; Timeline T = M.Library.AddTimeline(M, out TName);
+            Sprite In = AddSprite(T.TimelineData.CurrentScene.AddLayer(), "Blue");
+            AddFrame(In, 0, 0, 0, true); AddFrame(In, 9, 0, 50, false);
+            In[0].EasingType = LordaNo.CustomValues.EasingTypes.EaseInQuad;
+            In[0].EasingStrength = new LordaNo.CustomValues.Percent(30);
+            AddFrame(AddSprite(M.CurrentScene[0], TName), 0, 300, 200, false);
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            object[] Args = { null, M, "Test", Dir, "{Name}", "12", "ExportClean", false, null, null };
+            Assert.True((bool)Run("HTMLExporter", "ToHtml", Args));
+            Assert.Contains("Pos=(0.70*Pos)+(0.30*", File.ReadAllText(Path.Combine(Dir, "Test.html")));
+        }
+
         // Reads the AVI headers back from the bytes: RIFF size, avih (us/frame, frames, width, height), 00db chunks.
         static int[] AviHeader(string File, out byte[] D)
         {
