@@ -23,7 +23,7 @@ namespace LordaNo.Animation
 		public HCSize DefaultSize { get { return new HCSize(300, 200); } }
 
 		[Editable(Help="~VideoIdHelp")]
-		public string VideoId { get { return MyVideoId; } set { if (MyVideoId != value) { MyVideoId = value; GlobalChange.ChangeValue(this, "Id"); } } }
+		public string VideoId { get { return MyVideoId; } set { if (MyVideoId != value) { MyVideoId = value; GlobalChange.ChangeValue(this, "VideoId"); } } }
 		private string MyVideoId;
 
 		[Editable(Help="~YouTubeLoopHelp")]
