@@ -221,6 +221,49 @@ namespace Tests.Model
             Assert.Equal("var a = 1;", (string)(Script)M.Library["Code"].Value);
         }
 
+        // Save then Open: an option item set to padding 10 (the plain checkbox default) comes back with 10, not the option default 25.
+        [Fact]
+        public void SaveThenOpen_OptionWithPadding10_KeepsIt()
+        {
+            var M = new Movie();
+            M.Clear();
+            string Name;
+            M.Library.AddInputOption(false, out Name).Padding = 10;
+            var M2 = new Movie();
+            M2.Clear();
+            M2.LoadLibrary(null, Save(M, "option.hani"));
+            Assert.Equal(10, ((InputCheckbox)M2.Library[Name]).Padding);
+        }
+
+        // Library > Duplicate of an imported image, then Save and Open: the copy keeps its source file, so it can still be reloaded.
+        [Fact]
+        public void DuplicateImportedImage_SaveThenOpen_KeepsItsSource()
+        {
+            Picture(8, 8, HCColors.Red, HCColors.Blue).Save(Dir + "pic.png", HCImageFormats.Png);
+            var M = new Movie();
+            M.Clear();
+            var Pic = M.Library.AddImage("pic", new HCImage(Dir + "pic.png"), Dir + "pic.png");
+            string Id = M.Library.AddItem(Pic.Duplicate());
+            var M2 = new Movie();
+            M2.Clear();
+            M2.LoadLibrary(null, Save(M, "dup.hani"));
+            Assert.Equal(Dir + "pic.png", ((BitmapItem)M2.Library[Id]).Source);
+        }
+
+        // A sound placed only inside a timeline that a scene sprite shows counts as in use.
+        [Fact]
+        public void InUse_ItemOnlyInsideAPlacedTimeline()
+        {
+            var M = new Movie();
+            M.Clear();
+            M.Library.AddSound("Beep", new byte[] { 0xFF, 0xFB, 1, 2, 3 }, null);
+            string TName;
+            Timeline T = M.Library.AddTimeline(M, out TName);
+            AddSprite(T.TimelineData.CurrentScene.AddLayer(), "Beep", 0, 10, 10);
+            AddSprite(M[0].AddLayer(), TName, 0, 50, 50);
+            Assert.True(M.InUse("Beep", true));
+        }
+
         static readonly string[] BackupKeys = { "AutoBackup", "AutoBackupRevisions", "AutoBackupMovieFolder", "AutoBackupFolder", "AutoSave", "AutoSaveMinutes" };
 
         void WithSettings(Action A)
