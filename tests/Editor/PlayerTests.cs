@@ -165,6 +165,22 @@ namespace Tests.Editor
             P.ClearControlItems();
         }
 
+        // Rule: with UseRelease, a release over empty stage runs the movie's release script with its coordinates.
+        [Fact]
+        public void ReleaseOverEmptyStageRunsMovieReleaseScript()
+        {
+            var M = MakeMovie();
+            M.UseRelease = true;
+            M.OnRelease = new Script("GotoAndStop((X / 10) + (Y / 100));");
+            var Positions = new List<int>();
+            var P = Make(M, 320, 240, Positions);
+            P.GotoAndStop(0);
+            RedAt(P);
+            Click(P.Parent, 20, 200);
+            Assert.Equal(4, Positions[Positions.Count - 1]);
+            P.ClearControlItems();
+        }
+
         // Rule: playing past a scene's last frame goes on to the next scene; past the last scene (no Loop) it stops and runs OnEnd.
         [Fact]
         public void PlayingOnPassesScenesThenStopsAndRunsOnEnd()

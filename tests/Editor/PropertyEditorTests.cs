@@ -3,6 +3,7 @@ using LordaNo.Animation;
 using LordaNo.Controls;
 using LordaNo.CustomValues;
 using PeldeLia;
+using PeldeLia.Languages;
 using Xunit;
 
 namespace Tests.Editor
@@ -41,6 +42,27 @@ namespace Tests.Editor
             Undo.RunUndo();
             Assert.True(F.Visible);
             Assert.True(Box.Value);
+        }
+
+        // Rule: stepping back from a choice row with nothing selected wraps to the last choice.
+        [Fact]
+        public void ChoicePreviousWithNothingSelectedWrapsToLast()
+        {
+            var C = new PropertyChoice { Choice = new[] { new LangText("a"), new LangText("b"), new LangText("c") } };
+            C.Previous();
+            Assert.Equal("c", C.Value);
+        }
+
+        // Rule: a new, shorter choice list keeps the value only where the list still has it.
+        [Fact]
+        public void ChoiceListReplacedKeepsValueOnlyIfListed()
+        {
+            var C = new PropertyChoice { Choice = new[] { new LangText("a"), new LangText("b"), new LangText("c") } };
+            C.Value = "c";
+            C.Choice = new[] { new LangText("c"), new LangText("a") };
+            Assert.Equal("c", C.Value);
+            C.Choice = new[] { new LangText("a") };
+            Assert.Null(C.Value);
         }
     }
 }
