@@ -68,6 +68,26 @@ namespace Tests.Editor
             File.Delete(Wav); File.Delete(Mp3);
         }
 
+        // Job: the waveform the HTML export draws for a sound starts at the samples after the data chunk header.
+        [Fact]
+        public void WaveFile_SamplesReadAfterDataHeader()
+        {
+            string Wav = Path.Combine(Path.GetTempPath(), "JoinsT2.wav");
+            int N = 1000;
+            using (var W = new BinaryWriter(File.Create(Wav)))
+            {
+                W.Write(Encoding.ASCII.GetBytes("RIFF")); W.Write(36 + N * 2); W.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                W.Write(16); W.Write((short)1); W.Write((short)1); W.Write(44100); W.Write(88200); W.Write((short)2); W.Write((short)16);
+                W.Write(Encoding.ASCII.GetBytes("data")); W.Write(N * 2);
+                for (int i = 0; i < N; i++) W.Write((short)16000);
+            }
+            double Seconds = 0;
+            var Data = new LordaNo.CustomValues.WaveFile(Wav).GetDrawData(ref Seconds);
+            File.Delete(Wav);
+            Assert.NotEmpty(Data);
+            Assert.All(Data, Y => Assert.Equal((16000 + 32768) * 200 / 65536, Y));
+        }
+
         // Job: the Properties panel names each [Editable] property, its help, its enum choices and the
         // object's type through Lang ("~" + name); each such key has a US English word.
         [Fact]

@@ -46,6 +46,35 @@ namespace Tests.Model
             Assert.Equal(4, L.BorderWidth);
         }
 
+        // Job: transform arguments written with a comma and a space ("translate(100, 50)") move the shape by both offsets.
+        [Fact]
+        public void Svg_TransformArgsWithCommaSpace()
+        {
+            string F = Path.Combine(Temp, Guid.NewGuid().ToString("N") + ".svg");
+            File.WriteAllText(F, @"<svg xmlns=""http://www.w3.org/2000/svg""><g transform=""translate(100, 50)"">
+<rect x=""10"" y=""10"" width=""20"" height=""20"" fill=""#ff0000""/></g></svg>");
+            var D = new DrawingData(F, 100);
+            File.Delete(F);
+            Assert.InRange(D[0].Bounds.Left, 109.5, 110.5);
+            Assert.InRange(D[0].Bounds.Top, 59.5, 60.5);
+        }
+
+        // Job: a gradient with its own stops that also links to another gradient keeps its own colours.
+        [Fact]
+        public void Svg_LinkedGradientKeepsOwnStops()
+        {
+            string F = Path.Combine(Temp, Guid.NewGuid().ToString("N") + ".svg");
+            File.WriteAllText(F, @"<svg xmlns=""http://www.w3.org/2000/svg"" xmlns:xlink=""http://www.w3.org/1999/xlink""><defs>
+<linearGradient id=""base""><stop offset=""0"" stop-color=""#ff0000""/><stop offset=""1"" stop-color=""#0000ff""/></linearGradient>
+<linearGradient id=""g"" xlink:href=""#base""><stop offset=""0"" stop-color=""#00ff00""/><stop offset=""1"" stop-color=""#ffff00""/></linearGradient></defs>
+<circle cx=""100"" cy=""100"" r=""20"" fill=""url(#g)""/></svg>");
+            var D = new DrawingData(F, 100);
+            File.Delete(F);
+            Assert.Equal(FillTypes.Gradient, D[0].FillType);
+            Assert.Equal("#00FF00", Tools.FromColor(D[0].Color));
+            Assert.Equal("#FFFF00", Tools.FromColor(D[0].GradientColor));
+        }
+
         static Frame NewFrame(out Movie M, out Layer L, out UndoHistory U)
         {
             M = new Movie();
