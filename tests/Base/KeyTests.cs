@@ -128,5 +128,18 @@ namespace Tests.Base
             Assert.Equal(Keys.None, new ShortcutKey().GetFirstKey());
             Assert.Throws<ArgumentException>(() => new ShortcutKey("Control+Nope"));
         }
+
+        // Job: a menu list emptied and refilled with fewer items while its last item was selected, then the Up key.
+        [Fact]
+        public void MenuList_RefilledWithFewerItems_UpKeySelectsLastItem()
+        {
+            var L = new HCMenuList();
+            for (int i = 0; i < 5; i++) L.AddItem(new HCMenuItem("Item" + i, "Id" + i, null, null));
+            L.CurrentSelected = 4;
+            L.Clear();
+            for (int i = 0; i < 2; i++) L.AddItem(new HCMenuItem("Item" + i, "Id" + i, null, null));
+            Assert.True(L.ProcessCmdKey(new ShortcutKey(Keys.Up)));
+            Assert.Equal(1, L.CurrentSelected);
+        }
     }
 }

@@ -194,5 +194,24 @@ namespace Tests.Model
             Assert.Equal("#FFFFFF", Tools.FromColor(Back.GetColor(X - 25, Y)));
             Assert.Equal("#FFFFFF", Tools.FromColor(Back.GetColor(X, Y - 20)));
         }
+
+        // Job: a path of two open strokes with StartFigure between them (as an open drawing layer is built) is
+        // stroked without closing the first stroke back to its start.
+        [Fact]
+        public void Path_StartFigure_LeavesEarlierStrokeOpen()
+        {
+            var I = new HCImage(40, 40);
+            var G = HCGraphics.FromImage(I);
+            G.Clear(HCColors.White);
+            var P = new HCPath();
+            P.AddLine(5, 5, 35, 5);
+            P.AddLine(35, 5, 35, 35);
+            P.StartFigure();
+            P.AddLine(5, 35, 10, 35);
+            G.DrawPath(new HCPen(HCColors.Black, 2), P);
+            G.Dispose();
+            Assert.True(I.GetColor(35, 20).R < 128);
+            Assert.True(I.GetColor(20, 20).R > 128);
+        }
     }
 }
