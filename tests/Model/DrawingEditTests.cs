@@ -137,6 +137,20 @@ namespace Tests.Model
             Assert.Same(Old, L[1]);
         }
 
+        // Job: a removed library picture brought back by undo stays usable after a new step drops the redo tail.
+        [Fact]
+        public void Undo_RestoredItemSurvivesANewStep()
+        {
+            Frame F = NewFrame(out Movie M, out Layer L, out UndoHistory U);
+            BitmapItem B = M.Library.AddImage("Pic", MovieFileTests.Picture(4, 4, HCColors.Red, HCColors.Blue), null);
+            var Entry = new UndoNameObject("Pic", B);
+            U.RemoveItem(M.Library, 0, Entry); M.Library.RemoveItem(Entry);
+            U.RunUndo();
+            U.ChangeProperty(F, "X"); F.X = 5;
+            Assert.Same(B, M.Library["Pic"]);
+            Assert.NotNull(B.Bitmap);
+        }
+
         // Each filter on a 20x10 image (rotated: 10x20), red left half and blue right half: "X,Y=expected" pixels.
         [Theory]
         [InlineData("Grayscale", "2,2=#555555")]

@@ -190,6 +190,20 @@ namespace Tests.Scripting
             Assert.False(E.AddScript("alert(1);", "Cleared"));
         }
 
+        [Fact]
+        public void ClearThenInitialiseAgainBindsTheGlobals()
+        {
+            var E = Make();
+            E.Clear();
+            E.Initialise();
+            Assert.True(E.AddScript("alert(typeof alert); alert(1 + 1);", "Again"));
+            E.Run(false);
+            Assert.Equal("Function|2", string.Join("|", Out));
+        }
+
+        [Fact]
+        public void UnicodeEscapeReadsFourHexDigits() => Assert.Equal("Caf\u00e9|4", Run("var s = 'Caf\\u00e9'; alert(s); alert(s.length);"));
+
         [Theory]
         [InlineData("try { throw new Error('bad'); } catch (e) { alert(e.message); }", "bad")]
         [InlineData("try { var x = nosuch; } catch (e) { alert(e.message.length > 0); }", "true")]
