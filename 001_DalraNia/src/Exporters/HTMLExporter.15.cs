@@ -261,7 +261,7 @@ namespace DalraNia.Exporters
 														builder.Append("Pos=" + GetFunctionName(frame.EasingType.ToString()) + "(Pos);");
 													} else {
 														if ((frame.EasingType != EasingTypes.EaseLinear) && (frame.EasingStrength > 0)) {
-															builder.Append(string.Concat(new object[] { "Pos=(", 1.0 - (0.01 * frame.EasingStrength), "*Pos)+(", 0.01 * frame.EasingStrength, "*", GetFunctionName(frame.EasingType.ToString()), "(Pos));" }));
+															builder.Append(string.Concat(new object[] { "Pos=(", ToDoubleString(1.0 - (0.01 * frame.EasingStrength)), "*Pos)+(", ToDoubleString(0.01 * frame.EasingStrength), "*", GetFunctionName(frame.EasingType.ToString()), "(Pos));" }));
 														}
 													}
 												}
@@ -311,9 +311,9 @@ namespace DalraNia.Exporters
 													}
 													builder.Append(string.Concat(new object[] { ",", frame.Opacity }));
 													// A RotateDivision of 360 means the item never
-													// rotates. A division of 90 snaps the angle to
-													// quarter turns.
-													if (item.RotateDivision == 360) {
+													// rotates, nor does a scrolling text box. A
+													// division of 90 snaps the angle to quarter turns.
+													if (item.RotateDivision == 360 || ((item.Type == LibraryItemTypes.TextBox) && ((TextBox)item).Scroll)) {
 														builder.Append(",0");
 													} else {
 														if (item.RotateDivision == 90) {
@@ -325,8 +325,8 @@ namespace DalraNia.Exporters
 													// Timeline items never receive skew arguments, so
 													// their runtime calls take two fewer parameters.
 													if (HasSkew && (item.Type != LibraryItemTypes.Timeline)) {
-														builder.Append(string.Concat(new object[] { ",", frame.SkewX }));
-														builder.Append(string.Concat(new object[] { ",", frame.SkewY }));
+														builder.Append("," + ToDoubleString((Double)frame.SkewX));
+														builder.Append("," + ToDoubleString((Double)frame.SkewY));
 													}
 													if (HasPivot) {
 														builder.Append("," + ToDoubleString(frame.CAngle));
@@ -369,8 +369,9 @@ namespace DalraNia.Exporters
 													// value picks which way the extra full turns are
 													// added.
 													bool clockwise = CalculateRotate(frame.RotateDir, ref startAngle, ref endAngle);
-													// Scrolling text boxes are never rotated.
-													if ((item.Type == LibraryItemTypes.TextBox) && ((TextBox)item).Scroll) {
+													// Scrolling text boxes, and items with a
+													// RotateDivision of 360, are never rotated.
+													if (((item.Type == LibraryItemTypes.TextBox) && ((TextBox)item).Scroll) || item.RotateDivision == 360) {
 														builder.Append(",0");
 													} else {
 														if (item.RotateDivision == 0) {
@@ -395,30 +396,27 @@ namespace DalraNia.Exporters
 																if (frame.Angle == endAngle) {
 																	builder.Append(string.Concat(new object[] { ",", ToNinety(frame.Angle) }));
 																} else {
-																	builder.Append(string.Concat(new object[] { ",", GetFunctionName("ToNinety"), "(", frame.Angle, "+(Pos*", ToDoubleString(endAngle - frame.Angle), "))" }));
+																	builder.Append(string.Concat(new object[] { ",", GetFunctionName("ToNinety"), "(", ToDoubleString(frame.Angle), "+(Pos*", ToDoubleString(endAngle - frame.Angle), "))" }));
 																}
 															} else {
-																// This snapped branch tests RotateDir directly
-																// instead of using the clockwise result, unlike the
-																// branch above.
-																if (frame.RotateDir == RotationDirection.Clockwise) {
-																	builder.Append(string.Concat(new object[] { ",", GetFunctionName("ToNinety"), "(", frame.Angle, "+(Pos*", ToDoubleString((endAngle + (frame.Rotations * 360)) - frame.Angle), "))" }));
+																if (clockwise) {
+																	builder.Append(string.Concat(new object[] { ",", GetFunctionName("ToNinety"), "(", ToDoubleString(frame.Angle), "+(Pos*", ToDoubleString((endAngle + (frame.Rotations * 360)) - frame.Angle), "))" }));
 																} else {
-																	builder.Append(string.Concat(new object[] { ",", GetFunctionName("ToNinety"), "(", frame.Angle, "+(Pos*", ToDoubleString((endAngle - (frame.Rotations * 360)) - frame.Angle), "))" }));
+																	builder.Append(string.Concat(new object[] { ",", GetFunctionName("ToNinety"), "(", ToDoubleString(frame.Angle), "+(Pos*", ToDoubleString((endAngle - (frame.Rotations * 360)) - frame.Angle), "))" }));
 																}
 															}
 														}
 													}
 													if (HasSkew && (item.Type != LibraryItemTypes.Timeline)) {
 														if (frame.SkewX == nextFrame.SkewX) {
-															builder.Append(string.Concat(new object[] { ",", frame.SkewX }));
+															builder.Append("," + ToDoubleString((Double)frame.SkewX));
 														} else {
-															builder.Append(string.Concat(new object[] { ",", frame.SkewX, "+(Pos*", nextFrame.SkewX - frame.SkewX, ")" }));
+															builder.Append("," + ToDoubleString((Double)frame.SkewX) + "+(Pos*" + ToDoubleString((Double)nextFrame.SkewX - (Double)frame.SkewX) + ")");
 														}
 														if (frame.SkewY == nextFrame.SkewY) {
-															builder.Append(string.Concat(new object[] { ",", frame.SkewY }));
+															builder.Append("," + ToDoubleString((Double)frame.SkewY));
 														} else {
-															builder.Append(string.Concat(new object[] { ",", frame.SkewY, "+(Pos*", nextFrame.SkewY - frame.SkewY, ")" }));
+															builder.Append("," + ToDoubleString((Double)frame.SkewY) + "+(Pos*" + ToDoubleString((Double)nextFrame.SkewY - (Double)frame.SkewY) + ")");
 														}
 													}
 													if (HasPivot) {
