@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 using PeldeLia;
@@ -109,15 +110,15 @@ namespace DalraNia.Exporters
                             //Draw this scene
                             MyMovie.Render(TempGraphics, new HCRectangle(0, 0, ExportWidth, ExportHeight), Time, null, false, false, false, true, null);
 
-                            // Advances animated library items by one step after the frame is
-                            // drawn, so the next frame shows their following state.
-                            Animate(MyMovie, CurrentFrame, IncrementTime);
-
                             TempGraphics.Dispose();
                             //Add to movie
                             TheMovie.AddImage(TempImage);
                             TempImage.Dispose();
                         }
+
+                        // Advances animated library items by one step after each movie frame,
+                        // drawn or not, so the next frame shows their following state.
+                        Animate(MyMovie, CurrentFrame, IncrementTime);
 
                         //Next frame
                         CurrentFrame += IncrementTime;
@@ -149,6 +150,7 @@ namespace DalraNia.Exporters
         {
             if (MyMovie.CurrentScene != null)
             {
+                HashSet<ILibraryItem> Done = new HashSet<ILibraryItem>();
                 for (int l = 0; l < MyMovie.CurrentScene.LayerCount; l++)
                 {
                     for (int n = 0; n < MyMovie.CurrentScene[l].Count; n++)
@@ -157,7 +159,7 @@ namespace DalraNia.Exporters
                         if (sp.Count > 0)
                         {
                             ILibraryItem li = MyMovie.Library[sp.ItemName];
-                            if (li is IAnimatedObject) ((IAnimatedObject)li).Update(Rate, 1);
+                            if (li is IAnimatedObject && Done.Add(li)) ((IAnimatedObject)li).Update(Rate, 1);
                         }
                     }
                 }
