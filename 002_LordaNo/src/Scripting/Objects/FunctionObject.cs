@@ -621,8 +621,8 @@ namespace LordaNo.Scripting.Objects {
                 if (PI[PI.Length - 1].ParameterType.IsArray)
                 {
                     // The remaining argument count: for 3 parameters with start 1 and 5 arguments,
-                    // 5 - 3 + 1 + 1 = 4 arguments go into the array.
-                    int SubLength = argArray.Length - args.Length + 1 + start;
+                    // 5 - 3 + 1 + 1 = 4 arguments go into the array. With fewer arguments it is empty.
+                    int SubLength = Math.Max(0, argArray.Length - args.Length + 1 + start);
                     var ReplaceMe = new ScriptObject[SubLength];
 
                     s = "\t Sub: " + ReplaceMe.Length + "\r\n";
