@@ -143,13 +143,12 @@ namespace DalraNia.Controls
                         break;
                     }
                 }
-                // 0.08333333333333333 is 1/12, the step the menu checks against, and the upper
-                // bound divides TimeLineMaxFrame by 12 in the same way; increase only shows when
-                // the next frame is more than that step away.
-                MySpriteMenu[2].Visible = (SelectedFrame.Time < CommonSettings.TimeLineMaxFrame / 12 && (Next == null || Next.Time > SelectedFrame.Time + 0.08333333333333333)) ? true : false;
+                // Increase moves by one frame, so it only shows below TimeLineMaxFrame and when
+                // the next frame is more than one frame away.
+                MySpriteMenu[2].Visible = (SelectedFrame.Time < CommonSettings.TimeLineMaxFrame && (Next == null || Next.Time > SelectedFrame.Time + 1)) ? true : false;
                 // Decrease needs a time above zero (0.001 allows for rounding) and more than one
-                // step of gap before the previous frame.
-                MySpriteMenu[3].Visible = (SelectedFrame.Time > 0.001 && (Prev == null || Prev.Time < SelectedFrame.Time - 0.08333333333333333)) ? true : false;
+                // frame of gap before the previous frame.
+                MySpriteMenu[3].Visible = (SelectedFrame.Time > 0.001 && (Prev == null || Prev.Time < SelectedFrame.Time - 1)) ? true : false;
             }
             else
             {
