@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using DalraNia.Controls;
 using DalraNia.Forms;
@@ -7,6 +8,7 @@ using LordaNo.Controls;
 using LordaNo.CustomValues;
 using LordaNo.VectorDrawing;
 using PeldeLia;
+using PeldeLia.Menus;
 using PeldeLia.Utilities;
 using Xunit;
 using static Tests.TestHelpers;
@@ -122,5 +124,79 @@ namespace Tests.Editing
             }
             finally { E.ToolProperties.CurrentTool = Old; }
         }
+            // Job: drawing tab - drawing with no layer chosen in a drawing that already has a layer appends a new layer;
+        // Undo then Redo puts it back on top, after the old layer.
+        [Fact]
+        public void DrawingInALoadedDrawingKeepsLayerOrderThroughUndoRedo()
+        {
+            var M = new Movie();
+            M.Clear();
+            M.Width = 320; M.Height = 240;
+            var Data = new DrawingData();
+            var Old = new DrawingLayer { Name = "Old" };
+            Data.Add(Old);
+            var D = M.Library.AddDrawing(Data, "D");
+            var T = new DrawingTab();
+            T.SetDrawing(D, M);
+            var V = Find<DrawShapeViewer>(T);
+            V.CurrentLayer = null; // no layer chosen, as the tab leaves it when its properties show nothing
+            V.Tool = DrawTools.DrawBox;
+            int B = 400, Z = V.Zoom;
+            Mouse(V, B + 10 * Z / 100, B + 10 * Z / 100, HitTests.MouseMove, HitTests.MouseDown);
+            Mouse(V, B + 60 * Z / 100, B + 40 * Z / 100, HitTests.MouseMove, HitTests.MouseUp);
+            Assert.Equal(2, D.DrawingData.Count);
+            var New = D.DrawingData[1];
+            T.OnToolBarSelect(null, "Undo");
+            T.OnToolBarSelect(null, "Undo");
+            Assert.Equal(1, D.DrawingData.Count);
+            T.OnToolBarSelect(null, "Redo");
+            T.OnToolBarSelect(null, "Redo");
+            Assert.Same(Old, D.DrawingData[0]);
+            Assert.Same(New, D.DrawingData[1]);
+        }
+
+        // Job: timeline - Ctrl+Right moves every selected keyframe one frame later; one Undo moves them all back.
+        [Fact]
+        public void IncreaseTimeOfSelectedFramesIsUndoneForAll()
+        {
+            Frame F;
+            var T = Tab(out F);
+            var S2 = new Sprite(F.Parent.Parent) { ItemName = "Red" };
+            var F2 = new Frame(S2) { Time = 0, X = 50, Y = 50, Visible = true };
+            S2.AddFrame(F2);
+            F.Parent.Parent.AddSprite(S2);
+            var LC = LocalChange.Get(T.Movie);
+            LC.SelectedFrame = F;
+            LC.SelectFrame(F2);
+            Assert.True(T.RunShortcut(ShortcutKey.ControlRight));
+            Assert.Equal(1, F.Time);
+            Assert.Equal(1, F2.Time);
+            T.OnToolBarSelect(null, "Undo");
+            Assert.Equal(0, F.Time);
+            Assert.Equal(0, F2.Time);
+        }
+
+        // Job: image tab - at the 10 percent minimum zoom a movie grid of 5 still paints.
+        [Fact]
+        public void ImageEditorPaintsSmallGridAtMinimumZoom() => InTempHome(() =>
+        {
+            var M = new Movie();
+            M.Clear();
+            M.GridSize = 5;
+            var I = M.Library.AddImage("Red", Solid(40, 30, HCColors.Red), null);
+            var T = new ImageTab();
+            T.SetImage(M, I);
+            var E = Find<ImageEditor>(T);
+            int Old = E.Zoom; // kept in the settings, so the image tab tests that follow start from it
+            E.Zoom = 10;
+            try
+            {
+                var Img = new HCImage(Math.Max(1, E.Width), Math.Max(1, E.Height));
+                var G = HCGraphics.FromImage(Img);
+                E.OnRender(new HCEvent(G, new HCRectangle(0, 0, Img.Width, Img.Height)));
+                G.Dispose();
+            }
+            finally { E.Zoom = Old; }
+        });
     }
 }
