@@ -325,7 +325,7 @@ namespace DalraNia.Forms
 		/// Maps toolbar ids to actions. All drawing tools share case 7, because the id itself is
 		/// parsed as a DrawTools name.
 		/// </summary>
-		static Dictionary<string, int> cb;
+		static Dictionary<string, int> ToolBarIndex;
 
 		public override void OnToolBarSelect(object Value1, string NewId)
 		{
@@ -334,31 +334,31 @@ namespace DalraNia.Forms
 
 			if (NewId != null)
 			{
-				if (cb == null)
+				if (ToolBarIndex == null)
 				{
-					cb = new Dictionary<string, int>(19);
-					cb.Add("DrawShape", 0);
-					cb.Add("DrawLines", 1);
-					cb.Add("ZoomPlus", 2);
-					cb.Add("ZoomMinus", 3);
-					cb.Add("ResizeDrawing", 4);
-					cb.Add("Undo", 5);
-					cb.Add("Redo", 6);
-					cb.Add("MoveShape", 7);
-					cb.Add("RotateShape", 7);
-					cb.Add("ScaleShape", 7);
-					cb.Add("Adjust", 7);
-					cb.Add("Draw", 7);
-					cb.Add("DrawLine", 7);
-					cb.Add("DrawBox", 7);
-					cb.Add("DrawCircle", 7);
-					cb.Add("Erase", 7);
-					cb.Add("AddPoint", 7);
-					cb.Add("Trace", 8);
-					cb.Add("Grid", 9);
+					ToolBarIndex = new Dictionary<string, int>(19);
+					ToolBarIndex.Add("DrawShape", 0);
+					ToolBarIndex.Add("DrawLines", 1);
+					ToolBarIndex.Add("ZoomPlus", 2);
+					ToolBarIndex.Add("ZoomMinus", 3);
+					ToolBarIndex.Add("ResizeDrawing", 4);
+					ToolBarIndex.Add("Undo", 5);
+					ToolBarIndex.Add("Redo", 6);
+					ToolBarIndex.Add("MoveShape", 7);
+					ToolBarIndex.Add("RotateShape", 7);
+					ToolBarIndex.Add("ScaleShape", 7);
+					ToolBarIndex.Add("Adjust", 7);
+					ToolBarIndex.Add("Draw", 7);
+					ToolBarIndex.Add("DrawLine", 7);
+					ToolBarIndex.Add("DrawBox", 7);
+					ToolBarIndex.Add("DrawCircle", 7);
+					ToolBarIndex.Add("Erase", 7);
+					ToolBarIndex.Add("AddPoint", 7);
+					ToolBarIndex.Add("Trace", 8);
+					ToolBarIndex.Add("Grid", 9);
 				}
 				int v;
-				if(cb.TryGetValue(NewId, out v))
+				if(ToolBarIndex.TryGetValue(NewId, out v))
 				{
 					switch(v)
 					{

@@ -208,7 +208,7 @@ namespace DalraNia.Forms
         /// Maps toolbar ids to actions; built once on first use and shared by all tabs. Ids not in
         /// it do nothing.
         /// </summary>
-        private static Dictionary<string, int> cc;
+        private static Dictionary<string, int> ToolBarIndex;
 		public override void OnToolBarSelect(object Value1, string NewId)
 		{
 			// Drawing is paused while the action runs and is always turned back on at the end,
@@ -216,7 +216,7 @@ namespace DalraNia.Forms
 			Rendering = false;
 			if (NewId != null)
 			{
-				if (cc == null) {
+				if (ToolBarIndex == null) {
 					var c = new Dictionary<string, int>(32);
 					c.Add("ZoomPlus", 0);
 					c.Add("ZoomMinus", 1);
@@ -252,10 +252,10 @@ namespace DalraNia.Forms
 					c.Add("FlipVertical", 21);
 					c.Add("RotateClockwise", 22);
 					c.Add("RotateAnticlockwise", 23);
-					cc = c;
+					ToolBarIndex = c;
 				}
 				int n;
-				if (cc.TryGetValue(NewId, out n))
+				if (ToolBarIndex.TryGetValue(NewId, out n))
 				{
 					switch (n)
 					{

@@ -704,7 +704,7 @@ namespace DalraNia.Forms
 			get { return MyLibrary.CurrentFolderName; }
 		}
 
-        private static Dictionary<string, int> cd;
+        private static Dictionary<string, int> ToolBarIndex;
 
 		public override void OnToolBarSelect(object Value1, string NewId)
 		{
@@ -715,7 +715,7 @@ namespace DalraNia.Forms
                     // The id-to-case table is built once and shared by all tabs through a static
                     // field. Case numbers matter only inside the switch below. Ids not in the
                     // table are ignored.
-                    if (cd == null)
+                    if (ToolBarIndex == null)
                     {
                         Dictionary<string, int> dict = new Dictionary<string, int>(80);
                         dict.Add("EditMovie", 0);
@@ -799,11 +799,11 @@ namespace DalraNia.Forms
                         dict.Add("CSSFile", 75);
                         dict.Add("XMLFile", 76);
                         dict.Add("ScriptFile", 77);
-                        cd = dict;
+                        ToolBarIndex = dict;
                     }
 
                     int i;
-                    if (cd.TryGetValue(NewId, out i))
+                    if (ToolBarIndex.TryGetValue(NewId, out i))
                     {
                         switch (i)
                         {

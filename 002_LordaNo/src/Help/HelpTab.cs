@@ -234,13 +234,13 @@ namespace LordaNo.Help
 		/// Created on first use and shared by all tabs. It maps toolbar ids to switch cases.
 		/// Unknown ids and null are ignored.
 		/// </summary>
-		static Dictionary<string, int> fp = null;
+		static Dictionary<string, int> ToolBarIndex = null;
 
 		public override void OnToolBarSelect(object Value1, string NewId)
 		{
 			if (NewId != null)
 			{
-				if (fp == null) fp = new Dictionary<string, int>(7)
+				if (ToolBarIndex == null) ToolBarIndex = new Dictionary<string, int>(7)
 				{
 					{ "Next", 0 },
 					{ "Previous", 1 },
@@ -252,7 +252,7 @@ namespace LordaNo.Help
 				};
 
 				int a2;
-				if (fp.TryGetValue(NewId, out a2))
+				if (ToolBarIndex.TryGetValue(NewId, out a2))
 				{
 					switch(a2)
 					{
