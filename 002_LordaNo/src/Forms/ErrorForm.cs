@@ -90,7 +90,7 @@ namespace LordaNo.Forms
       /// <summary>
       /// Delegate for SendError, created once on first use and reused for every report.
       /// </summary>
-      static VObject fe;
+      static VObject SendErrorHandler;
 
       /// <summary>
       /// Sends the exception text as a URL-encoded tracking request, skipped on debug machines; any
@@ -242,24 +242,24 @@ namespace LordaNo.Forms
       /// the countdown expired or when showing the dialog failed, false when the user cancelled. A
       /// non-Exception argument shows the dialog with an empty error box and sends no report.
       /// </summary>
-      public static bool ShowError(object NewExecption)
+      public static bool ShowError(object NewException)
       {
          try
          {
-            if (NewExecption != null && NewExecption is Exception)
+            if (NewException != null && NewException is Exception)
             {
-               if (fe == null)
+               if (SendErrorHandler == null)
                {
-                  fe = new VObject(SendError);
+                  SendErrorHandler = new VObject(SendError);
                }
-               HCSafeThread.Start(fe, (Exception)NewExecption);
+               HCSafeThread.Start(SendErrorHandler, (Exception)NewException);
             }
 
             ErrorForm MyForm = null;
             Tools.WriteLine("Show Error");
-            if (NewExecption != null && NewExecption is Exception)
+            if (NewException != null && NewException is Exception)
             {
-               MyForm = new ErrorForm((Exception)NewExecption);
+               MyForm = new ErrorForm((Exception)NewException);
             }
             else
             {
