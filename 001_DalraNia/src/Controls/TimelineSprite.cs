@@ -94,7 +94,7 @@ namespace DalraNia.Controls
 			}
 		}
 
-		private VSprite OnEditSpriteVSprite = null;
+		private VSprite MyOnEditSprite = null;
 		/// <summary>
 		/// Passes this row's sprite to subscribers that open it for editing.
 		/// </summary>
@@ -107,10 +107,10 @@ namespace DalraNia.Controls
 
 				do
 				{
-					origHandler = this.OnEditSpriteVSprite;
+					origHandler = this.MyOnEditSprite;
 					oldHandler = origHandler;
 					VSprite newHandler = (VSprite)Delegate.Combine(oldHandler, value);
-					origHandler = Interlocked.CompareExchange<VSprite>(ref this.OnEditSpriteVSprite, newHandler, oldHandler);
+					origHandler = Interlocked.CompareExchange<VSprite>(ref this.MyOnEditSprite, newHandler, oldHandler);
 				}
 				while (origHandler != oldHandler);
 			}
@@ -120,10 +120,10 @@ namespace DalraNia.Controls
 				VSprite origHandler;
 				do
 				{
-					origHandler = this.OnEditSpriteVSprite;
+					origHandler = this.MyOnEditSprite;
 					oldHandler = origHandler;
 					VSprite newHandler = (VSprite)Delegate.Remove(oldHandler, value);
-					origHandler = Interlocked.CompareExchange<VSprite>(ref this.OnEditSpriteVSprite, newHandler, oldHandler);
+					origHandler = Interlocked.CompareExchange<VSprite>(ref this.MyOnEditSprite, newHandler, oldHandler);
 				}
 				while (origHandler != oldHandler);
 			}
@@ -639,8 +639,8 @@ namespace DalraNia.Controls
 					RemoveTime();
 					break;
 				case "Edit":
-					if (this.OnEditSpriteVSprite != null)
-						OnEditSpriteVSprite(Sprite);
+					if (this.MyOnEditSprite != null)
+						MyOnEditSprite(Sprite);
 					break;
 				case "CopyFrames":
 					try
