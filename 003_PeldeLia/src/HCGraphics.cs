@@ -56,8 +56,7 @@ namespace PeldeLia
 			Flip.Translate(0, Img.Height);
 			Context.GraphicsPort.ConcatCTM(Flip.GetNative());
 
-			var N = new HCGraphics(Context);
-			return N;
+			return new HCGraphics(Context);
 		}
 
 		/// <summary>

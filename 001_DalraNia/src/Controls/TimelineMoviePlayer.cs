@@ -126,7 +126,7 @@ namespace DalraNia.Controls
 					if (MyMovie == null)
 						OnPositionChanged(0,0);
 					else
-						OnPositionChanged((int)0,(int)MyMovie.CurrentScene.LastTime);
+						OnPositionChanged(0,MyMovie.CurrentScene.LastTime);
 				}
 				AddControlItems();
 				AddAnimatedItems();

@@ -516,8 +516,7 @@ namespace LordaNo.Animation
 
         public ILibraryItem Duplicate()
         {
-            Button C = new Button(this);
-            return C;
+            return new Button(this);
         }
 
         /// <summary>

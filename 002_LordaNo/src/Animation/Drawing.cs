@@ -42,8 +42,7 @@ namespace LordaNo.Animation
 
     public override ILibraryItem Duplicate()
     {
-      Drawing T = new Drawing(this);
-      return T;
+      return new Drawing(this);
     }
 
     public override HCSize DefaultSize

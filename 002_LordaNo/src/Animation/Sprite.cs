@@ -4018,7 +4018,7 @@ namespace LordaNo.Animation
                         }
                         else if (TextBoxItem.TextScale == TextScaleTypes.TextScaleFrame)
                         {
-                            UsedFontZoom = Math.Min((double)Box.Width / (double)200, (double)Box.Height / (double)50);
+                            UsedFontZoom = Math.Min((double)Box.Width / 200, (double)Box.Height / 50);
                         }
 
                         // At playback the size comes from the script-driven value for this
@@ -4041,7 +4041,7 @@ namespace LordaNo.Animation
                         }
                         else if (TextBoxItem.TextScale == TextScaleTypes.TextScaleFrame)
                         {
-                            UsedFontZoom = Math.Min((double)Box.Width / (double)200, (double)Box.Height / (double)50);
+                            UsedFontZoom = Math.Min((double)Box.Width / 200, (double)Box.Height / 50);
                         }
 
                         TextBoxItem.Font.FontSize = (int)Math.Round(UsedFontZoom * TextBoxItem.Font.FontSize);
@@ -4075,7 +4075,7 @@ namespace LordaNo.Animation
                         }
                         else if (TextBoxItem.TextScale == TextScaleTypes.TextScaleFrame)
                         {
-                            UsedFontZoom = Math.Min((double)Box.Width / (double)200, (double)Box.Height / (double)50);
+                            UsedFontZoom = Math.Min((double)Box.Width / 200, (double)Box.Height / 50);
                         }
 
                         // The native control gets the resolved font zoom through ZoomY.
@@ -4240,7 +4240,7 @@ namespace LordaNo.Animation
                     {
                         // Same 200×50 reference as text boxes, so a 100×100 box gives min(0.5, 2)
                         // = 0.5.
-                        UsedFontZoom = Math.Min((double)Box.Width / (double)200, (double)Box.Height / (double)50);
+                        UsedFontZoom = Math.Min((double)Box.Width / 200, (double)Box.Height / 50);
                     }
 
                     TextItem.Font.Render(Canvas, TextItem.Content, NewBrush, Box, UsedFontZoom, false, false, false, TextItem.AllowWrap, ArtColors.ShadowBrush, 1, 1);

@@ -553,7 +553,7 @@ namespace LordaNo.Controls
 								object val = TheInfos[i].GetValue (MyObject,null);
 								if(val == null)
 								{
-									Temp4.Value = (string)null;
+									Temp4.Value = null;
 								}
 								else
 								{

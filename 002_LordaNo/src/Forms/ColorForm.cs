@@ -253,7 +253,7 @@ namespace LordaNo.Forms
 
         private void Art_OnInterfaceSizeChanged()
         {
-            this.Size = new HCSize((int)596, this.FindHeight(596));
+            this.Size = new HCSize(596, this.FindHeight(596));
         }
 
         public bool AllowAlpha

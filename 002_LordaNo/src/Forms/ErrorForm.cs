@@ -252,7 +252,7 @@ namespace LordaNo.Forms
                {
                   SendErrorHandler = new VObject(SendError);
                }
-               HCSafeThread.Start(SendErrorHandler, (Exception)NewException);
+               HCSafeThread.Start(SendErrorHandler, NewException);
             }
 
             ErrorForm MyForm = null;

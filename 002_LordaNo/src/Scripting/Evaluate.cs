@@ -270,8 +270,7 @@ namespace LordaNo.Scripting
         public static ScriptObject Expression(Nest E, RunBlock RB)
         {
             ElementParent parent = new ElementParent();
-            ScriptObject Result = Expression(E, ref parent, RB);
-            return Result;
+            return Expression(E, ref parent, RB);
         }
         /// <summary>
         /// This function loops through a Nest and runs an expression, this includes double quotes, single quotes, brackets and regular expressions.

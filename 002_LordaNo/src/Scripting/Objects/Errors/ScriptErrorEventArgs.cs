@@ -80,8 +80,7 @@ namespace LordaNo.Scripting.Objects.Errors
 
         public override string  ToString()
         {
-            string R = "[" + this.MyName + "] : " + this.MyMessage;
-            return R;
+            return "[" + this.MyName + "] : " + this.MyMessage;
         }
 
     }
