@@ -486,7 +486,7 @@ namespace PeldeLia.Utilities {
 			}
 			HCFont f = Art.GetFontBold(FontSize);
 			HCSizeD s = Canvas.MeasureString(Text, f, Box.Width, Art.SCFormat);
-			while ((FontSize > 8) && ((s.Height > Box.Height || s.Width > Box.Width))) {
+			while ((FontSize > MinFontSize) && ((s.Height > Box.Height || s.Width > Box.Width))) {
 				FontSize *= 0.9f;
 				f = Art.GetFontBold(FontSize);
 				s = Canvas.MeasureString(Text, f, Box.Width, Art.SCFormat);
@@ -507,7 +507,7 @@ namespace PeldeLia.Utilities {
 			}
 			HCFont f = Art.GetFontBold(FontSize);
 			HCSizeD s = Canvas.MeasureString(Text, f, Box.Width, Art.SCFormat);
-			while (FontSize > 8 && (s.Height > Box.Height || s.Width > Box.Width)) {
+			while (FontSize > MinFontSize && (s.Height > Box.Height || s.Width > Box.Width)) {
 				FontSize *= 0.9f;
 				f = Art.GetFontBold(FontSize);
 				s = Canvas.MeasureString(Text, f, Box.Width, Art.SCFormat);
@@ -527,7 +527,7 @@ namespace PeldeLia.Utilities {
 			}
 			HCFont f = Art.GetFontBold(FontSize);
 			HCSizeD s = Canvas.MeasureString(Text, f, NewWidth, Art.SCFormat);
-			while ((FontSize > 8) && (s.Width > NewWidth)) {
+			while ((FontSize > MinFontSize) && (s.Width > NewWidth)) {
 				FontSize *= 0.9f;
 				f = Art.GetFontBold(FontSize);
 				s = Canvas.MeasureString(Text, f, NewWidth, Art.SCFormat);
@@ -546,7 +546,7 @@ namespace PeldeLia.Utilities {
 			}
 			HCFont f = Art.GetFontBold(FontSize);
 			HCSizeD s = Canvas.MeasureString(Text, f, Box.Width, Art.SFormat);
-			while ((FontSize > 8) && ((s.Height > Box.Height || s.Width > Box.Width))) {
+			while ((FontSize > MinFontSize) && ((s.Height > Box.Height || s.Width > Box.Width))) {
 				FontSize *= 0.9f;
 				f = Art.GetFontBold(FontSize);
 				s = Canvas.MeasureString(Text, f, Box.Width, Art.SFormat);
@@ -599,7 +599,7 @@ namespace PeldeLia.Utilities {
 			}
 			HCFont f = Art.GetFont(FontSize);
 			HCSizeD s = Canvas.MeasureString(Text, f, Box.Width, Art.SCFormat);
-			while ((FontSize > 8) && ((s.Height > Box.Height || s.Width > Box.Width))) {
+			while ((FontSize > MinFontSize) && ((s.Height > Box.Height || s.Width > Box.Width))) {
 				FontSize *= 0.9f;
 				f = Art.GetFont(FontSize);
 				s = Canvas.MeasureString(Text, f, Box.Width, Art.SCFormat);
@@ -685,7 +685,7 @@ namespace PeldeLia.Utilities {
 			}
 			HCFont f = Art.GetFont(FontSize);
 			HCSizeD s = Canvas.MeasureString(Text, f, Box.Width, Art.SRFormat);
-			while ((FontSize > 8) && ((s.Height > Box.Height || s.Width > Box.Width))) {
+			while ((FontSize > MinFontSize) && ((s.Height > Box.Height || s.Width > Box.Width))) {
 				FontSize *= 0.9f;
 				f = Art.GetFont(FontSize);
 				s = Canvas.MeasureString(Text, f, Box.Width, Art.SRFormat);
@@ -700,7 +700,7 @@ namespace PeldeLia.Utilities {
 			}
 			HCFont f = Art.GetFont(FontSize);
 			HCSizeD s = Canvas.MeasureString(Text, f, Box.Width, Art.SCFormat);
-			while ((FontSize > 8) && ((s.Height > Box.Height || s.Width > Box.Width))) {
+			while ((FontSize > MinFontSize) && ((s.Height > Box.Height || s.Width > Box.Width))) {
 				FontSize *= 0.9f;
 				f = Art.GetFont(FontSize);
 				s = Canvas.MeasureString(Text, f, Box.Width, Art.SCFormat);
@@ -755,7 +755,7 @@ namespace PeldeLia.Utilities {
 			}
 			HCFont f = Art.GetFont(FontSize);
 			HCSizeD s = Canvas.MeasureString(Text, f, Box.Width, Art.SFormat);
-			while ((FontSize > 8) && ((s.Height > Box.Height || s.Width > Box.Width))) {
+			while ((FontSize > MinFontSize) && ((s.Height > Box.Height || s.Width > Box.Width))) {
 				FontSize *= 0.9f;
 				f = Art.GetFont(FontSize);
 				s = Canvas.MeasureString(Text, f, Box.Width, Art.SFormat);
@@ -770,7 +770,7 @@ namespace PeldeLia.Utilities {
 			}
 			HCFont f = Art.GetFont(FontSize);
 			HCSizeD s = Canvas.MeasureString(Text, f, Box.Width, Art.SFormat);
-			while ((FontSize > 8) && ((s.Height > Box.Height || s.Width > Box.Width))) {
+			while ((FontSize > MinFontSize) && ((s.Height > Box.Height || s.Width > Box.Width))) {
 				FontSize *= 0.9f;
 				f = Art.GetFont(FontSize);
 				s = Canvas.MeasureString(Text, f, Box.Width, Art.SFormat);
