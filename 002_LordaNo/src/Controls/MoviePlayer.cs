@@ -1704,19 +1704,12 @@ namespace LordaNo.Controls
                     if (InvokeRequired)
                     {
                         Invoke(new VDouble(RunFrame), FrameChange);
-                    }
-                    else
-                    {
-                        RunFrame(FrameChange);
-                    }
-
-                    if (InvokeRequired)
-                    {
                         Invoke(new VDouble(UpdateAnimatedObjects), FrameChange);
                         Invoke(new VDouble(RunUpdateScript), FrameChange);
                     }
                     else
                     {
+                        RunFrame(FrameChange);
                         UpdateAnimatedObjects(FrameChange);
                         RunUpdateScript(FrameChange);
                     }
