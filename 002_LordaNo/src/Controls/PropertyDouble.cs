@@ -212,11 +212,10 @@ namespace LordaNo.Controls
 		{
 			MyMore.ForceFocus = false;
 
-			double PreviousValue = MyValue;
-			double ClampedValue = Value;
-			if (ClampedValue != PreviousValue)
+			double OldValue = MyValue;
+			MyValue = Value;
+			if (MyValue != OldValue)
 			{
-				MyValue = ClampedValue;
 				if (OnChangedEvent != null && (MyValue >= Min) && (MyValue <= Max))
 					OnChangedEvent(this);
 			}
