@@ -205,7 +205,6 @@ namespace LordaNo.Scripting.Objects {
       if (!defined) throw new ErrorException(new ErrorObject(new LangText("~ErrorParameter," + Name), engine));
       if (MyVariables != null && MyVariables.ContainsKey(Evaluate.GetString(Name))) return new BooleanObject(true, engine);
       // Only the object's own variables count; the prototype chain is not consulted.
-      if (MyPrototype == null) return new BooleanObject(false, engine);
       return new BooleanObject(false, engine);
     }
 
