@@ -51,6 +51,7 @@ namespace LordaNo.SVG
             if (!string.IsNullOrEmpty(MyLink))
             {
                 ISVGObject Object = SS.GetObject(MyLink);
+                // Cleared even when the id did not resolve, so the lookup is not repeated.
                 MyLink = null;
                 if (Object != null && Object.Type == SVGObjectTypes.LinearGradient)
                 {
@@ -78,9 +79,6 @@ namespace LordaNo.SVG
                         MyEndOpacity = Link.EndOpacity;
                     }
                 }
-
-                // Cleared even when the id did not resolve, so the lookup is not repeated.
-                MyLink = null;
             }
         }
 

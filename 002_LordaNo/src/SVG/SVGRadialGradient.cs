@@ -55,9 +55,10 @@ namespace LordaNo.SVG
 		{
 			if (!string.IsNullOrEmpty(MyLink))
 			{
-				string Link = MyLink;
+				ISVGObject Object = SS.GetObject(MyLink);
+				// Clearing the link before following it makes a second or nested call do nothing,
+				// which ends the recursion of a chain that links back to this gradient.
 				MyLink = null;
-				ISVGObject Object = SS.GetObject(Link);
 				if (Object != null && Object.Type == SVGObjectTypes.RadialGradient)
 				{
 					SVGRadialGradient NewGradient = (SVGRadialGradient)Object;
@@ -89,10 +90,6 @@ namespace LordaNo.SVG
 						MyEndOpacity = NewGradient.EndOpacity;
 					}
 				}
-
-				// Clearing the link makes a second call do nothing and ends the recursion once
-				// this gradient is resolved.
-				MyLink = null;
 			}
 		}
 
