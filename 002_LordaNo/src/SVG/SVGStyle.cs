@@ -87,9 +87,9 @@ namespace LordaNo.SVG
 					case "fill":
 						// "none" makes the fill transparent without setting FillSet, so it does
 						// not reach shapes that inherit from this style.
-						if (Value.Trim() != "none")
+						Value = Value.Trim();
+						if (Value != "none")
 						{
-							Value = Value.Trim();
 							if (Value.StartsWith("url"))
 								SetFillId(Value);
 							else
