@@ -48,7 +48,7 @@ namespace DalraNia.Forms
          MyHeight.Value = (int)new Percent(SoftwareSettings.GetInteger("ConvertToImageHeight",100));
 
          AddDefaultDialogButton(DialogButtonTypes.OK);
-         AddDialogButton(DialogButtonTypes.Cancel);
+         AddDialogButton(DialogButtonTypes.AutoCancel);
 
          SetInnerSize(new HCSize(300,LM.GetFormHeight(300) + Art.Gap));
          CenterParent();
@@ -107,17 +107,11 @@ namespace DalraNia.Forms
       }
 
       /// <summary>
-      /// Cancel closes with a Cancel result and saves nothing; any other dialog button sets OK
-      /// and saves the current values.
+      /// Cancel is an AutoCancel button, which HCForm closes with a Cancel result without saving;
+      /// OK sets OK and saves the current values.
       /// </summary>
       public override void  OnDialogButton(string Id)
       {
-         if (Id == DialogButtonTypes.Cancel.ToString())
-         {
-            DialogResult = DialogResult.Cancel;
-            Close();
-            return;
-         }
          DialogResult = DialogResult.OK;
 
          SoftwareSettings.SetInteger("ConvertToImageWidth",MyWidth.Value);

@@ -40,7 +40,7 @@ namespace DalraNia.Forms
             MyChooser.OnSelectItem += MyChooser_OnSelect;
 
             AddDefaultDialogButton(DialogButtonTypes.OK);
-            AddDialogButton(DialogButtonTypes.Cancel);
+            AddDialogButton(DialogButtonTypes.AutoCancel);
             SetInnerSize(new HCSize(300, 300));
             CenterParent();
             LoadMax(true);
@@ -118,13 +118,6 @@ namespace DalraNia.Forms
         /// </summary>
         public override void OnDialogButton(string Id)
         {
-            if (Id == DialogButtonTypes.Cancel.ToString())
-            {
-                DialogResult = DialogResult.Cancel;
-                MyValues.Clear();
-                Close();
-                return;
-            }
             DialogResult = DialogResult.OK;
             MyValues.Clear();
             List<NestItem> Chosen = MyChooser.GetChosen();

@@ -34,7 +34,7 @@ namespace DalraNia.Forms
 			// saved.
 			MyWidth.Value = new Percent(SoftwareSettings.GetInteger("DrawingQuality", 50));
 			AddDefaultDialogButton(DialogButtonTypes.OK);
-			AddDialogButton(DialogButtonTypes.Cancel);
+			AddDialogButton(DialogButtonTypes.AutoCancel);
 			SetInnerSize(new HCSize(300, LM.GetFormHeight(300)));
 			CenterParent();
 			LoadMax(true);
@@ -78,16 +78,11 @@ namespace DalraNia.Forms
 			} // get
 		} // NewQuality
 		/// <summary>
-		/// Every button ends up here; Cancel closes without saving, any other button saves and returns OK.
+		/// Cancel is an AutoCancel button, which HCForm closes without saving; OK ends up here, saves
+		/// the value and returns OK.
 		/// </summary>
 		public override void OnDialogButton(string Id)
 		{
-			if (Id == DialogButtonTypes.Cancel.ToString())
-			{
-				DialogResult = DialogResult.Cancel;
-				Close();
-				return;
-			} // if
 			DialogResult = DialogResult.OK;
 			SoftwareSettings.SetInteger("DrawingQuality", (int)MyWidth.Value);
 			SoftwareSettings.Save();
