@@ -49,11 +49,6 @@ namespace DalraNia.Forms
             LoadMax(true);
             DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
-            Disposed += (sender, e) =>
-            {
-                DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
-                Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
-            };
         }
 
         /// <summary>
@@ -100,6 +95,13 @@ namespace DalraNia.Forms
         void Art_OnInterfaceSizeChanged()
         {
             SetInnerSize(new HCSize(300, LM.GetFormHeight(300)));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+            base.Dispose(disposing);
         }
 
         public int NewStrength
