@@ -1871,11 +1871,11 @@ namespace DalraNia
 					SoftwareSettings.Save();
 					UpdateTitle();
 					MyAnimatorTab.Focus();
-					Save(false);
+					bool Done = Save(false);
 					// The list skips files not on disk, so it is rebuilt once the file is written.
 					ToolBar.UpdateRecent();
 					Invalidate();
-					return true;
+					return Done;
 				}
 				return false;
 			}
@@ -1922,6 +1922,7 @@ namespace DalraNia
 
 			string TempZip = null;
 			string SaveDir = null;
+			bool Done = false;
 
 			try
 			{
@@ -1991,6 +1992,7 @@ namespace DalraNia
 				// The saved flag is set only after the copy succeeds. The catch path leaves it
 				// unchanged.
 				LocalChange.Saved = true;
+				Done = true;
 
 				if (AutoSave)
 				{
@@ -2033,7 +2035,7 @@ namespace DalraNia
 
 			UpdateTitle();
 			Tools.WriteLine("Save");
-			return true;
+			return Done;
 		}
 
 		#endregion Open and Save Files
