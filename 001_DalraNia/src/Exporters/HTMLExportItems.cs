@@ -346,16 +346,20 @@ namespace DalraNia.Exporters
 		/// <summary>
 		/// The first call for a sound records a null entry and starts a background job, then
 		/// returns null. Later calls return null until the job stores the data, so a sound is never
-		/// decoded twice at once.
+		/// decoded twice at once. The dictionary is locked on its own, not with the jobs' lock, so
+		/// a caller does not wait for a running decode.
 		/// </summary>
 		public static List<int> GetWaveData(SoundItem Item)
 		{
-			if(MySounds.ContainsKey(Item))
+			lock(MySounds)
 			{
-				return MySounds[Item];
-			}
+				if(MySounds.ContainsKey(Item))
+				{
+					return MySounds[Item];
+				}
 
-			MySounds.Add(Item, null);
+				MySounds.Add(Item, null);
+			}
 
 			if(CollectWaveDataHandler == null)
 				CollectWaveDataHandler = CollectWaveData;
@@ -372,7 +376,7 @@ namespace DalraNia.Exporters
 		{
 			SoundItem Sound = (SoundItem)Obj;
 
-			lock(typeof(HTMLExportItems))
+			lock(MySounds)
 			{
 				if(MySounds.ContainsKey(Sound))
 				{
@@ -414,7 +418,10 @@ namespace DalraNia.Exporters
 						List<int> Data = WF.GetDrawData(ref Seconds);
 						Sound.Seconds = Seconds;
 
-						MySounds[Sound] = Data;
+						lock(MySounds)
+						{
+							MySounds[Sound] = Data;
+						}
 					}
 				}
 				catch(Exception Ex)
