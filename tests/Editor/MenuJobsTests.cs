@@ -42,6 +42,18 @@ namespace Tests.Editor
             finally { SoftwareSettings.SetString("OverrideProxy", null); }
         });
 
+        // Job: Start - the title screen (trial form) paints its film strip inside the strip's box (white at its left edge), not above it.
+        [Fact]
+        public void TitleScreenPaintsTheFilmStripInItsBox()
+        {
+            var I = new HCImage(400, 300);
+            var G = HCGraphics.FromImage(I);
+            DalraNia.Forms.DrawDialog.Render(new HCEvent(G, new HCRectangle(0, 0, 400, 300)), new HCRectangle(0, 50, 400, 200));
+            G.Dispose();
+            Assert.Equal(255, I.GetColor(15, 150).G);
+            Assert.NotEqual(255, I.GetColor(15, 40).G);
+        }
+
         // Job: Preferences' Interface - Dark is saved, and the start (AppDelegate's ArtColors.Load) brings it back.
         [Fact]
         public void DarkInterfaceIsSavedAndLoadedAgainAtStart() => InTempHome(() =>

@@ -57,9 +57,9 @@ namespace DalraNia.Forms
 			int cs = (int)((bs + ss) / 3f - ss);
 
 			Canvas.SaveState();
-			// Clipping by Exclude limits painting to outside Box, with the state saved so
+			// Clipping by Intersect limits painting to inside Box, with the state saved so
 			// RestoreState can undo it.
-			Canvas.ClipRectangle(Box, GraphicsClipTypes.Exclude);
+			Canvas.ClipRectangle(Box, GraphicsClipTypes.Intersect);
 
 			HCPath GP = new HCPath();
 
