@@ -60,8 +60,8 @@ namespace PeldeLia
 			}
 		}
 		/// <summary>
-		/// An extension is kept only when a ';' follows it before the next "*.". For "*.jpg;*.png;"
-		/// this gives jpg and png. For "*.jpg;*.png" it gives only jpg.
+		/// An extension is kept when a ';' or the end of the filter follows it before the next "*.".
+		/// For "*.jpg;*.png;" and for "*.jpg;*.png" this gives jpg and png.
 		/// </summary>
 		public string Filter
 		{
@@ -82,9 +82,13 @@ namespace PeldeLia
 							Index3 = value.Length;
 						}
 						Index2 = value.IndexOf(";", Index1);
+						if (Index2 == -1)
+						{
+							Index2 = value.Length;
+						}
 						if (Index2 > -1)
 						{
-							if ((Index2 < Index3)||(Index3 == -1))
+							if ((Index2 <= Index3)||(Index3 == -1))
 							{
 								AllowedFileTypes.Add(value.Substring(Index1 + 2, Index2 - Index1 - 2));
 								IndexA = Index2 + 1;

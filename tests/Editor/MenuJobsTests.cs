@@ -54,6 +54,16 @@ namespace Tests.Editor
             Assert.NotEqual(255, I.GetColor(15, 40).G);
         }
 
+        // Job: File > Open - a filter whose last extension has no ';' after it allows that extension too, as the save dialog does.
+        [Fact]
+        public void OpenDialogFilterKeepsItsLastExtension()
+        {
+            var D = new OpenFileDialog();
+            D.Filter = "*.jpg;*.jpeg;*.png;*.bmp;*.tif;*.tiff";
+            var Panel = (MonoMac.AppKit.NSOpenPanel)typeof(OpenFileDialog).GetField("MyDialog", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(D);
+            Assert.Equal(new[] { "jpg", "jpeg", "png", "bmp", "tif", "tiff" }, Panel.AllowedFileTypes);
+        }
+
         // Job: Preferences' Interface - Dark is saved, and the start (AppDelegate's ArtColors.Load) brings it back.
         [Fact]
         public void DarkInterfaceIsSavedAndLoadedAgainAtStart() => InTempHome(() =>
