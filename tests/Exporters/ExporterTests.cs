@@ -267,6 +267,21 @@ namespace Tests.Exporters
             Assert.Equal(new[] { 1000000 / 6, 5, 600, 400 }, AviHeader(Path.Combine(Dir, "Test.avi"), out byte[] D));
         }
 
+        // Job: HTML export of two HTML-filled buttons whose line borders differ in colour: each gets its own border rule.
+        [Fact]
+        public void Html_ButtonsWithDifferentBorderColoursKeepTheirOwnStyle()
+        {
+            NeedEntryAssembly();
+            Movie M = MakeMovie();
+            Layer L = M.CurrentScene.AddLayer();
+            foreach (var C in new[] { new HCColor(0, 255, 0), new HCColor(255, 0, 255) })
+                AddFrame(AddSprite(L, M.Library.AddItem(new Button("Go", false) { FillType = ButtonFillTypes.HTML, BorderColor = C })), 0, 300, 200, false);
+            Assert.True((bool)Run("HTMLExporter", "ToHtml", null, M, "Test", Dir, "{Name}", "12", "ExportClean", false, null, null));
+            string Page = File.ReadAllText(Path.Combine(Dir, "Test.html"));
+            Assert.Contains("border-color:#00FF00", Page);
+            Assert.Contains("border-color:#FF00FF", Page);
+        }
+
         // Rule: the widget needs an app id of letters, digits, '.' and '-' with at least one dot.
         [Theory]
         [InlineData("")]

@@ -1805,9 +1805,9 @@ namespace LordaNo.Animation
 
             // A Solid fill does not compare Color here.
             if(NewButton.Color != Color && NewButton.FillType != ButtonFillTypes.Solid) return false;
-            // Border colour and width are compared only when BorderType is neither Line nor
-            // differs between the two buttons. With Line, only the type is compared.
-            if(NewButton.BorderType != BorderType || (NewButton.BorderType != BorderTypes.Solid &&
+            // Border colour and width are compared only when both buttons draw a border. With
+            // None, only the type is compared.
+            if(NewButton.BorderType != BorderType || (NewButton.BorderType != BorderTypes.None &&
                 (NewButton.BorderColor != BorderColor || NewButton.BorderWidth != BorderWidth)))
                 return false;
 
@@ -1863,7 +1863,7 @@ namespace LordaNo.Animation
             if(!NewButton.Font.Matches(Font) || NewButton.FontOverColor != FontOverColor) return false;
 
             if(NewButton.OverColor != OverColor && NewButton.FillType != ButtonFillTypes.Solid) return false;
-            if(NewButton.BorderType != BorderType || (NewButton.BorderType != BorderTypes.Solid &&
+            if(NewButton.BorderType != BorderType || (NewButton.BorderType != BorderTypes.None &&
                 (NewButton.BorderOverColor != BorderOverColor || NewButton.BorderWidth != BorderWidth)))
                 return false;
 
@@ -1890,7 +1890,7 @@ namespace LordaNo.Animation
             if(!NewButton.Font.Matches(Font) || NewButton.FontPressColor != FontPressColor) return false;
 
             if(NewButton.PressColor != PressColor && NewButton.FillType != ButtonFillTypes.Solid) return false;
-            if(NewButton.BorderType != BorderType || (NewButton.BorderType != BorderTypes.Solid &&
+            if(NewButton.BorderType != BorderType || (NewButton.BorderType != BorderTypes.None &&
                 (NewButton.BorderPressColor != BorderPressColor || NewButton.BorderWidth != BorderWidth)))
                 return false;
 
