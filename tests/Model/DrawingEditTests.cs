@@ -209,6 +209,24 @@ namespace Tests.Model
             Assert.Equal("#FFFFFF", Tools.FromColor(Back.GetColor(X, Y - 20)));
         }
 
+        // Job: an input hidden item's property preview (InputHidden.Render): its content shows inside the dotted box
+        // (x 10-190 here) and long content does not run on past the box.
+        [Fact]
+        public void InputHidden_RenderKeepsContentInsideTheBox()
+        {
+            var I = new HCImage(200, 60);
+            var G = HCGraphics.FromImage(I);
+            G.Clear(HCColors.White);
+            new InputHidden("WWWWWWWWWWWWWWWW").Render(G, new HCRectangle(0, 0, 200, 60), PushButtonState.Normal, null);
+            G.Dispose();
+            int Inside = 0, Outside = 0;
+            for (int X = 0; X < 200; X++)
+                for (int Y = 24; Y < 36; Y++)
+                    if (I.GetColor(X, Y).R < 100) { if (X > 12 && X < 188) Inside++; else if (X > 193) Outside++; }
+            Assert.True(Inside > 20, "inside: " + Inside);
+            Assert.Equal(0, Outside);
+        }
+
         // Job: a path of two open strokes with StartFigure between them (as an open drawing layer is built) is
         // stroked without closing the first stroke back to its start.
         [Fact]

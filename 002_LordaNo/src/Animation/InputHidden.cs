@@ -205,7 +205,7 @@ namespace LordaNo.Animation
 			Canvas.FillRectangle(ArtColors.InputBrush, L1);
 			Canvas.DrawRectangle(ArtColors.InputEdgePen, L1);
 			Canvas.SaveState();
-			Canvas.ClipRectangle(Box, GraphicsClipTypes.Exclude);
+			Canvas.ClipRectangle(Box, GraphicsClipTypes.Intersect);
 			MyFont.Render(Canvas, R1, ArtColors.InputTextBrush, L1, 1.0, true, false, true, ArtColors.CurrentGUI.GetAdjustBrush(0), -1, -1);
 			Canvas.RestoreState();
 
@@ -234,7 +234,7 @@ namespace LordaNo.Animation
 			if (!String.IsNullOrEmpty(Content))
 			{
 				Canvas.SaveState();
-				Canvas.ClipRectangle(HC, GraphicsClipTypes.Exclude);
+				Canvas.ClipRectangle(HC, GraphicsClipTypes.Intersect);
 				MyFont.Render(Canvas, Content, ArtColors.InputTextBrush, new HCRectangle(HC.Left + 2, HC.Top, 2000, HC.Height), 1.0, true, false, true, ArtColors.CurrentGUI.GetAdjustBrush(0), -1, -1);
 				Canvas.RestoreState();
 			}
