@@ -282,6 +282,18 @@ namespace Tests.Exporters
             Assert.Contains("border-color:#FF00FF", Page);
         }
 
+        // Job: HTML export's video posters (PNGRender.Video, called without and with the play icon, as HTMLExporter
+        // does for a video with a preview image), for a video whose name has a dot: two files, named as the page names them.
+        [Fact]
+        public void VideoPosters_DotInName_PlainAndPlayAreTwoFiles()
+        {
+            Directory.CreateDirectory(Dir);
+            foreach (bool Play in new[] { false, true })
+                LordaNo.Utilities.PNGRender.Video(MakeMovie(), new Video { PreviewImage = "Blue" }, "intro.final", 1, 1, 1, Dir + "/", null, Play);
+            Assert.True(File.Exists(Path.Combine(Dir, "Video_intro.final.png")));
+            Assert.True(File.Exists(Path.Combine(Dir, "Video_intro.final_Play.png")));
+        }
+
         // Rule: the widget needs an app id of letters, digits, '.' and '-' with at least one dot.
         [Theory]
         [InlineData("")]

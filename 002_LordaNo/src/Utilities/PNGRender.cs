@@ -278,7 +278,8 @@ namespace LordaNo.Utilities
 
         /// <summary>
         /// Renders a video preview frame. When AddPlayIcon is set, "_Play" is appended to the file
-        /// name so the version with the play icon and the plain version get separate files.
+        /// name so the version with the play icon and the plain version get separate files. The
+        /// name is kept whole, dots included, as the exporter refers to it.
         /// </summary>
         public static String Video(ISceneHolder MyMovie, Video NewVideo, String ItemName, double MaxZoomX, double MaxZoomY, double MaxZoom, String ImageFolder, WebAppExport App, bool AddPlayIcon)
         {
@@ -301,7 +302,7 @@ namespace LordaNo.Utilities
                 }
                 else
                 {
-                    Temp.Save(ImageFolder + "Video_" + GetPngFilename(ItemName + PlayText), HCImageFormats.Png);
+                    Temp.Save(ImageFolder + "Video_" + EncodeFilename(ItemName + PlayText) + ".png", HCImageFormats.Png);
                 }
                 Temp.Dispose();
             }
@@ -314,7 +315,7 @@ namespace LordaNo.Utilities
                 }
                 else
                 {
-                    ImageCompress.SaveHCImage(Temp, ImageFolder + "Video_" + GetPngFilename(ItemName + PlayText));
+                    ImageCompress.SaveHCImage(Temp, ImageFolder + "Video_" + EncodeFilename(ItemName + PlayText) + ".png");
                 }
                 Temp.Dispose();
 
