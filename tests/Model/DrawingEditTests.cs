@@ -227,6 +227,17 @@ namespace Tests.Model
             Assert.Equal(0, Outside);
         }
 
+        // Job: Drawing tab resize (DrawShapeViewer.Scale): a layer's border width follows the scale, 1 by 1 leaves it.
+        [Theory]
+        [InlineData(1, 1, 10)]
+        [InlineData(0.5, 0.5, 5)]
+        public void DrawingLayer_ScaleKeepsBorderWidthInProportion(double X, double Y, int Width)
+        {
+            var L = new DrawingLayer { BorderWidth = 10 };
+            L.Scale(X, Y);
+            Assert.Equal(Width, L.BorderWidth);
+        }
+
         // Job: a path of two open strokes with StartFigure between them (as an open drawing layer is built) is
         // stroked without closing the first stroke back to its start.
         [Fact]

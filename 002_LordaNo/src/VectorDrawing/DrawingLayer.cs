@@ -152,10 +152,9 @@ namespace LordaNo.VectorDrawing
 
         public void Scale(double ScaleX, double ScaleY)
         {
-            // The border is scaled by the length of the (ScaleX, ScaleY) vector, not their
-            // average. For example, scaling by 1,1 multiplies a width of 10 by about 1.414, giving
-            // 14.
-            MyBorderWidth = (int)Math.Round(MyBorderWidth * Math.Sqrt(ScaleX * ScaleX + ScaleY * ScaleY));
+            // The border is scaled by the square root of the area scale, as an SVG transform scales
+            // a stroke. For example, scaling by 0.5,0.5 makes a width of 10 into 5; 1,1 keeps it.
+            MyBorderWidth = (int)Math.Round(MyBorderWidth * Math.Sqrt(Math.Abs(ScaleX * ScaleY)));
             for (var I = 0; I < MyShapes.Count; I++)
                 MyShapes[I].Scale(ScaleX, ScaleY);
         }
