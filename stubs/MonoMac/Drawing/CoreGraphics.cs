@@ -388,27 +388,56 @@ namespace MonoMac.CoreGraphics
 		{
 			Consume(FillMode.Winding, (g, p) =>
 			{
-				var Pts = p.PathPoints;
-				float X0 = float.MaxValue, Y0 = float.MaxValue, X1 = float.MinValue, Y1 = float.MinValue;
-				foreach (var Q in Pts)
-				{
-					X0 = Math.Min(X0, Q.X); Y0 = Math.Min(Y0, Q.Y);
-					X1 = Math.Max(X1, Q.X); Y1 = Math.Max(Y1, Q.Y);
-				}
-				bool Box = Pts.Length == 4;
-				for (int i = 0; Box && i < 4; i++)
-				{
-					PointF A = Pts[i], B = Pts[(i + 1) % 4];
-					Box = (A.X == X0 || A.X == X1) && (A.Y == Y0 || A.Y == Y1) && (A.X == B.X || A.Y == B.Y);
-				}
-				if (Box)
-					g.SetClip(RectangleF.FromLTRB(X0, Y0, X1, Y1), CombineMode.Intersect);
+				RectangleF Box;
+				if (UprightBox(p.PathPoints, out Box))
+					g.SetClip(Box, CombineMode.Intersect);
 				else
 					g.SetClip(p, CombineMode.Intersect);
 			});
 		}
 
-		public void EOClip() { Consume(FillMode.Alternate, (g, p) => g.SetClip(p, CombineMode.Intersect)); }
+		static bool UprightBox(PointF[] Pts, out RectangleF Box)
+		{
+			float X0 = float.MaxValue, Y0 = float.MaxValue, X1 = float.MinValue, Y1 = float.MinValue;
+			foreach (var Q in Pts)
+			{
+				X0 = Math.Min(X0, Q.X); Y0 = Math.Min(Y0, Q.Y);
+				X1 = Math.Max(X1, Q.X); Y1 = Math.Max(Y1, Q.Y);
+			}
+			bool IsBox = Pts.Length == 4;
+			for (int i = 0; IsBox && i < 4; i++)
+			{
+				PointF A = Pts[i], B = Pts[(i + 1) % 4];
+				IsBox = (A.X == X0 || A.X == X1) && (A.Y == Y0 || A.Y == Y1) && (A.X == B.X || A.Y == B.Y);
+			}
+			Box = RectangleF.FromLTRB(X0, Y0, X1, Y1);
+			return IsBox;
+		}
+
+		// libgdiplus clips by a path's outline whatever its fill mode, so the even-odd rule is made here:
+		// each figure's region is xor-ed in, an upright rectangle as a rectangle, as Clip keeps it cheap.
+		public void EOClip()
+		{
+			Consume(FillMode.Alternate, (g, p) =>
+			{
+				var R = new Region();
+				R.MakeEmpty();
+				using (var It = new GraphicsPathIterator(p))
+				using (var Figure = new GraphicsPath())
+				{
+					bool Closed;
+					RectangleF Box;
+					while (It.NextSubpath(Figure, out Closed) > 0)
+					{
+						if (UprightBox(Figure.PathPoints, out Box))
+							R.Xor(Box);
+						else
+							R.Xor(Figure);
+					}
+				}
+				g.SetClip(R, CombineMode.Intersect);
+			});
+		}
 
 		public void StrokePath()
 		{
