@@ -49,7 +49,7 @@ namespace DalraNia.Forms
             MyColor.Value = SoftwareSettings.GetColor("Filter" + NewFilterName + "ColorStrength", DefaultColor);
 
             AddDefaultDialogButton(DialogButtonTypes.OK);
-            AddDialogButton(DialogButtonTypes.Cancel);
+            AddDialogButton(DialogButtonTypes.AutoCancel);
             SetInnerSize(new HCSize(300, LM.GetFormHeight(300)));
             CenterParent();
             LoadMax(true);
@@ -127,8 +127,8 @@ namespace DalraNia.Forms
         }
 
         /// <summary>
-        /// Every dialog button is treated as confirmation: values are written under "Filter" + name
-        /// + "Strength" / "ColorStrength" and saved at once.
+        /// Cancel is an AutoCancel button, which HCForm closes without saving; OK ends up here: values
+        /// are written under "Filter" + name + "Strength" / "ColorStrength" and saved at once.
         /// </summary>
         public override void OnDialogButton(string Id)
         {

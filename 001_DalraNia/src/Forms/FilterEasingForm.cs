@@ -43,7 +43,7 @@ namespace DalraNia.Forms
             MyWidth.Value = new LordaNo.CustomValues.Easing(SoftwareSettings.GetInteger("Filter" + NewFilterName + "Easing", Default));
 
             AddDefaultDialogButton(DialogButtonTypes.OK);
-            AddDialogButton(DialogButtonTypes.Cancel);
+            AddDialogButton(DialogButtonTypes.AutoCancel);
             SetInnerSize(new HCSize(300, LM.GetFormHeight(300)));
             CenterParent();
             LoadMax(true);
@@ -115,8 +115,8 @@ namespace DalraNia.Forms
         }
 
         /// <summary>
-        /// Every button confirms; the rounded easing is stored and settings are saved before
-        /// closing.
+        /// Cancel is an AutoCancel button, which HCForm closes without saving; OK confirms: the rounded
+        /// easing is stored and settings are saved before closing.
         /// </summary>
         public override void OnDialogButton(string Id)
         {

@@ -42,7 +42,7 @@ namespace DalraNia.Forms
             MyWidth.Value = new LordaNo.CustomValues.Percent(SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default));
 
             AddDefaultDialogButton(DialogButtonTypes.OK);
-            AddDialogButton(DialogButtonTypes.Cancel);
+            AddDialogButton(DialogButtonTypes.AutoCancel);
             SetInnerSize(new HCSize(300, LM.GetFormHeight(300)));
             CenterParent();
             LoadMax(true);
@@ -116,7 +116,8 @@ namespace DalraNia.Forms
         }
 
         /// <summary>
-        /// Every button confirms: the strength is stored and saved before closing.
+        /// Cancel is an AutoCancel button, which HCForm closes without saving; OK confirms: the strength
+        /// is stored and saved before closing.
         /// </summary>
         public override void OnDialogButton(string Id)
         {

@@ -50,7 +50,7 @@ namespace DalraNia.Forms
 			// Alpha is allowed, so the default background is transparent.
 			MyBackColor.Value = SoftwareSettings.GetColor("NewImageBackColor", HCColors.Transparent);
 			AddDefaultDialogButton(DialogButtonTypes.OK);
-			AddDialogButton(DialogButtonTypes.Cancel);
+			AddDialogButton(DialogButtonTypes.AutoCancel);
 			AddDialogButton(DialogButtonTypes.Import);
 			// Uses at least 300 wide, or more if the three dialog buttons need it.
 			int NewWidth = System.Math.Max(300, GetMinDialogButtonWidth());
@@ -113,8 +113,8 @@ namespace DalraNia.Forms
 			} // get
 		} // NewColor
 		/// <summary>
-		/// Import closes without saving the fields; any other button saves size and colour for next
-		/// time and returns OK.
+		/// Cancel is an AutoCancel button, which HCForm closes without saving; Import closes without
+		/// saving the fields; OK saves size and colour for next time and returns OK.
 		/// </summary>
 		public override void OnDialogButton(string Id)
 		{
