@@ -346,5 +346,29 @@ namespace Tests.Editor
             Assert.Contains(Positions, F => F >= 3);
             P.ClearControlItems();
         }
+
+        // Rule: a video Played while embedded players are off opens once they are turned on and it is Played again.
+        [Fact]
+        public void VideoPlayedWhilePlayersOffOpensOnceTurnedOn()
+        {
+            var V = new VimeoPlayer();
+            var Y = new YouTubePlayer();
+            var W = new VideoViewer();
+            V.Open("76979871", false, false);
+            Y.Open("dQw4w9WgXcQ", false, false, true);
+            W.Open("file:///tmp/none.mp4", false, false, true);
+            try
+            {
+                SoftwareSettings.SetBoolean("ShowVideoPlayer", false);
+                V.Play(); Y.Play(); W.Play();
+                SoftwareSettings.SetBoolean("ShowVideoPlayer", true);
+                V.Play(); Y.Play(); W.Play();
+            }
+            finally { SoftwareSettings.SetString("ShowVideoPlayer", null); }
+            var Flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            Assert.NotNull(typeof(VimeoPlayer).GetField("MyBrowser", Flags).GetValue(V));
+            Assert.NotNull(typeof(YouTubePlayer).GetField("MyBrowser", Flags).GetValue(Y));
+            Assert.NotNull(typeof(VideoViewer).GetField("MyVideo", Flags).GetValue(W));
+        }
     }
 }

@@ -84,8 +84,8 @@ namespace LordaNo.Controls
 		public void Play()
 		{
 			// Calling this again for the same address does nothing. PlayingUrl is set even when
-			// nothing starts, so a failed or disabled attempt is not retried until Open or Close
-			// changes the address.
+			// nothing starts, so a failed attempt is not retried until Open or Close changes the
+			// address; while the setting is off it is not set, so a later Play opens the address.
 			if (PlayingUrl != MyUrl) {
 				if (!String.IsNullOrEmpty(MyUrl)) {
 					if (SoftwareSettings.GetBoolean("ShowVideoPlayer", false)) {
@@ -123,9 +123,9 @@ namespace LordaNo.Controls
 							NewDownload = true;
 							Download = HCCache.GetStatus(MyUrl);
 						}
+						PlayingUrl = MyUrl;
 					}
 				}
-				PlayingUrl = MyUrl;
 			}
 		}
 		public void Resume()

@@ -102,9 +102,9 @@ namespace LordaNo.Controls
 						}
 						MyBrowser.Navigate(MyUrl);
 						MyBrowser.Visible = true;
+						PlayingUrl = MyUrl;
 					}
 				}
-				PlayingUrl = MyUrl;
 			}
 		}
 		/// <summary>

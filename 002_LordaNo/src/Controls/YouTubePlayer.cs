@@ -83,7 +83,8 @@ namespace LordaNo.Controls
 		
 		/// <summary>
 		/// Runs only when the address has changed, and only when the "ShowVideoPlayer" setting is
-		/// on. PlayingUrl is recorded either way.
+		/// on. PlayingUrl is recorded only when the address is opened, so a Play after the setting
+		/// is turned on opens it.
 		/// </summary>
 		public void Play()
 		{
@@ -100,9 +101,9 @@ namespace LordaNo.Controls
 						}
 						MyBrowser.Navigate(MyUrl);
 						MyBrowser.Visible = true;
+						PlayingUrl = MyUrl;
 					}
 				}
-				PlayingUrl = MyUrl;
 			}
 		}
 		/// <summary>
