@@ -8,7 +8,8 @@ namespace Tests.Editor
     /// <summary>
     /// HelpTab/HelpData read the help from Assembly.GetEntryAssembly() and have no public entry point taking a
     /// stream or assembly (everything under HelpTab is internal), so under the test runner only the shipped help
-    /// itself can be checked: that DalraNia carries it under the name AnimatorForm asks for and that it reads as HelpData reads it.
+    /// itself can be checked as a whole: that DalraNia carries it under the name AnimatorForm asks for and that it
+    /// reads as HelpData reads it. The search page is built from a page read here.
     /// </summary>
     public class HelpTests
     {
@@ -40,6 +41,19 @@ namespace Tests.Editor
             }
             Walk(Doc.DocumentElement);
             Assert.True(Names.Count >= 2);
+        }
+
+        // Job: Help search - a hit on a single video of a page (not a video list) lands in the search page's video list.
+        [Fact]
+        public void SearchHitOnSingleVideoGoesToVideoList()
+        {
+            var Doc = new XmlDocument();
+            Doc.LoadXml("<Page name=\"Clips\"><Title>Clips</Title><Video youtube=\"abc\" duration=\"1:00\">Drawing stars</Video></Page>");
+            var Page = new LordaNo.Help.HelpPageData(null, Doc.DocumentElement, null);
+            var Hit = new LordaNo.Help.HelpSearchResult(Page, 1);
+            Assert.True(Hit.IsVideo);
+            var Found = new LordaNo.Help.HelpSearchPage(new List<LordaNo.Help.HelpSearchResult> { Hit }, new List<string> { "stars" });
+            Assert.Equal(1, Assert.IsType<LordaNo.Help.HelpVideoListData>(Found[1]).Count);
         }
     }
 }

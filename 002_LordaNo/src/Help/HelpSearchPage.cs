@@ -35,10 +35,16 @@ namespace LordaNo.Help
                 {
                     HasVideos = true;
 
-                    // A video hit points at a video list. Only videos without a playlist are
-                    // taken, and those matching all words come first. A looser any-word match is
-                    // used only while nothing has been collected yet.
-                    HelpVideoListData V = (HelpVideoListData)SearchResults[R].Page[SearchResults[R].Index];
+                    // A video hit points at a video list, or at a single video, taken as a list of
+                    // one. Only videos without a playlist are taken, and those matching all words
+                    // come first. A looser any-word match is used only while nothing has been
+                    // collected yet.
+                    HelpVideoListData V = SearchResults[R].Page[SearchResults[R].Index] as HelpVideoListData;
+                    if (V == null)
+                    {
+                        V = new HelpVideoListData();
+                        V.Add((HelpVideoData)SearchResults[R].Page[SearchResults[R].Index]);
+                    }
                     for (int I = 0; I < V.Count; I++)
                     {
                         if (string.IsNullOrEmpty(V[I].Playlist) && V[I].ContainsAll(Words))
