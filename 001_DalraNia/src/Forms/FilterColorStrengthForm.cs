@@ -54,7 +54,7 @@ namespace DalraNia.Forms
             CenterParent();
             LoadMax(true);
             // Static events keep a reference to this form; they are hooked once per instance, in
-            // the constructor only.
+            // the constructor only, and unhooked in Dispose.
             DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
@@ -108,6 +108,13 @@ namespace DalraNia.Forms
         void Art_OnInterfaceSizeChanged()
         {
             SetInnerSize(new HCSize(300, LM.GetFormHeight(300)));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+            base.Dispose(disposing);
         }
 
         public int NewStrength
