@@ -38,6 +38,26 @@ namespace Tests
             return null;
         }
 
+        /// <summary>C and every control under it.</summary>
+        public static System.Collections.Generic.List<HCControl> Tree(HCControl C)
+        {
+            var All = new System.Collections.Generic.List<HCControl> { C };
+            for (int i = 0; i < C.Controls.Count; i++) All.AddRange(Tree(C.Controls[i]));
+            return All;
+        }
+
+        /// <summary>The type names of those of Cs that are disposed and still called by the static language or interface-size event.</summary>
+        public static System.Collections.Generic.List<string> DisposedStillCalled(System.Collections.Generic.List<HCControl> Cs)
+        {
+            var Found = new System.Collections.Generic.List<string>();
+            var Flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            foreach (var D in new[] { (Delegate)typeof(DrarevexSettings).GetField("OnLanguageChanged", Flags).GetValue(null), (Delegate)typeof(PeldeLia.Utilities.Art).GetField("OnInterfaceSizeChanged", Flags).GetValue(null) })
+                if (D != null)
+                    foreach (var H in D.GetInvocationList())
+                        if (H.Target is HCControl C && C.IsDisposed && Cs.Contains(C)) Found.Add(C.GetType().Name);
+            return Found;
+        }
+
         /// <summary>Sends the hit tests (mouse down, move, up …) at X, Y with the left button.</summary>
         public static void Mouse(HCControl C, int X, int Y, params HitTests[] Ts)
         {

@@ -54,9 +54,15 @@ namespace PeldeLia
             Selectable = true;
             Cursor = HCCursor.Hand;
             IsSolid = true;
-            // The handler is attached to a static event and never removed, so the settings event
-            // keeps every button alive.
+            // The handler is attached to a static event and removed in Dispose; until then the
+            // settings event keeps the button alive.
             DrarevexSettings.OnLanguageChanged += new VEmpty(DrarevexSettings_OnLanguageChanged);
+        }
+
+        public override void Dispose()
+        {
+            DrarevexSettings.OnLanguageChanged -= new VEmpty(DrarevexSettings_OnLanguageChanged);
+            base.Dispose();
         }
         
         public event VObject Click

@@ -528,6 +528,7 @@ namespace PeldeLia
             if (CFocusFontBrush != null) CFocusFontBrush.Dispose();
             if (CFocusBorderPen != null) CFocusBorderPen.Dispose();
 
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
             base.Dispose();
         }
 

@@ -44,6 +44,16 @@ namespace Tests.Editor
             Assert.True(Box.Value);
         }
 
+        // Rule: a tab strip (as in the colour dialog), a button and a text box, once disposed, are off the language and size events.
+        [Fact]
+        public void DisposedTabButtonAndTextBoxLeaveStaticEvents()
+        {
+            var Cs = new HCControl[] { new HCTab(), new HCButton(), new HCTextBox() };
+            var All = new System.Collections.Generic.List<HCControl>();
+            foreach (var C in Cs) { All.AddRange(TestHelpers.Tree(C)); C.Dispose(); }
+            Assert.Empty(TestHelpers.DisposedStillCalled(All));
+        }
+
         // Rule: stepping back from a choice row with nothing selected wraps to the last choice.
         [Fact]
         public void ChoicePreviousWithNothingSelectedWrapsToLast()

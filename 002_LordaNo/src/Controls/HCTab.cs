@@ -20,7 +20,7 @@ namespace LordaNo.Controls
             ClipBounds = true;
 
             // Language and size events are static, so this control stays reachable from them until
-            // it unsubscribes; Dispose only removes the language handler.
+            // it unsubscribes; Dispose removes both handlers.
             DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
 
@@ -102,6 +102,7 @@ namespace LordaNo.Controls
         public override void Dispose ()
         {
             DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
             base.Dispose ();
         }
 
