@@ -44,6 +44,18 @@ namespace Tests.Editor
             Assert.True(Box.Value);
         }
 
+        // Job: the property panel, rebuilt for another object, leaves none of its old rows on the language and size events.
+        [Fact]
+        public void RebuiltPanelLeavesNoDisposedRowOnStaticEvents()
+        {
+            var M = PlayerTests.MakeMovie();
+            var Ed = new PropertyEditor { Bounds = new HCRectangle(0, 0, 300, 2000) };
+            var Old = new System.Collections.Generic.List<HCControl>();
+            foreach (var O in new object[] { M, M.Library["Red"], M[0][0][0][0], M[0][0][0] }) { Ed.SetObject(O, "Id"); Old.AddRange(TestHelpers.Tree(Ed)); }
+            Ed.SetObject(null, null);
+            Assert.Empty(TestHelpers.DisposedStillCalled(Old));
+        }
+
         // Rule: a tab strip (as in the colour dialog), a button and a text box, once disposed, are off the language and size events.
         [Fact]
         public void DisposedTabButtonAndTextBoxLeaveStaticEvents()

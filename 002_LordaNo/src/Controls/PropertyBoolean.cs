@@ -22,6 +22,13 @@ namespace LordaNo.Controls
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
 
+        public override void Dispose()
+        {
+            DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+            base.Dispose();
+        }
+
         void Art_OnInterfaceSizeChanged()
         {
             Height = Art.PropertySmallHeight;

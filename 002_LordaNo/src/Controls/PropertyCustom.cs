@@ -42,6 +42,13 @@ namespace LordaNo.Controls
 			Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
 		}
 
+		public override void Dispose()
+		{
+			DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+			Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+			base.Dispose();
+		}
+
 
 
 

@@ -28,6 +28,13 @@ namespace LordaNo.Controls {
             PeldeLia.Utilities.Art.OnInterfaceSizeChanged += new PeldeLia.VEmpty(Art_OnInterfaceSizeChanged);
         }
 
+        public override void Dispose()
+        {
+            PeldeLia.DrarevexSettings.OnLanguageChanged -= new PeldeLia.VEmpty(HippoSettings_OnLanguageChanged);
+            PeldeLia.Utilities.Art.OnInterfaceSizeChanged -= new PeldeLia.VEmpty(Art_OnInterfaceSizeChanged);
+            base.Dispose();
+        }
+
         public event PeldeLia.VObject OnChanged;
 
         void Art_OnInterfaceSizeChanged() {

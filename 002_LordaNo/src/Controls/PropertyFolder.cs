@@ -32,6 +32,13 @@ namespace LordaNo.Controls
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
             Height = Art.PropertyMediumHeight;
         }
+
+        public override void Dispose()
+        {
+            DrarevexSettings.OnLanguageChanged -= new VEmpty(HippoSettings_OnLanguageChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
+            base.Dispose();
+        }
         #endregion
         #region " Events "
         public event VObject OnChanged;

@@ -18,6 +18,12 @@ namespace LordaNo.Controls
             Height = 5 + Art.InterfaceSize / 2;
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
         }
+
+        public override void Dispose()
+        {
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
+            base.Dispose();
+        }
         #endregion
         #region " Events "
         private void Art_OnInterfaceSizeChanged()

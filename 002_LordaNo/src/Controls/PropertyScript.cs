@@ -38,6 +38,13 @@ namespace LordaNo.Controls
 			Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
 		}
 
+		public override void Dispose()
+		{
+			DrarevexSettings.OnLanguageChanged -= new VEmpty(HippoSettings_OnLanguageChanged);
+			Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
+			base.Dispose();
+		}
+
 		void MyTextBox_TextChanged(object Value)
 		{
 			// Every keystroke writes the value back to Owner, not only losing focus.

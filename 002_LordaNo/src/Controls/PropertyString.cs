@@ -31,6 +31,13 @@ namespace LordaNo.Controls
 			Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
 		}
 
+		public override void Dispose()
+		{
+			DrarevexSettings.OnLanguageChanged -= new VEmpty(HippoSettings_OnLanguageChanged);
+			Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
+			base.Dispose();
+		}
+
 		string MyOwnerName;
 
 		public string OwnerName 

@@ -34,6 +34,14 @@ namespace LordaNo.Controls
             // subscribed.
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
+
+        public override void Dispose()
+        {
+            DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+            base.Dispose();
+        }
+
         public event VObject OnChanged
         {
             // Combine and Remove keep every subscriber in one multicast delegate, and removing the

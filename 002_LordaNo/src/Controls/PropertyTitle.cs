@@ -19,6 +19,13 @@ namespace LordaNo.Controls
             DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
+
+        public override void Dispose()
+        {
+            DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+            base.Dispose();
+        }
         void Art_OnInterfaceSizeChanged()
         {
             this.Height = Art.PropertyTitleHeight;

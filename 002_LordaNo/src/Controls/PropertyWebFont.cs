@@ -33,6 +33,13 @@ namespace LordaNo.Controls
             DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
+
+        public override void Dispose()
+        {
+            DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+            base.Dispose();
+        }
         public event VObject OnChanged
         {
             add { MyChanged = (VObject)Delegate.Combine(MyChanged, value); }
