@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using LordaNo.Scripting;
+using LordaNo.Scripting.Blocks;
 using LordaNo.Scripting.Objects;
 using LordaNo.Scripting.Objects.Errors;
 using Xunit;
@@ -221,5 +222,13 @@ namespace Tests.Scripting
         [InlineData("var i = 1; var j = i++ + 2 * i; var s = 1; s += 2 * 3; s -= 1 + 1; alert(j + ',' + i + ',' + s); alert(1 + 2 * 3 == 7 && 10 - 4 / 2 > 7);", "5,2,5|true")]
         [InlineData("function f(x, y) { return x + ',' + y; } alert(f(1 + 2 * 3, 4)); var t = 0; for (var i = 10 - 2 * 3; i < 7 - 1 * 1; i++) t += i; alert(t);", "7,4|9")]
         public void Precedence(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
+
+        [Fact]
+        public void ForHeaderWithAnIncrementHasThreeParts()
+        {
+            var Root = new Block(null, Make(), null, -1);
+            Parse.Script(Root, "for (var i = 0; i < 3; i++) alert(i);", false, "Test");
+            Assert.Equal(3, ((ForBlock)Root.Element(0)).ForBracket.Count);
+        }
     }
 }

@@ -331,6 +331,7 @@ namespace LordaNo.Scripting.Blocks
 												BaseExpression = CurrentExpression;
 												AddBlock(BaseExpression);
 												Position = 5;
+												AddedToFor = true;
 											}
 											else
 											{
@@ -339,6 +340,7 @@ namespace LordaNo.Scripting.Blocks
 												BaseExpression = CurrentExpression;
 												AddBlock(BaseExpression);
 												Position = 5;
+												AddedToFor = true;
 											}
 										}
 										break;
