@@ -221,14 +221,17 @@ namespace LordaNo.Scripting.Objects {
 
         [Declared]
         public ScriptObject isNaN(ScriptObject VarVal) {
-            // Only float and int values count as numbers here; values of any other type, double
-            // included, are reported as NaN.
+            // Only float, double and int values count as numbers here; values of any other type
+            // are reported as NaN.
             object Value = VarVal.GetValue();
             if (Value == null) {
                 return new BooleanObject(true, engine);
             }
             if (Value is float) {
                 return new BooleanObject(float.IsNaN((float) Value), engine);
+            }
+            if (Value is double) {
+                return new BooleanObject(double.IsNaN((double) Value), engine);
             }
             if (Value is int) {
                 return new BooleanObject(false, engine);
@@ -247,6 +250,9 @@ namespace LordaNo.Scripting.Objects {
                     return new BooleanObject(false, engine);
                 }
                 return new BooleanObject(true, engine);
+            }
+            if (Value is double) {
+                return new BooleanObject(!double.IsInfinity((double) Value) && !double.IsNaN((double) Value), engine);
             }
             if (Value is int) {
                 return new BooleanObject(true, engine);
