@@ -214,6 +214,7 @@ namespace Tests.Scripting
         [InlineData("var a = 1; ++a; if (a > 1) ++a; alert(a);", "3")]
         [InlineData("var a = new Array(1, 2, 3, 4); var r = a.splice(1); alert(a.length); alert(r.length);", "1|3")]
         [InlineData("alert(isNaN(parseFloat('1.5'))); alert(isNaN(Infinity)); alert(isFinite(1.5)); alert(isFinite(Infinity));", "false|false|true|false")]
+        [InlineData("alert(Math.abs(NaN)); alert(Math.floor(NaN)); alert(Math.round(NaN));", "NaN|NaN|NaN")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Theory]

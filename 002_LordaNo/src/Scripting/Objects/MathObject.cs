@@ -93,9 +93,7 @@ namespace LordaNo.Scripting.Objects {
         if (x.GetValue() is int) {
           return new NumberObject(Math.Abs((int)x.GetValue()), this.engine);
         } else {
-          // A float value makes this cast throw InvalidCastException, because an unboxed float
-          // cannot be cast straight to double; only int and double reach here without error.
-          return new NumberObject(Math.Abs((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Abs(Convert.ToDouble(x.GetValue())), this.engine);
         }
       }
       return this.engine.global.undefined;
@@ -107,7 +105,7 @@ namespace LordaNo.Scripting.Objects {
         if (x.GetValue() is int) {
           return new NumberObject(Math.Acos((int)x.GetValue()), this.engine);
         } else {
-          return new NumberObject(Math.Acos((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Acos(Convert.ToDouble(x.GetValue())), this.engine);
         }
       }
       return this.engine.global.undefined;
@@ -119,7 +117,7 @@ namespace LordaNo.Scripting.Objects {
         if (x.GetValue() is int) {
           return new NumberObject(Math.Asin((int)x.GetValue()), this.engine);
         } else {
-          return new NumberObject(Math.Asin((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Asin(Convert.ToDouble(x.GetValue())), this.engine);
         }
       }
       return this.engine.global.undefined;
@@ -131,7 +129,7 @@ namespace LordaNo.Scripting.Objects {
         if (x.GetValue() is int) {
           return new NumberObject(Math.Atan((int)x.GetValue()), this.engine);
         } else {
-          return new NumberObject(Math.Atan((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Atan(Convert.ToDouble(x.GetValue())), this.engine);
         }
       }
       return this.engine.global.undefined;
@@ -152,7 +150,7 @@ namespace LordaNo.Scripting.Objects {
           // An int already has no fraction, so the same object is returned rather than a copy.
           return x;
         } else {
-          return new NumberObject(Math.Ceiling((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Ceiling(Convert.ToDouble(x.GetValue())), this.engine);
         }
       }
       return this.engine.global.undefined;
@@ -164,7 +162,7 @@ namespace LordaNo.Scripting.Objects {
         if (x.GetValue() is int) {
           return new NumberObject(Math.Cos((int)x.GetValue()), this.engine);
         } else {
-          return new NumberObject(Math.Cos((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Cos(Convert.ToDouble(x.GetValue())), this.engine);
         }
       }
       return this.engine.global.undefined;
@@ -176,7 +174,7 @@ namespace LordaNo.Scripting.Objects {
         if (x.GetValue() is int) {
           return new NumberObject(Math.Exp((int)x.GetValue()), this.engine);
         } else {
-          return new NumberObject(Math.Exp((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Exp(Convert.ToDouble(x.GetValue())), this.engine);
         }
       }
       return this.engine.global.undefined;
@@ -188,7 +186,7 @@ namespace LordaNo.Scripting.Objects {
         if (x.GetValue() is int) {
           return x;
         } else {
-          return new NumberObject(Math.Floor((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Floor(Convert.ToDouble(x.GetValue())), this.engine);
         }
       }
       return this.engine.global.undefined;
@@ -200,7 +198,7 @@ namespace LordaNo.Scripting.Objects {
         if (x.GetValue() is int) {
           return new NumberObject(Math.Log((int)x.GetValue()), this.engine);
         } else {
-          return new NumberObject(Math.Log((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Log(Convert.ToDouble(x.GetValue())), this.engine);
         }
       }
       return this.engine.global.undefined;
@@ -222,7 +220,7 @@ namespace LordaNo.Scripting.Objects {
           // floor(3) keeps the int.
           return new NumberObject(Math.Floor(Convert.ToDouble(x.GetValue()) + 0.5), this.engine);
         } else {
-          return new NumberObject(Math.Floor((double)x.GetValue() + 0.5), this.engine);
+          return new NumberObject(Math.Floor(Convert.ToDouble(x.GetValue()) + 0.5), this.engine);
         }
       }
       return this.engine.global.undefined;
@@ -234,7 +232,7 @@ namespace LordaNo.Scripting.Objects {
         if (x.GetValue() is int) {
           return new NumberObject(Math.Sin((int)x.GetValue()), this.engine);
         } else {
-          return new NumberObject(Math.Sin((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Sin(Convert.ToDouble(x.GetValue())), this.engine);
         }
       }
       return this.engine.global.undefined;
@@ -246,7 +244,7 @@ namespace LordaNo.Scripting.Objects {
         if (x.GetValue() is int) {
           return new NumberObject(Math.Sqrt((int)x.GetValue()), this.engine);
         } else {
-          return new NumberObject(Math.Sqrt((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Sqrt(Convert.ToDouble(x.GetValue())), this.engine);
         }
       }
       return this.engine.global.undefined;
@@ -258,7 +256,7 @@ namespace LordaNo.Scripting.Objects {
         if (x.GetValue() is int) {
           return new NumberObject(Math.Tan((int)x.GetValue()), this.engine);
         } else {
-          return new NumberObject(Math.Tan((double)x.GetValue()), this.engine);
+          return new NumberObject(Math.Tan(Convert.ToDouble(x.GetValue())), this.engine);
         }
       }
       return this.engine.global.undefined;
