@@ -215,6 +215,7 @@ namespace Tests.Scripting
         [InlineData("var a = new Array(1, 2, 3, 4); var r = a.splice(1); alert(a.length); alert(r.length);", "1|3")]
         [InlineData("alert(isNaN(parseFloat('1.5'))); alert(isNaN(Infinity)); alert(isFinite(1.5)); alert(isFinite(Infinity));", "false|false|true|false")]
         [InlineData("alert(Math.abs(NaN)); alert(Math.floor(NaN)); alert(Math.round(NaN));", "NaN|NaN|NaN")]
+        [InlineData("alert(-16 >>> 2); alert(16 >>> 2); alert(-1 >>> 0);", "1073741820|4|4294967295")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Theory]

@@ -133,10 +133,10 @@ namespace LordaNo.Scripting.Objects {
             result = new NumberObject(Convert.ToInt32(GetValue()) >> Convert.ToInt32(A.GetValue()), this.engine);
             break;
           case ElementTypes.RightShiftUnsigned:
-            // Math.Abs of an arithmetic shift, so the result is always non-negative. For -8 >>> 1
-            // it gives 4. Math.Abs throws OverflowException for int.MinValue, and the catch turns
-            // that into NaN.
-            result = new NumberObject(Math.Abs(Convert.ToInt32(GetValue()) >> Convert.ToInt32(A.GetValue())), this.engine);
+            // The value is shifted as an unsigned 32-bit number, so -8 >>> 1 gives 2147483644. A
+            // result above int.MaxValue is held as a double.
+            uint Unsigned = (uint)Convert.ToInt32(GetValue()) >> Convert.ToInt32(A.GetValue());
+            result = new NumberObject(Unsigned > int.MaxValue ? (object)(double)Unsigned : (int)Unsigned, this.engine);
             break;
           case ElementTypes.CompareMoreThan:
             return new BooleanObject(Convert.ToDouble(GetValue()) > Convert.ToDouble(A.GetValue()), this.engine);
