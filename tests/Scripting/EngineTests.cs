@@ -216,6 +216,7 @@ namespace Tests.Scripting
         [InlineData("alert(isNaN(parseFloat('1.5'))); alert(isNaN(Infinity)); alert(isFinite(1.5)); alert(isFinite(Infinity));", "false|false|true|false")]
         [InlineData("alert(Math.abs(NaN)); alert(Math.floor(NaN)); alert(Math.round(NaN));", "NaN|NaN|NaN")]
         [InlineData("alert(-16 >>> 2); alert(16 >>> 2); alert(-1 >>> 0);", "1073741820|4|4294967295")]
+        [InlineData("var r = new RegExp('([a-z]+)-([0-9]+)'); r.exec('ab-12'); alert(RegExp['$1']); alert(RegExp['$2']);", "ab|12")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Theory]

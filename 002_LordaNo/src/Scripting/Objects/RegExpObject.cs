@@ -154,15 +154,15 @@ namespace LordaNo.Scripting.Objects
 		}
 
         /// <summary>
-        /// $n reads element n-1 of LastSearch, which is the whole match for $1, not the first
-        /// group. Before any exec, LastSearch is null, and reading its engine throws.
+        /// $n reads element n of LastSearch, the nth group; element 0 is the whole match. Before
+        /// any exec, LastSearch is null, and reading its engine throws.
         /// </summary>
         [Declared("$1")] public static ScriptObject String1
         {
         	get 
         	{
-        		if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() >= 1))
-        			return new StringObject(((ArrayObject)LastSearch).GetValue(0).ToString(), LastSearch.engine);
+        		if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() > 1))
+        			return new StringObject(((ArrayObject)LastSearch).GetValue(1).ToString(), LastSearch.engine);
         		return new StringObject(string.Empty, LastSearch.engine);
         	}
         }
@@ -171,8 +171,8 @@ namespace LordaNo.Scripting.Objects
         {
         	get 
         	{
-        		if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() >= 2))
-        			return new StringObject(((ArrayObject)LastSearch).GetValue(1).ToString(), LastSearch.engine);
+        		if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() > 2))
+        			return new StringObject(((ArrayObject)LastSearch).GetValue(2).ToString(), LastSearch.engine);
         		return new StringObject(string.Empty, LastSearch.engine);
         	}
         }
@@ -180,8 +180,8 @@ namespace LordaNo.Scripting.Objects
         {
         	get 
         	{
-        		if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() >= 3))
-        			return new StringObject(((ArrayObject)LastSearch).GetValue(2).ToString(), LastSearch.engine);
+        		if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() > 3))
+        			return new StringObject(((ArrayObject)LastSearch).GetValue(3).ToString(), LastSearch.engine);
         		return new StringObject(string.Empty, LastSearch.engine);
         	}
         }
@@ -189,8 +189,8 @@ namespace LordaNo.Scripting.Objects
 		{
 			get
 			{
-				if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() >= 4))
-					return new StringObject(((ArrayObject)LastSearch).GetValue(3).ToString(), LastSearch.engine);
+				if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() > 4))
+					return new StringObject(((ArrayObject)LastSearch).GetValue(4).ToString(), LastSearch.engine);
 				return new StringObject(string.Empty, LastSearch.engine);
 			}
 		}
@@ -198,8 +198,8 @@ namespace LordaNo.Scripting.Objects
 		{
 			get
 			{
-				if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() >= 5))
-					return new StringObject(((ArrayObject)LastSearch).GetValue(4).ToString(), LastSearch.engine);
+				if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() > 5))
+					return new StringObject(((ArrayObject)LastSearch).GetValue(5).ToString(), LastSearch.engine);
 				return new StringObject(string.Empty, LastSearch.engine);
 			}
 		}
@@ -207,8 +207,8 @@ namespace LordaNo.Scripting.Objects
 		{
 			get
 			{
-				if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() >= 6))
-					return new StringObject(((ArrayObject)LastSearch).GetValue(5).ToString(), LastSearch.engine);
+				if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() > 6))
+					return new StringObject(((ArrayObject)LastSearch).GetValue(6).ToString(), LastSearch.engine);
 				return new StringObject(string.Empty, LastSearch.engine);
 			}
 		}
@@ -216,8 +216,8 @@ namespace LordaNo.Scripting.Objects
 		{
 			get
 			{
-				if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() >= 7))
-					return new StringObject(((ArrayObject)LastSearch).GetValue(6).ToString(), LastSearch.engine);
+				if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() > 7))
+					return new StringObject(((ArrayObject)LastSearch).GetValue(7).ToString(), LastSearch.engine);
 				return new StringObject(string.Empty, LastSearch.engine);
 			}
 		}
@@ -225,8 +225,8 @@ namespace LordaNo.Scripting.Objects
 		{
 			get
 			{
-				if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() >= 8))
-					return new StringObject(((ArrayObject)LastSearch).GetValue(7).ToString(), LastSearch.engine);
+				if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() > 8))
+					return new StringObject(((ArrayObject)LastSearch).GetValue(8).ToString(), LastSearch.engine);
 				return new StringObject(string.Empty, LastSearch.engine);
 			}
 		}
@@ -234,8 +234,8 @@ namespace LordaNo.Scripting.Objects
 		{
 			get
 			{
-				if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() >= 9))
-					return new StringObject(((ArrayObject)LastSearch).GetValue(8).ToString(), LastSearch.engine);
+				if (LastSearch is ArrayObject && ((int)((ArrayObject)LastSearch).length.GetValue() > 9))
+					return new StringObject(((ArrayObject)LastSearch).GetValue(9).ToString(), LastSearch.engine);
 				return new StringObject(string.Empty, LastSearch.engine);
 			}
 		}
