@@ -86,14 +86,11 @@ namespace PeldeLia
 						{
 							Index2 = value.Length;
 						}
-						if (Index2 > -1)
+						if ((Index2 <= Index3)||(Index3 == -1))
 						{
-							if ((Index2 <= Index3)||(Index3 == -1))
-							{
-								AllowedFileTypes.Add(value.Substring(Index1 + 2, Index2 - Index1 - 2));
-								IndexA = Index2 + 1;
-								continue;
-							}
+							AllowedFileTypes.Add(value.Substring(Index1 + 2, Index2 - Index1 - 2));
+							IndexA = Index2 + 1;
+							continue;
 						}
 						IndexA = Index1 + 2;
 					}
