@@ -420,13 +420,13 @@ namespace MonoMac.CoreGraphics
 		{
 			Consume(FillMode.Alternate, (g, p) =>
 			{
-				var R = new Region();
-				R.MakeEmpty();
+				using (var R = new Region())
 				using (var It = new GraphicsPathIterator(p))
 				using (var Figure = new GraphicsPath())
 				{
 					bool Closed;
 					RectangleF Box;
+					R.MakeEmpty();
 					while (It.NextSubpath(Figure, out Closed) > 0)
 					{
 						if (UprightBox(Figure.PathPoints, out Box))
@@ -434,8 +434,8 @@ namespace MonoMac.CoreGraphics
 						else
 							R.Xor(Figure);
 					}
+					g.SetClip(R, CombineMode.Intersect);
 				}
-				g.SetClip(R, CombineMode.Intersect);
 			});
 		}
 
