@@ -38,14 +38,6 @@ namespace Tests
             return null;
         }
 
-        /// <summary>C and every control under it.</summary>
-        public static System.Collections.Generic.List<HCControl> Tree(HCControl C)
-        {
-            var All = new System.Collections.Generic.List<HCControl> { C };
-            for (int i = 0; i < C.Controls.Count; i++) All.AddRange(Tree(C.Controls[i]));
-            return All;
-        }
-
         /// <summary>The type names of those of Cs that are disposed and still called by the static language or interface-size event.</summary>
         public static System.Collections.Generic.List<string> DisposedStillCalled(System.Collections.Generic.List<HCControl> Cs)
         {

@@ -51,7 +51,7 @@ namespace Tests.Editor
             var M = PlayerTests.MakeMovie();
             var Ed = new PropertyEditor { Bounds = new HCRectangle(0, 0, 300, 2000) };
             var Old = new System.Collections.Generic.List<HCControl>();
-            foreach (var O in new object[] { M, M.Library["Red"], M[0][0][0][0], M[0][0][0] }) { Ed.SetObject(O, "Id"); Old.AddRange(TestHelpers.Tree(Ed)); }
+            foreach (var O in new object[] { M, M.Library["Red"], M[0][0][0][0], M[0][0][0] }) { Ed.SetObject(O, "Id"); TestHelpers.Find<HCControl>(Ed, X => { Old.Add(X); return false; }); }
             Ed.SetObject(null, null);
             Assert.Empty(TestHelpers.DisposedStillCalled(Old));
         }
@@ -62,7 +62,7 @@ namespace Tests.Editor
         {
             var Cs = new HCControl[] { new HCTab(), new HCButton(), new HCTextBox() };
             var All = new System.Collections.Generic.List<HCControl>();
-            foreach (var C in Cs) { All.AddRange(TestHelpers.Tree(C)); C.Dispose(); }
+            foreach (var C in Cs) { TestHelpers.Find<HCControl>(C, X => { All.Add(X); return false; }); C.Dispose(); }
             Assert.Empty(TestHelpers.DisposedStillCalled(All));
         }
 
