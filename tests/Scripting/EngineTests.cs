@@ -206,6 +206,7 @@ namespace Tests.Scripting
         public void UnicodeEscapeReadsFourHexDigits() => Assert.Equal("Caf\u00e9|4", Run("var s = 'Caf\\u00e9'; alert(s); alert(s.length);"));
 
         [Theory]
+        [InlineData("alert(Date.parse('2000-01-01T00:00:00Z'));", "946684800000")]
         [InlineData("try { throw new Error('bad'); } catch (e) { alert(e.message); }", "bad")]
         [InlineData("try { var x = nosuch; } catch (e) { alert(e.message.length > 0); }", "true")]
         [InlineData("alert('a' == null); alert('a' == 5);", "false|false")]

@@ -117,9 +117,8 @@ namespace LordaNo.Scripting.Objects
 			try
 			{
 				DateTime Local = DateTime.Parse(Evaluate.GetString(x)).ToUniversalTime();
-				// The epoch goes through ToUniversalTime just like the parsed value, so both sides
-				// of the subtraction are converted the same way.
-				DateTime Started = new DateTime(1970, 1, 1).ToUniversalTime();
+				// The epoch is UTC midnight, as in getTime; the parsed value is converted to UTC above.
+				DateTime Started = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 				TimeSpan Diff = Local - Started;
 				return new NumberObject(Diff.TotalMilliseconds, x.engine);
 			}
