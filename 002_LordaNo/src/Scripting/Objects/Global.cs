@@ -158,11 +158,15 @@ namespace LordaNo.Scripting.Objects {
                 }
             }
 
-            // Only the part before a '.' is parsed. Characters that are not valid digits in the
-            // radix are skipped rather than ending the parse, so "1x2" reads as 12 in base 10.
+            // Only the part before a '.' is parsed. A character that is not a valid digit in the
+            // radix ends the parse, so "1x2" reads as 1 in base 10; in radix 16 a leading "0x" is
+            // the prefix.
             int i = TheString.IndexOf('.');
             if (i >= 0) {
                 TheString = TheString.Substring(0, i);
+            }
+            if (Radix == 16 && TheString.StartsWith("0x", StringComparison.OrdinalIgnoreCase)) {
+                TheString = TheString.Substring(2);
             }
 
             int Total = 0;
@@ -196,6 +200,12 @@ namespace LordaNo.Scripting.Objects {
                         return new NumberObject(double.PositiveInfinity, engine);
                     }
                     Mult *= Radix;
+                }
+                else {
+                    // Reading from the right, what was read so far lies after the invalid
+                    // character and is dropped.
+                    Total = 0;
+                    Mult = 1;
                 }
             }
 
