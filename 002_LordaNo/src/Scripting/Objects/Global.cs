@@ -170,7 +170,7 @@ namespace LordaNo.Scripting.Objects {
             }
 
             int Total = 0;
-            int Mult = 1;
+            double Mult = 1;
             int Num = 0;
             // Reads digits from right to left with a growing place value. For "1f" in radix 16
             // that is 15*1 + 1*16 = 31.
@@ -188,10 +188,9 @@ namespace LordaNo.Scripting.Objects {
                 }
                 if (Num >= 0 && Num < Radix) {
                     try {
-                        // Only the addition is checked. On overflow the result is signed infinity
-                        // instead of a wrapped value, but Mult *= Radix below can still wrap
-                        // unchecked.
-                        Total = checked(Total + Mult * Num);
+                        // The place value is a double, so it cannot wrap; a sum beyond int range
+                        // fails the checked conversion and the result is signed infinity.
+                        Total = checked((int) (Total + Mult * Num));
                     } catch (Exception e) {
                         Tools.WriteLine(e);
                         if (Neg) {
