@@ -209,6 +209,7 @@ namespace Tests.Scripting
         [InlineData("alert(Date.parse('2000-01-01T00:00:00Z'));", "946684800000")]
         [InlineData("alert(parseInt('1x2')); alert(parseInt('0x1f', 16));", "1|31")]
         [InlineData("alert(parseInt('10000000000')); alert(parseInt('000000000001'));", "Infinity|1")]
+        [InlineData("alert(isNaN(parseInt('abc'))); alert(isNaN(parseInt('')));", "true|true")]
         [InlineData("try { throw new Error('bad'); } catch (e) { alert(e.message); }", "bad")]
         [InlineData("try { var x = nosuch; } catch (e) { alert(e.message.length > 0); }", "true")]
         [InlineData("alert('a' == null); alert('a' == 5);", "false|false")]

@@ -172,6 +172,7 @@ namespace LordaNo.Scripting.Objects {
             int Total = 0;
             double Mult = 1;
             int Num = 0;
+            bool Digits = false;
             // Reads digits from right to left with a growing place value. For "1f" in radix 16
             // that is 15*1 + 1*16 = 31.
             for (i = TheString.Length - 1; i >= 0; i--) {
@@ -199,13 +200,20 @@ namespace LordaNo.Scripting.Objects {
                         return new NumberObject(double.PositiveInfinity, engine);
                     }
                     Mult *= Radix;
+                    Digits = true;
                 }
                 else {
                     // Reading from the right, what was read so far lies after the invalid
                     // character and is dropped.
                     Total = 0;
                     Mult = 1;
+                    Digits = false;
                 }
+            }
+
+            // No digit before the first invalid character means the string is not a number.
+            if (!Digits) {
+                return engine.global.NaN;
             }
 
             if (Neg) {
