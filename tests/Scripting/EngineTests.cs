@@ -210,6 +210,7 @@ namespace Tests.Scripting
         [InlineData("alert(parseInt('1x2')); alert(parseInt('0x1f', 16));", "1|31")]
         [InlineData("alert(parseInt('10000000000')); alert(parseInt('000000000001'));", "Infinity|1")]
         [InlineData("alert(isNaN(parseInt('abc'))); alert(isNaN(parseInt('')));", "true|true")]
+        [InlineData("alert(encodeURIComponent('\\u20ac')); alert(encodeURI('\\ud83d\\ude00'));", "%E2%82%AC|%F0%9F%98%80")]
         [InlineData("try { throw new Error('bad'); } catch (e) { alert(e.message); }", "bad")]
         [InlineData("try { var x = nosuch; } catch (e) { alert(e.message.length > 0); }", "true")]
         [InlineData("alert('a' == null); alert('a' == 5);", "false|false")]

@@ -285,8 +285,8 @@ namespace LordaNo.Scripting.Objects {
             bool ok = false;
             int i;
 
-            // A character left out of every range below is percent-escaped; all others are copied
-            // unchanged. HexEscape only accepts characters up to 255 and throws beyond that.
+            // A character left out of every range below is percent-escaped, one above 255 as its
+            // UTF-8 bytes (a surrogate pair as one character); all others are copied unchanged.
             for (i = 0; i < URI.Length; i++) {
                 ok = true;
                 c = URI[i];
@@ -314,7 +314,13 @@ namespace LordaNo.Scripting.Objects {
                 if (c >= 'a' && c <= 'z') {
                     ok = false;
                 }
-                if (ok) {
+                if (ok && c > 255) {
+                    string Ch = char.IsSurrogatePair(URI, i) ? URI.Substring(i++, 2) : URI[i].ToString();
+                    foreach (byte b in System.Text.Encoding.UTF8.GetBytes(Ch)) {
+                        Back += Uri.HexEscape((char) b);
+                    }
+                }
+                else if (ok) {
                     Back += Uri.HexEscape(URI[i]);
                 }
                 else {
@@ -378,7 +384,13 @@ namespace LordaNo.Scripting.Objects {
                 if (c >= 'a' && c <= 'z') {
                     ok = false;
                 }
-                if (ok) {
+                if (ok && c > 255) {
+                    string Ch = char.IsSurrogatePair(URI, i) ? URI.Substring(i++, 2) : URI[i].ToString();
+                    foreach (byte b in System.Text.Encoding.UTF8.GetBytes(Ch)) {
+                        Back += Uri.HexEscape((char) b);
+                    }
+                }
+                else if (ok) {
                     Back += Uri.HexEscape(URI[i]);
                 }
                 else {
