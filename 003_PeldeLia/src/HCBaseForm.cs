@@ -267,7 +267,8 @@ namespace PeldeLia
 			}
 			set
 			{
-				this.StyleMask&=~NSWindowStyle.Resizable;
+				if (value) this.StyleMask|=NSWindowStyle.Resizable;
+				else this.StyleMask&=~NSWindowStyle.Resizable;
 			}
 		}
 		private RectangleF MyNewFrame=new RectangleF();

@@ -141,5 +141,15 @@ namespace Tests.Base
             Assert.True(L.ProcessCmdKey(new ShortcutKey(Keys.Up)));
             Assert.Equal(1, L.CurrentSelected);
         }
+
+        // Rule: a form made resizable through AllowResize can be maximized.
+        [Fact]
+        public void BaseForm_AllowResizeOn_CanMaximize()
+        {
+            var F = new HCBaseForm(false, false);
+            F.AllowResize = true;
+            F.SetMaximize(true);
+            Assert.True(F.IsMaximized);
+        }
     }
 }
