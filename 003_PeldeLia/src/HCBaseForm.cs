@@ -327,7 +327,8 @@ namespace PeldeLia
 		public void SetMaximize(bool Max)
 		{
 			Tools.WriteLine ("Zoom");
-			PerformZoom(CurrentAppDelegate);
+			if (IsMaximized!=Max)
+				PerformZoom(CurrentAppDelegate);
 
 		}
 		

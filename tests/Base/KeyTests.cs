@@ -151,5 +151,15 @@ namespace Tests.Base
             F.SetMaximize(true);
             Assert.True(F.IsMaximized);
         }
+
+        // Rule: SetMaximize(true) on a maximized form leaves it maximized.
+        [Fact]
+        public void BaseForm_MaximizedTwice_StaysMaximized()
+        {
+            var F = new HCBaseForm(true, false);
+            F.SetMaximize(true);
+            F.SetMaximize(true);
+            Assert.True(F.IsMaximized);
+        }
     }
 }
