@@ -129,13 +129,13 @@ namespace PeldeLia
             int H=0;
             if (MyControl!=null)
                 H=((IPopupControlList)MyControl).GetPreferredHeight(Width);
-            // The scroll range is measured at full width; the height is then measured again at the
-            // narrower width, which leaves the maximum based on the first height.
+            // The list is measured again at the width left beside the scroll bar, and the scroll
+            // range comes from that height, as a narrower list may wrap and grow taller.
             if ((MyControl!=null) && (H>Height))
             {
-                MyScroll.Maximum = H - Height;
                 MyScroll.Visible = true;
                 H = ((IPopupControlList)MyControl).GetPreferredHeight((Width - Tools.VScrollWidth));
+                MyScroll.Maximum = H - Height;
             }
             else
                 MyScroll.Visible = false;

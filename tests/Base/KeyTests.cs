@@ -142,6 +142,29 @@ namespace Tests.Base
             Assert.Equal(1, L.CurrentSelected);
         }
 
+        /// <summary>A list that wraps: 200 high at 100 or more wide, 300 high when narrower.</summary>
+        class WrappingList : HCControl, IPopupControlList
+        {
+            public int GetPreferredHeight(int NewWidth) { return NewWidth >= 100 ? 200 : 300; }
+            public HCRectangle GetSelectionBox() { return new HCRectangle(0, 0, 10, 10); }
+            public event VObject OnSelectionChanged { add { } remove { } }
+            public event VString OnSelect { add { } remove { } }
+        }
+
+        // Job: a popup list taller than its holder, which wraps taller beside the scroll bar, scrolled to the end shows its bottom.
+        [Fact]
+        public void PopupHolder_ListWrappingBesideScrollBar_ScrollsToItsBottom()
+        {
+            var H = new HCPopupControlHolder();
+            H.Bounds = new HCRectangle(0, 0, 100, 100);
+            var L = new WrappingList();
+            H.Control = L;
+            var S = (ScrollPlus)H.Controls[0];
+            S.Value = 1000;
+            Assert.Equal(300, L.Height);
+            Assert.Equal(H.Height - L.Height, L.Top);
+        }
+
         // Rule: a form made resizable through AllowResize can be maximized.
         [Fact]
         public void BaseForm_AllowResizeOn_CanMaximize()
