@@ -20,7 +20,7 @@ namespace PeldeLia
 		public HCColor BackColor = HCColors.Transparent;
 		public HCColor ForeColor = HCColors.Black;
 		private HCCursor MyCursor;
-		private bool MyVisible;
+		private bool MyVisible = true;
 
 		public BaseControl()
 		{
@@ -120,8 +120,7 @@ namespace PeldeLia
 			set
 			{
 				MyVisible = value;
-				// Hidden is kept opposite to MyVisible, but MyVisible starts false even though a
-				// new view is shown.
+				// Hidden is kept opposite to MyVisible; both start as a new view does, shown.
 				Hidden = !value;
 			}
 		}
