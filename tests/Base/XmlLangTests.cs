@@ -33,12 +33,13 @@ namespace Tests.Base
             }
         }
 
-        // Reader rules: entities, CDATA, bare/unquoted attributes, self-closing tags, and the first-character check.
+        // Reader rules: entities, CDATA, bare/unquoted and single-quoted attributes, self-closing tags, and the first-character check.
         [Theory]
         [InlineData("<a v=\"&#65;&apos;&gt;\" />", "v", "A'>")]
         [InlineData("<a v=\"&bogus; x &amp y\" />", "v", "&bogus; x &amp y")]
         [InlineData("<a v=\"p=q/r?s\" />", "v", "p=q/r?s")]
         [InlineData("<a><![CDATA[<b>&amp;</b>]]></a>", null, "<b>&amp;</b>")]
+        [InlineData("<a v='x \"y\"'>t</a>", "v", "x \"y\"")]
         public void Xml_ReaderRules(string Source, string Attribute, string Expected)
         {
             var Doc = new XmlDocument();

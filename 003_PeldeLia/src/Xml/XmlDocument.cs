@@ -136,6 +136,7 @@ namespace PeldeLia.Xml
                 HCStringBuilder Name = new HCStringBuilder();
                 HCStringBuilder Value = new HCStringBuilder();
                 XmlNode CurrentNode = null;
+                char Quote = '"';
 
                 if (Source.Length > 0 && Source[0] != '<')
                 {
@@ -302,15 +303,21 @@ namespace PeldeLia.Xml
                             break;
 
                         case '"':
+                        case '\'':
                             if (P == XMLPosition.InValue)
                             {
+                                Quote = C;
                                 P = XMLPosition.InValueQuote;
                             }
-                            else if (P == XMLPosition.InValueQuote)
+                            else if (P == XMLPosition.InValueQuote && C == Quote)
                             {
                                 AddAttribute(Name.ToString(), Value.ToString(), ref CurrentNode); Name.Length = 0;
                                 Value.Length = 0;
                                 P = XMLPosition.InName;
+                            }
+                            else if (P == XMLPosition.InValueQuote)
+                            {
+                                Value.Append(C);
                             }
                             else if (P == XMLPosition.Between || P == XMLPosition.Comment || P == XMLPosition.Block)
                             {
