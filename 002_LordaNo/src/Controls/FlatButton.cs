@@ -18,6 +18,12 @@ namespace LordaNo.Controls
 			// We want to be informed about language changes, so we can update the text.
 			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
 		}
+
+		public override void Dispose()
+		{
+			DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+			base.Dispose();
+		}
 		
 		// ** Events
 
@@ -47,8 +53,6 @@ namespace LordaNo.Controls
 		{
 			// Refresh the text and queue a new rendering of this control.
 			MyText.Refresh();
-			// The constructor subscribes to a static event with no matching unsubscribe, so the
-			// settings keep every button alive.
 			Invalidate();
 		}
 		
