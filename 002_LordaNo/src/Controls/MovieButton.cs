@@ -21,9 +21,16 @@ namespace LordaNo.Controls
 			Selectable = true;
 			Cursor = HCCursor.Hand;
 			// Tooltip text is re-resolved and the button repainted whenever the UI language
-			// changes; this handler is never removed, so it keeps the button alive as long as the
-			// settings event does.
-			DrarevexSettings.OnLanguageChanged += () => { MyHelp.Refresh(); Invalidate(); };
+			// changes; Dispose removes the handler.
+			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+		}
+
+		void HippoSettings_OnLanguageChanged() { MyHelp.Refresh(); Invalidate(); }
+
+		public override void Dispose()
+		{
+			DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+			base.Dispose();
 		}
 
 		public LangText Help
