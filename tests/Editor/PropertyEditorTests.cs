@@ -56,11 +56,11 @@ namespace Tests.Editor
             Assert.Empty(TestHelpers.DisposedStillCalled(Old));
         }
 
-        // Rule: a tab strip (as in the colour dialog), a button, a flat button, a player button and a text box, once disposed, are off the language and size events.
+        // Rule: a tab strip (as in the colour dialog), a button, a flat button, a player button, a text box and a timeline layer row, once disposed, are off the language and size events.
         [Fact]
         public void DisposedTabButtonAndTextBoxLeaveStaticEvents()
         {
-            var Cs = new HCControl[] { new HCTab(), new HCButton(), new FlatButton(), new MovieButton(), new HCTextBox() };
+            var Cs = new HCControl[] { new HCTab(), new HCButton(), new FlatButton(), new MovieButton(), new HCTextBox(), new DalraNia.Controls.TimelineLayer(PlayerTests.MakeMovie()) };
             var All = new System.Collections.Generic.List<HCControl>();
             foreach (var C in Cs) { TestHelpers.Find<HCControl>(C, X => { All.Add(X); return false; }); C.Dispose(); }
             Assert.Empty(TestHelpers.DisposedStillCalled(All));

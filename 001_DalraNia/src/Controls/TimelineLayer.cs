@@ -361,6 +361,7 @@ namespace DalraNia.Controls
         public override void Dispose()
         {
             GlobalChange.OnValueChanged -= GlobalChange_OnValueChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
             MyMenuButton.Click -= MyMenuButton_Click;
 
             base.Dispose();
