@@ -8,6 +8,7 @@ using LordaNo.Utilities;
 using LordaNo.VectorDrawing;
 using PeldeLia;
 using PeldeLia.Languages;
+using PeldeLia.Utilities;
 using Xunit;
 
 namespace Tests.Model
@@ -233,6 +234,20 @@ namespace Tests.Model
             M2.Clear();
             M2.LoadLibrary(null, Save(M, "option.hani"));
             Assert.Equal(10, ((InputCheckbox)M2.Library[Name]).Padding);
+        }
+
+        // Save then Open: a toggle button whose icon symbol is set to the star (the plain button default) comes back with the star, not the toggle default.
+        [Fact]
+        public void SaveThenOpen_ToggleWithStarSymbol_KeepsIt()
+        {
+            var M = new Movie();
+            M.Clear();
+            string Name;
+            M.Library.AddToggleButton("Go", out Name).IconSymbol = Symbols.Star;
+            var M2 = new Movie();
+            M2.Clear();
+            M2.LoadLibrary(null, Save(M, "toggle.hani"));
+            Assert.Equal(Symbols.Star, ((Button)M2.Library[Name]).IconSymbol);
         }
 
         // Library > Duplicate of an imported image, then Save and Open: the copy keeps its source file, so it can still be reloaded.

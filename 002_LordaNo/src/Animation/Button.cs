@@ -1980,7 +1980,7 @@ namespace LordaNo.Animation
             if(MyExportHeight != 100) B.Append(" exportheight=\"" + MyExportHeight + "\"");
             if(MyIconType != IconTypes.None) B.Append(" icontype=\"" + MyIconType.ToString() + "\"");
             if(MyIconAlign != IconAligns.Left) B.Append(" iconalign=\"" + MyIconAlign.ToString() + "\"");
-            if(MyIconSymbol != Symbols.Star) B.Append(" iconsymbol=\"" + MyIconSymbol.ToString() + "\"");
+            if(MyIconSymbol != (MyToggle ? Symbols.RoundClose : Symbols.Star)) B.Append(" iconsymbol=\"" + MyIconSymbol.ToString() + "\"");
             if(MyPressIconSymbol != Symbols.Up) B.Append(" pressiconsymbol=\"" + MyPressIconSymbol.ToString() + "\"");
             if(!String.IsNullOrEmpty(IconImage)) B.Append(" iconimage=\"" + MyIconImage.AttEncode() + "\""); 
             if(!String.IsNullOrEmpty(PressIconImage)) B.Append(" pressiconimage=\"" + MyPressIconImage.AttEncode() + "\"");    
