@@ -294,6 +294,15 @@ namespace Tests.Exporters
             Assert.True(File.Exists(Path.Combine(Dir, "Video_intro.final_Play.png")));
         }
 
+        // Job: an image saved through the image saver in JPEG mode is written as a JPEG file, and the saver says "jpg".
+        [Fact]
+        public void ImageSaver_JpegMode_WritesJpeg()
+        {
+            Directory.CreateDirectory(Dir);
+            Assert.Equal("jpg", LordaNo.Utilities.ImageCompress.SaveHCImage(new HCImage(8, 8), Dir + "/pic.jpg", ImageExport.ImageExportJPEG, false));
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(Path.Combine(Dir, "pic.jpg")).Take(2).ToArray());
+        }
+
         // Rule: the widget needs an app id of letters, digits, '.' and '-' with at least one dot.
         [Theory]
         [InlineData("")]

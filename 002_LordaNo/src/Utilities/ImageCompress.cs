@@ -119,9 +119,14 @@ namespace LordaNo.Utilities
                     else C.SavePNG(Filename, 24);
                     
                     break;
+                    case ImageExport.ImageExportJPEG:
+                    Filename = Filename.Replace(".png", ".jpg");
+                    NewFileFormat = "jpg";
+                    C.SaveJPEG(Filename, .85f);
+                    break;
             }
-            // Returns "jpg" only when JPEG was chosen in automatic mode; every other path reports
-            // "png".
+            // Returns "jpg" for the JPEG mode and when JPEG was chosen in automatic mode; every
+            // other path reports "png".
             return NewFileFormat;
         }
         /// <summary>
