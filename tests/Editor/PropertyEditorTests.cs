@@ -66,6 +66,19 @@ namespace Tests.Editor
             Assert.Empty(TestHelpers.DisposedStillCalled(All));
         }
 
+        // Job: a key typed in the box of an empty script (one emptied before) writes a script back onto the object.
+        [Fact]
+        public void TypingInEmptyScriptBoxWritesScript()
+        {
+            var M = PlayerTests.MakeMovie();
+            M.General = new Script("");
+            var Ed = new PropertyEditor { Bounds = new HCRectangle(0, 0, 300, 2000) };
+            Ed.SetObject(M, "Movie");
+            var Row = TestHelpers.Find<PropertyScript>(Ed, R => R.Name.Value == "~General");
+            TestHelpers.Find<HCTextBox>(Row).OnKeyPress(new HCKeyEvent('x'));
+            Assert.Equal("x", M.General.Value);
+        }
+
         // Rule: stepping back from a choice row with nothing selected wraps to the last choice.
         [Fact]
         public void ChoicePreviousWithNothingSelectedWrapsToLast()

@@ -180,14 +180,15 @@ namespace LordaNo.Controls
 			{
 				// Null is shown as empty text and handled as plain Text.
 				if (value == null) {value = String.Empty;}
+				// The parse type follows the value even when the text is unchanged, so an empty
+				// script on an empty box is still written back as a script.
+				if (value is Script) {MyTextBox.ParseType = TextBoxParseTypes.Script;}
+				else if (value is CSS) {MyTextBox.ParseType = TextBoxParseTypes.CSS;}
+				else if (value is HTMLSource) {MyTextBox.ParseType = TextBoxParseTypes.HTML;}
+				else if (value is XMLSource) {MyTextBox.ParseType = TextBoxParseTypes.XML;}
+				else {MyTextBox.ParseType = TextBoxParseTypes.None;}
 				if (MyTextBox.Text != value.ToString())
 				{
-					if (value is Script) {MyTextBox.ParseType = TextBoxParseTypes.Script;}
-					else if (value is CSS) {MyTextBox.ParseType = TextBoxParseTypes.CSS;}
-					else if (value is HTMLSource) {MyTextBox.ParseType = TextBoxParseTypes.HTML;}
-					else if (value is XMLSource) {MyTextBox.ParseType = TextBoxParseTypes.XML;}
-					else {MyTextBox.ParseType = TextBoxParseTypes.None;}
-
 					// The handler is detached while loading, so setting the value from code does
 					// not write it back onto Owner.
 					MyTextBox.TextChanged -= new VObject(MyTextBox_TextChanged);
