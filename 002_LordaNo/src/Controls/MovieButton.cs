@@ -22,14 +22,14 @@ namespace LordaNo.Controls
 			Cursor = HCCursor.Hand;
 			// Tooltip text is re-resolved and the button repainted whenever the UI language
 			// changes; Dispose removes the handler.
-			DrarevexSettings.OnLanguageChanged += HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged += DrarevexSettings_OnLanguageChanged;
 		}
 
-		void HippoSettings_OnLanguageChanged() { MyHelp.Refresh(); Invalidate(); }
+		void DrarevexSettings_OnLanguageChanged() { MyHelp.Refresh(); Invalidate(); }
 
 		public override void Dispose()
 		{
-			DrarevexSettings.OnLanguageChanged -= HippoSettings_OnLanguageChanged;
+			DrarevexSettings.OnLanguageChanged -= DrarevexSettings_OnLanguageChanged;
 			base.Dispose();
 		}
 
