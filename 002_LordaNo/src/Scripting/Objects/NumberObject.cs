@@ -118,8 +118,8 @@ namespace LordaNo.Scripting.Objects {
       try {
         switch (E) {
           case ElementTypes.Modulus:
-            if (GetValue() is int) {
-              // Integer modulus when this value is an int; a zero divisor throws
+            if (GetValue() is int && A.GetValue() is int) {
+              // Integer modulus when both values are ints; a zero divisor throws
               // DivideByZeroException and the catch below returns NaN.
               result = new NumberObject((int)GetValue() % Convert.ToInt32(A.GetValue()), this.engine);
             } else {
