@@ -223,6 +223,7 @@ namespace Tests.Scripting
         [InlineData("alert(-16 >>> 2); alert(16 >>> 2); alert(-1 >>> 0);", "1073741820|4|4294967295")]
         [InlineData("var r = new RegExp('([a-z]+)-([0-9]+)'); r.exec('ab-12'); alert(RegExp['$1']); alert(RegExp['$2']);", "ab|12")]
         [InlineData("alert(7 % 2.5);", "2")]
+        [InlineData("alert(1 == 'abc');", "false")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Theory]

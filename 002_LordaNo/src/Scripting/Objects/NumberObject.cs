@@ -275,7 +275,7 @@ namespace LordaNo.Scripting.Objects {
         }
       } catch (Exception Error) {
         Core.Tools.WriteLine(Error);
-        base.Operate(E, A);
+        result = base.Operate(E, A);
       }
       return result;
     }
