@@ -31,7 +31,11 @@ namespace Tests.Scripting
         {
             var E = Make();
             Assert.True(E.AddScript(Script, "Test"));
-            E.Run(false);
+            // The run has a thread of its own, so a script caught in an endless loop inside the
+            // engine ends as "hang" after 20 s instead of holding up the whole test run.
+            var T = new Thread(() => E.Run(false));
+            T.Start();
+            if (!T.Join(20000)) { T.Abort(); return "hang"; }
             return string.Join("|", Out);
         }
 
@@ -224,6 +228,7 @@ namespace Tests.Scripting
         [InlineData("var r = new RegExp('([a-z]+)-([0-9]+)'); r.exec('ab-12'); alert(RegExp['$1']); alert(RegExp['$2']);", "ab|12")]
         [InlineData("alert(7 % 2.5);", "2")]
         [InlineData("alert(1 == 'abc');", "false")]
+        [InlineData("alert('abc'.split('').length);", "3")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Theory]

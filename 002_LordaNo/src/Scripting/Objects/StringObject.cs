@@ -463,6 +463,12 @@ namespace LordaNo.Scripting.Objects
 				do
 				{
 					next=t.IndexOf(match,last);
+					// An empty separator is taken one character on, so the string splits into
+					// its characters.
+					if(match.Length==0&&next<t.Length)
+					{
+						next++;
+					}
 					if(next<0)
 					{
 						next=t.Length;
