@@ -229,6 +229,7 @@ namespace Tests.Scripting
         [InlineData("alert(7 % 2.5);", "2")]
         [InlineData("alert(1 == 'abc');", "false")]
         [InlineData("alert('abc'.split('').length);", "3")]
+        [InlineData("alert('abc'.replace('', 'X'));", "Xabc")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Theory]

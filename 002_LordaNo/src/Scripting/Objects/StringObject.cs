@@ -276,6 +276,13 @@ namespace LordaNo.Scripting.Objects
 							o+=ReplaceValue.ToString();
 						}
 						last=next+match.Length;
+						// An empty search value is replaced once, at the start, as in JavaScript;
+						// the position would never move on from it.
+						if(match.Length==0)
+						{
+							o+=t.Substring(last);
+							break;
+						}
 					}
 				}while(last<t.Length);
 				return new StringObject(o,engine);
