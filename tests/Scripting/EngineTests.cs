@@ -230,6 +230,7 @@ namespace Tests.Scripting
         [InlineData("alert(1 == 'abc');", "false")]
         [InlineData("alert('abc'.split('').length);", "3")]
         [InlineData("alert('abc'.replace('', 'X'));", "Xabc")]
+        [InlineData("var r = new RegExp(','); var a = 'abc'.split(r); alert(r.global);", "false")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Theory]

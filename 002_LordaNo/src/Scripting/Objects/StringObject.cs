@@ -434,6 +434,7 @@ namespace LordaNo.Scripting.Objects
 						aO.push(match);
 					}
 				}while(match.className=="Array");
+				RO.GlobalValue=end;
 				int l=Evaluate.GetInt(aO.length);
 				if(l==0)
 				{
@@ -459,7 +460,6 @@ namespace LordaNo.Scripting.Objects
 						o.push(new StringObject(t.Substring(last),engine));
 						i++;
 					}
-					RO.GlobalValue=end;
 				}
 			}
 			else
