@@ -231,6 +231,7 @@ namespace Tests.Scripting
         [InlineData("alert('abc'.split('').length);", "3")]
         [InlineData("alert('abc'.replace('', 'X'));", "Xabc")]
         [InlineData("var r = new RegExp(','); var a = 'abc'.split(r); alert(r.global);", "false")]
+        [InlineData("alert(5 % 0);", "NaN")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Theory]

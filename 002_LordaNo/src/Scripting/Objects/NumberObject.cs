@@ -118,9 +118,9 @@ namespace LordaNo.Scripting.Objects {
       try {
         switch (E) {
           case ElementTypes.Modulus:
-            if (GetValue() is int && A.GetValue() is int) {
-              // Integer modulus when both values are ints; a zero divisor throws
-              // DivideByZeroException and the catch below returns NaN.
+            if (GetValue() is int && A.GetValue() is int && (int)A.GetValue() != 0) {
+              // Integer modulus when both values are ints; a zero divisor takes the double
+              // modulus below, which gives NaN.
               result = new NumberObject((int)GetValue() % Convert.ToInt32(A.GetValue()), this.engine);
             } else {
               result = new NumberObject(Convert.ToDouble(GetValue()) % Convert.ToDouble(A.GetValue()), this.engine);
