@@ -232,6 +232,7 @@ namespace Tests.Scripting
         [InlineData("alert('abc'.replace('', 'X'));", "Xabc")]
         [InlineData("var r = new RegExp(','); var a = 'abc'.split(r); alert(r.global);", "false")]
         [InlineData("alert(5 % 0);", "NaN")]
+        [InlineData("var a = 'abc'.split(new RegExp(',')); alert(a.length); alert(a[0]);", "1|abc")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Theory]

@@ -438,9 +438,11 @@ namespace LordaNo.Scripting.Objects
 				int l=Evaluate.GetInt(aO.length);
 				if(l==0)
 				{
-					// With no separator match the string itself is returned, not a one-element
-					// array.
-					return this;
+					// With no separator match the whole string is the one item.
+					if(m!=0)
+					{
+						o.push(new StringObject(t,engine));
+					}
 				}
 				else
 				{
