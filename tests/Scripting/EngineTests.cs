@@ -233,6 +233,7 @@ namespace Tests.Scripting
         [InlineData("var r = new RegExp(','); var a = 'abc'.split(r); alert(r.global);", "false")]
         [InlineData("alert(5 % 0);", "NaN")]
         [InlineData("var a = 'abc'.split(new RegExp(',')); alert(a.length); alert(a[0]);", "1|abc")]
+        [InlineData("var r = new RegExp('x*', 'g'); alert('abc'.replace(r, '-')); alert('abc'.match(r).length); alert('a b'.split(new RegExp('\\\\s*')).join('/'));", "-a-b-c-|4|a/b")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Theory]

@@ -143,6 +143,11 @@ namespace LordaNo.Scripting.Objects
 					if(o.className=="Array")
 					{
 						aO.push(o);
+						// exec leaves lastIndex on an empty match, so it is moved on by one.
+						if(Evaluate.GetInt(o.getSubValue("index",null))==Evaluate.GetInt(RO.lastIndex))
+						{
+							RO.lastIndex=new NumberObject(Evaluate.GetInt(RO.lastIndex)+1,engine);
+						}
 					}
 				}while(o.className=="Array");
 				return aO;
@@ -171,6 +176,11 @@ namespace LordaNo.Scripting.Objects
 						if(match.className=="Array")
 						{
 							aO.push(match);
+							// exec leaves lastIndex on an empty match, so it is moved on by one.
+							if(Evaluate.GetInt(match.getSubValue("index",null))==Evaluate.GetInt(RO.lastIndex))
+							{
+								RO.lastIndex=new NumberObject(Evaluate.GetInt(RO.lastIndex)+1,engine);
+							}
 						}
 					}while(match.className=="Array");
 					int m=Evaluate.GetInt(aO.length);
@@ -426,12 +436,26 @@ namespace LordaNo.Scripting.Objects
 				ArrayObject aO=new ArrayObject(engine);
 				RO.lastIndex=new NumberObject(0,engine);
 				ScriptObject match;
+				int start=0;
 				do
 				{
 					match=RO.exec(this);
 					if(match.className=="Array")
 					{
+						int index=Evaluate.GetInt(match.getSubValue("index",null));
+						// exec leaves lastIndex on an empty match, so it is moved on by one. As in
+						// JavaScript, an empty match at the start of a piece or at the end of the
+						// string does not split.
+						if(index==Evaluate.GetInt(RO.lastIndex))
+						{
+							RO.lastIndex=new NumberObject(index+1,engine);
+							if(index==start||index==t.Length)
+							{
+								continue;
+							}
+						}
 						aO.push(match);
+						start=Evaluate.GetInt(match.getSubValue("lastIndex",null));
 					}
 				}while(match.className=="Array");
 				RO.GlobalValue=end;
