@@ -200,15 +200,17 @@ namespace LordaNo.Scripting.Objects
 							o+=t.Substring(last,Evaluate.GetInt(((ArrayObject)aO.GetValue(m)).getSubValue("index",null))-last);
 							if(ReplaceValue.className=="Function")
 							{
-								// Function arguments are all match arrays, then the match index,
-								// then the whole string, so the length is the match count plus 2.
-								ScriptObject[] sO=new ScriptObject[2+l];
-								for(int p=0;p<Evaluate.GetInt(aO.length);p++)
+								// Function arguments are this match and its groups, then the match
+								// index, then the whole string.
+								ArrayObject mA=(ArrayObject)aO.GetValue(m);
+								int g=Evaluate.GetInt(mA.length);
+								ScriptObject[] sO=new ScriptObject[2+g];
+								for(int p=0;p<g;p++)
 								{
-									sO[p]=aO.GetValue(p);
+									sO[p]=mA.GetValue(p);
 								}
-								sO[l]=((ArrayObject)aO.GetValue(m)).getSubValue("index",null);
-								sO[l+1]=this;
+								sO[g]=mA.getSubValue("index",null);
+								sO[g+1]=this;
 								o+=((FunctionObject)ReplaceValue).apply(null,sO).ToString();
 							}
 							else
