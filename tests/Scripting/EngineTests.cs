@@ -246,6 +246,15 @@ namespace Tests.Scripting
         public void Precedence(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Fact]
+        public void NegativeScriptTimeoutTurnsTheTimeoutOff()
+        {
+            PeldeLia.SoftwareSettings.SetInteger("ScriptTimeout", -1);
+            Evaluate.UpdateTimeout();
+            try { Assert.Equal("ran", Run("alert('ran');")); }
+            finally { PeldeLia.SoftwareSettings.SetString("ScriptTimeout", null); Evaluate.UpdateTimeout(); }
+        }
+
+        [Fact]
         public void ForHeaderWithAnIncrementHasThreeParts()
         {
             var Root = new Block(null, Make(), null, -1);

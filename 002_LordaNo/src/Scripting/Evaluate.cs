@@ -77,11 +77,11 @@ namespace LordaNo.Scripting
         private static DateTime FreezeTime;
         /// <summary>
         /// Records when a pause began, for example while the host waits on the user. It only has an
-        /// effect while an evaluation is running and the timeout is non-zero.
+        /// effect while an evaluation is running and the timeout is above zero.
         /// </summary>
         public static void StartFreeze()
         {
-            if (Evaluating != 0 && MyTimeout != 0)
+            if (Evaluating != 0 && MyTimeout > 0)
             {
                 FreezeTime = DateTime.Now;
             }
@@ -94,7 +94,7 @@ namespace LordaNo.Scripting
         /// </summary>
         public static void EndFreeze()
         {
-            if (Evaluating != 0 && MyTimeout != 0)
+            if (Evaluating != 0 && MyTimeout > 0)
             {
                 TimeSpan TS = FreezeTime - StartEvaluate;
                 double seconds = TS.TotalSeconds;
@@ -111,11 +111,11 @@ namespace LordaNo.Scripting
         /// <summary>
         /// Throws the localized script-timeout error once more than MyTimeout seconds have passed
         /// since StartEvaluate. Nothing is checked while no evaluation is running or when the
-        /// timeout is zero.
+        /// timeout is zero or less.
         /// </summary>
         private static void CheckTimeout(Engine engine)
         {
-            if (Evaluating != 0 && MyTimeout != 0)
+            if (Evaluating != 0 && MyTimeout > 0)
             {
                 if ((DateTime.Now - StartEvaluate).TotalSeconds > MyTimeout)
                 {
