@@ -159,9 +159,8 @@ namespace LordaNo.Scripting.Objects {
             break;
           case ElementTypes.CompareLogicalAnd:
             if (GetValue() is int && A.GetValue() is int) {
-              // For two ints, only values greater than zero count as true, so a negative int is
-              // treated as false.
-              if ((int)GetValue() > 0 && (int)A.GetValue() > 0) {
+              // For two ints, any value but zero counts as true, as in JavaScript.
+              if ((int)GetValue() != 0 && (int)A.GetValue() != 0) {
                 return new BooleanObject(true, this.engine);
               } else {
                 return new BooleanObject(false, this.engine);
@@ -172,7 +171,7 @@ namespace LordaNo.Scripting.Objects {
             break;
           case ElementTypes.CompareLogicalOr:
             if (GetValue() is int && A.GetValue() is int) {
-              if ((int)GetValue() > 0 || (int)A.GetValue() > 0) {
+              if ((int)GetValue() != 0 || (int)A.GetValue() != 0) {
                 return new BooleanObject(true, this.engine);
               } else {
                 return new BooleanObject(false, this.engine);
