@@ -236,6 +236,7 @@ namespace Tests.Scripting
         [InlineData("var r = new RegExp('x*', 'g'); alert('abc'.replace(r, '-')); alert('abc'.match(r).length); alert('a b'.split(new RegExp('\\\\s*')).join('/'));", "-a-b-c-|4|a/b")]
         [InlineData("function f(m, g, i) { return '<' + m + g + i + '>'; } alert('a1b2'.replace(new RegExp('[a-z]([0-9])', 'g'), f));", "<a110><b222>")]
         [InlineData("alert(-1 && 1); alert(-1 || 0);", "true|true")]
+        [InlineData("alert(Number('42') + 1); alert(Number('abc')); alert(Number(''));", "43|NaN|0")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Theory]

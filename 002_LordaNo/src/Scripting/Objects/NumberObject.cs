@@ -13,20 +13,30 @@ namespace LordaNo.Scripting.Objects {
     }
 
     /// <summary>
-    /// Any other CLR type, such as long or decimal, is stored as 0 instead of being rejected.
+    /// A long is kept as an int when it fits and as a double when not. Any other value, such as a
+    /// decimal, true or the string "42", is converted to a double; one that does not convert, such
+    /// as "abc", gives NaN.
     /// </summary>
     public NumberObject(object NewVal, Engine NewEngine) : base("Number", NewEngine) {
-      if (NewVal is int || NewVal is float || NewVal is double) {
+      if (NewVal is long && (long)NewVal >= int.MinValue && (long)NewVal <= int.MaxValue) {
+        SetValue((int)(long)NewVal);
+      } else if (NewVal is int || NewVal is float || NewVal is double) {
         SetValue(NewVal);
       } else {
-        SetValue(0);
+        try {
+          SetValue(Convert.ToDouble(NewVal, System.Globalization.CultureInfo.InvariantCulture));
+        } catch (Exception) {
+          SetValue(double.NaN);
+        }
       }
     }
 
     [Declared(DeclaredTypes.Constructor)]
     public static ScriptObject Number(RunBlock RB, ScriptObject NewValue) {
-      // Passes the argument's raw value on, so a non-numeric argument such as a string becomes 0.
-      return new NumberObject(NewValue.GetValue(), RB.engine);
+      // Passes the argument's raw value on to be converted; a blank string gives 0, as in
+      // JavaScript.
+      object Value = NewValue.GetValue();
+      return new NumberObject(Value is string && ((string)Value).Trim().Length == 0 ? 0 : Value, RB.engine);
     }
 
     [Declared]
