@@ -237,6 +237,7 @@ namespace Tests.Scripting
         [InlineData("function f(m, g, i) { return '<' + m + g + i + '>'; } alert('a1b2'.replace(new RegExp('[a-z]([0-9])', 'g'), f));", "<a110><b222>")]
         [InlineData("alert(-1 && 1); alert(-1 || 0);", "true|true")]
         [InlineData("alert(Number('42') + 1); alert(Number('abc')); alert(Number(''));", "43|NaN|0")]
+        [InlineData("var m = -2147483647 - 1; var a = 2147483647; a++; alert(2147483647 + 1); alert(65536 * 65536); alert(m - 1); alert(-m); alert(m % -1); alert(a);", "2147483648|4294967296|-2147483649|2147483648|0|2147483648")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
         [Theory]

@@ -129,9 +129,9 @@ namespace LordaNo.Scripting.Objects {
         switch (E) {
           case ElementTypes.Modulus:
             if (GetValue() is int && A.GetValue() is int && (int)A.GetValue() != 0) {
-              // Integer modulus when both values are ints; a zero divisor takes the double
-              // modulus below, which gives NaN.
-              result = new NumberObject((int)GetValue() % Convert.ToInt32(A.GetValue()), this.engine);
+              // Integer modulus when both values are ints, taken in long so int.MinValue % -1
+              // does not overflow; a zero divisor takes the double modulus below, which gives NaN.
+              result = new NumberObject((long)(int)GetValue() % Convert.ToInt32(A.GetValue()), this.engine);
             } else {
               result = new NumberObject(Convert.ToDouble(GetValue()) % Convert.ToDouble(A.GetValue()), this.engine);
             }
@@ -217,14 +217,14 @@ namespace LordaNo.Scripting.Objects {
             switch (E) {
               case ElementTypes.PreIncrement:
                 if (GetValue() is int) {
-                  result = new NumberObject((int)GetValue() + 1, this.engine);
+                  result = new NumberObject((long)(int)GetValue() + 1, this.engine);
                 } else {
                   result = new NumberObject(Convert.ToDouble(GetValue()) + 1, this.engine);
                 }
                 break;
               case ElementTypes.PreDecrement:
                 if (GetValue() is int) {
-                  result = new NumberObject((int)GetValue() - 1, this.engine);
+                  result = new NumberObject((long)(int)GetValue() - 1, this.engine);
                 } else {
                   result = new NumberObject(Convert.ToDouble(GetValue()) - 1, this.engine);
                 }
@@ -236,16 +236,16 @@ namespace LordaNo.Scripting.Objects {
                   result = new StringObject(this.ToString() + A.ToString(), engine);
                 } else
                   if (GetValue() is int && A.GetValue() is int) {
-                    // Int plus int can overflow and wrap silently, because the project's checked
-                    // setting governs that and no checked context is used here.
-                    result = new NumberObject((int)GetValue() + Convert.ToInt32(A.GetValue()), this.engine);
+                    // Int arithmetic is done in long, and the constructor keeps a result that
+                    // leaves the int range as a double, so it does not wrap.
+                    result = new NumberObject((long)(int)GetValue() + Convert.ToInt32(A.GetValue()), this.engine);
                   } else {
                     result = new NumberObject(Convert.ToDouble(GetValue()) + Convert.ToDouble(A.GetValue()), this.engine);
                   }
                 break;
               case ElementTypes.Times:
                 if (GetValue() is int && A.GetValue() is int) {
-                  result = new NumberObject((int)GetValue() * Convert.ToInt32(A.GetValue()), this.engine);
+                  result = new NumberObject((long)(int)GetValue() * Convert.ToInt32(A.GetValue()), this.engine);
                 } else {
                   result = new NumberObject(Convert.ToDouble(GetValue()) * Convert.ToDouble(A.GetValue()), this.engine);
                 }
@@ -254,13 +254,13 @@ namespace LordaNo.Scripting.Objects {
                 // A null operand means unary minus.
                 if (A == null) {
                   if (GetValue() is int) {
-                    result = new NumberObject(-(int)GetValue(), this.engine);
+                    result = new NumberObject(-(long)(int)GetValue(), this.engine);
                   } else {
                     result = new NumberObject(-Convert.ToDouble(GetValue()), this.engine);
                   }
                 } else
                   if (GetValue() is int && A.GetValue() is int) {
-                    result = new NumberObject((int)GetValue() - Convert.ToInt32(A.GetValue()), this.engine);
+                    result = new NumberObject((long)(int)GetValue() - Convert.ToInt32(A.GetValue()), this.engine);
                   } else if (GetValue() is int || GetValue() is float || GetValue() is double) {
                     if (A.GetValue() is int || A.GetValue() is float || A.GetValue() is double) {
                       result = new NumberObject(Convert.ToDouble(GetValue()) - Convert.ToDouble(A.GetValue()), this.engine);
