@@ -1121,7 +1121,7 @@ namespace PeldeLia
 			MyCanvas.TranslateCTM(0, (float)F.Size);
 			SetFont(F);
 			// Clip mode paints nothing. It adds the glyph outlines to the current clip, so later
-			// drawing shows only inside the text.
+			// drawing shows only inside the text (for Intersect and Replace).
 			MyCanvas.SetTextDrawingMode(CGTextDrawingMode.Clip);
 			
 			ushort[] Glyphs = new ushort[Text.Length];
@@ -1131,7 +1131,29 @@ namespace PeldeLia
 				// Text.Length.
 				Glyphs[i] = (ushort)HCConvert.GetGlyph(Text[i]);
 			}
-			MyCanvas.ShowGlyphsAtPoint(X, Y, Glyphs, Glyphs.Length);
+			if (ClipType == GraphicsClipTypes.Exclude)
+			{
+				// A text clip mode can only narrow the clip, so the glyph outlines are laid out
+				// one after another and cut from the clip bounds with even-odd, as ClipPath does.
+				var Font = new CTFont(F.Name, (float)F.Size);
+				var Advances = new System.Drawing.SizeF[Glyphs.Length];
+				Font.GetAdvancesForGlyphs(CTFontOrientation.Default, Glyphs, Advances, Glyphs.Length);
+				MyCanvas.AddRect(ClipBounds.ToWinRectangleF());
+				for (int i = 0; i < Glyphs.Length; i++)
+				{
+					var Place = new CGAffineTransform(1, 0, 0, -1, X, Y);
+					var Outline = Font.GetPathForGlyph(Glyphs[i], ref Place);
+					if (Outline != null)
+						MyCanvas.AddPath(Outline);
+					X += Advances[i].Width;
+				}
+				MyCanvas.EOClip();
+				Font.Dispose();
+			}
+			else
+			{
+				MyCanvas.ShowGlyphsAtPoint(X, Y, Glyphs, Glyphs.Length);
+			}
 			// Reverses the baseline shift above. The clip that the glyphs set stays in place.
 			MyCanvas.TranslateCTM(0, -(float)F.Size);
 			MyCanvas.TextMatrix = CGAffineTransform.MakeScale(1, -1);

@@ -256,5 +256,26 @@ namespace Tests.Model
             Assert.True(I.GetColor(35, 20).R < 128);
             Assert.True(I.GetColor(20, 20).R > 128);
         }
+
+        // Job: text cut into the clip (HCGraphics.ClipString, as Art.ClipRenderTextPath uses it for text items and
+        // buttons): Intersect paints only inside the letter, Exclude only outside it.
+        [Theory]
+        [InlineData(GraphicsClipTypes.Intersect, 255)]
+        [InlineData(GraphicsClipTypes.Exclude, 0)]
+        public void ClipString_PaintsInsideOrOutsideTheText(GraphicsClipTypes Clip, int Corner)
+        {
+            var I = new HCImage(100, 100);
+            var G = HCGraphics.FromImage(I);
+            G.Clear(HCColors.White);
+            G.ClipString("H", new HCFont("DejaVu Sans", 60), 10, 10, Clip);
+            G.FillRectangle(new HCBrush(HCColors.Black), 0, 0, 100, 100);
+            G.Dispose();
+            int Dark = 0;
+            for (int X = 0; X < 100; X++)
+                for (int Y = 0; Y < 100; Y++)
+                    if (I.GetColor(X, Y).R < 128) Dark++;
+            Assert.Equal(Corner, I.GetColor(2, 97).R);
+            Assert.InRange(Dark, 200, 9800);
+        }
     }
 }

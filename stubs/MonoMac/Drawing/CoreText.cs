@@ -1,14 +1,57 @@
 // Stand-in for MonoMac.CoreText's CTFont on System.Drawing. Its glyph numbers are the characters' code points,
 // which CGContext.ShowGlyphsAtPoint draws back as characters.
 using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Globalization;
+using MonoMac.CoreGraphics;
 
 namespace MonoMac.CoreText
 {
+	public enum CTFontOrientation { Default, Horizontal, Vertical }
+
 	public class CTFont : IDisposable
 	{
+		static readonly Graphics Measurer = Graphics.FromImage(new Bitmap(1, 1));
+		readonly Font MyFont;
+
 		public CTFont(string name, float size)
 		{
+			MyFont = new Font(name, Math.Max(size, 0.1f), GraphicsUnit.Pixel);
+		}
+
+		/// <summary>
+		/// A glyph's outline in y-up glyph space, its origin on the baseline, mapped through transform; null for a
+		/// glyph with no outline (a space), as CoreText gives.
+		/// </summary>
+		public CGPath GetPathForGlyph(ushort glyph, ref CGAffineTransform transform)
+		{
+			var F = MyFont.FontFamily;
+			float Ascent = MyFont.Size * F.GetCellAscent(MyFont.Style) / F.GetEmHeight(MyFont.Style);
+			var Shape = new GraphicsPath();
+			Shape.AddString(((char)glyph).ToString(), F, (int)MyFont.Style, MyFont.Size, new PointF(0, -Ascent), StringFormat.GenericTypographic);
+			if (Shape.PointCount == 0)
+				return null;
+			var M = transform.ToMatrix();
+			M.Multiply(new Matrix(1, 0, 0, -1, 0, 0));
+			Shape.Transform(M);
+			var P = new CGPath();
+			P.Path.AddPath(Shape, false);
+			return P;
+		}
+
+		// Each glyph's horizontal advance as the glyph is measured on its own; the sum is returned.
+		public double GetAdvancesForGlyphs(CTFontOrientation orientation, ushort[] glyphs, SizeF[] advances, int count)
+		{
+			double Total = 0;
+			lock (Measurer)
+				for (int i = 0; i < count; i++)
+				{
+					var Size = Measurer.MeasureString(((char)glyphs[i]).ToString(), MyFont, PointF.Empty, CGContext.TextFormat);
+					advances[i] = new SizeF(Size.Width, 0);
+					Total += Size.Width;
+				}
+			return Total;
 		}
 
 		/// <summary>
