@@ -88,15 +88,15 @@ namespace DalraNia.Forms
         }
 
         /// <summary>
-        /// Reloads the controls for another filter. The strength value is assigned before the new
-        /// Min and Max, unlike the constructor.
+        /// Reloads the controls for another filter. The strength value is assigned after the new
+        /// Min and Max, as in the constructor.
         /// </summary>
         public void SetMovie(ISceneHolder NewMovie, string NewFilterName, HCColor DefaultColor, int Default, int Min, int Max)
         {
             MyFilterName = NewFilterName;
-            MyWidth.Value = new LordaNo.CustomValues.Percent(SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default));
             MyWidth.Min = Min;
             MyWidth.Max = Max;
+            MyWidth.Value = new LordaNo.CustomValues.Percent(SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default));
             MyColor.Value = SoftwareSettings.GetColor("Filter" + NewFilterName + "ColorStrength", DefaultColor);
         }
 
