@@ -240,6 +240,18 @@ namespace Tests.Scripting
         [InlineData("var m = -2147483647 - 1; var a = 2147483647; a++; alert(2147483647 + 1); alert(65536 * 65536); alert(m - 1); alert(-m); alert(m % -1); alert(a);", "2147483648|4294967296|-2147483649|2147483648|0|2147483648")]
         public void Faults(string Script, string Expected) => Assert.Equal(Expected, Run(Script));
 
+        /// <summary>The editor's main thread keeps the system culture until its first timer tick,
+        /// so a script can run where the decimal separator is a comma; the run's thread takes it on.</summary>
+        [Theory]
+        [InlineData("alert(parseFloat('1.5'));", "1.5")]
+        public void CommaDecimalCulture(string Script, string Expected)
+        {
+            var Culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.Equal(Expected, Run(Script)); }
+            finally { CultureInfo.CurrentCulture = Culture; }
+        }
+
         [Theory]
         [InlineData("var b = 2; alert(10 + 2 * 3); alert(10 + 100 / 100); alert(1 - b * 3); alert(2 * 3 + 4 * 5); alert(20 - 2 - 3);", "16|11|-5|26|15")]
         [InlineData("var a = 3; var x = -1; alert(\"a\" + 2 * 3); alert(2 - -a); alert(a * -2 + 1); alert(-a + 10 % 4); alert(x);", "a6|5|-5|-1|-1")]

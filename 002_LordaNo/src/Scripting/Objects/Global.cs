@@ -229,7 +229,7 @@ namespace LordaNo.Scripting.Objects {
             }
 
             try {
-                return new NumberObject(Convert.ToDouble(Evaluate.GetString(x)), engine);
+                return new NumberObject(Convert.ToDouble(Evaluate.GetString(x), System.Globalization.CultureInfo.InvariantCulture), engine);
             } catch (Exception e) {
                 Tools.WriteLine(e);
                 return engine.global.NaN;
