@@ -44,7 +44,7 @@ namespace LordaNo.Scripting.Objects {
       // The precision argument is ignored; the value is narrowed to float and shown in the "E"
       // format, which has six fraction digits.
       float N = Evaluate.GetFloat(this);
-      return new StringObject(string.Format("{0:E}", N), this.engine);
+      return new StringObject(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:E}", N), this.engine);
     }
 
     [Declared]
@@ -54,9 +54,9 @@ namespace LordaNo.Scripting.Objects {
       int N = Evaluate.GetInt(NewValue);
       float S = Evaluate.GetFloat(this);
       if (N > 0) {
-        return new StringObject(S.ToString("#0." + new string('0', N)), this.engine);
+        return new StringObject(S.ToString("#0." + new string('0', N), System.Globalization.CultureInfo.InvariantCulture), this.engine);
       } else {
-        return new StringObject(S.ToString(), this.engine);
+        return new StringObject(S.ToString(System.Globalization.CultureInfo.InvariantCulture), this.engine);
       }
     }
 
@@ -67,7 +67,7 @@ namespace LordaNo.Scripting.Objects {
       int N = Evaluate.GetInt(NewValue);
       float S = Evaluate.GetFloat(this);
       if (N > 0) {
-        string T = S.ToString();
+        string T = S.ToString(System.Globalization.CultureInfo.InvariantCulture);
         string R = string.Empty;
         int n = 0;
         bool Decimal = false;
@@ -90,7 +90,7 @@ namespace LordaNo.Scripting.Objects {
         }        
         return new StringObject(R, this.engine);
       }
-      return new StringObject(S.ToString(), this.engine);
+      return new StringObject(S.ToString(System.Globalization.CultureInfo.InvariantCulture), this.engine);
     }
 
     [Declared]
