@@ -41,18 +41,18 @@ namespace LordaNo.Scripting.Objects {
 
     [Declared]
     public ScriptObject toExponential(ScriptObject NewValue) {
-      // The precision argument is ignored; the value is narrowed to float and shown in the "E"
-      // format, which has six fraction digits.
-      float N = Evaluate.GetFloat(this);
+      // The precision argument is ignored; the value is shown in the "E" format, which has six
+      // fraction digits.
+      double N = Convert.ToDouble(GetValue());
       return new StringObject(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:E}", N), this.engine);
     }
 
     [Declared]
     public ScriptObject toFixed(ScriptObject NewValue) {
       // N gives the number of digits after the point. For N = 2 the pattern is "#0.00", so 3.14159
-      // gives "3.14". Zero or a negative count falls back to the default float text.
+      // gives "3.14". Zero or a negative count falls back to the default number text.
       int N = Evaluate.GetInt(NewValue);
-      float S = Evaluate.GetFloat(this);
+      double S = Convert.ToDouble(GetValue());
       if (N > 0) {
         return new StringObject(S.ToString("#0." + new string('0', N), System.Globalization.CultureInfo.InvariantCulture), this.engine);
       } else {
@@ -62,10 +62,10 @@ namespace LordaNo.Scripting.Objects {
 
     [Declared]
     public ScriptObject toPrecision(ScriptObject NewValue) {
-      // Walks the float's default text, counting digits until N significant digits are placed.
+      // Walks the number's default text, counting digits until N significant digits are placed.
       // Digits before the point beyond N become '0', so N = 2 turns "12345" into "12000".
       int N = Evaluate.GetInt(NewValue);
-      float S = Evaluate.GetFloat(this);
+      double S = Convert.ToDouble(GetValue());
       if (N > 0) {
         string T = S.ToString(System.Globalization.CultureInfo.InvariantCulture);
         string R = string.Empty;
