@@ -210,6 +210,7 @@ namespace Tests.Scripting
         public void UnicodeEscapeReadsFourHexDigits() => Assert.Equal("Caf\u00e9|4", Run("var s = 'Caf\\u00e9'; alert(s); alert(s.length);"));
 
         [Theory]
+        [InlineData("alert((3.7).toFixed()); alert((2.5).toFixed(0));", "4|3")]
         [InlineData("var n = 1234567.891; alert(n.toFixed(2)); alert(n.toPrecision(10)); alert(Math.pow(10, 40).toExponential());", "1234567.89|1234567.891|1.000000E+040")]
         [InlineData("alert(Date.parse('2000-01-01T00:00:00Z'));", "946684800000")]
         [InlineData("alert(parseInt('1x2')); alert(parseInt('0x1f', 16));", "1|31")]

@@ -50,10 +50,11 @@ namespace LordaNo.Scripting.Objects {
     [Declared]
     public ScriptObject toFixed(ScriptObject NewValue) {
       // N gives the number of digits after the point. For N = 2 the pattern is "#0.00", so 3.14159
-      // gives "3.14". Zero or a negative count falls back to the default number text.
+      // gives "3.14"; for N = 0 it is "#0.", which rounds to a whole number. A negative count
+      // falls back to the default number text.
       int N = Evaluate.GetInt(NewValue);
       double S = Convert.ToDouble(GetValue());
-      if (N > 0) {
+      if (N >= 0) {
         return new StringObject(S.ToString("#0." + new string('0', N), System.Globalization.CultureInfo.InvariantCulture), this.engine);
       } else {
         return new StringObject(S.ToString(System.Globalization.CultureInfo.InvariantCulture), this.engine);
