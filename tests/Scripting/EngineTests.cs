@@ -245,6 +245,7 @@ namespace Tests.Scripting
         /// <summary>The editor's main thread keeps the system culture until its first timer tick,
         /// so a script can run where the decimal separator is a comma; the run's thread takes it on.</summary>
         [Theory]
+        [InlineData("alert(0.5 + 1);", "1.5")]
         [InlineData("alert(parseFloat('1.5'));", "1.5")]
         [InlineData("alert(Math.PI.toFixed(2)); alert(Math.PI.toPrecision(3)); alert(Math.PI.toExponential());", "3.14|3.14|3.141593E+000")]
         public void CommaDecimalCulture(string Script, string Expected)

@@ -581,8 +581,7 @@ namespace LordaNo.Scripting
                     break;
                 // A literal with a '.' is parsed as double, otherwise as Int32. An integer literal
                 // beyond the Int32 range, or a malformed literal, falls into the catch and becomes
-                // NaN. Convert uses the current culture, so a '.' literal may fail in cultures
-                // with a comma decimal separator.
+                // NaN.
                 case ElementTypes.Number:
                     Result = new NumberObject(
                             engine);
@@ -592,7 +591,7 @@ namespace LordaNo.Scripting
                         {
                             Result.SetValue(
                                 Convert.ToDouble(
-                                    SE.Value));
+                                    SE.Value, System.Globalization.CultureInfo.InvariantCulture));
                         }
                         else
                         {
