@@ -247,6 +247,7 @@ namespace Tests.Scripting
         [Theory]
         [InlineData("alert(0.5 + 1);", "1.5")]
         [InlineData("alert(parseFloat('1.5'));", "1.5")]
+        [InlineData("alert(2 * '1.5'); alert(3 / '1.5'); alert(1 == '1.0');", "3|2|true")]
         [InlineData("alert(Math.PI.toFixed(2)); alert(Math.PI.toPrecision(3)); alert(Math.PI.toExponential());", "3.14|3.14|3.141593E+000")]
         public void CommaDecimalCulture(string Script, string Expected)
         {

@@ -134,7 +134,7 @@ namespace LordaNo.Scripting.Objects {
               // does not overflow; a zero divisor takes the double modulus below, which gives NaN.
               result = new NumberObject((long)(int)GetValue() % Convert.ToInt32(A.GetValue()), this.engine);
             } else {
-              result = new NumberObject(Convert.ToDouble(GetValue()) % Convert.ToDouble(A.GetValue()), this.engine);
+              result = new NumberObject(Convert.ToDouble(GetValue()) % Convert.ToDouble(A.GetValue(), System.Globalization.CultureInfo.InvariantCulture), this.engine);
             }
             break;
           case ElementTypes.LeftShift:
@@ -150,17 +150,17 @@ namespace LordaNo.Scripting.Objects {
             result = new NumberObject(Unsigned > int.MaxValue ? (object)(double)Unsigned : (int)Unsigned, this.engine);
             break;
           case ElementTypes.CompareMoreThan:
-            return new BooleanObject(Convert.ToDouble(GetValue()) > Convert.ToDouble(A.GetValue()), this.engine);
+            return new BooleanObject(Convert.ToDouble(GetValue()) > Convert.ToDouble(A.GetValue(), System.Globalization.CultureInfo.InvariantCulture), this.engine);
           case ElementTypes.CompareMoreThanEquals:
-            return new BooleanObject(Convert.ToDouble(GetValue()) >= Convert.ToDouble(A.GetValue()), this.engine);
+            return new BooleanObject(Convert.ToDouble(GetValue()) >= Convert.ToDouble(A.GetValue(), System.Globalization.CultureInfo.InvariantCulture), this.engine);
           case ElementTypes.CompareLessThan:
-            return new BooleanObject(Convert.ToDouble(GetValue()) < Convert.ToDouble(A.GetValue()), this.engine);
+            return new BooleanObject(Convert.ToDouble(GetValue()) < Convert.ToDouble(A.GetValue(), System.Globalization.CultureInfo.InvariantCulture), this.engine);
           case ElementTypes.CompareLessThanEquals:
-            return new BooleanObject(Convert.ToDouble(GetValue()) <= Convert.ToDouble(A.GetValue()), this.engine);
+            return new BooleanObject(Convert.ToDouble(GetValue()) <= Convert.ToDouble(A.GetValue(), System.Globalization.CultureInfo.InvariantCulture), this.engine);
           case ElementTypes.CompareEquals:
             // Equality compares numerically, so the int 1 equals the double 1.0 here, unlike the
             // base class's object.Equals.
-            return new BooleanObject(Convert.ToDouble(GetValue()) == Convert.ToDouble(A.GetValue()), this.engine);
+            return new BooleanObject(Convert.ToDouble(GetValue()) == Convert.ToDouble(A.GetValue(), System.Globalization.CultureInfo.InvariantCulture), this.engine);
           case ElementTypes.Not:
             if (GetValue() is int) {
               result = new NumberObject(~(int)GetValue(), this.engine);
@@ -248,7 +248,7 @@ namespace LordaNo.Scripting.Objects {
                 if (GetValue() is int && A.GetValue() is int) {
                   result = new NumberObject((long)(int)GetValue() * Convert.ToInt32(A.GetValue()), this.engine);
                 } else {
-                  result = new NumberObject(Convert.ToDouble(GetValue()) * Convert.ToDouble(A.GetValue()), this.engine);
+                  result = new NumberObject(Convert.ToDouble(GetValue()) * Convert.ToDouble(A.GetValue(), System.Globalization.CultureInfo.InvariantCulture), this.engine);
                 }
                 break;
               case ElementTypes.Minus:
@@ -271,9 +271,9 @@ namespace LordaNo.Scripting.Objects {
               case ElementTypes.Divide:
                 if (GetValue() is int) {
                   // Division always yields a double, even for two ints: 7 / 2 gives 3.5.
-                  result = new NumberObject((int)GetValue() / Convert.ToDouble(A.GetValue()), this.engine);
+                  result = new NumberObject((int)GetValue() / Convert.ToDouble(A.GetValue(), System.Globalization.CultureInfo.InvariantCulture), this.engine);
                 } else {
-                  result = new NumberObject(Convert.ToDouble(GetValue()) / Convert.ToDouble(A.GetValue()), this.engine);
+                  result = new NumberObject(Convert.ToDouble(GetValue()) / Convert.ToDouble(A.GetValue(), System.Globalization.CultureInfo.InvariantCulture), this.engine);
                 }
                 break;
               default:
