@@ -569,10 +569,7 @@ namespace MonoMac.CoreGraphics
 			var Text = new System.Text.StringBuilder();
 			for (int i = 0; i < count; i++)
 				Text.Append((char)glyphs[i]);
-			var F = S.Font.FontFamily;
-			float Ascent = S.Font.Size * F.GetCellAscent(S.Font.Style) / F.GetEmHeight(S.Font.Style);
-			var Shape = new GraphicsPath();
-			Shape.AddString(Text.ToString(), F, (int)S.Font.Style, S.Font.Size, new PointF(0, -Ascent), StringFormat.GenericTypographic);
+			var Shape = TextShape(S.Font, Text.ToString());
 			var M = G.Transform;
 			M.Multiply(new Matrix(1, 0, 0, 1, x, y));
 			M.Multiply(TextMatrix.ToMatrix());
@@ -601,6 +598,24 @@ namespace MonoMac.CoreGraphics
 			}
 			g.DrawString(Text, F, new SolidBrush(C), P, TextFormat);
 			g.Transform = M;
+		}
+
+		// The outline of Text in y-down space, its origin on the baseline.
+		internal static GraphicsPath TextShape(Font Font, string Text)
+		{
+			var F = Font.FontFamily;
+			float Ascent = Font.Size * F.GetCellAscent(Font.Style) / F.GetEmHeight(Font.Style);
+			var Shape = new GraphicsPath();
+			Shape.AddString(Text, F, (int)Font.Style, Font.Size, new PointF(0, -Ascent), StringFormat.GenericTypographic);
+			return Shape;
+		}
+
+		static readonly Graphics Measurer = Graphics.FromImage(new Bitmap(1, 1));
+
+		internal static SizeF MeasureText(string Text, Font F)
+		{
+			lock (Measurer)
+				return Measurer.MeasureString(Text, F, PointF.Empty, TextFormat);
 		}
 
 		internal static readonly StringFormat TextFormat = MakeTextFormat();

@@ -12,7 +12,6 @@ namespace MonoMac.CoreText
 
 	public class CTFont : IDisposable
 	{
-		static readonly Graphics Measurer = Graphics.FromImage(new Bitmap(1, 1));
 		readonly Font MyFont;
 
 		public CTFont(string name, float size)
@@ -26,10 +25,7 @@ namespace MonoMac.CoreText
 		/// </summary>
 		public CGPath GetPathForGlyph(ushort glyph, ref CGAffineTransform transform)
 		{
-			var F = MyFont.FontFamily;
-			float Ascent = MyFont.Size * F.GetCellAscent(MyFont.Style) / F.GetEmHeight(MyFont.Style);
-			var Shape = new GraphicsPath();
-			Shape.AddString(((char)glyph).ToString(), F, (int)MyFont.Style, MyFont.Size, new PointF(0, -Ascent), StringFormat.GenericTypographic);
+			var Shape = CGContext.TextShape(MyFont, ((char)glyph).ToString());
 			if (Shape.PointCount == 0)
 				return null;
 			var M = transform.ToMatrix();
@@ -44,13 +40,12 @@ namespace MonoMac.CoreText
 		public double GetAdvancesForGlyphs(CTFontOrientation orientation, ushort[] glyphs, SizeF[] advances, int count)
 		{
 			double Total = 0;
-			lock (Measurer)
-				for (int i = 0; i < count; i++)
-				{
-					var Size = Measurer.MeasureString(((char)glyphs[i]).ToString(), MyFont, PointF.Empty, CGContext.TextFormat);
-					advances[i] = new SizeF(Size.Width, 0);
-					Total += Size.Width;
-				}
+			for (int i = 0; i < count; i++)
+			{
+				var Size = CGContext.MeasureText(((char)glyphs[i]).ToString(), MyFont);
+				advances[i] = new SizeF(Size.Width, 0);
+				Total += Size.Width;
+			}
 			return Total;
 		}
 

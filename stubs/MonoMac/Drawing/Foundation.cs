@@ -105,7 +105,6 @@ namespace MonoMac.Foundation
 		public static readonly NSString ForegroundColorAttributeName = new NSString("NSColor");
 		public static readonly NSString UnderlineStyleAttributeName = new NSString("NSUnderline");
 		public static readonly NSString StrikethroughStyleAttributeName = new NSString("NSStrikethrough");
-		static readonly Graphics Measurer = Graphics.FromImage(new Bitmap(1, 1));
 		readonly string Text;
 		readonly Font MyFont;
 		readonly Color MyColor = Color.Black;
@@ -130,8 +129,7 @@ namespace MonoMac.Foundation
 		{
 			get
 			{
-				lock (Measurer)
-					return Text.Length == 0 ? SizeF.Empty : Measurer.MeasureString(Text, MyFont, PointF.Empty, CoreGraphics.CGContext.TextFormat);
+				return Text.Length == 0 ? SizeF.Empty : CoreGraphics.CGContext.MeasureText(Text, MyFont);
 			}
 		}
 
